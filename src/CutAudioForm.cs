@@ -11,7 +11,6 @@ using DG.Tweening;
 using SolraDor.Design;
 using SolraDor.ViewHandler;
 using SyriLia.Common;
-using SyriLia.UI;
 using SyriLia.UnityTasks;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ProtoBuf;
 using SyriLia.Common;
-using SyriLia.FormationSystem;
 using UnityEngine;
 using UnityGameFramework.Runtime;
 using Unity.SharpZipLib.Zip;

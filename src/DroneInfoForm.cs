@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using GameFramework.Event;
 using GameFramework.UI;
-using SolraDor.Runtime;
 using SyriLia.Common;
 using System.Linq;
 using UnityEngine;

@@ -7,7 +7,6 @@
  * the preview's timeline.
  */
 using System.Collections.Generic;
-using SolraDor.Runtime;
 using SyriLia.Common;
 using System.Linq;
 using System;

@@ -7,7 +7,6 @@
  */
 using System.Collections.Generic;
 using SyriLia.Common;
-using SyriLia.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGameFramework.Runtime;

@@ -8,8 +8,7 @@
  * and incoming formation info feeds it until it completes or reports empty. `Start` must run
  * before any other member, because it builds the timers and the agents.
  */
-using Commuication;
-using SyriLia.Commun.SerialCommun;
+using static SyriLia.Commun.SerialCommun;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -21,7 +20,6 @@ using GameFramework;
 using UnityGameFramework.Runtime;
 using SyriLia.UnityTasks;
 using SyriLia.Commun;
-using Net.Util;
 using DG.Tweening;
 using System.Net.Sockets;
 

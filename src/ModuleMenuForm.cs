@@ -3,7 +3,6 @@
  * design, preview or control. The procedure reference arrives through OnOpenForm and every handler
  * uses it, so that call must come before the form takes input.
  */
-using SyriLia.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using SyriLia.Common;

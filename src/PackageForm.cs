@@ -6,9 +6,6 @@
  */
 using GameFramework.Event;
 using SolraDor.Design;
-using SolraDor.Editor;
-using SolraDor.Event;
-using SolraDor.Runtime;
 using SyriLia.Common;
 using System.Linq;
 using UnityEngine;

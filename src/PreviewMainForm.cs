@@ -7,7 +7,6 @@
  * procedure.
  */
 using DG.Tweening;
-using DH;
 using SyriLia.Common;
 using UnityEngine;
 using UnityEngine.Events;

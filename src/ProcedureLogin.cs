@@ -2,7 +2,6 @@ using System;
 using UnityGameFramework.Runtime;
 using GameFramework.Fsm;
 using GameFramework.Localization;
-using static MessageType;
 
 namespace SolraDor
 {

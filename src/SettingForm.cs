@@ -7,10 +7,8 @@
  * values; recycling resumes it.
  */
 using DG.Tweening;
-using DH;
 using SyriLia;
 using SyriLia.Common;
-using SyriLia.Data;
 using System;
 using System.Linq;
 using UnityEngine;

@@ -13,7 +13,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GameFramework.ObjectPool;
 using HighlightingSystem;
-using SolraDor.Common;
 using SyriLia;
 using SyriLia.Common;
 using UnityEngine;

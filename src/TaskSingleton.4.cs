@@ -14,7 +14,6 @@ using System.Linq;
 using System.Threading;
 using GameFramework;
 using GameFramework.Event;
-using SyriLia.Singletons;
 using SyriLia.UnityTasks;
 using UnityEngine;
 using UnityGameFramework.Runtime;

@@ -9,7 +9,6 @@
 using System;
 using System.Collections.Generic;
 using GameFramework.Event;
-using SolraDor.Runtime;
 using SyriLia.Common;
 using System.Linq;
 using UnityEngine;

@@ -9,7 +9,6 @@
  */
 using SolraDor.Design;
 using SyriLia.Common;
-using SyriLia.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using SyriLia.Commun;
-using SyriLia.Commun.SerialCommun;
+using static SyriLia.Commun.SerialCommun;
 using SyriLia.UnityTasks;
 using UnityEngine;
 using UnityGameFramework.Runtime;

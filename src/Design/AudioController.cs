@@ -16,8 +16,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using SolraDor.Define;
-using SolraDor.MySerialization;
 using SyriLia.Common;
 using SyriLia.UnityTasks;
 using SyriLia.UndoRedoes;

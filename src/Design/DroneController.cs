@@ -10,7 +10,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using SyriLia.Extensions;
 using SyriLia.UnityTasks;
 using UnityEngine;
 

@@ -15,7 +15,6 @@ namespace SolraDor.Design
     using System.Linq;
     using UnityEngine;
     using SyriLia.UndoRedoes;
-    using SyriLia.Selectables;
     using UnityGameFramework.Runtime;
 
     /// <summary>

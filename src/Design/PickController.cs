@@ -11,9 +11,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SolraDor.Commands;
-using SolraDor.Utils;
-using SyriLia.Game;
 using SyriLia.UndoRedoes;
 using UnityGameFramework.Runtime;
 

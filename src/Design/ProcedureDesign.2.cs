@@ -17,7 +17,6 @@ using UnityGameFramework.Runtime;
 using SyriLia.Common;
 using SyriLia.UndoRedoes;
 using DG.Tweening;
-using SyriLia.Event;
 
 namespace SolraDor.Design
 {

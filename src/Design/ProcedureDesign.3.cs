@@ -9,8 +9,6 @@
  */
 using DG.Tweening;
 using GameFramework.Procedure;
-using GIGAPIXEL;
-using SolraDor.Common;
 using ProtoBuf;
 using SyriLia.UndoRedoes;
 using System;
@@ -18,7 +16,6 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityGameFramework.Runtime;
-using static GIGAPIXEL.ItemTypeDefine;
 
 namespace SolraDor.Design
 {

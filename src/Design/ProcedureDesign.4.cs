@@ -14,7 +14,6 @@ using System.Linq;
 using GameFramework.Event;
 using GameFramework.Procedure;
 using SyriLia.UndoRedoes;
-using SyriLia.Utility;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityGameFramework.Runtime;

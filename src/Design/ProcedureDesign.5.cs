@@ -15,16 +15,9 @@ using GameFramework.Event;
 using GameFramework.Procedure;
 using UnityEngine;
 using UnityGameFramework.Runtime;
-using SolraDor.Beans;
-using SolraDor.Design.Flow;
-using SolraDor.Events;
-using SolraDor.UnitTool;
 using Newtonsoft.Json.Linq;
-using SyriLia.Algorithm;
 using SyriLia.UndoRedoes;
-using SyriLia.Util;
 using SyriLia.UnityTasks;
-using DroneFormationLibrarian;
 
 namespace SolraDor.Design
 {

@@ -10,19 +10,14 @@
  */
 using DG.Tweening;
 using DG.Tweening.Core;
-using FairyGUI;
 using GameFramework;
 using GameFramework.Event;
 using GameFramework.Fsm;
 using GameFramework.Localization;
 using GameFramework.Procedure;
 using GameFramework.Resource;
-using PigeonCoopToolkit.Utillities;
-using SyriLia.Manager;
-using SyriLia.SocketExt;
 using SyriLia.UndoRedoes;
 using SyriLia.UnityTasks;
-using SyriLia.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;

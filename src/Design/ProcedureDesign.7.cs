@@ -10,20 +10,13 @@
  */
 using System;
 using DG.Tweening;
-using Google.Protobuf.Collections;
 using GameFramework.Event;
 using GameFramework.Procedure;
-using SolraDor.Met;
-using SyriLia.Event;
 using SyriLia.UndoRedoes;
-using Controller.SimpleArticle;
 using UnityEngine;
 using UnityEngine.Networking;
-using Algorithm.SimpleArticle;
 using System.Linq;
 using System.Transactions;
-using SyriLia.LevelSystem;
-using SyriLia.Util;
 using UnityGameFramework.Runtime;
 using Object = UnityEngine.Object;
 

@@ -12,14 +12,8 @@
 using GameFramework.DataTable;
 using GameFramework.Event;
 using GameFramework.UI;
-using SolraDor.Control;
-using SolraDor.Core;
-using SyriLia.FileStreamPersistence;
-using SyriLia.Utility;
 using GameFramework;
 using GameFramework.Procedure;
-using SolraDor.UIForm;
-using SyriLia.CommandSystem;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,16 +26,13 @@ using UnityGameFramework.Runtime;
 using ScreenMessager = UnityGameFramework.Runtime.ScreenMessager;
 using SyriLia.Common;
 using Debug = UnityEngine.Debug;
-using SyriLia.RecordSystem;
 using Newtonsoft.Json;
 using Sequence = DG.Tweening.Sequence;
-using SyriLia.CloneExtension;
 using Object = UnityEngine.Object;
 using Renderer = UnityEngine.Renderer;
 using Shader = UnityEngine.Shader;
 using System.Threading.Tasks;
 using DG.Tweening;
-using Window = SimpleFileBrowser.FileBrowser;
 
 namespace SolraDor.Design
 {

@@ -11,16 +11,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SyriLia.Event;
-using SolraDor.Config;
-using Boomlagoon.JSON;
 using Newtonsoft.Json.Linq;
-using SyriLia.EntityObjectPoolManager;
-using SyriLia.Util;
 using UnityEngine.Events;
 using UnityGameFramework.Runtime;
-using SyriLia.Event.Design;
-using SolraDor.Config.Design;
 
 namespace SolraDor.Design
 {
