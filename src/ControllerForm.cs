@@ -3137,7 +3137,7 @@ namespace SolraDor
             }
 
             UIComponent uiComponent = GameEntry.UIComponent;
-            if (_procedureController.CommState == CommState.None)
+            if (_procedureController.CommState == CommState.Idle)
             {
                 UIExtension.ShowConfirmDialog(uiComponent, MessageType.UnableSendFrmTask02);
                 return;
@@ -3167,7 +3167,7 @@ namespace SolraDor
         private void OnClickTakeOffBtnHandler()
         {
             UIComponent uiComponent = GameEntry.UIComponent;
-            if (_procedureController.CommState == CommState.None)
+            if (_procedureController.CommState == CommState.Idle)
             {
                 UIExtension.ShowConfirmDialog(uiComponent, MessageType.UnableTakeOff02);
                 return;

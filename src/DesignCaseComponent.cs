@@ -16,7 +16,7 @@ using File = System.IO.File;
 
 namespace SolraDor
 {
-    public class DesignCaseComponent:GameFrameworkComponent
+    public partial class DesignCaseComponent:GameFrameworkComponent
     {
         private JsonSerializerSettings _serializerSettings;
         private string _rootPath;//相对目录

@@ -640,12 +640,12 @@ namespace SolraDor {
                     _openedMainMenuType = mainMenuType;
                 }
 
-
-                // 音乐编辑时只可以弹出 路径，场景，显示菜单
-                bool CanOpenInAudioEdit() => mainMenuType == MainMenuType.PathMenu ||
-                                             mainMenuType == MainMenuType.SceneMenu ||
-                                             mainMenuType == MainMenuType.ShowMenu;
             }
+
+            // 音乐编辑时只可以弹出 路径，场景，显示菜单
+            bool CanOpenInAudioEdit() => mainMenuType == MainMenuType.PathMenu ||
+                                         mainMenuType == MainMenuType.SceneMenu ||
+                                         mainMenuType == MainMenuType.ShowMenu;
         }
 
         /// <summary>
@@ -676,12 +676,12 @@ namespace SolraDor {
                     OpenMenu(mainMenuType);
                     _openedMainMenuType = mainMenuType;
                 }
-
-                // 音乐编辑时只可以弹出 路径，场景，显示菜单
-                bool CanOpenInAudioEdit() => mainMenuType == MainMenuType.PathMenu ||
-                                             mainMenuType == MainMenuType.SceneMenu ||
-                                             mainMenuType == MainMenuType.ShowMenu;
             }
+
+            // 音乐编辑时只可以弹出 路径，场景，显示菜单
+            bool CanOpenInAudioEdit() => mainMenuType == MainMenuType.PathMenu ||
+                                         mainMenuType == MainMenuType.SceneMenu ||
+                                         mainMenuType == MainMenuType.ShowMenu;
         }
 
 

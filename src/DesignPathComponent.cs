@@ -6,6 +6,7 @@
  * run before any other public method, because the dictionary and the line material are only
  * created there.
  */
+using System;
 using System.Collections.Generic;
 using GameFramework;
 using GameFramework.Resource;

@@ -76,7 +76,7 @@ namespace SolraDor
     /// <summary>
     /// 单个案例数据
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class CaseContent
     {
         /// <summary>
@@ -125,7 +125,7 @@ namespace SolraDor
     /// <summary>
     /// 模型数据
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class ShapeContent
     {
         /// <summary>
@@ -146,7 +146,7 @@ namespace SolraDor
     /// <summary>
     /// 文本模型基础数据
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     [ProtoBuf.ProtoInclude(101, typeof(PlaneShapeContent))] // 平面
     [ProtoBuf.ProtoInclude(102, typeof(BoxShapeContent))] // 立方体
     [ProtoBuf.ProtoInclude(103, typeof(CylinderShapeContent))] // 圆柱
@@ -235,7 +235,7 @@ namespace SolraDor
     /// <summary>
     /// 平面模型
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class PlaneShapeContent : BaseShapeContent
     {
         /// <summary>
@@ -258,7 +258,7 @@ namespace SolraDor
     /// <summary>
     /// 立方体模型
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class BoxShapeContent : BaseShapeContent
     {
         /// <summary>
@@ -289,7 +289,7 @@ namespace SolraDor
     /// <summary>
     /// 圆柱体模型
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class CylinderShapeContent : BaseShapeContent
     {
         /// <summary>
@@ -312,7 +312,7 @@ namespace SolraDor
     /// <summary>
     /// 圆锥体模型
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class ConeShapeContent : BaseShapeContent
     {
         /// <summary>
@@ -335,7 +335,7 @@ namespace SolraDor
     /// <summary>
     /// 圆台模型
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class FrustumShapeContent : BaseShapeContent
     {
         /// <summary>
@@ -362,7 +362,7 @@ namespace SolraDor
     /// <summary>
     /// 球体模型
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class SphereShapeContent : BaseShapeContent
     {
         /// <summary>
@@ -381,7 +381,7 @@ namespace SolraDor
     /// <summary>
     /// 贴图信息
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class ShapeTextureContent
     {
         /// <summary>
@@ -408,7 +408,7 @@ namespace SolraDor
     /// <summary>
     /// 控制点模型数据
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class ShapePointContent
     {
         /// <summary>
@@ -429,7 +429,7 @@ namespace SolraDor
     /// <summary>
     /// 特效模型基础数据
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     [ProtoBuf.ProtoInclude(101, typeof(CircleRingShapeContent))]
     public class BaseSpecificShapeContent
     {
@@ -489,7 +489,7 @@ namespace SolraDor
     /// <summary>
     /// 圆环模型
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class CircleRingShapeContent : BaseSpecificShapeContent
     {
         /// <summary>
@@ -514,7 +514,7 @@ namespace SolraDor
     /// <summary>
     /// 单架无人机指令数据
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class ItemContent
     {
         /// <summary>
@@ -547,7 +547,7 @@ namespace SolraDor
     /// <summary>
     /// 基础指令信息
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     [ProtoBuf.ProtoInclude(101, typeof(CalCmdContent))] // 计算指令
     [ProtoBuf.ProtoInclude(102, typeof(TakeOffCmdContent))] // 起飞指令
     [ProtoBuf.ProtoInclude(103, typeof(LandCmdContent))] // 降落指令
@@ -582,14 +582,14 @@ namespace SolraDor
     /// <summary>
     /// 计算指令，计算无人机的移动路径
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class CalCmdContent : BaseCmdContent
     {
     }
     /// <summary>
     /// 起飞指令
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class TakeOffCmdContent : BaseCmdContent
     {
         /// <summary>
@@ -600,14 +600,14 @@ namespace SolraDor
     /// <summary>
     /// 降落指令
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class LandCmdContent : BaseCmdContent
     {
     }
     /// <summary>
     /// 三维移动指令
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class Move3DCmdContent : BaseCmdContent
     {
         /// <summary>
@@ -630,7 +630,7 @@ namespace SolraDor
     /// <summary>
     /// 绕某水平点环绕指令
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class AroundCmdContent : BaseCmdContent
     {
         /// <summary>
@@ -661,7 +661,7 @@ namespace SolraDor
     /// <summary>
     /// 绕某水平点高度升降环绕指令
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class AroundHCmdContent : BaseCmdContent
     {
         /// <summary>
@@ -688,7 +688,7 @@ namespace SolraDor
     /// <summary>
     /// 绕某水平点降低环绕指令
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class AroundDCmdContent : BaseCmdContent
     {
         /// <summary>
@@ -719,7 +719,7 @@ namespace SolraDor
     /// <summary>
     /// 贝塞尔曲线指令
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class BezierCurveCmdContent : BaseCmdContent
     {
         /// <summary>
@@ -786,7 +786,7 @@ namespace SolraDor
     /// <summary>
     /// 灯光渐变指令
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class IntDevCmdContent : BaseCmdContent
     {
         /// <summary>
@@ -805,7 +805,7 @@ namespace SolraDor
     /// <summary>
     /// RGB颜色渐变指令
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class RGBGradientContent : BaseCmdContent
     {
         /// <summary>
@@ -832,7 +832,7 @@ namespace SolraDor
     /// <summary>
     /// HSV颜色渐变指令
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class HSVGradientContent : BaseCmdContent
     {
         /// <summary>
@@ -859,7 +859,7 @@ namespace SolraDor
     /// <summary>
     /// 绕某垂直轴环绕指令
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class CircleCmdContent : BaseCmdContent
     {
         /// <summary>
@@ -899,7 +899,7 @@ namespace SolraDor
     /// <summary>
     /// 音频信息
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class AudioContent
     {
         /// <summary>
@@ -947,7 +947,7 @@ namespace SolraDor
     /// <summary>
     /// 每个指令的分包名和包含指令索引
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class PackageContent
     {
         /// <summary>
@@ -962,7 +962,7 @@ namespace SolraDor
     /// <summary>
     /// 电子围栏信息, 这里x轴对应unity的Z轴, y对应unity的X轴
     /// </summary>
-    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.PublicOnly)]
+    [ProtoBuf.ProtoContractAttribute(ImplicitFields = ProtoBuf.ImplicitFields.AllPublic)]
     public class EfenceContent
     {
         /// <summary>

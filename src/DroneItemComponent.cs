@@ -15,6 +15,7 @@ using SyriLia;
 using SyriLia.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityGameFramework.Runtime;
 using Color = UnityEngine.Color;
 
 namespace SolraDor

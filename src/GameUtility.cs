@@ -9,6 +9,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using SolraDor.Design;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -82,7 +83,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static float ToUnityVector(int value)
+        public static float ToUnityVector(this int value)
         {
             // e.g. 150 gives 1.5.
             return value * 0.01f;
@@ -93,7 +94,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static float ToUnityTime(int value)
+        public static float ToUnityTime(this int value)
         {
             // Command time counts tenths of a second, e.g. 25 gives 2.5.
             return value * 0.1f;
@@ -104,7 +105,7 @@ namespace SolraDor
 		/// </summary>
 		/// <param name="value"></param>
 		/// <returns></returns>
-		public static int ToCommandVector(float value)
+		public static int ToCommandVector(this float value)
         {
             // Rounded to the nearest centimetre, e.g. 1.236 gives 124.
             return Mathf.RoundToInt(value * 100);
@@ -117,7 +118,7 @@ namespace SolraDor
         /// <param name="y"></param>
         /// <param name="z"></param>
         /// <returns></returns>
-        public static Vector3 ToUnityVector3(int x, int y, int z)
+        public static Vector3 ToUnityVector3(this int x, int y, int z)
         {
             // Command z is height and becomes Unity's up axis y, while command y becomes Unity z,
             // e.g. (100, 200, 50) gives (1, 0.5, 2).
@@ -129,7 +130,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="vector3Int"></param>
         /// <returns></returns>
-        public static Vector3 ToUnityVector3(Vector3Int vector3Int)
+        public static Vector3 ToUnityVector3(this Vector3Int vector3Int)
         {
             // Same axis swap as the int overload: the Vector3Int's z fills Unity y and its y fills
             // Unity z.
@@ -141,7 +142,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static Vector3Int ToCommandVector3Int(Vector3 value)
+        public static Vector3Int ToCommandVector3Int(this Vector3 value)
         {
             // Inverse of ToUnityVector3: Unity y goes back to command z and each axis is rounded
             // to whole centimetres, e.g. (1, 0.5, 2) gives (100, 200, 50).
@@ -230,7 +231,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="voltage"></param>
         /// <returns></returns>
-        public static BatteryPower GetBatteryPower(float voltage)
+        public static BatteryPower GetBatteryPower(this float voltage)
         {
             // Thresholds are checked from highest to lowest and the first one the voltage reaches
             // decides the level; anything below LowVol gives None.
@@ -248,7 +249,7 @@ namespace SolraDor
         /// <param name="start"></param>
         /// <param name="end"></param>
         /// <returns></returns>
-        public static float GetWidth(Text uiText, string str, int start = 0, int end = -1)
+        public static float GetWidth(this Text uiText, string str, int start = 0, int end = -1)
         {
             // Glyphs must be in the font texture before GetCharacterInfo can report them, so the
             // whole string is requested first at the Text's size and style.
@@ -273,7 +274,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="data"></param>
         /// <returns></returns>
-        public static string ConvertToHexString(byte[] data)
+        public static string ConvertToHexString(this byte[] data)
         {
             // Starts from the "byte[]:" prefix and appends each byte as two lower-case hex digits,
             // e.g. {10, 255} gives "byte[]: 0x0a 0xff"; an empty array gives only the prefix.
@@ -427,7 +428,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="str"></param>
         /// <returns></returns>
-        public static float ToFloatWithEn(string str)
+        public static float ToFloatWithEn(this string str)
         {
             // Like float.Parse, throws FormatException on non-numeric text and
             // ArgumentNullException on null.
@@ -439,7 +440,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="str"></param>
         /// <returns></returns>
-        public static int ToIntWithEn(string str)
+        public static int ToIntWithEn(this string str)
         {
             return int.Parse(str, EnCultureInfo);
         }
@@ -462,7 +463,7 @@ namespace SolraDor
         /// <param name="str"></param>
         /// <param name="result"></param>
         /// <returns></returns>
-        public static bool TryToIntWithCur(string str, out int result)
+        public static bool TryToIntWithCur(this string str, out int result)
         {
             // NumberStyles.Integer already includes a leading sign and surrounding whitespace; on
             // failure result is 0 and false is returned.
@@ -492,7 +493,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="length"></param>
         /// <returns></returns>
-        public static float GetFileSize(long length)
+        public static float GetFileSize(this long length)
         {
             // Bytes to mebibytes, e.g. 1048576 gives 1 and 1572864 gives 1.5.
             return length * 1f / 1024 / 1024;
@@ -516,7 +517,7 @@ namespace SolraDor
             return (hour, minute, second, stdTime);
         }
 
-        public static string GetStdTimeStr(int stdTime)
+        public static string GetStdTimeStr(this int stdTime)
         {
             var (hour, minute, second, tenthSecond) = GetStdTimeTuple(stdTime);
 
@@ -534,7 +535,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="time"></param>
         /// <returns></returns>
-        public static int GetStdTime(float time)
+        public static int GetStdTime(this float time)
         {
             // Floors rather than rounds, e.g. 4.25 gives 42 and -0.05 gives -1.
             return Mathf.FloorToInt(time * 10);
@@ -545,7 +546,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="stdTime"></param>
         /// <returns></returns>
-        public static float GetFloatTime(int stdTime)
+        public static float GetFloatTime(this int stdTime)
         {
             // Inverse of GetStdTime up to the fraction lost by flooring, e.g. 42 gives 4.2.
             return stdTime * 0.1f;

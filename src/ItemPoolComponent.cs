@@ -1651,7 +1651,7 @@ namespace SolraDor
         //特定图形
         public const string SPECIFIC_SHAPE_ITEM_ROOT_NAME = "SpecificShapeItemRoot";
         /// <summary>
-        /// CricleRing is at present the only specific shape type handled; every switch below has
+        /// CircleRing is at present the only specific shape type handled; every switch below has
         /// that single case.
         /// </summary>
         public const string CIRCLE_RING_SHAPE_ITEM_ROOT_NAME = "CircleRingShapeRoot";
@@ -1669,13 +1669,13 @@ namespace SolraDor
         private IObjectPool<SpecificShapeItemObject> _circleRingShapeItemObjectPool;
 
         /// <summary>
-        /// Any value other than CricleRing throws ArgumentOutOfRangeException.
+        /// Any value other than CircleRing throws ArgumentOutOfRangeException.
         /// </summary>
         public bool CanSpawnSpecificShapeItem(SpecificShapeType specificShapeType)
         {
             switch (specificShapeType)
             {
-                case SpecificShapeType.CricleRing:
+                case SpecificShapeType.CircleRing:
                     return _circleRingShapeItemObjectPool.CanSpawn();
                 default:
                     throw new ArgumentOutOfRangeException("SpecificShapeType", specificShapeType, null);
@@ -1692,7 +1692,7 @@ namespace SolraDor
 
             switch (specificShapeType)
             {
-                case SpecificShapeType.CricleRing:
+                case SpecificShapeType.CircleRing:
                     specificShapeItemObject = _circleRingShapeItemObjectPool.Spawn();
                     break;
                 default:
@@ -1711,7 +1711,7 @@ namespace SolraDor
 
                 switch (specificShapeType)
                 {
-                    case SpecificShapeType.CricleRing:
+                    case SpecificShapeType.CircleRing:
                         _circleRingShapeItemObjectPool.Register(SpecificShapeItemObject.Generate(specificShapeItem), true);
                         break;
                     default:
@@ -1730,7 +1730,7 @@ namespace SolraDor
         {
             switch (specificShapeType)
             {
-                case SpecificShapeType.CricleRing:
+                case SpecificShapeType.CircleRing:
                     specificShapeItem.transform.SetParent(_circleRingShapeRoot);
                     _circleRingShapeItemObjectPool.Unspawn(specificShapeItem);
                     break;

@@ -488,7 +488,7 @@ namespace SolraDor
         /// <param name="arg">参数信息</param>
         /// <returns>指定消息类型的国际化文本信息</returns>
         [CanBeNull]
-        public static string GetString([NotNull] this LocalizationComponent localizationComponent, MessageType msgType, object arg)
+        public static string GetString([NotNull] this LocalizationComponent localizationComponent, MessageType msgType, object arg = null)
         {
             // The separator placed after each comma entry is a single space when the global
             // component's language is English, and empty otherwise. The separator is read from

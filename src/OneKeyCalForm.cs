@@ -409,7 +409,7 @@ namespace SolraDor
         private void OnClickOneKeyBtnHandler()
         {
             // When communication is off, no request is sent and the button stays enabled.
-            if (_procedureController.CommState == CommState.Off)
+            if (_procedureController.CommState == CommState.Idle)
             {
                 GameEntry.UIComponent.ShowConfirmDialog(MessageType.UnableOneKeyCal01);
                 return;

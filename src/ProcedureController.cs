@@ -25,7 +25,6 @@ using SyriLia.UnityTasks;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityGameFramework.Runtime;
-using Block = SolraDor.Design.Block;
 using Audio = SolraDor.Design.Audio;
 using Log = UnityGameFramework.Runtime.Log;
 using Task = System.Threading.Tasks.Task;
@@ -698,7 +697,7 @@ namespace SolraDor
             // The warning differs when communication is running. On confirm the link is closed,
             // audio is cleared and both forms are closed, and then the procedure changes scene
             // toward preview with the open case's ID.
-            var message = _commState == CommState.Running ? MessageType.OrLeaveIgnoreSerialComm : MessageType.LeaveCtrlModuleToEngineer;
+            var message = _commState == CommState.Running ? MessageType.WhetherExitModule01 : MessageType.WhetherExitModule;
             uiComponent.ShowConfirmCancelDialog(message, null, () =>
             {
                 if (_commun != null)
@@ -723,7 +722,7 @@ namespace SolraDor
             var uiComponent = GameEntry.UIComponent;
             // onSuccess runs first, before the link is closed; SetLPMode relies on this to commit
             // its change. onCancel runs if the operator declines.
-            var message = _commState == CommState.Running ? MessageType.OrLeaveIgnoreSerialComm : MessageType.LeaveCtrlModuleToModuleMenu;
+            var message = _commState == CommState.Running ? MessageType.WhetherExitModule01 : MessageType.WhetherExitModule;
             uiComponent.ShowConfirmCancelDialog(message, null, () =>
             {
                 onSuccess?.Invoke();
@@ -1651,7 +1650,7 @@ namespace SolraDor
         {
             // Losing USB also stops communication and tells the form the port is not open.
             // Regaining USB does not restart anything.
-            _usbRelayState = status ? RelayState.Connected : RelayState.DisConnected;
+            _usbRelayState = status ? RelayState.Normal : RelayState.Abnormal;
             _controllerForm.OnUSBStatusChanged(status);
             if (!status)
             {
@@ -1667,7 +1666,7 @@ namespace SolraDor
         {
             // UWB and router relay changes only update the stored state and the form; they do not
             // change the communication state.
-            _uwbRelayState = status ? RelayState.Connected : RelayState.DisConnected;
+            _uwbRelayState = status ? RelayState.Normal : RelayState.Abnormal;
             _controllerForm.OnUWBStatusChanged(status);
         }
 
@@ -1676,7 +1675,7 @@ namespace SolraDor
         /// </summary>
         public void OnNetworkStatusChanged(bool status)
         {
-            _routerRelayState = status ? RelayState.Connected : RelayState.DisConnected;
+            _routerRelayState = status ? RelayState.Normal : RelayState.Abnormal;
             _controllerForm.OnNetworkStatusChanged(status);
         }
 

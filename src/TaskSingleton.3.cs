@@ -42,7 +42,7 @@ namespace SolraDor
 
             // Passing a lambda means the coroutine is built inside Run rather than here. Its first
             // step, including the first LoadAsset call, therefore runs under UnityTask's control.
-            return UnityTask.Run(() => LoadAssetsOneByOneCoroutine(assetNames, assetType, priority), cancellationToken);
+            return UnityTask.Run<LoadAssetTaskInfo[]>(() => LoadAssetsOneByOneCoroutine(assetNames, assetType, priority), cancellationToken);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace SolraDor
             var cancellationToken = cancellationTokenSource.Token;
             cancellationTokenSource.CancelAfter(CANCEL_MILLISECONDS_DELAY);
 
-            return UnityTask.Run(() => LoadAssetsOneByOneCoroutine(tuples, priority), cancellationToken);
+            return UnityTask.Run<LoadAssetTaskInfo[]>(() => LoadAssetsOneByOneCoroutine(tuples, priority), cancellationToken);
         }
 
         /// <summary>
@@ -305,7 +305,7 @@ namespace SolraDor
             var cancellationToken = cancellationTokenSource.Token;
             cancellationTokenSource.CancelAfter(CANCEL_MILLISECONDS_DELAY);
 
-            return UnityTask.Run(
+            return UnityTask.Run<LoadConfigTaskInfo>(
                 () => LoadConfigCoroutine(configAssetName, priority, userData, onDependency, onUpdate),
                 cancellationToken);
         }
@@ -320,7 +320,7 @@ namespace SolraDor
             var cancellationToken = cancellationTokenSource.Token;
             cancellationTokenSource.CancelAfter(CANCEL_MILLISECONDS_DELAY);
 
-            return UnityTask.Run(() => LoadConfigsCoroutine(configAssetNames, priority), cancellationToken);
+            return UnityTask.Run<LoadConfigTaskInfo[]>(() => LoadConfigsCoroutine(configAssetNames, priority), cancellationToken);
         }
 
         /// <summary>
@@ -552,7 +552,7 @@ namespace SolraDor
             var cancellationToken = cancellationTokenSource.Token;
             cancellationTokenSource.CancelAfter(CANCEL_MILLISECONDS_DELAY);
 
-            return UnityTask.Run(
+            return UnityTask.Run<LoadDataTableTaskInfo>(
                 () => LoadDataTableCoroutine(dataTableName, dataTableAssetName, priority, userData, onDependency,
                     onUpdate), cancellationToken);
         }
@@ -568,7 +568,7 @@ namespace SolraDor
             var cancellationToken = cancellationTokenSource.Token;
             cancellationTokenSource.CancelAfter(CANCEL_MILLISECONDS_DELAY);
 
-            return UnityTask.Run(() => LoadDataTablesCoroutine(tuples, priority), cancellationToken);
+            return UnityTask.Run<LoadDataTableTaskInfo[]>(() => LoadDataTablesCoroutine(tuples, priority), cancellationToken);
         }
 
         /// <summary>
@@ -583,7 +583,7 @@ namespace SolraDor
             var cancellationToken = cancellationTokenSource.Token;
             cancellationTokenSource.CancelAfter(CANCEL_MILLISECONDS_DELAY);
 
-            return UnityTask.Run(() => LoadDataTablesCoroutine(tuples), cancellationToken);
+            return UnityTask.Run<LoadDataTableTaskInfo[]>(() => LoadDataTablesCoroutine(tuples), cancellationToken);
         }
 
         /// <summary>

@@ -477,7 +477,7 @@ namespace SolraDor
         {
             // The shortest overload supplies the defaults that every shorter overload uses: null
             // tag, priority 0, null user data and no start callback.
-            return AddWebRequest(webRequestUri, null, 0, null, null);
+            return AddWebRequest(webRequestUri, (string)null, 0, null, null);
         }
 
         /// <summary>
@@ -490,7 +490,7 @@ namespace SolraDor
             Action<WebRequestStartEventArgs> onStart)
         {
             // Only the start callback is given. The tag, priority and user data keep the defaults.
-            return AddWebRequest(webRequestUri, null, 0, null, onStart);
+            return AddWebRequest(webRequestUri, (string)null, 0, null, onStart);
         }
 
         /// <summary>
@@ -530,7 +530,7 @@ namespace SolraDor
         {
             // An int argument binds here as the priority. An int typed as object goes to the
             // userData overload instead.
-            return AddWebRequest(webRequestUri, null, priority, null, null);
+            return AddWebRequest(webRequestUri, (string)null, priority, null, null);
         }
 
         /// <summary>
@@ -544,7 +544,7 @@ namespace SolraDor
             Action<WebRequestStartEventArgs> onStart)
         {
             // Priority and start callback are given. The tag stays null.
-            return AddWebRequest(webRequestUri, null, priority, null, onStart);
+            return AddWebRequest(webRequestUri, (string)null, priority, null, onStart);
         }
 
         /// <summary>
@@ -557,7 +557,7 @@ namespace SolraDor
         {
             // A byte[] or WWWForm argument never binds here, because their own overloads are more
             // specific. Those values are sent as request bodies, not as user data.
-            return AddWebRequest(webRequestUri, null, 0, userData, null);
+            return AddWebRequest(webRequestUri, (string)null, 0, userData, null);
         }
 
         /// <summary>
@@ -571,7 +571,7 @@ namespace SolraDor
             Action<WebRequestStartEventArgs> onStart)
         {
             // User data plus start callback, with a null tag and priority 0.
-            return AddWebRequest(webRequestUri, null, 0, userData, onStart);
+            return AddWebRequest(webRequestUri, (string)null, 0, userData, onStart);
         }
         /// <summary>
         /// 增加 Web 请求任务方法
@@ -640,7 +640,7 @@ namespace SolraDor
         public SyriLia.UnityTasks.UnityTask<WebRequestTaskInfo> AddWebRequest(string webRequestUri, int priority, object userData)
         {
             // Priority and user data are given, with a null tag.
-            return AddWebRequest(webRequestUri, null, priority, userData, null);
+            return AddWebRequest(webRequestUri, (string)null, priority, userData, null);
         }
 
         /// <summary>
@@ -655,7 +655,7 @@ namespace SolraDor
             Action<WebRequestStartEventArgs> onStart)
         {
             // Priority, user data and callback are given. The tag stays null.
-            return AddWebRequest(webRequestUri, null, priority, userData, onStart);
+            return AddWebRequest(webRequestUri, (string)null, priority, userData, onStart);
         }
         /// <summary>
         /// 增加 Web 请求任务方法

@@ -211,7 +211,7 @@ namespace SolraDor
             cancellationTokenSource.CancelAfter(CANCEL_MILLISECONDS_DELAY);
             // The arguments reach the coroutine unchanged; the task info is created inside the
             // coroutine, not here.
-            return UnityTask.Run(() => DownloadCoroutine(downloadPath, downloadUri, tag, priority, userData, onStart, onUpdate), cancellationToken);
+            return UnityTask.Run<DownloadTaskInfo>(() => DownloadCoroutine(downloadPath, downloadUri, tag, priority, userData, onStart, onUpdate), cancellationToken);
         }
 
 
@@ -228,7 +228,7 @@ namespace SolraDor
             var cancellationTokenSource = new CancellationTokenSource();
             var cancellationToken = cancellationTokenSource.Token;
             cancellationTokenSource.CancelAfter(CANCEL_MILLISECONDS_DELAY);
-            return UnityTask.Run(() => DownloadsCoroutine(tuples), cancellationToken);
+            return UnityTask.Run<DownloadTaskInfo[]>(() => DownloadsCoroutine(tuples), cancellationToken);
         }
 
         /// <summary>
@@ -242,7 +242,7 @@ namespace SolraDor
             var cancellationTokenSource = new CancellationTokenSource();
             var cancellationToken = cancellationTokenSource.Token;
             cancellationTokenSource.CancelAfter(CANCEL_MILLISECONDS_DELAY);
-            return UnityTask.Run(() => DownloadsCoroutine(tuples), cancellationToken);
+            return UnityTask.Run<DownloadTaskInfo[]>(() => DownloadsCoroutine(tuples), cancellationToken);
         }
 
          private IEnumerator DownloadCoroutine(string downloadPath, string downloadUri, string tag, int priority, object userData , Action<DownloadStartEventArgs> onStart, Action<DownloadUpdateEventArgs> onUpdate)

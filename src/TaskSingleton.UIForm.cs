@@ -44,7 +44,7 @@ namespace SolraDor
             cancellationTokenSource.CancelAfter(CANCEL_MILLISECONDS_DELAY);
             // The token fires 300,000 ms (5 × 60,000) after this call, not after the close starts,
             // and each call owns its own token source.
-            return UnityTask.Run(() => CloseUIFormCoroutine(serialId, userData), cancellationToken);
+            return UnityTask.Run<CloseUIFormTaskInfo>(() => CloseUIFormCoroutine(serialId, userData), cancellationToken);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace SolraDor
             var cancellationTokenSource = new CancellationTokenSource();
             var cancellationToken = cancellationTokenSource.Token;
             cancellationTokenSource.CancelAfter(CANCEL_MILLISECONDS_DELAY);
-            return UnityTask.Run(() => CloseUIFormCoroutine(uiForm, userData), cancellationToken);
+            return UnityTask.Run<CloseUIFormTaskInfo>(() => CloseUIFormCoroutine(uiForm, userData), cancellationToken);
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace SolraDor
             var cancellationTokenSource = new CancellationTokenSource();
             var cancellationToken = cancellationTokenSource.Token;
             cancellationTokenSource.CancelAfter(CANCEL_MILLISECONDS_DELAY);
-            return UnityTask.Run(() => CloseUIFormsCoroutine(uiForms), cancellationToken);
+            return UnityTask.Run<CloseUIFormTaskInfo[]>(() => CloseUIFormsCoroutine(uiForms), cancellationToken);
         }
 
         private IEnumerator CloseUIFormCoroutine(int serialId, object userData)

@@ -227,7 +227,7 @@ namespace SolraDor
         /// <para>使用场合：游戏加载，地图加载等</para>
         /// </summary>
         public static UnityTask<UIFormLogic> OpenUIFormTask(this UIComponent uiComponent, UIFormID uiFormID,
-            Action<int> onStart)
+            Action<int> onStart = null)
         {
             // Every early failure resolves to a completed task holding null instead of a faulted
             // task, so awaiting callers must check for null. onStart is handed straight to the
@@ -323,6 +323,31 @@ namespace SolraDor
             }
         }
 
+        /// <summary>
+        /// <para>异步任务：关闭一组界面，全部关闭完成后任务完成。</para>
+        /// <para>Ids whose form is not open are skipped; each task info goes back to the pool.</para>
+        /// </summary>
+        public static UnityTask CloseUIFormsTask(this UIComponent uiComponent, params UIFormID[] uiFormIDs)
+        {
+            var uiForms = new List<UIForm>();
+            foreach (var uiFormId in uiFormIDs)
+            {
+                var uiForm = uiComponent.GetUIForm(uiFormId);
+                if (uiForm != null) uiForms.Add(uiForm);
+            }
+
+            return LazyMonoSingleton<TaskSingleton>.Instance.CloseUIForms(uiForms).ContinueWith(t =>
+            {
+                if (t.IsFaulted || t.IsCanceled)
+                {
+                    Log.Error("Close ui forms failure, message: {0}.", t.Exception);
+                    return;
+                }
+
+                foreach (var taskInfo in t.Result) ReferencePool.Release(taskInfo);
+            });
+        }
+
         public static bool HasOrIsLoadingUIFrom(this UIComponent uiComponent, UIFormID uiFormId)
         {
             // Returns true when an instance is open or SyncTaskSingleton has a load of it in
@@ -347,8 +372,8 @@ namespace SolraDor
         #endregion
 
         #region Dialog
-        public static void ShowConfirmDialog([NotNull] this UIComponent uiComponent, MessageType messageType, object arg,
-            Action confirmAction)
+        public static void ShowConfirmDialog([NotNull] this UIComponent uiComponent, MessageType messageType, object arg = null,
+            Action confirmAction = null)
         {
             // Each dialog helper formats the localized message with arg. It then wraps the
             // parameterless callbacks in lambdas that ignore the dialog's argument and tolerate
@@ -365,8 +390,8 @@ namespace SolraDor
         }
 
         public static void ShowConfirmCancelDialog([NotNull] this UIComponent uiComponent, MessageType messageType,
-            object arg,
-            Action confirmAction, Action cancelAction)
+            object arg = null,
+            Action confirmAction = null, Action cancelAction = null)
         {
             var content = GameEntry.LocalizationComponent.GetString(messageType, arg);
             var dialogParams = new DialogParams
@@ -383,9 +408,9 @@ namespace SolraDor
         /// <summary>
         /// Unlike the other three helpers, the yes/no dialog uses DialogType.Error.
         /// </summary>
-        public static void ShowYesNoDialog([NotNull] this UIComponent uiComponent, MessageType messageType, object arg,
-            Action yesAction,
-            Action noAction)
+        public static void ShowYesNoDialog([NotNull] this UIComponent uiComponent, MessageType messageType, object arg = null,
+            Action yesAction = null,
+            Action noAction = null)
         {
             var content = GameEntry.LocalizationComponent.GetString(messageType, arg);
             var dialogParams = new DialogParams
@@ -400,8 +425,8 @@ namespace SolraDor
         }
 
         public static void ShowYesNoCancelDialog([NotNull] this UIComponent uiComponent, MessageType messageType,
-            object arg, Action yesAction,
-            Action noAction, Action cancelAction)
+            object arg = null, Action yesAction = null,
+            Action noAction = null, Action cancelAction = null)
         {
             var content = GameEntry.LocalizationComponent.GetString(messageType, arg);
             var dialogParams = new DialogParams

@@ -711,8 +711,8 @@ namespace SolraDor
                         _readingCal = false;
                         _oneKeyCalTimer.DeregisterTimer();
                         OnOneKeyCalCompleted.Invoke(oneKeyCalInfo.IsTrue()
-                            ? OnKeyCalStatus.Completed
-                            : OnKeyCalStatus.Failed);
+                            ? OnKeyCalStatus.Successful
+                            : OnKeyCalStatus.NumericAnomalies);
                     }
                     else
                     {

@@ -297,7 +297,7 @@ namespace SolraDor
 			}
 		}
 
-		public void SendCommands(List<(TaskCommand[] tskCmds, DevCommand[] devCmds, int droneId, bool useCrcCheckCode)> packList, int resendTaskTimes)
+		public void SendCommands(List<(TaskCommand[] taskCommands, DevCommand[] devCommands, int droneId, bool hasCheckedLength)> packList, int resendTaskTimes)
 		{
 			_resendTaskTimes = resendTaskTimes;
 			var message = GameEntry.LocalizationComponent.GetString(MessageType.IsSendingFrmTask, resendTaskTimes);
@@ -322,7 +322,7 @@ namespace SolraDor
 			// Estimated wait in milliseconds: all commands plus 3 per pack, times SerialDeltaTime.
 			// Two packs of 10 and 6 commands at 20 give (16 + 6) × 20 = 440.
 			var formationCmdCount =
-				(packList.Select(p => p.tskCmds.Length + p.devCmds.Length).Sum() + 3 * packList.Count) *
+				(packList.Select(p => p.taskCommands.Length + p.devCommands.Length).Sum() + 3 * packList.Count) *
 				_procedureController.CurLPMode.SerialDeltaTime;
 			_procedureController.StartSendCommand(formationCmdCount);
 			_cancellationTokenSource = new CancellationTokenSource();

@@ -6,7 +6,7 @@
  * ResetData goes back to waiting for a head code.
  */
 using SyriLia.Commun;
-using ReceivedStep_ = SyriLia.Commun.ReceivedStep_;
+using ReceivedStep_ = SyriLia.Commun.ReceivedStep;
 
 namespace SolraDor
 {

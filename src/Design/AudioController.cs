@@ -1345,7 +1345,7 @@ namespace SolraDor.Design
         /// </summary>
         /// <param name="volume"></param>
         /// <param name="isRecord"></param>
-        public void SetCutAudioVolume(float volume, bool isRecord)
+        public void SetCutAudioVolume(float volume, bool isRecord = false)
         {
             float curVolume = _cutAudio.volume;
             // Changes smaller than float epsilon are ignored, so repeated slider values add
@@ -1455,7 +1455,7 @@ namespace SolraDor.Design
         /// </summary>
         /// <param name="startCutTime"></param>
         /// <param name="isRecord"></param>
-        public void SetStartCutTime(int startCutTime, bool isRecord)
+        public void SetStartCutTime(int startCutTime, bool isRecord = false)
         {
             // Nothing happens, not even an undo record, when the adjusted start equals the stored
             // one.
@@ -1507,7 +1507,7 @@ namespace SolraDor.Design
         /// </summary>
         /// <param name="endCutTime"></param>
         /// <param name="isRecord"></param>
-        public void SetEndCutTime(int endCutTime, bool isRecord)
+        public void SetEndCutTime(int endCutTime, bool isRecord = false)
         {
             // Skipped entirely when the adjusted end equals the stored one.
             if (CheckEndCutTime(ref endCutTime))
@@ -1682,7 +1682,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetAudioFadeInTime(int fadeInTime, bool isRecord)
+        public void SetAudioFadeInTime(int fadeInTime, bool isRecord = false)
         {
             var audioFade = _audioFade;
 
@@ -1760,7 +1760,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetAudioFadeOutTime(int fadeOutTime, bool isRecord)
+        public void SetAudioFadeOutTime(int fadeOutTime, bool isRecord = false)
         {
             var audioFade = _audioFade;
 

@@ -601,20 +601,20 @@ namespace SolraDor.Design
                     var packID = packTuple.Item1;
                     var packData = packTuple.Item2;
                     var ordinaryCmdIDList = new List<string>();
-                    foreach (var ordinaryCmdCopied in packCopied.OrdinaryCmdCopiedList)
+                    foreach (var packOrdinaryCmdCopied in packCopied.OrdinaryCmdCopiedList)
                     {
-                        var ordinaryCmdID = ordinaryCmdCopied.OrdinaryCmdTuple.Item1;
+                        var ordinaryCmdID = packOrdinaryCmdCopied.OrdinaryCmdTuple.Item1;
                         ordinaryCmdIDList.Add(ordinaryCmdID);
                         
                         var ordinaryCmd = CopiedUtility.GenerateOrdinaryCmd(ownerDroneID, preEndTime, preEndPos,
-                            ordinaryCmdCopied);
+                            packOrdinaryCmdCopied);
                         ordinaryCmd.OwnerPackID = packID;
                         preEndTime = ordinaryCmd.StartTime;
                         preEndPos = ordinaryCmd.EndVector3;
                         cmdLinkedList.AddLast(ordinaryCmd);
                         _cmdDic[ordinaryCmdID] = ordinaryCmd;
                         cmdItemList.Add((ordinaryCmdID, ordinaryCmd.CmdEntityPos, ordinaryCmd.CmdData));
-                        var colorCmdTupleList = ordinaryCmdCopied.ColorCmdTupleList;
+                        var colorCmdTupleList = packOrdinaryCmdCopied.ColorCmdTupleList;
                         if (colorCmdTupleList != null)
                         {
                             var colorCmdList = new List<BaseCmd>();

@@ -1625,7 +1625,7 @@ namespace SolraDor.Design
         /// </summary>
         /// <param name="selectPackID">选中的包id</param>
         /// <param name="isRecord">是否加入操作记录器</param>
-        public void SingleSelectPack(string selectPackID, bool isRecord)
+        public void SingleSelectPack(string selectPackID, bool isRecord = true)
         {
             // Null for an empty pack ID, or when this pack is already the only selection with no
             // outside commands selected.
@@ -1795,7 +1795,7 @@ namespace SolraDor.Design
         /// </summary>
         /// <param name="selectCmdID">选中的指令id</param>
         /// <param name="isRecord">是否加入操作记录器</param>
-        public void SingleSelectCmd(string selectCmdID, bool isRecord)
+        public void SingleSelectCmd(string selectCmdID, bool isRecord = true)
         {
             // Null when the command is empty or is already the only selected command in its group.
             SingleSelectCmdRecord record = GetSingleSelectCmdRecord(selectCmdID);
@@ -2791,7 +2791,7 @@ namespace SolraDor.Design
         /// <param name="deselectCmdIDs">取消选中的指令id列表</param>
         /// <param name="deselectPackIDs">取消选中的包id列表</param>
         /// <param name="isRecord">是否加入操作记录器</param>
-        public void ReduceCmdsAndPacks(string[] deselectCmdIDs, string[] deselectPackIDs, bool isRecord)
+        public void ReduceCmdsAndPacks(string[] deselectCmdIDs, string[] deselectPackIDs, bool isRecord = true)
         {
             // Null when both arrays are empty.
             ReduceCmdsAndPacksRecord record = GetReduceCmdsAndPacksRecord(deselectCmdIDs, deselectPackIDs);
@@ -3293,7 +3293,7 @@ namespace SolraDor.Design
         /// <param name="selectPackIDs">选中的包id列表</param>
         /// <param name="selectCmdIDs">选中的指令id列表</param>
         /// <param name="isRecord">是否加入操作记录器</param>
-        public void MultiCmdsAndPacks(string[] deselectCmdIDs, string[] deselectPackIDs, string[] selectPackIDs, string[] selectCmdIDs, bool isRecord)
+        public void MultiCmdsAndPacks(string[] deselectCmdIDs, string[] deselectPackIDs, string[] selectPackIDs, string[] selectCmdIDs, bool isRecord = true)
         {
             // 得到点击选择记录
             MultiCmdsAndPacksRecord record = GetMultiCmdsAndPacksRecord(deselectCmdIDs, deselectPackIDs, selectPackIDs, selectCmdIDs);

@@ -737,7 +737,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetShapeMode(int shapeID, Mode mode, bool isRecord)
+        public void SetShapeMode(int shapeID, Mode mode, bool isRecord = true)
         {
             // The mode is read from the shape's BaseShape before the change, so the record holds
             // the previous mode.
@@ -756,7 +756,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetShapePivot(int shapeID, ShapePivot shapePivot, bool isRecord)
+        public void SetShapePivot(int shapeID, ShapePivot shapePivot, bool isRecord = true)
         {
             // The previous pivot is captured before the change so the record can restore it.
             ShapePivot tmpShapePivot = _shapeController.GetShapeDatum(shapeID).BaseShape.ShapePivot;
@@ -781,7 +781,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetShapeAisleNum(int shapeID, int aisleNum, bool isRecord)
+        public void SetShapeAisleNum(int shapeID, int aisleNum, bool isRecord = true)
         {
             // The count is clamped before the comparison, so an out-of-range request that clamps
             // to the current value does nothing. Example: with a maximum of 50 and a current count
@@ -879,7 +879,7 @@ namespace SolraDor.Design
         /// Example: -90 becomes 270, and 725 becomes 365 and then 5. The loops run once per full
         /// turn, so very large values take many passes.
         /// </summary>
-        public void SetShapeAngle(int shapeID, Vector3Int angleInt, bool isRecord)
+        public void SetShapeAngle(int shapeID, Vector3Int angleInt, bool isRecord = true)
         {
             while(angleInt.x < 0) angleInt.x = angleInt.x + 360;
             while(angleInt.x >= 360) angleInt.x = angleInt.x - 360;
@@ -911,7 +911,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetShapeScale(int shapeID, Vector3 scale, bool isRecord)
+        public void SetShapeScale(int shapeID, Vector3 scale, bool isRecord = true)
         {
             // Each axis keeps its sign while its magnitude is clamped to
             // ShapeMinScale..ShapeMaxScale, so a negative (mirrored) scale stays negative. Zero
@@ -951,7 +951,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetPlaneShape(int shapeID, int lenNum, int widthNum, bool isRecord)
+        public void SetPlaneShape(int shapeID, int lenNum, int widthNum, bool isRecord = true)
         {
             // Both counts are clamped to KeyPointMinNum..KeyPointMaxNum.
             lenNum = Mathf.Clamp(lenNum, _constantComponent.KeyPointMinNum, _constantComponent.KeyPointMaxNum);
@@ -976,7 +976,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetBoxShape(int shapeID, int lenNum, int widthNum, int heightNum, bool isRecord)
+        public void SetBoxShape(int shapeID, int lenNum, int widthNum, int heightNum, bool isRecord = true)
         {
             // Same pattern as SetPlaneShape with a third count; all three are clamped to the
             // key-point limits.
@@ -1001,7 +1001,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetCylinderShape(int shapeID, int arcNum, int heightNum, bool isRecord)
+        public void SetCylinderShape(int shapeID, int arcNum, int heightNum, bool isRecord = true)
         {
             // arcNum and heightNum share the key-point limits with the other shape setters.
             arcNum = Mathf.Clamp(arcNum, _constantComponent.KeyPointMinNum, _constantComponent.KeyPointMaxNum);
@@ -1024,7 +1024,7 @@ namespace SolraDor.Design
             }
         }
     
-        public void SetConeShape(int shapeID, int arcNum, int heightNum, bool isRecord)
+        public void SetConeShape(int shapeID, int arcNum, int heightNum, bool isRecord = true)
         {
             // Same flow as SetCylinderShape, but the cast and the controller call are for
             // ConeShape, so the two shape types stay in separate methods.

@@ -23,7 +23,7 @@ namespace SolraDor.Design
     {
         #region shape
 
-        public void SetFrustumShape(int shapeID, int arcNum, int heightNum, bool isRecord)
+        public void SetFrustumShape(int shapeID, int arcNum, int heightNum, bool isRecord = true)
         {
             // Both counts are clamped to the key-point range from _constantComponent before the
             // comparison below. An out-of-range request that clamps to the current values
@@ -58,7 +58,7 @@ namespace SolraDor.Design
         }
 
 
-        public void SetSphereShape(int shapeID, int lon, int lat, bool isRecord)
+        public void SetSphereShape(int shapeID, int lon, int lat, bool isRecord = true)
         {
             // Longitude and latitude share the frustum's key-point range. For example, if the
             // minimum were 3, a request of 1 would be stored as 3.
@@ -84,7 +84,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetCircleRingShape(int shapeID, int arcNum, bool isRecord)
+        public void SetCircleRingShape(int shapeID, int arcNum, bool isRecord = true)
         {
             arcNum = Mathf.Clamp(arcNum, _constantComponent.KeyPointMinNum, _constantComponent.KeyPointMaxNum);
 
@@ -108,7 +108,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetShapeAlpha(int shapeID, int alpha, bool isRecord)
+        public void SetShapeAlpha(int shapeID, int alpha, bool isRecord = true)
         {
             // Alpha is kept within 0..100. A request of 130 is stored as 100, and a second request
             // of 130 is then a no-op.
@@ -130,7 +130,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetHideKeyPoint(int shapeID, bool hideKeyPoint, bool isRecord)
+        public void SetHideKeyPoint(int shapeID, bool hideKeyPoint, bool isRecord = true)
         {
             // Returns when the flag already matches. This guarantees that below, the old value is
             // the opposite of the new one.
@@ -151,7 +151,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetShapeTiling(int shapeID, float tilingX, float tilingY, bool isRecord)
+        public void SetShapeTiling(int shapeID, float tilingX, float tilingY, bool isRecord = true)
         {
             // Each tiling axis is clamped to -100..100 on its own, e.g. (250, -0.5) becomes (100,
             // -0.5).
@@ -178,7 +178,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetShapeOffset(int shapeID, float offsetX, float offsetY, bool isRecord)
+        public void SetShapeOffset(int shapeID, float offsetX, float offsetY, bool isRecord = true)
         {
             // Offsets use the same -100..100 range per axis as tiling.
             offsetX = Mathf.Clamp(offsetX, -100f, 100f);
@@ -204,7 +204,7 @@ namespace SolraDor.Design
             }
         }
 
-        public void SetShapeTexture(int shapeID, string textureID, bool isRecord)
+        public void SetShapeTexture(int shapeID, string textureID, bool isRecord = true)
         {
             string oldTextureID = _shapeController.GetShapeDatum(shapeID).Item1.ShapeTexture.TextureID;
 

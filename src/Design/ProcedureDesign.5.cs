@@ -85,7 +85,7 @@ namespace SolraDor.Design
 
                     SetIsDirty(true);
 
-                    string insertCmdSuccessfulMsg = MessageType.InsertCmdSuccessful;
+                    var insertCmdSuccessfulMsg = MessageType.InsertCmdSuccessful;
                     string toolTip = LocalizationExtension.GetString(_localizationComponent, insertCmdSuccessfulMsg, null);
                     _uiController.ShowTipMsg(toolTip);
 
@@ -173,7 +173,7 @@ namespace SolraDor.Design
 
                     SetIsDirty(true);
 
-                    string insertKeyFrameSuccessfulMsg = MessageType.InsertCmdSuccessful;
+                    var insertKeyFrameSuccessfulMsg = MessageType.InsertCmdSuccessful;
                     string toolTip = LocalizationExtension.GetString(_localizationComponent, insertKeyFrameSuccessfulMsg, null);
                     _uiController.ShowTipMsg(toolTip);
 
@@ -264,7 +264,7 @@ namespace SolraDor.Design
 
                     SetIsDirty(true);
 
-                    string insertKeyFrameSuccessfulMsg = MessageType.InsertCmdSuccessful;
+                    var insertKeyFrameSuccessfulMsg = MessageType.InsertCmdSuccessful;
                     string toolTip = LocalizationExtension.GetString(_localizationComponent, insertKeyFrameSuccessfulMsg, null);
                     _uiController.ShowTipMsg(toolTip);
 
@@ -303,11 +303,11 @@ namespace SolraDor.Design
 
                     // UIInsertAfterCmdOutPack updates the tree for the new items, and Insert2Pick
                     // handles selection and the selectAction callback for this path.
-                    UIInsertAfterCmdOutPack(tuples);
-                    Insert2Pick(tuples, isRecord, selectAction);
+                    UIInsertAfterCmdOutPack(ownerDroneID, tuples);
+                    var selectRecord = Insert2Pick(tuples, isRecord, selectAction);
                     SetIsDirty(true);
 
-                    string insertCmdSuccessfulMsg = MessageType.InsertCmdSuccessful;
+                    var insertCmdSuccessfulMsg = MessageType.InsertCmdSuccessful;
                     string toolTip = LocalizationExtension.GetString(_localizationComponent, insertCmdSuccessfulMsg, null);
                     _uiController.ShowTipMsg(toolTip);
 
@@ -316,10 +316,8 @@ namespace SolraDor.Design
                         (string, BaseCopied)[] copiedTuples = tuples.Select(tuple =>
                                 (tuple.Item1, tuple.Item2.Clone()))
                             .ToArray();
-                        // This record carries no separate selection record, unlike the in-pack
-                        // variants.
-                        InsertAfterCmdInDroneRecord recordImpl
-                            = new InsertAfterCmdInDroneRecord(this, ownerDroneID, copiedTuples, isDeltaMove);
+                        InsertAfterCmdOutPackRecord recordImpl
+                            = new InsertAfterCmdOutPackRecord(this, ownerDroneID, copiedTuples, isDeltaMove, selectRecord);
                         _desRecordContainer.Record(recordImpl);
                     }
                 });
@@ -398,7 +396,7 @@ namespace SolraDor.Design
 
                     SetIsDirty(true);
 
-                    string insertKeyFrameSuccessfulMsg = MessageType.InsertCmdSuccessful;
+                    var insertKeyFrameSuccessfulMsg = MessageType.InsertCmdSuccessful;
                     string toolTip = LocalizationExtension.GetString(_localizationComponent, insertKeyFrameSuccessfulMsg, null);
                     _uiController.ShowTipMsg(toolTip);
 
@@ -478,7 +476,7 @@ namespace SolraDor.Design
 
                     SetIsDirty(true);
 
-                    string insertKeyFrameSuccessfulMsg = MessageType.InsertCmdSuccessful;
+                    var insertKeyFrameSuccessfulMsg = MessageType.InsertCmdSuccessful;
                     string toolTip = LocalizationExtension.GetString(_localizationComponent, insertKeyFrameSuccessfulMsg, null);
                     _uiController.ShowTipMsg(toolTip);
 
@@ -802,7 +800,7 @@ namespace SolraDor.Design
                     // command instead of continuing from the previous pack's last item.
                     ownerPackID = cmd.OwnerPackID;
                     cmdID = cmd.CmdID;
-                    var tuple = new (string, (string, BaseCopied)[])(ownerPackID, tupleArrayFunc());
+                    (string, (string, BaseCopied)[]) tuple = (ownerPackID, tupleArrayFunc());
                     // Append plus ToArray builds a new array each time; the first entry stays the
                     // originally selected pack, which the batch insert uses for the selection
                     // record.
@@ -864,7 +862,7 @@ namespace SolraDor.Design
 
                     SetIsDirty(true);
 
-                    string delKeyFrameSuccessfulMsg = MessageType.DelCmdSuccessful;
+                    var delKeyFrameSuccessfulMsg = MessageType.DelCmdSuccessful;
                     string toolTip = LocalizationExtension.GetString(_localizationComponent, delKeyFrameSuccessfulMsg, null);
                     _uiController.ShowTipMsg(toolTip);
 

@@ -688,15 +688,10 @@ namespace SolraDor.Design
                 {
                     if (baseCopied is PackCopied packCopied)
                     {
-                        var copiedTuple = packCopied.PackCopiedTuple;
-                        var dronePathData = copiedTuple.Item1;
-                        var cmdIDs = copiedTuple.Item2;
-
-                        // The new pack is built from the copied tuple: Item1 supplies the path
-                        // data, Item2 the command IDs, and Item4's PackID the ID of the created
-                        // pack.
-                        var newPackID = packCopied.PackCopiedTuple.Item4.PackID;
-                        _uiController.CreateCompletePack(ownerDroneID, newPackID, cmdIDs, dronePathData);
+                        // The pack row is built with its commands from the model, under the ID
+                        // the copy carries.
+                        var newPackID = packCopied.PackTuple.PackID;
+                        _uiController.InsertAfterPack(ownerDroneID, cmdID, newPackID);
                     }
                 }
                 else

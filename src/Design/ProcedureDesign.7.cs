@@ -1151,14 +1151,14 @@ namespace SolraDor.Design
         /// 退出编辑接口
         /// </summary>
         /// <param name="onStart">开始编辑的回调</param>
-        public void ExitModule(Action onStart)
+        public void ExitModule(Action onStart = null)
         {
             // When nothing is unsaved the module is left at once. Otherwise a yes/no/cancel dialog
             // appears: yes saves and leaves from the save callback, no leaves without saving, and
             // cancel (null) stays. onStart may be null.
             if (!_isDirty)
             {
-                _groundComponent.SwitchModeToStart();
+                SwitchModeToStart();
                 onStart?.Invoke();
                 return;
             }
@@ -1168,13 +1168,13 @@ namespace SolraDor.Design
                 {
                     SaveCase(() =>
                     {
-                        _groundComponent.SwitchModeToStart();
+                        SwitchModeToStart();
                         onStart?.Invoke();
                     });
                 },
                 () => // 【否】：不保存
                 {
-                    _groundComponent.SwitchModeToStart();
+                    SwitchModeToStart();
                     onStart?.Invoke();
                 },
                 null);

@@ -23,7 +23,6 @@ using UnityEngine;
 using SyriLia.UnityTasks;
 using UnityEngine.Events;
 using UnityGameFramework.Runtime;
-using ScreenMessager = UnityGameFramework.Runtime.ScreenMessager;
 using SyriLia.Common;
 using Debug = UnityEngine.Debug;
 using Newtonsoft.Json;
@@ -348,7 +347,7 @@ namespace SolraDor.Design
         /// Opens a file dialog limited to zbin and bin files; a null or empty path counts as a
         /// cancel and only shows a tip.
         /// </summary>
-        private void ImportCase()
+        private void ImportAndOpenCaseOnly()
         {
             var title = _localizationComponent.GetString("Other.Windows.DialogTitle.ImportCase");
             var extensions = new string[]
@@ -377,7 +376,7 @@ namespace SolraDor.Design
         /// Export suggests Application.dataPath and the current case name as defaults; the cancel
         /// tip here goes through _uiController.ShowTipMsg, while import uses TipShowForm directly.
         /// </summary>
-        private void ExportCase()
+        private void ExportCaseOnly()
         {
             var title = _localizationComponent.GetString("Other.Windows.DialogTitle.ExportCase");
             var extensions = new string[]
@@ -407,7 +406,7 @@ namespace SolraDor.Design
         /// Exports the case as commands to a json file, using the same default folder and name as
         /// ExportCase; a null or empty path shows the cancel tip instead.
         /// </summary>
-        private void ExportAsCmd()
+        private void ExportAsCmdOnly()
         {
             var path = FileDialogForWindows.SaveFileDialog(_localizationComponent.GetString("Other.Windows.DialogTitle.ExportAsCmd"),
                 Application.dataPath, _caseName, new[] { "json" });
@@ -449,7 +448,7 @@ namespace SolraDor.Design
             // All follow-up work runs inside the UnityTask handed to BeginLoading, and EndLoading
             // is its first step so the loading state closes before the entity and UI updates
             // start.
-            BeginLoading(new UnityTask(a =>
+            BeginLoading(UnityTask.Run(() =>
             {
                 EndLoading();
 
@@ -565,7 +564,7 @@ namespace SolraDor.Design
         /// <param name="isDeltaMove">是否增量叠加位移，false设置位移</param>
         public void RemoveCmdsOutPack(int ownerDroneID,
             string[] packIDs, string[] ordinaryCmdIDs, string[] colorCmdIDs,
-            bool isRecord = true, bool isDeltaMove = true)
+            bool isDeltaMove = true, bool isRecord = true)
         {
             // Deselection happens right away and only when recording: the packs to drop are those
             // both removed and selected, and the commands to drop are selected out-of-pack
@@ -583,7 +582,8 @@ namespace SolraDor.Design
                 string[] deselectPackIDs = packIDs.Intersect(selectedPackIDs).ToArray();
                 string[] deselectCmdIDs = selectedCmdIDs.Where(cmdID => ordinaryCmdIDs.Contains(cmdID) || colorCmdIDs.Contains(cmdID)).ToArray();
                 // 取消选择和记录
-                deselectRecord = _pickController.DeselectMultiCmdsAndPacks(deselectCmdIDs, deselectPackIDs);
+                deselectRecord = _pickController.GetReduceCmdsAndPacksRecord(deselectCmdIDs, deselectPackIDs);
+                deselectRecord?.Redo();
             }
             else
             {
@@ -592,9 +592,9 @@ namespace SolraDor.Design
                 deselectRecord = null;
             }
 
-            // The shape controller's task yields copied tuples for the removed items; the same
+            // The command controller's task yields copied tuples for the removed items; the same
             // task drives the loading display, and the continuation below runs once it finishes.
-            var task = _shapeController.GetCopiedTuplesOutPack(ownerDroneID, packIDs, ordinaryCmdIDs, colorCmdIDs);
+            var task = _cmdController.RemoveCmdsOutPackTask(packIDs, ordinaryCmdIDs, colorCmdIDs, isDeltaMove);
             BeginLoading(task);
             // 加载记录 ↓
             task.ContinueWith(t =>
@@ -781,7 +781,7 @@ namespace SolraDor.Design
             // 保存到目标路径
             var task = _designCaseComponent.TrySaveAndGetSimpleCopyCaseTask(_caseID, fileExtension, newCaseName);
             BeginLoading(task);
-            task.ContinueWith(ContinueCallback);
+            task.ContinueToForeground(ContinueCallback);
 
             // On a faulted task the error is logged and the method returns, leaving _caseID,
             // _caseName, the audio list and the dirty flag unchanged.

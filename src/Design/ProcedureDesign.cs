@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 using GameFramework.Fsm;
 using GameFramework.Procedure;
 using Newtonsoft.Json;
+using SyriLia;
 using SyriLia.UndoRedoes;
 using SyriLia.UnityTasks;
 using UnityEngine;
@@ -429,8 +430,8 @@ namespace SolraDor.Design {
         }
 
         /// <summary>
-        /// Works like SetGrid but takes the size directly. After loading it resets error marks
-        /// rather than warnings on the pack and command trees. No undo record is made.
+        /// Works like SetGrid but takes the size directly. After loading it resets the warnings on
+        /// the pack and command trees. No undo record is made.
         /// </summary>
         public void SetGridSize(int gridX, int gridZ) {
             if (_gridX == gridX && _gridZ == gridZ) {
@@ -458,8 +459,8 @@ namespace SolraDor.Design {
 
                     var selectedPackID = _pickController.SelectedPackIDList.LastOrDefault();
                     int selectedDroneID = _pickController.SelectedDroneID;
-                    _uiController.PackTreeFormResetAllError(selectedPackID);
-                    _uiController.CmdTreeFormResetAllError(selectedDroneID);
+                    _uiController.PackTreeFormResetAllWarn(selectedPackID);
+                    _uiController.CmdTreeFormResetAllWarn(selectedDroneID);
                     _uiController.DroneTreeFormResetAllWarn();
                     SetIsDirty(true);
                 });
@@ -595,7 +596,7 @@ namespace SolraDor.Design {
                 SaveCaseOnly();
                 ClearCaseOnly(() => {
                     // The case is read from storage only after the unload has finished.
-                    var caseContent = _designCaseComponent.LoadCase(caseID);
+                    var caseContent = _designCaseComponent.GetCaseContent(caseID);
                     OpenCaseOnly(caseContent);
                 });
             }
@@ -603,7 +604,7 @@ namespace SolraDor.Design {
             void WithoutSaveOpen() {
                 onStart?.Invoke();
                 ClearCaseOnly(() => {
-                    var caseContent = _designCaseComponent.LoadCase(caseID);
+                    var caseContent = _designCaseComponent.GetCaseContent(caseID);
                     OpenCaseOnly(caseContent);
                 });
             }
@@ -730,7 +731,7 @@ namespace SolraDor.Design {
         /// <summary>
         /// 保存方案
         /// </summary>
-        public void SaveCaseOnly() {
+        public void SaveCaseOnly(Action onSaved = null) {
             // Items, shapes and audio are collected before the texture save starts, so they
             // reflect the scene at the moment of the call.
             var itemContents = GetItemContents();
@@ -751,6 +752,7 @@ namespace SolraDor.Design {
                     _designCaseComponent.SaveCase(_caseID, _caseName, _gridX, _gridZ,
                         itemContents, shapeContent, curAudioContent, audioContents, _efenceContent);
                     SetIsDirty(false);
+                    onSaved?.Invoke();
                 });
         }
 

@@ -705,7 +705,7 @@ namespace SolraDor.Design
         /// 获取形状数据
         /// </summary>
         /// <param name="shapeID"></param>
-        public (BaseShape baseShape, BaseSpecificShape specificShape) GetShapeDatum(int shapeID)
+        public (BaseShape BaseShape, BaseSpecificShape SpecificShape) GetShapeDatum(int shapeID)
         {
             // At most one element of the tuple is non-null; (null, null) means the ID is unknown.
             if (_shapeDic.TryGetValue(shapeID, out BaseShape shape))

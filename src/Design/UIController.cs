@@ -25,7 +25,7 @@ namespace SolraDor.Design
     /// Holds no design data of its own: every public method either opens or closes a form, or
     /// forwards a change to the forms it currently references.
     /// </summary>
-    public class UIController
+    public partial class UIController
     {
         /// <summary>
         /// Passed to each editing panel's OnOpenForm; its ShapeController also decides which of the

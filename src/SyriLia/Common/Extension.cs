@@ -22,6 +22,7 @@ using UnityEngine.Events;
 using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Component = UnityEngine.Component;
 
 namespace SyriLia.Common {
     /// <summary>
@@ -1569,6 +1570,12 @@ namespace SyriLia.Common {
 
             graphic.color = color;
         }
+
+
+        /// <summary>
+        /// Alpha-only form, called as SetColor(pA: alpha).
+        /// </summary>
+        public static void SetColor([NotNull] this Graphic graphic, float pA) => graphic.SetColor(a: pA);
 
         #endregion
 
@@ -3940,6 +3947,20 @@ namespace SyriLia.Common {
                 ? transform
                 : transform.SetLocalScale(SetValueInternal(transform.localScale, x, y, z));
         }
+
+
+        /// <summary>
+        /// One-axis shorthands for the partial setters above: SetLocalPositionX(5) is
+        /// SetLocalPosition(x: 5).
+        /// </summary>
+        public static Transform SetLocalPositionX([NotNull] this Transform transform, float x) => transform.SetLocalPosition(x: x);
+        public static Transform SetLocalPositionY([NotNull] this Transform transform, float y) => transform.SetLocalPosition(y: y);
+        public static Transform SetLocalPositionZ([NotNull] this Transform transform, float z) => transform.SetLocalPosition(z: z);
+        public static Transform SetPositionX([NotNull] this Transform transform, float x) => transform.SetPosition(x: x);
+        public static Transform SetPositionY([NotNull] this Transform transform, float y) => transform.SetPosition(y: y);
+        public static Transform SetPositionZ([NotNull] this Transform transform, float z) => transform.SetPosition(z: z);
+        public static Transform SetLocalScaleX([NotNull] this Transform transform, float x) => transform.SetLocalScale(x: x);
+        public static Transform SetLocalScaleZ([NotNull] this Transform transform, float z) => transform.SetLocalScale(z: z);
 
 
         /// <summary>

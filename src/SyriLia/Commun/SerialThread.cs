@@ -187,8 +187,11 @@ namespace SyriLia.Commun
         {
             if (_readThread != null)
             {
-                _readThread.Abort();
+                // .NET has no Thread.Abort: RunForever ends once _readThread no longer names its
+                // thread, and Close waits for it unless the reader itself is closing the port.
+                var readThread = _readThread;
                 _readThread = null;
+                if (readThread != Thread.CurrentThread) readThread.Join();
             }
         }
         
@@ -199,7 +202,7 @@ namespace SyriLia.Commun
         {
             // Polls rather than using the DataReceived event, sleeping 1 ms between checks, until
             // Close clears _isOpened.
-            while (_isOpened)
+            while (_isOpened && _readThread == Thread.CurrentThread)
             {
                 OnDataReceived();
                 Thread.Sleep(1);

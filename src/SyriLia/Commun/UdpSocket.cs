@@ -14,6 +14,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using SyriLia.Common;
+using ReceivedStep_ = SyriLia.Commun.ReceivedStep;
 
 namespace SyriLia.Commun
 {

@@ -1,0 +1,26 @@
+/*
+ * Stand-in for UnityGameFramework.Runtime's components that the project only fetches: debugger,
+ * file system, FSM, network and reference pool. They register and do nothing else.
+ */
+namespace UnityGameFramework.Runtime
+{
+    public sealed class DebuggerComponent : GameFrameworkComponent
+    {
+    }
+
+    public sealed class FileSystemComponent : GameFrameworkComponent
+    {
+    }
+
+    public sealed class FsmComponent : GameFrameworkComponent
+    {
+    }
+
+    public sealed class NetworkComponent : GameFrameworkComponent
+    {
+    }
+
+    public sealed class ReferencePoolComponent : GameFrameworkComponent
+    {
+    }
+}

@@ -1,0 +1,97 @@
+/*
+ * Stand-in for SuperTreeView's TreeView: a component holding the root list of rows and one
+ * ItemPool per row template. Templates come from mItemPrefabDataList and from the view's own
+ * children that carry a TreeViewItem; AppendItem takes a copy of the template of that name from
+ * its pool. Rows are kept as children of the view in tree order, and a row is active only while
+ * every row above it is expanded. The callers' hooks are single delegates, assigned, not added.
+ * Compiled into src, since it uses src/SuperTreeView's ItemPool and ItemPrefabConfData.
+ */
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace SuperTreeView
+{
+    public class TreeView : MonoBehaviour
+    {
+        public List<ItemPrefabConfData> mItemPrefabDataList = new List<ItemPrefabConfData>();
+
+        public Action<TreeList> OnTreeListAddOneItem;
+        public Action<TreeList> OnTreeListDeleteOneItem;
+        public Action<TreeViewItem> OnItemExpandBegin;
+        public Action<TreeViewItem> OnItemCollapseBegin;
+        public Action<TreeViewItem, CustomEvent, object> OnItemCustomEvent;
+
+        private readonly Dictionary<string, ItemPool> _itemPoolDic = new Dictionary<string, ItemPool>();
+        private TreeList _treeList;
+
+        public TreeList TreeList => _treeList;
+
+        /// <summary>
+        /// Makes the pools on the first call and empties the root list.
+        /// </summary>
+        public void InitView()
+        {
+            foreach (var data in mItemPrefabDataList)
+            {
+                AddPool(data.mItemPrefab, data.mInitCreateCount);
+            }
+
+            // A copy handed out by a pool has its prefab name set; a template has none.
+            foreach (var item in GetComponentsInChildren<TreeViewItem>(true))
+            {
+                if (item.transform.parent == transform && item.ItemPrefabName == null)
+                {
+                    AddPool(item.gameObject, 0);
+                }
+            }
+
+            _treeList?.Clear();
+            _treeList = new TreeList(this, null);
+        }
+
+        public TreeViewItem AppendItem(string prefabName) => _treeList.AppendItem(prefabName);
+
+        internal TreeViewItem GetItem(string prefabName)
+        {
+            var item = _itemPoolDic[prefabName].GetItem();
+            item.transform.SetParent(transform, false);
+            return item;
+        }
+
+        internal void RecycleItem(TreeViewItem item)
+        {
+            _itemPoolDic[item.ItemPrefabName].RecycleItem(item);
+        }
+
+        /// <summary>
+        /// Puts the rows back in tree order and shows only those under expanded rows.
+        /// </summary>
+        internal void Refresh()
+        {
+            Refresh(_treeList, true);
+        }
+
+        private void AddPool(GameObject prefab, int createCount)
+        {
+            if (prefab == null || _itemPoolDic.ContainsKey(prefab.name))
+            {
+                return;
+            }
+
+            var pool = new ItemPool(prefab, createCount);
+            pool.Init();
+            _itemPoolDic.Add(prefab.name, pool);
+        }
+
+        private static void Refresh(TreeList treeList, bool shown)
+        {
+            foreach (var item in treeList.TreeItemList)
+            {
+                item.transform.SetAsLastSibling();
+                item.gameObject.SetActive(shown);
+                Refresh(item.ChildTree, shown && item.IsExpand);
+            }
+        }
+    }
+}

@@ -1,0 +1,129 @@
+// Stand-in for UnityEngine.AudioSource: plays nothing aloud, but keeps a playback position that
+// advances with the player loop's unscaled time (times pitch), loops or stops at the clip's end,
+// and honours Play/Pause/UnPause/Stop and setting time or timeSamples.
+namespace UnityEngine
+{
+    public sealed class AudioSource : Behaviour
+    {
+        private AudioClip _clip;
+        private bool _playing;
+        private bool _paused;
+        // Position in seconds at _anchor (Time.unscaledTime) while playing, else the held position.
+        private float _position;
+        private float _anchor;
+
+        public float volume { get; set; } = 1f;
+
+        public float pitch { get; set; } = 1f;
+
+        public bool loop { get; set; }
+
+        public bool mute { get; set; }
+
+        public bool playOnAwake { get; set; } = true;
+
+        public AudioClip clip
+        {
+            get => _clip;
+            set
+            {
+                if (_clip != value)
+                {
+                    _clip = value;
+                    Stop();
+                }
+            }
+        }
+
+        public bool isPlaying
+        {
+            get
+            {
+                Advance();
+                return _playing;
+            }
+        }
+
+        public float time
+        {
+            get
+            {
+                Advance();
+                return _position;
+            }
+            set
+            {
+                _position = _clip == null ? 0f : Mathf.Clamp(value, 0f, _clip.length);
+                _anchor = Time.unscaledTime;
+            }
+        }
+
+        public int timeSamples
+        {
+            get => _clip == null ? 0 : (int)(time * _clip.frequency);
+            set => time = _clip == null ? 0f : (float)value / _clip.frequency;
+        }
+
+        public void Play()
+        {
+            if (_clip == null)
+            {
+                return;
+            }
+            if (_playing)
+            {
+                _position = 0f;
+            }
+            _playing = true;
+            _paused = false;
+            _anchor = Time.unscaledTime;
+        }
+
+        public void Pause()
+        {
+            if (isPlaying)
+            {
+                _playing = false;
+                _paused = true;
+            }
+        }
+
+        public void UnPause()
+        {
+            if (_paused)
+            {
+                Play();
+            }
+        }
+
+        public void Stop()
+        {
+            _playing = false;
+            _paused = false;
+            _position = 0f;
+        }
+
+        private void Advance()
+        {
+            if (!_playing)
+            {
+                return;
+            }
+            float now = Time.unscaledTime;
+            _position += (now - _anchor) * pitch;
+            _anchor = now;
+            float length = _clip.length;
+            if (_position >= length)
+            {
+                if (loop && length > 0f)
+                {
+                    _position %= length;
+                }
+                else
+                {
+                    Stop();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,216 @@
+// Stand-in for UnityEngine.Input: keyboard and mouse state set from outside (the console) instead of
+// read from devices. HoldKeys/HoldMouseButton/SetAxis act for the next frame only; the mouse position stays.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        private static readonly object s_Lock = new object();
+        private static readonly HashSet<KeyCode> s_Queued = new HashSet<KeyCode>();
+        private static readonly Dictionary<string, float> s_QueuedAxes = new Dictionary<string, float>();
+        private static HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
+        private static HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
+        private static HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
+        private static Dictionary<string, float> s_Axes = new Dictionary<string, float>();
+        private static string s_QueuedText = string.Empty;
+
+        public static Vector3 mousePosition { get; private set; }
+
+        public static Vector2 mouseScrollDelta => new Vector2(0f, GetAxis("Mouse ScrollWheel"));
+
+        public static bool mousePresent => true;
+
+        public static bool anyKey => s_Held.Count > 0;
+
+        public static bool anyKeyDown => s_Down.Count > 0;
+
+        public static string inputString { get; private set; } = string.Empty;
+
+        public static int touchCount => 0;
+
+        public static bool touchSupported => false;
+
+        public static bool multiTouchEnabled { get; set; }
+
+        public static string compositionString => string.Empty;
+
+        public static Vector2 compositionCursorPos { get; set; }
+
+        public static IMECompositionMode imeCompositionMode { get; set; }
+
+        #region Set from outside
+
+        /// <summary>Holds the keys down during the next frame (GetKeyDown that frame, GetKeyUp the one after).</summary>
+        public static void HoldKeys(params KeyCode[] keys)
+        {
+            lock (s_Lock)
+                foreach (KeyCode k in keys) s_Queued.Add(k);
+        }
+
+        /// <summary>Holds mouse button 0, 1 or 2 down during the next frame.</summary>
+        public static void HoldMouseButton(int button) => HoldKeys(KeyCode.Mouse0 + button);
+
+        /// <summary>Gives an axis ("Mouse ScrollWheel", "Horizontal", "Mouse X"...) a value for the next frame.</summary>
+        public static void SetAxis(string axisName, float value)
+        {
+            lock (s_Lock) s_QueuedAxes[axisName] = value;
+        }
+
+        /// <summary>Typed text seen in inputString during the next frame.</summary>
+        public static void TypeText(string text)
+        {
+            lock (s_Lock) s_QueuedText += text;
+        }
+
+        public static void SetMousePosition(Vector3 position) => mousePosition = position;
+
+        /// <summary>Called by the player loop at the start of every frame.</summary>
+        internal static void BeginFrame()
+        {
+            lock (s_Lock)
+            {
+                var held = new HashSet<KeyCode>(s_Queued);
+                s_Down = new HashSet<KeyCode>(held);
+                s_Down.ExceptWith(s_Held);
+                s_Up = new HashSet<KeyCode>(s_Held);
+                s_Up.ExceptWith(held);
+                s_Held = held;
+                s_Queued.Clear();
+                s_Axes = new Dictionary<string, float>(s_QueuedAxes);
+                s_QueuedAxes.Clear();
+                inputString = s_QueuedText;
+                s_QueuedText = string.Empty;
+            }
+        }
+
+        #endregion
+
+        public static bool GetKey(KeyCode key) => s_Held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
+        public static bool GetKey(string name) => GetKey(KeyFromName(name));
+        public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
+        public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+        public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out float v) ? v : 0f;
+        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+        public static bool GetButton(string buttonName) => GetAxis(buttonName) != 0f;
+        public static bool GetButtonDown(string buttonName) => GetAxis(buttonName) != 0f;
+        public static bool GetButtonUp(string buttonName) => false;
+        public static void ResetInputAxes() => s_Axes.Clear();
+
+        private static KeyCode KeyFromName(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return KeyCode.None;
+            string n = name.Replace(" ", string.Empty);
+            if (n.Length == 1 && char.IsDigit(n[0])) return KeyCode.Alpha0 + (n[0] - '0');
+            if (n == "enter") return KeyCode.Return;
+            if (n == "ctrl" || n == "leftctrl") return KeyCode.LeftControl;
+            if (n == "rightctrl") return KeyCode.RightControl;
+            if (n == "up" || n == "down" || n == "left" || n == "right") n += "arrow";
+            return Enum.TryParse(n, true, out KeyCode key) ? key : KeyCode.None;
+        }
+    }
+
+    public enum IMECompositionMode
+    {
+        Auto = 0,
+        On = 1,
+        Off = 2
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Clear = 12,
+        Return = 13,
+        Pause = 19,
+        Escape = 27,
+        Space = 32,
+        Exclaim = 33,
+        DoubleQuote = 34,
+        Hash = 35,
+        Dollar = 36,
+        Percent = 37,
+        Ampersand = 38,
+        Quote = 39,
+        LeftParen = 40,
+        RightParen = 41,
+        Asterisk = 42,
+        Plus = 43,
+        Comma = 44,
+        Minus = 45,
+        Period = 46,
+        Slash = 47,
+        Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52,
+        Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
+        Colon = 58,
+        Semicolon = 59,
+        Less = 60,
+        Equals = 61,
+        Greater = 62,
+        Question = 63,
+        At = 64,
+        LeftBracket = 91,
+        Backslash = 92,
+        RightBracket = 93,
+        Caret = 94,
+        Underscore = 95,
+        BackQuote = 96,
+        A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
+        N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
+        LeftCurlyBracket = 123,
+        Pipe = 124,
+        RightCurlyBracket = 125,
+        Tilde = 126,
+        Delete = 127,
+        Keypad0 = 256, Keypad1 = 257, Keypad2 = 258, Keypad3 = 259, Keypad4 = 260,
+        Keypad5 = 261, Keypad6 = 262, Keypad7 = 263, Keypad8 = 264, Keypad9 = 265,
+        KeypadPeriod = 266,
+        KeypadDivide = 267,
+        KeypadMultiply = 268,
+        KeypadMinus = 269,
+        KeypadPlus = 270,
+        KeypadEnter = 271,
+        KeypadEquals = 272,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276,
+        Insert = 277,
+        Home = 278,
+        End = 279,
+        PageUp = 280,
+        PageDown = 281,
+        F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287, F7 = 288, F8 = 289,
+        F9 = 290, F10 = 291, F11 = 292, F12 = 293, F13 = 294, F14 = 295, F15 = 296,
+        Numlock = 300,
+        CapsLock = 301,
+        ScrollLock = 302,
+        RightShift = 303,
+        LeftShift = 304,
+        RightControl = 305,
+        LeftControl = 306,
+        RightAlt = 307,
+        LeftAlt = 308,
+        RightCommand = 309,
+        RightApple = 309,
+        LeftCommand = 310,
+        LeftApple = 310,
+        LeftWindows = 311,
+        RightWindows = 312,
+        AltGr = 313,
+        Help = 315,
+        Print = 316,
+        SysReq = 317,
+        Break = 318,
+        Menu = 319,
+        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, Mouse3 = 326, Mouse4 = 327, Mouse5 = 328, Mouse6 = 329
+    }
+}

@@ -1,0 +1,177 @@
+// Stand-in for UnityEngine.RectTransform: anchors, pivot and size of a UI rectangle relative to its parent
+// rectangle (the screen for a root), kept as plain layout state; anchoredPosition follows localPosition.
+using System;
+
+namespace UnityEngine
+{
+    public sealed class RectTransform : Transform
+    {
+        public enum Edge
+        {
+            Left = 0,
+            Right = 1,
+            Top = 2,
+            Bottom = 3
+        }
+
+        public enum Axis
+        {
+            Horizontal = 0,
+            Vertical = 1
+        }
+
+        private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
+        private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
+        private Vector2 m_SizeDelta = new Vector2(100f, 100f);
+        private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+
+        internal RectTransform() { }
+
+        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
+        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
+        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
+
+        public Vector2 pivot
+        {
+            get => m_Pivot;
+            set
+            {
+                Vector2 size = rect.size;
+                Vector2 shift = Vector2.Scale(value - m_Pivot, size);
+                m_Pivot = value;
+                Vector3 p = localPosition;
+                localPosition = new Vector3(p.x + shift.x, p.y + shift.y, p.z);
+            }
+        }
+
+        private Rect ParentRect
+        {
+            get
+            {
+                if (m_Parent is RectTransform prt) return prt.rect;
+                var screen = new Vector2(Screen.width, Screen.height);
+                return new Rect(-screen * 0.5f, screen);
+            }
+        }
+
+        private Vector2 AnchorReference
+        {
+            get
+            {
+                Rect pr = ParentRect;
+                Vector2 anchor = new Vector2(Mathf.LerpUnclamped(m_AnchorMin.x, m_AnchorMax.x, m_Pivot.x), Mathf.LerpUnclamped(m_AnchorMin.y, m_AnchorMax.y, m_Pivot.y));
+                return pr.position + Vector2.Scale(pr.size, anchor);
+            }
+        }
+
+        public Vector2 anchoredPosition
+        {
+            get => (Vector2)localPosition - AnchorReference;
+            set
+            {
+                Vector2 p = AnchorReference + value;
+                localPosition = new Vector3(p.x, p.y, localPosition.z);
+            }
+        }
+
+        public Vector3 anchoredPosition3D
+        {
+            get
+            {
+                Vector2 a = anchoredPosition;
+                return new Vector3(a.x, a.y, localPosition.z);
+            }
+            set
+            {
+                Vector2 p = AnchorReference + (Vector2)value;
+                localPosition = new Vector3(p.x, p.y, value.z);
+            }
+        }
+
+        public Rect rect
+        {
+            get
+            {
+                Rect pr = ParentRect;
+                Vector2 size = Vector2.Scale(pr.size, m_AnchorMax - m_AnchorMin) + m_SizeDelta;
+                return new Rect(-Vector2.Scale(m_Pivot, size), size);
+            }
+        }
+
+        public Vector2 offsetMin
+        {
+            get => anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot);
+            set
+            {
+                Vector2 offset = value - offsetMin;
+                Vector2 anchored = anchoredPosition;
+                m_SizeDelta -= offset;
+                SetAnchored(anchored + Vector2.Scale(offset, Vector2.one - m_Pivot));
+            }
+        }
+
+        public Vector2 offsetMax
+        {
+            get => anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot);
+            set
+            {
+                Vector2 offset = value - offsetMax;
+                Vector2 anchored = anchoredPosition;
+                m_SizeDelta += offset;
+                SetAnchored(anchored + Vector2.Scale(offset, m_Pivot));
+            }
+        }
+
+        private void SetAnchored(Vector2 anchored) => anchoredPosition = anchored;
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            int i = (int)axis;
+            Vector2 delta = m_SizeDelta;
+            delta[i] = size - ParentRect.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
+            m_SizeDelta = delta;
+        }
+
+        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
+        {
+            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
+            bool end = edge == Edge.Top || edge == Edge.Right;
+            float anchorValue = end ? 1f : 0f;
+            Vector2 min = m_AnchorMin, max = m_AnchorMax, delta = m_SizeDelta;
+            min[axis] = anchorValue;
+            max[axis] = anchorValue;
+            m_AnchorMin = min;
+            m_AnchorMax = max;
+            delta[axis] = size;
+            m_SizeDelta = delta;
+            Vector2 anchored = anchoredPosition;
+            anchored[axis] = end ? -inset - size * (1f - m_Pivot[axis]) : inset + size * m_Pivot[axis];
+            anchoredPosition = anchored;
+        }
+
+        public void GetLocalCorners(Vector3[] fourCornersArray)
+        {
+            Rect r = rect;
+            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
+            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
+            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
+            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
+        }
+
+        public void GetWorldCorners(Vector3[] fourCornersArray)
+        {
+            GetLocalCorners(fourCornersArray);
+            for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
+        }
+
+        public void ForceUpdateRectTransforms() { }
+
+        internal void CopyLayout(RectTransform source)
+        {
+            m_AnchorMin = source.m_AnchorMin;
+            m_AnchorMax = source.m_AnchorMax;
+            m_SizeDelta = source.m_SizeDelta;
+            m_Pivot = source.m_Pivot;
+        }
+    }
+}

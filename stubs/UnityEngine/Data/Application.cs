@@ -1,0 +1,61 @@
+// Stand-in for UnityEngine.Application: the player's folders, identity and platform.
+// dataPath is <program dir>/Assets unless SOLRADOR_DATA_PATH names another folder;
+// persistentDataPath and temporaryCachePath come from SOLRADOR_PERSISTENT_PATH and
+// SOLRADOR_CACHE_PATH (defaults ~/.local/share/SolraDor and /tmp/SolraDor) and are created on
+// first use. Quit and the player loop live in the core part of this partial class.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        WindowsPlayer = 2,
+        WindowsEditor = 7,
+        LinuxPlayer = 13,
+        LinuxEditor = 16
+    }
+
+    public static partial class Application
+    {
+        public static string dataPath =>
+            Env("SOLRADOR_DATA_PATH") ?? Path.Combine(AppContext.BaseDirectory, "Assets");
+
+        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
+
+        public static string persistentDataPath => Ensure(Env("SOLRADOR_PERSISTENT_PATH") ??
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "SolraDor"));
+
+        public static string temporaryCachePath =>
+            Ensure(Env("SOLRADOR_CACHE_PATH") ?? Path.Combine(Path.GetTempPath(), "SolraDor"));
+
+        public static string version => "1.0.0";
+
+        public static string productName => "SolraDor";
+
+        public static string companyName => "SolraDor";
+
+        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+
+        public static bool isPlaying => true;
+
+        public static bool isEditor => false;
+
+        /// <summary>Opens nothing: the program talks only to this machine.</summary>
+        public static void OpenURL(string url)
+        {
+        }
+
+        private static string Env(string name)
+        {
+            var value = Environment.GetEnvironmentVariable(name);
+            return string.IsNullOrEmpty(value) ? null : Path.GetFullPath(value);
+        }
+
+        private static string Ensure(string path)
+        {
+            Directory.CreateDirectory(path);
+            return path;
+        }
+    }
+}

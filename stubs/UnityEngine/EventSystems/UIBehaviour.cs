@@ -1,0 +1,21 @@
+// Stand-in for Unity's UnityEngine.EventSystems.UIBehaviour: the base of every UI and event-system component.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+
+        protected virtual void OnEnable() { }
+
+        protected virtual void Start() { }
+
+        protected virtual void OnDisable() { }
+
+        protected virtual void OnDestroy() { }
+
+        /// <summary>True while the component is enabled on an object active in the hierarchy.</summary>
+        public virtual bool IsActive() => isActiveAndEnabled;
+
+        public bool IsDestroyed() => this == null;
+    }
+}

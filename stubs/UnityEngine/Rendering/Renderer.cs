@@ -1,0 +1,279 @@
+// Stand-in for UnityEngine's renderers and drawing state: Renderer (materials with Unity's
+// per-renderer instance on first .material access, world bounds), MeshRenderer, MeshFilter,
+// LineRenderer (positions, colours, widths, Simplify), TextMesh, Light, Graphics and RenderSettings.
+// Values are kept; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Rendering;
+
+namespace UnityEngine
+{
+    public enum LightType
+    {
+        Spot = 0,
+        Directional = 1,
+        Point = 2,
+        Area = 3
+    }
+
+    public enum LightShadows
+    {
+        None = 0,
+        Hard = 1,
+        Soft = 2
+    }
+
+    public class Renderer : Component
+    {
+        private Material[] _sharedMaterials = Array.Empty<Material>();
+
+        public bool enabled { get; set; } = true;
+
+        public bool isVisible => enabled && gameObject.activeInHierarchy;
+
+        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
+
+        public bool receiveShadows { get; set; } = true;
+
+        public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
+
+        public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
+
+        public bool allowOcclusionWhenDynamic { get; set; } = true;
+
+        public int sortingOrder { get; set; }
+
+        public Material sharedMaterial
+        {
+            get => _sharedMaterials.Length > 0 ? _sharedMaterials[0] : null;
+            set
+            {
+                if (_sharedMaterials.Length == 0)
+                {
+                    _sharedMaterials = new Material[1];
+                }
+                _sharedMaterials[0] = value;
+            }
+        }
+
+        public Material[] sharedMaterials
+        {
+            get => (Material[])_sharedMaterials.Clone();
+            set => _sharedMaterials = (Material[])(value ?? Array.Empty<Material>()).Clone();
+        }
+
+        /// <summary>This renderer's own copy of the shared material, made on first access (a blank one if none).</summary>
+        public Material material
+        {
+            get
+            {
+                if (_sharedMaterials.Length == 0)
+                {
+                    _sharedMaterials = new Material[1];
+                }
+                _sharedMaterials[0] = Instance(_sharedMaterials[0]);
+                return _sharedMaterials[0];
+            }
+            set => sharedMaterial = value;
+        }
+
+        public Material[] materials
+        {
+            get
+            {
+                for (int i = 0; i < _sharedMaterials.Length; i++)
+                {
+                    _sharedMaterials[i] = Instance(_sharedMaterials[i]);
+                }
+                return (Material[])_sharedMaterials.Clone();
+            }
+            set => sharedMaterials = value;
+        }
+
+        /// <summary>World-space box around what is drawn: the mesh's bounds for a mesh renderer.</summary>
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+
+        private Material Instance(Material shared)
+        {
+            if (shared != null && shared.Owner == this)
+            {
+                return shared;
+            }
+            var instance = shared != null
+                ? new Material(shared) { name = shared.name + " (Instance)" }
+                : new Material(Shader.Find("Standard"));
+            instance.Owner = this;
+            return instance;
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+        public override Bounds bounds
+        {
+            get
+            {
+                var filter = GetComponent<MeshFilter>();
+                var mesh = filter != null ? filter.sharedMesh : null;
+                return mesh == null ? base.bounds : Geometry.TransformBounds(mesh.bounds, transform.localToWorldMatrix);
+            }
+        }
+    }
+
+    public sealed class MeshFilter : Component
+    {
+        private Mesh _mesh;
+
+        public Mesh sharedMesh { get; set; }
+
+        /// <summary>This filter's own copy of the shared mesh, made on first access.</summary>
+        public Mesh mesh
+        {
+            get
+            {
+                if (_mesh == null || _mesh != sharedMesh)
+                {
+                    _mesh = sharedMesh != null ? Instantiate(sharedMesh) : new Mesh();
+                    sharedMesh = _mesh;
+                }
+                return _mesh;
+            }
+            set => sharedMesh = _mesh = value;
+        }
+    }
+
+    public sealed class LineRenderer : Renderer
+    {
+        private Vector3[] _positions = { Vector3.zero, new Vector3(0f, 0f, 1f) };
+
+        public int positionCount
+        {
+            get => _positions.Length;
+            set => Array.Resize(ref _positions, value);
+        }
+
+        public Color startColor { get; set; } = Color.white;
+
+        public Color endColor { get; set; } = Color.white;
+
+        public float startWidth { get; set; } = 1f;
+
+        public float endWidth { get; set; } = 1f;
+
+        public float widthMultiplier { get; set; } = 1f;
+
+        public bool useWorldSpace { get; set; } = true;
+
+        public bool loop { get; set; }
+
+        public bool generateLightingData { get; set; }
+
+        public void SetPosition(int index, Vector3 position) => _positions[index] = position;
+
+        public Vector3 GetPosition(int index) => _positions[index];
+
+        public void SetPositions(Vector3[] positions) => Array.Copy(positions, _positions, Math.Min(positions.Length, _positions.Length));
+
+        public int GetPositions(Vector3[] positions)
+        {
+            int n = Math.Min(positions.Length, _positions.Length);
+            Array.Copy(_positions, positions, n);
+            return n;
+        }
+
+        /// <summary>Drops points closer than <paramref name="tolerance"/> to the simplified line (Ramer-Douglas-Peucker).</summary>
+        public void Simplify(float tolerance)
+        {
+            if (_positions.Length < 3)
+            {
+                return;
+            }
+            var keep = new bool[_positions.Length];
+            keep[0] = keep[_positions.Length - 1] = true;
+            var spans = new Stack<(int from, int to)>();
+            spans.Push((0, _positions.Length - 1));
+            while (spans.Count > 0)
+            {
+                var (from, to) = spans.Pop();
+                Vector3 a = _positions[from], ab = _positions[to] - a;
+                int farthest = -1;
+                float max = tolerance;
+                for (int i = from + 1; i < to; i++)
+                {
+                    var ap = _positions[i] - a;
+                    float d = ab.sqrMagnitude < 1e-12f ? ap.magnitude : Vector3.Cross(ab, ap).magnitude / ab.magnitude;
+                    if (d > max)
+                    {
+                        max = d;
+                        farthest = i;
+                    }
+                }
+                if (farthest >= 0)
+                {
+                    keep[farthest] = true;
+                    spans.Push((from, farthest));
+                    spans.Push((farthest, to));
+                }
+            }
+            var kept = new List<Vector3>();
+            for (int i = 0; i < _positions.Length; i++)
+            {
+                if (keep[i])
+                {
+                    kept.Add(_positions[i]);
+                }
+            }
+            _positions = kept.ToArray();
+        }
+    }
+
+    public sealed class TextMesh : Component
+    {
+        public string text { get; set; } = string.Empty;
+
+        public Color color { get; set; } = Color.white;
+
+        public int fontSize { get; set; }
+
+        public float characterSize { get; set; } = 1f;
+    }
+
+    public sealed class Light : Behaviour
+    {
+        public LightType type { get; set; } = LightType.Point;
+
+        public Color color { get; set; } = Color.white;
+
+        public float intensity { get; set; } = 1f;
+
+        public float range { get; set; } = 10f;
+
+        public float spotAngle { get; set; } = 30f;
+
+        public LightShadows shadows { get; set; }
+    }
+
+    public static class Graphics
+    {
+        public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix)
+        {
+        }
+
+        public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix, int materialIndex)
+        {
+        }
+
+        public static void DrawMeshNow(Mesh mesh, Vector3 position, Quaternion rotation)
+        {
+        }
+    }
+
+    public static class RenderSettings
+    {
+        public static Material skybox { get; set; }
+
+        public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
+
+        public static bool fog { get; set; }
+    }
+}
