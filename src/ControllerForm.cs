@@ -10,10 +10,12 @@
 #region Using
 
 using System;
+using GameFramework;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using GameFramework.DataTable;
 using SolraDor.Design;
 using SyriLia.Common;
 using SyriLia.UnityTasks;
@@ -2272,14 +2274,14 @@ namespace SolraDor
             }
 
             /// <summary>
-            /// Asks first, then runs through the dialog's cancelAction callback. The ids of
+            /// Asks first, then runs through the dialog's confirmAction callback. The ids of
             /// connected drones are gathered first, every Disconnect slot is unbound and made
             /// Unconnect, and the gathered ids go to RemoveAndSaveAllBindRecord.
             /// </summary>
             public void RemoveDroneRecord()
             {
                 UIExtension.ShowConfirmCancelDialog(GameEntry.UIComponent, MessageType.WhetherDelDeviceRecord,
-                                                    cancelAction:
+                                                    confirmAction:
                                                     () =>
                                                     {
                                                         int[] removeDroneIds = _orderItems
@@ -2336,14 +2338,14 @@ namespace SolraDor
             }
 
             /// <summary>
-            /// After confirmation through cancelAction, it acts only on a slot that is Disconnect.
+            /// After confirmation through confirmAction, it acts only on a slot that is Disconnect.
             /// The Value null check guards FirstOrDefault's default pair when the slot is not
             /// mapped.
             /// </summary>
             public void RemoveDroneRecord(int identity)
             {
                 UIExtension.ShowConfirmCancelDialog(GameEntry.UIComponent, MessageType.WhetherDelDeviceRecord,
-                                                    cancelAction: () =>
+                                                    confirmAction: () =>
                                                     {
                                                         OrderItem orderItem = _orderItems
                                                            .FirstOrDefault(a => a.OrderItemParam
@@ -3128,7 +3130,7 @@ namespace SolraDor
             {
                 if (_mainBroadMono.HasCannotSendCmd())
                 {
-                    UIExtension.ShowConfirmDialog(GameEntry.UIComponent, MessageType.CannotSendCmd, cancelAction:
+                    UIExtension.ShowConfirmDialog(GameEntry.UIComponent, MessageType.CannotSendCmd, confirmAction:
                                                       () => { SendTasks(); });
                     return;
                 }
@@ -3151,9 +3153,9 @@ namespace SolraDor
 
             if (!_mainBroadMono.IsAllOnline)
             {
-                // execute is passed as the dialog's cancelAction, so sending goes ahead only
+                // execute is passed as the dialog's yesAction, so sending goes ahead only
                 // through that callback.
-                UIExtension.ShowYesNoDialog(uiComponent, MessageType.WhetherContinueSendFrmTask, cancelAction: execute);
+                UIExtension.ShowYesNoDialog(uiComponent, MessageType.WhetherContinueSendFrmTask, yesAction: execute);
                 return;
             }
 
@@ -3181,7 +3183,7 @@ namespace SolraDor
 
             if (!_mainBroadMono.IsAllOnline)
             {
-                UIExtension.ShowYesNoDialog(uiComponent, MessageType.WhetherContinueSendFrmTask, cancelAction:
+                UIExtension.ShowYesNoDialog(uiComponent, MessageType.WhetherContinueSendFrmTask, yesAction:
                                                 SendStartTask);
                 return;
             }
@@ -3335,7 +3337,7 @@ namespace SolraDor
 
         /// <summary>
         /// Needs at least one verified drone. If some connected drones are not verified, the
-        /// operator confirms through cancelAction first. The countdown starts only when
+        /// operator confirms through yesAction first. The countdown starts only when
         /// SendStartCmd returns true.
         /// </summary>
         private void SendStartTask()
@@ -3345,13 +3347,13 @@ namespace SolraDor
                 if (_mainBroadMono.GetChecksumUnsuccessful() > 0)
                 {
                     UIExtension.ShowYesNoDialog(GameEntry.UIComponent, MessageType.WhetherContinueSendTakeOffCmd,
-                                                cancelAction: () =>
+                                                yesAction: () =>
                                                 {
                                                     if (_procedureController.SendStartCmd())
                                                     {
                                                         PlayCountDown();
                                                     }
-                                                }, yesAction: null);
+                                                }, noAction: null);
                 }
                 else
                 {
@@ -3395,14 +3397,14 @@ namespace SolraDor
 
                     // If any verified drone failed to start, the start is undone with land-all,
                     // the identities of the idle slots are shown, and a new start runs through
-                    // cancelAction.
+                    // yesAction.
                     if (!_mainBroadMono.IsAllRunning)
                     {
                         SendLanAllTask();
 
                         int[] runningList = _mainBroadMono.GetNotRunning();
                         UIExtension.ShowYesNoDialog(GameEntry.UIComponent, MessageType.WhetherResendTakeOffCmd,
-                                                    runningList, cancelAction:
+                                                    runningList, yesAction:
                                                     () =>
                                                     {
                                                         if (_procedureController.SendStartCmd())

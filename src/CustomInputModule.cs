@@ -14,6 +14,6 @@ namespace SolraDor
         /// nothing or no frame has been processed yet.
         /// </summary>
         public GameObject CurrentFocusedGameObject =>
-            GetLastPointerEventData(kMouseLeftId)?.pointerCurrentRaycast.gameObject;
+            GetLastPointerEventData(kMouseLeftId)?.pointerEnter;
     }
 }

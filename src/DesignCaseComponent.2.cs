@@ -1,8 +1,7 @@
 /*
  * The rest of DesignCaseComponent: a free case name for a new case, and the simple copy behind
- * "save case as". The copy takes the stored content of a case under a new GUID and name; a .zbin
- * copy also copies the case's clip audios (as save-as-new does), while a .bin copy, like a .bin
- * export, carries no audio.
+ * "save case as". The copy takes the stored content of a case under a new GUID and name, with its
+ * own copies of the case's clip audios (as save-as-new makes), so the two cases share no files.
  */
 using System;
 using System.Linq;
@@ -30,8 +29,9 @@ namespace SolraDor
 
         /// <summary>
         /// Saves a copy of the stored case caseID named newCaseName and returns the copy's ID with
-        /// the audios it uses, each paired with the ID of the audio it replaces. fileExtension is
-        /// the chosen file's extension with its dot (".zbin" or ".bin").
+        /// the audios it uses, each paired with the ID of the audio it replaces. fileExtension, the
+        /// extension the user chose (".zbin" or ".bin"), does not change the copy, which stays
+        /// inside the program's case folder.
         /// </summary>
         public Task<(string id, (string, Audio)[] requiredAudios)> TrySaveAndGetSimpleCopyCaseTask(string caseID, string fileExtension, string newCaseName)
         {
@@ -40,25 +40,14 @@ namespace SolraDor
             {
                 try
                 {
-                    var caseContent = GetCaseContent(caseID) ?? throw new Exception($"Case '{caseID}' is not found.");
+                    var caseContent = GetCaseContent(caseID);
                     var caseInfo = NewCaseInfo(newCaseName);
                     caseContent.caseID = caseInfo.caseID;
                     caseContent.caseName = newCaseName;
-                    (string, Audio)[] requiredAudios;
-                    if (fileExtension == ".bin")
-                    {
-                        caseContent.curAudioContent = null;
-                        caseContent.audioContents = null;
-                        requiredAudios = Array.Empty<(string, Audio)>();
-                    }
-                    else
-                    {
-                        var curAudio = GetAudio(caseContent.curAudioContent);
-                        var audios = caseContent.audioContents?.Select(GetAudio).Where(audio => audio != null).ToArray();
-                        requiredAudios = AudioSaveAsNew(ref caseContent, curAudio, audios)
-                            .Select(record => (record.preAudioID, record.nowAudio)).ToArray();
-                    }
-
+                    var curAudio = GetAudio(caseContent.curAudioContent);
+                    var audios = caseContent.audioContents?.Select(GetAudio).Where(audio => audio != null).ToArray();
+                    var requiredAudios = AudioSaveAsNew(ref caseContent, curAudio, audios)
+                        .Select(record => (record.preAudioID, record.nowAudio)).ToArray();
                     caseInfo.curAudioID = caseContent.curAudioContent?.audioID;
                     SaveCaseData(caseContent, caseInfo);
                     tcs.SetResult((caseInfo.caseID, requiredAudios));

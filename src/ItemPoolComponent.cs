@@ -11,6 +11,7 @@
  */
 using System;
 using UnityEngine;
+using GameFramework;
 using GameFramework.ObjectPool;
 using UnityGameFramework.Runtime;
 using System.Collections.Generic;

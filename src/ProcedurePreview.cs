@@ -501,7 +501,7 @@ namespace SolraDor
         public void ExitModule(Action onSuccess = null)
         {
             GameEntry.UIComponent.ShowConfirmCancelDialog(MessageType.WhetherExitModule,
-                okOnClick: () =>
+                confirmAction: () =>
                 {
                     // The callback runs before clearing starts; all of these steps run only after
                     // the dialog is confirmed.

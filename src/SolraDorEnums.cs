@@ -185,6 +185,7 @@ namespace SolraDor{
 	}
 
 	public enum BezierPointType {
+		None,
 		Bezier3Point1,
 		Bezier4Point1,
 		Bezier4Point2,

@@ -309,7 +309,7 @@ namespace SolraDor
         {
             // The coroutine sends one drone's packet per frame and reports each drone only after
             // its frame has passed.
-            UnityTask.Run(SendOneByOneTask(droneIDs, color32));
+            UnityTask.Run(() => SendOneByOneTask(droneIDs, color32));
 
             IEnumerator SendOneByOneTask(IEnumerable<int> p_droneIDs, Color32 p_color32)
             {
@@ -355,7 +355,7 @@ namespace SolraDor
         public void SendReadTaskCmd(int[] droneIDs)
         {
             // One read packet per drone per frame.
-            UnityTask.Run(SendOneByOneTask(droneIDs));
+            UnityTask.Run(() => SendOneByOneTask(droneIDs));
 
             IEnumerator SendOneByOneTask(IEnumerable<int> p_droneIDs)
             {
@@ -373,7 +373,7 @@ namespace SolraDor
         public void SendWriteTaskCmd(int[] droneIDs, string caseID)
         {
             // Same one-per-frame pattern, with the case id carried in each drone's packet.
-            UnityTask.Run(SendOneByOneTask(droneIDs, caseID));
+            UnityTask.Run(() => SendOneByOneTask(droneIDs, caseID));
 
             IEnumerator SendOneByOneTask(IEnumerable<int> p_droneIDs, string p_caseID)
             {

@@ -15,9 +15,9 @@ namespace UnityGameFramework.Runtime
         public string LogHelperTypeName;
         public string JsonHelperTypeName;
 
-        protected override void Awake()
+        /// <summary>In Start, so that values set by the launcher after AddComponent count.</summary>
+        private void Start()
         {
-            base.Awake();
             var logHelperType = GameEntry.FindType(LogHelperTypeName);
             if (logHelperType != null)
             {
@@ -29,11 +29,6 @@ namespace UnityGameFramework.Runtime
             {
                 global::Utility.Json.SetJsonHelper((IJsonHelper)System.Activator.CreateInstance(jsonHelperType));
             }
-        }
-
-        public void Shutdown()
-        {
-            Destroy(gameObject);
         }
     }
 }

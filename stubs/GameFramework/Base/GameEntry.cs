@@ -71,6 +71,7 @@ namespace UnityGameFramework.Runtime
 
         internal static void RegisterComponent(GameFrameworkComponent gameFrameworkComponent)
         {
+            s_Components.RemoveAll(component => component == null);
             if (GetComponent(gameFrameworkComponent.GetType()) != null)
             {
                 Log.Error("Game Framework component type '{0}' is already exist.", gameFrameworkComponent.GetType().FullName);

@@ -187,8 +187,6 @@ namespace UnityGameFramework.Runtime
         private readonly Dictionary<int, string> _entitiesBeingLoaded = new Dictionary<int, string>();
         private readonly HashSet<int> _entitiesToReleaseOnLoad = new HashSet<int>();
 
-        public int EntityGroupCount => _entityGroups.Count;
-
         private void Start()
         {
             if (InstanceRoot == null)
@@ -251,17 +249,6 @@ namespace UnityGameFramework.Runtime
             }
 
             return null;
-        }
-
-        public Entity[] GetEntities(string entityAssetName)
-        {
-            var results = new List<Entity>();
-            foreach (var entityGroup in _entityGroups.Values)
-            {
-                results.AddRange(entityGroup.Entities.FindAll(e => e.EntityAssetName == entityAssetName));
-            }
-
-            return results.ToArray();
         }
 
         public Entity[] GetAllLoadedEntities()

@@ -13,6 +13,7 @@ using UnityEngine;
 
 namespace GameFramework.WebRequest
 {
+    // The project imports this namespace; this enum is all it needs to exist.
     public enum WebRequestTaskStatus : byte
     {
         Todo = 0,

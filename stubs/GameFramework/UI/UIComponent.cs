@@ -88,9 +88,6 @@ namespace UnityGameFramework.Runtime
 
             public IUIForm GetUIForm(string uiFormAssetName) => _entries.Find(e => e.UIForm.UIFormAssetName == uiFormAssetName)?.UIForm;
 
-            public IUIForm[] GetUIForms(string uiFormAssetName) =>
-                _entries.FindAll(e => e.UIForm.UIFormAssetName == uiFormAssetName).ConvertAll(e => (IUIForm)e.UIForm).ToArray();
-
             public IUIForm[] GetAllUIForms() => _entries.ConvertAll(e => (IUIForm)e.UIForm).ToArray();
 
             public void AddUIForm(UIForm uiForm)
@@ -223,7 +220,6 @@ namespace UnityGameFramework.Runtime
 
         public float InstanceAutoReleaseInterval { get; set; } = 60f;
         public float InstanceExpireTime { get; set; } = 60f;
-        public int UIGroupCount => _uiGroups.Count;
 
         private void Start()
         {
@@ -272,8 +268,6 @@ namespace UnityGameFramework.Runtime
         public bool HasUIGroup(string uiGroupName) => uiGroupName != null && _uiGroups.ContainsKey(uiGroupName);
 
         public IUIGroup GetUIGroup(string uiGroupName) => uiGroupName != null && _uiGroups.TryGetValue(uiGroupName, out var uiGroup) ? uiGroup : null;
-
-        public IUIGroup[] GetAllUIGroups() => new List<IUIGroup>(_uiGroups.Values).ToArray();
 
         public bool AddUIGroup(string uiGroupName, int depth)
         {
@@ -337,20 +331,6 @@ namespace UnityGameFramework.Runtime
             return null;
         }
 
-        public UIForm[] GetUIForms(string uiFormAssetName)
-        {
-            var results = new List<UIForm>();
-            foreach (var uiGroup in _uiGroups.Values)
-            {
-                foreach (var uiForm in uiGroup.GetUIForms(uiFormAssetName))
-                {
-                    results.Add((UIForm)uiForm);
-                }
-            }
-
-            return results.ToArray();
-        }
-
         public UIForm[] GetAllLoadedUIForms()
         {
             var results = new List<UIForm>();
@@ -365,8 +345,6 @@ namespace UnityGameFramework.Runtime
             return results.ToArray();
         }
 
-        public int[] GetAllLoadingUIFormSerialIds() => new List<int>(_uiFormsBeingLoaded.Keys).ToArray();
-
         public bool IsLoadingUIForm(int serialId) => _uiFormsBeingLoaded.ContainsKey(serialId);
 
         public bool IsLoadingUIForm(string uiFormAssetName)
@@ -378,8 +356,6 @@ namespace UnityGameFramework.Runtime
 
             return _uiFormsBeingLoaded.ContainsValue(uiFormAssetName);
         }
-
-        public bool IsValidUIForm(UIForm uiForm) => uiForm != null && HasUIForm(uiForm.SerialId);
 
         public int OpenUIForm(string uiFormAssetName, string uiGroupName, int priority, bool pauseCoveredUIForm, object userData)
         {
@@ -437,27 +413,6 @@ namespace UnityGameFramework.Runtime
                 SerialId = uiForm.SerialId, UIFormAssetName = uiForm.UIFormAssetName, UIGroup = uiGroup, UserData = userData
             });
             _recycleQueue.Enqueue(uiForm);
-        }
-
-        public void CloseAllLoadedUIForms(object userData)
-        {
-            foreach (var uiForm in GetAllLoadedUIForms())
-            {
-                if (HasUIForm(uiForm.SerialId))
-                {
-                    CloseUIForm(uiForm, userData);
-                }
-            }
-        }
-
-        public void CloseAllLoadingUIForms()
-        {
-            foreach (var serialId in _uiFormsBeingLoaded.Keys)
-            {
-                _uiFormsToReleaseOnLoad.Add(serialId);
-            }
-
-            _uiFormsBeingLoaded.Clear();
         }
 
         public void RefocusUIForm(UIForm uiForm, object userData)

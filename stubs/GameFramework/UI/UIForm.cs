@@ -31,7 +31,6 @@ namespace GameFramework.UI
         bool HasUIForm(string uiFormAssetName);
         IUIForm GetUIForm(int serialId);
         IUIForm GetUIForm(string uiFormAssetName);
-        IUIForm[] GetUIForms(string uiFormAssetName);
         IUIForm[] GetAllUIForms();
     }
 

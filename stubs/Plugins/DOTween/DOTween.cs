@@ -51,9 +51,9 @@ namespace DG.Tweening
             int count = 0;
             foreach (var tween in _tweens)
             {
-                if (tween.IsActive && Equals(tween._target, target))
+                if (tween._active && Equals(tween._target, target))
                 {
-                    tween.Kill();
+                    tween._active = false;
                     count++;
                 }
             }
@@ -68,16 +68,16 @@ namespace DG.Tweening
             {
                 if (tween._target is UnityEngine.Object target && target == null)
                 {
-                    tween.Kill();
+                    tween._active = false;
                 }
 
-                if (tween.IsActive)
+                if (tween._active)
                 {
                     tween.Step(dt);
                 }
             }
 
-            _tweens.RemoveAll(tween => !tween.IsActive);
+            _tweens.RemoveAll(tween => !tween._active);
         }
 
         internal static float LerpFloat(float a, float b, float p) => a + (b - a) * p;

@@ -46,7 +46,7 @@ namespace DG.Tweening
             float time = p * _duration;
             foreach (var (tween, position) in _children)
             {
-                if (time >= position && tween.IsActive)
+                if (time >= position)
                 {
                     tween.Goto(time - position);
                 }

@@ -15,18 +15,11 @@ namespace DG.Tweening
         internal bool _autoKill = true;
         internal TweenCallback _onStart;
         internal TweenCallback _onComplete;
+        internal bool _active = true;
 
         private float _elapsed;
         private bool _started;
-
-        public bool IsActive { get; internal set; } = true;
-
-        public bool IsComplete { get; private set; }
-
-        public void Kill()
-        {
-            IsActive = false;
-        }
+        private bool _complete;
 
         /// <summary>
         /// Reads the start value(s); called once, at the first tick.
@@ -48,7 +41,7 @@ namespace DG.Tweening
             _elapsed += dt;
             if (Goto(_elapsed))
             {
-                IsActive = false;
+                _active = false;
             }
         }
 
@@ -57,7 +50,7 @@ namespace DG.Tweening
         /// </summary>
         internal bool Goto(float time)
         {
-            if (IsComplete)
+            if (_complete)
             {
                 return true;
             }
@@ -76,7 +69,7 @@ namespace DG.Tweening
                 return false;
             }
 
-            IsComplete = true;
+            _complete = true;
             _onComplete?.Invoke();
             return true;
         }

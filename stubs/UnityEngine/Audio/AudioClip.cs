@@ -4,14 +4,6 @@ using System;
 
 namespace UnityEngine
 {
-    public enum AudioDataLoadState
-    {
-        Unloaded,
-        Loading,
-        Loaded,
-        Failed
-    }
-
     public enum AudioType
     {
         UNKNOWN = 0,
@@ -42,12 +34,6 @@ namespace UnityEngine
 
         /// <summary>Length in seconds.</summary>
         public float length => frequency == 0 ? 0f : (float)samples / frequency;
-
-        public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
-
-        public bool LoadAudioData() => true;
-
-        public bool UnloadAudioData() => true;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.AudioSettings: a fixed output configuration; the device never changes,
-// so OnAudioConfigurationChanged is never raised.
+// Stand-in for UnityEngine.AudioSettings: the output device never changes, so OnAudioConfigurationChanged is never raised.
 namespace UnityEngine
 {
     public sealed class AudioSettings
@@ -7,7 +6,5 @@ namespace UnityEngine
         public delegate void AudioConfigurationChangeHandler(bool deviceWasChanged);
 
         public static event AudioConfigurationChangeHandler OnAudioConfigurationChanged;
-
-        public static int outputSampleRate => 48000;
     }
 }

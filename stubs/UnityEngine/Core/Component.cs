@@ -103,7 +103,7 @@ namespace UnityEngine
             if (routine == null) throw new NullReferenceException("routine is null");
             if (m_GameObject == null || !Lifecycle.IsLive(m_GameObject))
             {
-                Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!");
+                Debug.LogError($"Coroutine couldn't be started because the game object '{name}' is inactive!");
                 return null;
             }
             return Coroutine.Start(this, routine, null);
@@ -123,7 +123,7 @@ namespace UnityEngine
             if (!(method.Invoke(this, args) is IEnumerator routine)) return null;
             if (m_GameObject == null || !Lifecycle.IsLive(m_GameObject))
             {
-                Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!");
+                Debug.LogError($"Coroutine couldn't be started because the game object '{name}' is inactive!");
                 return null;
             }
             return Coroutine.Start(this, routine, methodName);
@@ -176,7 +176,7 @@ namespace UnityEngine
             while (true)
             {
                 while (Time.time < due) yield return null;
-                if (enabled) method.Invoke(this, null);
+                method.Invoke(this, null);
                 if (repeatRate < 0f) yield break;
                 due += Math.Max(repeatRate, 0.0001f);
             }

@@ -74,11 +74,12 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The object and its descendants, depth first; without includeInactive only those active in the hierarchy.</summary>
+        /// <summary>The object and its descendants, depth first; without includeInactive the descendants
+        /// skip inactive children (the object itself always counts, as in GetComponentInChildren).</summary>
         internal static List<GameObject> Descendants(GameObject go, bool includeInactive)
         {
             var result = new List<GameObject>();
-            if (includeInactive || go.activeInHierarchy) Collect(go.m_Transform, includeInactive, result);
+            Collect(go.m_Transform, includeInactive, result);
             return result;
         }
 

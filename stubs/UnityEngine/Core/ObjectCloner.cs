@@ -27,6 +27,7 @@ namespace UnityEngine
             {
                 Object copy = original.CloneAsNew();
                 copy.name = original.name + "(Clone)";
+                UnshareCollections(copy);
                 return copy;
             }
 
@@ -63,6 +64,32 @@ namespace UnityEngine
         }
 
         private static float Div(float a, float b) => b == 0f ? a : a / b;
+
+        /// <summary>After a memberwise copy (a Material, a Mesh...): arrays and collections get copies of their own.</summary>
+        private static void UnshareCollections(Object copy)
+        {
+            for (Type t = copy.GetType(); t != null && !IsEngineBase(t); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    object value = f.GetValue(copy);
+                    if (value is Array array) f.SetValue(copy, array.Clone());
+                    else if (value is ICollection && value.GetType().IsGenericType)
+                    {
+                        Type collection = value.GetType();
+                        foreach (ConstructorInfo ctor in collection.GetConstructors())
+                        {
+                            ParameterInfo[] ps = ctor.GetParameters();
+                            if (ps.Length == 1 && ps[0].ParameterType.IsInstanceOfType(value) && ps[0].ParameterType.IsInterface)
+                            {
+                                f.SetValue(copy, ctor.Invoke(new[] { value }));
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+        }
 
         private static GameObject CloneTree(Transform src, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
         {
@@ -127,12 +154,18 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in SerializedFields(source.GetType()))
             {
-                object value = CopyValue(f.GetValue(source), map, depth, IsStandIn(f.DeclaringType));
+                object original = f.GetValue(source);
+                if (original is UnityEventBase && f.GetValue(target) == null)
+                {
+                    f.SetValue(target, Activator.CreateInstance(original.GetType(), true));
+                    continue;
+                }
+                object value = CopyValue(original, map, depth);
                 if (value != Skip) f.SetValue(target, value);
             }
         }
 
-        private static object CopyValue(object value, Dictionary<object, object> map, int depth, bool standIn)
+        private static object CopyValue(object value, Dictionary<object, object> map, int depth)
         {
             if (value == null) return null;
             if (value is Object uo) return map.TryGetValue(uo, out object mapped) ? mapped : uo;
@@ -146,7 +179,7 @@ namespace UnityEngine
                 Array copy = Array.CreateInstance(t.GetElementType(), array.Length);
                 for (int i = 0; i < array.Length; i++)
                 {
-                    object element = CopyValue(array.GetValue(i), map, depth + 1, standIn);
+                    object element = CopyValue(array.GetValue(i), map, depth + 1);
                     if (element != Skip) copy.SetValue(element, i);
                 }
                 return copy;
@@ -157,7 +190,7 @@ namespace UnityEngine
                 var copy = (IList)Activator.CreateInstance(t, list.Count);
                 foreach (object item in list)
                 {
-                    object element = CopyValue(item, map, depth + 1, standIn);
+                    object element = CopyValue(item, map, depth + 1);
                     copy.Add(element == Skip ? null : element);
                 }
                 return copy;

@@ -66,7 +66,12 @@ namespace UnityEngine
         public static void Step()
         {
             EnsureInitialized();
-            if (SynchronizationContext.Current != s_Context) SynchronizationContext.SetSynchronizationContext(s_Context);
+            if (SynchronizationContext.Current != s_Context)
+            {
+                s_MainThreadId = Thread.CurrentThread.ManagedThreadId;
+                s_Context.MainThreadId = s_MainThreadId;
+                SynchronizationContext.SetSynchronizationContext(s_Context);
+            }
             Guard(OnFrameStart);
             Input.BeginFrame();
             Time.BeginFrame();
@@ -118,8 +123,6 @@ namespace UnityEngine
             RunInitializers(false);
             s_AfterSceneLoadPending = true;
         }
-
-        internal static bool IsMainThread => Thread.CurrentThread.ManagedThreadId == s_MainThreadId;
 
         private static void Shutdown()
         {

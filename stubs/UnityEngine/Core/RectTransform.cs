@@ -1,6 +1,5 @@
-// Stand-in for UnityEngine.RectTransform: anchors, pivot and size of a UI rectangle relative to its parent
-// rectangle (the screen for a root), kept as plain layout state; anchoredPosition follows localPosition.
-using System;
+// Stand-in for UnityEngine.RectTransform: anchors, pivot, size and anchored position of a UI rectangle
+// relative to its parent's rectangle (the screen's for a root); localPosition follows from them.
 
 namespace UnityEngine
 {
@@ -24,23 +23,27 @@ namespace UnityEngine
         private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         private Vector2 m_SizeDelta = new Vector2(100f, 100f);
         private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+        private Vector2 m_AnchoredPosition;
 
         internal RectTransform() { }
 
         public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
         public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
+        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
 
-        public Vector2 pivot
+        /// <summary>x and y follow the anchored position, the parent's rectangle, the anchors and the pivot.</summary>
+        internal override Vector3 LocalPos
         {
-            get => m_Pivot;
+            get
+            {
+                Vector2 p = AnchorReference + m_AnchoredPosition;
+                return new Vector3(p.x, p.y, m_LocalPosition.z);
+            }
             set
             {
-                Vector2 size = rect.size;
-                Vector2 shift = Vector2.Scale(value - m_Pivot, size);
-                m_Pivot = value;
-                Vector3 p = localPosition;
-                localPosition = new Vector3(p.x + shift.x, p.y + shift.y, p.z);
+                m_AnchoredPosition = (Vector2)value - AnchorReference;
+                m_LocalPosition = value;
             }
         }
 
@@ -66,25 +69,22 @@ namespace UnityEngine
 
         public Vector2 anchoredPosition
         {
-            get => (Vector2)localPosition - AnchorReference;
+            get => m_AnchoredPosition;
             set
             {
-                Vector2 p = AnchorReference + value;
-                localPosition = new Vector3(p.x, p.y, localPosition.z);
+                m_AnchoredPosition = value;
+                hasChanged = true;
             }
         }
 
         public Vector3 anchoredPosition3D
         {
-            get
-            {
-                Vector2 a = anchoredPosition;
-                return new Vector3(a.x, a.y, localPosition.z);
-            }
+            get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z);
             set
             {
-                Vector2 p = AnchorReference + (Vector2)value;
-                localPosition = new Vector3(p.x, p.y, value.z);
+                m_AnchoredPosition = value;
+                m_LocalPosition.z = value.z;
+                hasChanged = true;
             }
         }
 
@@ -106,7 +106,7 @@ namespace UnityEngine
                 Vector2 offset = value - offsetMin;
                 Vector2 anchored = anchoredPosition;
                 m_SizeDelta -= offset;
-                SetAnchored(anchored + Vector2.Scale(offset, Vector2.one - m_Pivot));
+                anchoredPosition = anchored + Vector2.Scale(offset, Vector2.one - m_Pivot);
             }
         }
 
@@ -118,11 +118,9 @@ namespace UnityEngine
                 Vector2 offset = value - offsetMax;
                 Vector2 anchored = anchoredPosition;
                 m_SizeDelta += offset;
-                SetAnchored(anchored + Vector2.Scale(offset, m_Pivot));
+                anchoredPosition = anchored + Vector2.Scale(offset, m_Pivot);
             }
         }
-
-        private void SetAnchored(Vector2 anchored) => anchoredPosition = anchored;
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
@@ -172,6 +170,7 @@ namespace UnityEngine
             m_AnchorMax = source.m_AnchorMax;
             m_SizeDelta = source.m_SizeDelta;
             m_Pivot = source.m_Pivot;
+            m_AnchoredPosition = source.m_AnchoredPosition;
         }
     }
 }

@@ -9,15 +9,16 @@ namespace UnityEngine
     {
         private readonly ConcurrentQueue<(SendOrPostCallback callback, object state, ManualResetEventSlim done)> m_Queue =
             new ConcurrentQueue<(SendOrPostCallback, object, ManualResetEventSlim)>();
-        private readonly int m_MainThreadId;
+        internal UnitySynchronizationContext(int mainThreadId) => MainThreadId = mainThreadId;
 
-        internal UnitySynchronizationContext(int mainThreadId) => m_MainThreadId = mainThreadId;
+        /// <summary>The thread that runs the frames (the player loop updates it if tests step from another thread).</summary>
+        internal int MainThreadId { get; set; }
 
         public override void Post(SendOrPostCallback d, object state) => m_Queue.Enqueue((d, state, null));
 
         public override void Send(SendOrPostCallback d, object state)
         {
-            if (Thread.CurrentThread.ManagedThreadId == m_MainThreadId)
+            if (Thread.CurrentThread.ManagedThreadId == MainThreadId)
             {
                 d(state);
                 return;

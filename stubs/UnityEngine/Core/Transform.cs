@@ -22,6 +22,13 @@ namespace UnityEngine
 
         protected internal Transform() { }
 
+        /// <summary>The local position; a RectTransform derives x and y from its anchored position.</summary>
+        internal virtual Vector3 LocalPos
+        {
+            get => m_LocalPosition;
+            set => m_LocalPosition = value;
+        }
+
         public bool hasChanged { get; set; }
 
         #region Hierarchy
@@ -70,7 +77,7 @@ namespace UnityEngine
                 Vector3 parentScale = parent != null ? parent.lossyScale : Vector3.one;
                 m_LocalRotation = Quaternion.Inverse(parentRot) * rot;
                 m_LocalScale = new Vector3(Div(scale.x, parentScale.x), Div(scale.y, parentScale.y), Div(scale.z, parentScale.z));
-                m_LocalPosition = parent != null ? parent.InverseTransformPoint(pos) : pos;
+                LocalPos = parent != null ? parent.InverseTransformPoint(pos) : pos;
             }
             hasChanged = true;
             Lifecycle.Refresh(m_GameObject);
@@ -132,10 +139,10 @@ namespace UnityEngine
 
         public Vector3 localPosition
         {
-            get => m_LocalPosition;
+            get => LocalPos;
             set
             {
-                m_LocalPosition = value;
+                LocalPos = value;
                 hasChanged = true;
             }
         }
@@ -168,7 +175,7 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get => m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition);
+            get => m_Parent == null ? LocalPos : m_Parent.TransformPoint(LocalPos);
             set => localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value);
         }
 
@@ -208,7 +215,7 @@ namespace UnityEngine
         {
             get
             {
-                Matrix4x4 local = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
+                Matrix4x4 local = Matrix4x4.TRS(LocalPos, m_LocalRotation, m_LocalScale);
                 return m_Parent == null ? local : m_Parent.localToWorldMatrix * local;
             }
         }
@@ -240,7 +247,7 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 position)
         {
             for (Transform t = this; t != null; t = t.m_Parent)
-                position = t.m_LocalRotation * Vector3.Scale(t.m_LocalScale, position) + t.m_LocalPosition;
+                position = t.m_LocalRotation * Vector3.Scale(t.m_LocalScale, position) + t.LocalPos;
             return position;
         }
 
@@ -335,10 +342,10 @@ namespace UnityEngine
             {
                 m_GameObject = go,
                 m_Parent = old.m_Parent,
-                m_LocalPosition = old.m_LocalPosition,
                 m_LocalRotation = old.m_LocalRotation,
                 m_LocalScale = old.m_LocalScale
             };
+            rt.LocalPos = old.m_LocalPosition;
             rt.m_Children.AddRange(old.m_Children);
             foreach (Transform child in rt.m_Children) child.m_Parent = rt;
             if (old.m_Parent != null) old.m_Parent.m_Children[old.m_Parent.m_Children.IndexOf(old)] = rt;

@@ -8,20 +8,10 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
-    }
-
     public static partial class Application
     {
         public static string dataPath =>
             Env("SOLRADOR_DATA_PATH") ?? Path.Combine(AppContext.BaseDirectory, "Assets");
-
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 
         public static string persistentDataPath => Ensure(Env("SOLRADOR_PERSISTENT_PATH") ??
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "SolraDor"));
@@ -35,11 +25,7 @@ namespace UnityEngine
 
         public static string companyName => "SolraDor";
 
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-
         public static bool isPlaying => true;
-
-        public static bool isEditor => false;
 
         /// <summary>Opens nothing: the program talks only to this machine.</summary>
         public static void OpenURL(string url)

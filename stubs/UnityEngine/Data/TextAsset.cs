@@ -24,8 +24,6 @@ namespace UnityEngine
 
         public byte[] bytes => (byte[])_bytes.Clone();
 
-        public long dataSize => _bytes.Length;
-
         /// <summary>The bytes as UTF-8 (a byte order mark is dropped).</summary>
         public string text => new UTF8Encoding(false).GetString(_bytes).TrimStart('\uFEFF');
 

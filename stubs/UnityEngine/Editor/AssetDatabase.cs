@@ -21,7 +21,7 @@ namespace UnityEditor
         private static readonly HashSet<string> AudioExtensions = new HashSet<string> { ".wav", ".mp3", ".ogg", ".aif", ".aiff" };
 
         /// <summary>The file an "Assets/..." path names: Application.dataPath stands for "Assets".</summary>
-        public static string GetFullPath(string assetPath)
+        private static string GetFullPath(string assetPath)
         {
             assetPath = assetPath.Replace('\\', '/');
             if (assetPath == "Assets" || assetPath.StartsWith("Assets/", StringComparison.Ordinal))

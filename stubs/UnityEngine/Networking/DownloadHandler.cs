@@ -10,23 +10,16 @@ namespace UnityEngine.Networking
     {
         private byte[] _data;
 
-        public byte[] data => GetData();
+        public byte[] data => _data;
 
-        public string text => GetText();
-
-        public bool isDone { get; private set; }
+        public string text => _data == null ? null : Encoding.UTF8.GetString(_data);
 
         public string error { get; protected set; }
-
-        protected virtual byte[] GetData() => _data;
-
-        protected virtual string GetText() => _data == null ? null : Encoding.UTF8.GetString(_data);
 
         /// <summary>Takes the finished body; false (with <see cref="error"/> set) when it cannot be decoded.</summary>
         internal virtual bool Receive(byte[] body, string url)
         {
             _data = body;
-            isDone = true;
             return true;
         }
 
@@ -37,20 +30,11 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-        public static string GetContent(UnityWebRequest www) => www.downloadHandler.text;
     }
 
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
         private Texture2D _texture;
-
-        public DownloadHandlerTexture()
-        {
-        }
-
-        public DownloadHandlerTexture(bool readable)
-        {
-        }
 
         public Texture2D texture => _texture;
 
@@ -78,14 +62,6 @@ namespace UnityEngine.Networking
         public DownloadHandlerAudioClip(string url, AudioType audioType)
         {
         }
-
-        public DownloadHandlerAudioClip(Uri uri, AudioType audioType)
-        {
-        }
-
-        public bool streamAudio { get; set; }
-
-        public bool compressed { get; set; }
 
         public AudioClip audioClip => _audioClip;
 

@@ -23,33 +23,12 @@ namespace UnityEngine.Networking
         }
 
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
         public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
-        public const string kHttpVerbDELETE = "DELETE";
 
         private static readonly HttpClient Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
         private readonly Dictionary<string, string> _requestHeaders = new Dictionary<string, string>();
-        private Dictionary<string, string> _responseHeaders;
-        private CancellationTokenSource _cancel;
-
-        public UnityWebRequest()
-        {
-        }
-
-        public UnityWebRequest(string url) : this(url, kHttpVerbGET)
-        {
-        }
-
-        public UnityWebRequest(Uri uri) : this(uri.AbsoluteUri)
-        {
-        }
-
-        public UnityWebRequest(string url, string method) : this(url, method, null, null)
-        {
-        }
 
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         {
@@ -61,12 +40,6 @@ namespace UnityEngine.Networking
 
         public string url { get; set; }
 
-        public Uri uri
-        {
-            get => new Uri(url);
-            set => url = value.AbsoluteUri;
-        }
-
         public string method { get; set; } = kHttpVerbGET;
 
         /// <summary>Seconds; 0 waits forever.</summary>
@@ -75,10 +48,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
 
         public UploadHandler uploadHandler { get; set; }
-
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
 
         public bool isDone { get; private set; }
 
@@ -92,38 +61,12 @@ namespace UnityEngine.Networking
 
         public bool isHttpError => result == Result.ProtocolError;
 
-        public float downloadProgress => isDone ? 1f : 0f;
-
-        public float uploadProgress => isDone ? 1f : 0f;
-
-        public ulong downloadedBytes { get; private set; }
-
         public void SetRequestHeader(string name, string value) => _requestHeaders[name] = value;
-
-        public string GetRequestHeader(string name) => _requestHeaders.TryGetValue(name, out var v) ? v : null;
-
-        public string GetResponseHeader(string name)
-        {
-            if (_responseHeaders != null)
-            {
-                foreach (var pair in _responseHeaders)
-                {
-                    if (string.Equals(pair.Key, name, StringComparison.OrdinalIgnoreCase))
-                    {
-                        return pair.Value;
-                    }
-                }
-            }
-            return null;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders() => _responseHeaders;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var operation = new UnityWebRequestAsyncOperation(this);
+            var operation = new UnityWebRequestAsyncOperation();
             var context = SynchronizationContext.Current;
-            _cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
             Task.Run(Transfer).ContinueWith(t =>
             {
                 if (context != null)
@@ -138,29 +81,22 @@ namespace UnityEngine.Networking
             return operation;
         }
 
-        public void Abort() => _cancel?.Cancel();
-
         public void Dispose()
         {
-            if (disposeDownloadHandlerOnDispose)
-            {
-                downloadHandler?.Dispose();
-            }
-            if (disposeUploadHandlerOnDispose)
-            {
-                uploadHandler?.Dispose();
-            }
+            downloadHandler?.Dispose();
+            uploadHandler?.Dispose();
         }
 
         private async Task<(Result result, string error, long code, byte[] body)> Transfer()
         {
+            using var cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
             try
             {
                 string localPath = LocalPath(url);
                 if (localPath != null)
                 {
                     return File.Exists(localPath)
-                        ? (Result.Success, null, 0, await File.ReadAllBytesAsync(localPath, _cancel.Token))
+                        ? (Result.Success, null, 0, await File.ReadAllBytesAsync(localPath, cancel.Token))
                         : (Result.ConnectionError, "Cannot connect to destination host", 0, null);
                 }
                 using var request = new HttpRequestMessage(new HttpMethod(method), url);
@@ -180,17 +116,8 @@ namespace UnityEngine.Networking
                         request.Content.Headers.TryAddWithoutValidation(pair.Key, pair.Value);
                     }
                 }
-                using var response = await Client.SendAsync(request, _cancel.Token);
-                var body = await response.Content.ReadAsByteArrayAsync(_cancel.Token);
-                _responseHeaders = new Dictionary<string, string>();
-                foreach (var header in response.Headers)
-                {
-                    _responseHeaders[header.Key] = string.Join(", ", header.Value);
-                }
-                foreach (var header in response.Content.Headers)
-                {
-                    _responseHeaders[header.Key] = string.Join(", ", header.Value);
-                }
+                using var response = await Client.SendAsync(request, cancel.Token);
+                var body = await response.Content.ReadAsByteArrayAsync(cancel.Token);
                 int code = (int)response.StatusCode;
                 return code >= 400
                     ? (Result.ProtocolError, "HTTP/1.1 " + code + " " + response.ReasonPhrase, code, body)
@@ -198,7 +125,7 @@ namespace UnityEngine.Networking
             }
             catch (OperationCanceledException)
             {
-                return (Result.ConnectionError, timeout > 0 ? "Request timeout" : "Request aborted", 0, null);
+                return (Result.ConnectionError, "Request timeout", 0, null);
             }
             catch (Exception e)
             {
@@ -211,14 +138,11 @@ namespace UnityEngine.Networking
             responseCode = outcome.code;
             error = outcome.error;
             result = outcome.result;
-            if (outcome.body != null)
+            if (outcome.body != null && downloadHandler != null && !downloadHandler.Receive(outcome.body, url) &&
+                result == Result.Success)
             {
-                downloadedBytes = (ulong)outcome.body.Length;
-                if (downloadHandler != null && !downloadHandler.Receive(outcome.body, url) && result == Result.Success)
-                {
-                    result = Result.DataProcessingError;
-                    error = downloadHandler.error;
-                }
+                result = Result.DataProcessingError;
+                error = downloadHandler.error;
             }
             isDone = true;
             operation.Complete();
@@ -237,66 +161,23 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Get(string uri) =>
             new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
 
-        public static UnityWebRequest Get(Uri uri) => Get(uri.AbsoluteUri);
-
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-
-        public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
-
-        public static UnityWebRequest Post(string uri, WWWForm formData)
-        {
-            var request = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
-                new UploadHandlerRaw(formData.data) { contentType = formData.headers["Content-Type"] });
-            return request;
-        }
-
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var form = Uri.EscapeDataString(postData ?? string.Empty).Replace("%20", "+");
-            return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
-                new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(form)) { contentType = "application/x-www-form-urlencoded" });
-        }
-
-        public static UnityWebRequest Post(string uri, string postData, string contentType) =>
+        public static UnityWebRequest Post(string uri, WWWForm formData) =>
             new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
-                new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(postData ?? string.Empty)) { contentType = contentType });
-
-        public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
-        {
-            var form = new WWWForm();
-            foreach (var pair in formFields)
-            {
-                form.AddField(pair.Key, pair.Value);
-            }
-            return Post(uri, form);
-        }
+                new UploadHandlerRaw(formData.data) { contentType = formData.headers["Content-Type"] });
 
         public static UnityWebRequest Put(string uri, byte[] bodyData) =>
             new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-
-        public static UnityWebRequest Put(string uri, string bodyData) =>
-            Put(uri, System.Text.Encoding.UTF8.GetBytes(bodyData ?? string.Empty));
-
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s);
-
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s);
     }
 
     public static class UnityWebRequestMultimedia
     {
         public static UnityWebRequest GetAudioClip(string uri, AudioType audioType) =>
             new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAudioClip(uri, audioType), null);
-
-        public static UnityWebRequest GetAudioClip(Uri uri, AudioType audioType) => GetAudioClip(uri.AbsoluteUri, audioType);
     }
 
     public static class UnityWebRequestTexture
     {
-        public static UnityWebRequest GetTexture(string uri) => GetTexture(uri, false);
-
-        public static UnityWebRequest GetTexture(string uri, bool nonReadable) =>
-            new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(!nonReadable), null);
-
-        public static UnityWebRequest GetTexture(Uri uri) => GetTexture(uri.AbsoluteUri);
+        public static UnityWebRequest GetTexture(string uri) =>
+            new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(), null);
     }
 }

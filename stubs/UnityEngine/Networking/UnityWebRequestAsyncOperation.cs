@@ -4,13 +4,6 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request)
-        {
-            webRequest = request;
-        }
-
-        public UnityWebRequest webRequest { get; }
-
         internal void Complete() => SetDone();
     }
 }

@@ -14,10 +14,8 @@ namespace UnityEngine
         private readonly string _boundary = "----UnityFormBoundary" + Guid.NewGuid().ToString("N");
         private bool _multipart;
 
-        public void AddField(string fieldName, string value) => AddField(fieldName, value, Encoding.UTF8);
-
-        public void AddField(string fieldName, string value, Encoding e) =>
-            _fields.Add((fieldName, e.GetBytes(value ?? string.Empty), null, null));
+        public void AddField(string fieldName, string value) =>
+            _fields.Add((fieldName, Encoding.UTF8.GetBytes(value ?? string.Empty), null, null));
 
         public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
 

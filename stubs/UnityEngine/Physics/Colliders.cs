@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's colliders: the 3D shapes (box, sphere, capsule, mesh) answer ray
-// queries against their real world-space shape for Physics.Raycast; WheelCollider, Rigidbody and
-// the 2D colliders only keep their values. No simulation runs.
+// queries against their real world-space shape for Physics.Raycast; WheelCollider and the 2D
+// colliders only keep their values. No simulation runs.
 using System;
 
 namespace UnityEngine
@@ -17,8 +17,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
 
         public bool isTrigger { get; set; }
-
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         /// <summary>World-space axis-aligned box around the collider.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -201,8 +199,6 @@ namespace UnityEngine
     {
         public Mesh sharedMesh { get; set; }
 
-        public bool convex { get; set; }
-
         public override Bounds bounds => sharedMesh == null
             ? base.bounds
             : Geometry.TransformBounds(sharedMesh.bounds, transform.localToWorldMatrix);
@@ -236,17 +232,6 @@ namespace UnityEngine
     public class WheelCollider : Collider
     {
         public Vector3 center { get; set; }
-
-        public float radius { get; set; } = 0.5f;
-    }
-
-    public class Rigidbody : Component
-    {
-        public bool isKinematic { get; set; }
-
-        public bool useGravity { get; set; } = true;
-
-        public Vector3 velocity { get; set; }
     }
 
     public class Collider2D : Behaviour

@@ -17,8 +17,6 @@ namespace UnityEngine
         public Collider collider { get; set; }
 
         public Transform transform => collider != null ? collider.transform : null;
-
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public static class Physics
@@ -26,8 +24,6 @@ namespace UnityEngine
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
         public const int AllLayers = ~0;
-
-        public static bool queriesHitTriggers { get; set; } = true;
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -60,8 +56,8 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            bool hitTriggers = queryTriggerInteraction == QueryTriggerInteraction.Collide ||
-                               queryTriggerInteraction == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
+            // UseGlobal follows Unity's default setting, which hits triggers.
+            bool hitTriggers = queryTriggerInteraction != QueryTriggerInteraction.Ignore;
             var hits = new List<RaycastHit>();
             foreach (var collider in Object.FindObjectsByType<Collider>(FindObjectsSortMode.None))
             {

@@ -5,15 +5,6 @@ using System;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
     public sealed class Camera : Behaviour
     {
         private float? _aspect;
@@ -28,32 +19,16 @@ namespace UnityEngine
 
         public float farClipPlane { get; set; } = 1000f;
 
-        public float depth { get; set; }
+        public int pixelWidth => Math.Max(1, Screen.width);
 
-        public int cullingMask { get; set; } = -1;
+        public int pixelHeight => Math.Max(1, Screen.height);
 
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-
-        public RenderTexture targetTexture { get; set; }
-
-        /// <summary>Normalized viewport rectangle on the screen.</summary>
-        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-
-        public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight);
-
-        public int pixelWidth => Math.Max(1, (int)(rect.width * Screen.width));
-
-        public int pixelHeight => Math.Max(1, (int)(rect.height * Screen.height));
-
+        /// <summary>Width over height: the screen's unless set.</summary>
         public float aspect
         {
             get => _aspect ?? (float)pixelWidth / pixelHeight;
             set => _aspect = value;
         }
-
-        public void ResetAspect() => _aspect = null;
 
         /// <summary>The first enabled camera on an active object tagged MainCamera.</summary>
         public static Camera main
@@ -71,12 +46,8 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current => main;
-
         public static Camera[] allCameras =>
             Array.FindAll(FindObjectsByType<Camera>(FindObjectsSortMode.None), c => c.isActiveAndEnabled);
-
-        public static int allCamerasCount => allCameras.Length;
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
@@ -96,17 +67,11 @@ namespace UnityEngine
 
         public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
 
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            var r = pixelRect;
-            return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
-        }
+        public Vector3 ScreenToViewportPoint(Vector3 position) =>
+            new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
 
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            var r = pixelRect;
-            return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
-        }
+        public Vector3 ViewportToScreenPoint(Vector3 position) =>
+            new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
 
         /// <summary>A ray from the near plane through the viewport point.</summary>
         public Ray ViewportPointToRay(Vector3 position)

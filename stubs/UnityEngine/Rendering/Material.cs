@@ -11,8 +11,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, int> Ids = new Dictionary<string, int>();
         private static readonly Dictionary<string, Shader> Found = new Dictionary<string, Shader>();
 
-        public bool isSupported => true;
-
         public static int PropertyToID(string name)
         {
             lock (Ids)
@@ -45,7 +43,6 @@ namespace UnityEngine
         private Dictionary<int, object> _values = new Dictionary<int, object>();
         // Texture scale (x, y) and offset (z, w) per texture property.
         private Dictionary<int, Vector4> _textureST = new Dictionary<int, Vector4>();
-        private HashSet<string> _keywords = new HashSet<string>();
         private int _renderQueue = -1;
 
         /// <summary>The renderer whose .material made this instance.</summary>
@@ -64,8 +61,6 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-
-        public int passCount => 1;
 
         /// <summary>-1 stands for the shader's queue, reported as Geometry (2000).</summary>
         public int renderQueue
@@ -98,21 +93,9 @@ namespace UnityEngine
             set => SetTextureScale(MainTexId, value);
         }
 
-        public string[] shaderKeywords
-        {
-            get => new List<string>(_keywords).ToArray();
-            set => _keywords = new HashSet<string>(value ?? Array.Empty<string>());
-        }
-
         public bool HasProperty(string name) => true;
 
         public bool HasProperty(int nameID) => true;
-
-        public void EnableKeyword(string keyword) => _keywords.Add(keyword);
-
-        public void DisableKeyword(string keyword) => _keywords.Remove(keyword);
-
-        public bool IsKeywordEnabled(string keyword) => _keywords.Contains(keyword);
 
         public bool SetPass(int pass) => true;
 
@@ -121,7 +104,6 @@ namespace UnityEngine
             shader = mat.shader;
             _values = new Dictionary<int, object>(mat._values);
             _textureST = new Dictionary<int, Vector4>(mat._textureST);
-            _keywords = new HashSet<string>(mat._keywords);
             _renderQueue = mat._renderQueue;
         }
 
@@ -224,11 +206,9 @@ namespace UnityEngine
         private Vector4 TextureST(int nameID) => _textureST.TryGetValue(nameID, out var st) ? st : new Vector4(1f, 1f, 0f, 0f);
     }
 
-    /// <summary>Stand-in for UnityEngine.ComputeBuffer: holds a copy of the data set into it.</summary>
+    /// <summary>Stand-in for UnityEngine.ComputeBuffer: its size only; materials keep a reference to it.</summary>
     public sealed class ComputeBuffer : IDisposable
     {
-        private Array _data;
-
         public ComputeBuffer(int count, int stride)
         {
             this.count = count;
@@ -239,20 +219,12 @@ namespace UnityEngine
 
         public int stride { get; }
 
-        public bool IsValid() => _data != null || count > 0;
-
-        public void SetData(Array data) => _data = (Array)data.Clone();
-
-        public void GetData(Array data)
+        public void Release()
         {
-            if (_data != null)
-            {
-                Array.Copy(_data, data, Math.Min(_data.Length, data.Length));
-            }
         }
 
-        public void Release() => _data = null;
-
-        public void Dispose() => Release();
+        public void Dispose()
+        {
+        }
     }
 }

@@ -8,28 +8,11 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum LightType
-    {
-        Spot = 0,
-        Directional = 1,
-        Point = 2,
-        Area = 3
-    }
-
-    public enum LightShadows
-    {
-        None = 0,
-        Hard = 1,
-        Soft = 2
-    }
-
     public class Renderer : Component
     {
         private Material[] _sharedMaterials = Array.Empty<Material>();
 
         public bool enabled { get; set; } = true;
-
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
 
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
 
@@ -40,8 +23,6 @@ namespace UnityEngine
         public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
 
         public bool allowOcclusionWhenDynamic { get; set; } = true;
-
-        public int sortingOrder { get; set; }
 
         public Material sharedMaterial
         {
@@ -122,24 +103,7 @@ namespace UnityEngine
 
     public sealed class MeshFilter : Component
     {
-        private Mesh _mesh;
-
         public Mesh sharedMesh { get; set; }
-
-        /// <summary>This filter's own copy of the shared mesh, made on first access.</summary>
-        public Mesh mesh
-        {
-            get
-            {
-                if (_mesh == null || _mesh != sharedMesh)
-                {
-                    _mesh = sharedMesh != null ? Instantiate(sharedMesh) : new Mesh();
-                    sharedMesh = _mesh;
-                }
-                return _mesh;
-            }
-            set => sharedMesh = _mesh = value;
-        }
     }
 
     public sealed class LineRenderer : Renderer
@@ -160,26 +124,9 @@ namespace UnityEngine
 
         public float endWidth { get; set; } = 1f;
 
-        public float widthMultiplier { get; set; } = 1f;
-
-        public bool useWorldSpace { get; set; } = true;
-
-        public bool loop { get; set; }
-
         public bool generateLightingData { get; set; }
 
-        public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-
-        public Vector3 GetPosition(int index) => _positions[index];
-
         public void SetPositions(Vector3[] positions) => Array.Copy(positions, _positions, Math.Min(positions.Length, _positions.Length));
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, _positions.Length);
-            Array.Copy(_positions, positions, n);
-            return n;
-        }
 
         /// <summary>Drops points closer than <paramref name="tolerance"/> to the simplified line (Ramer-Douglas-Peucker).</summary>
         public void Simplify(float tolerance)
@@ -230,40 +177,18 @@ namespace UnityEngine
     public sealed class TextMesh : Component
     {
         public string text { get; set; } = string.Empty;
-
-        public Color color { get; set; } = Color.white;
-
-        public int fontSize { get; set; }
-
-        public float characterSize { get; set; } = 1f;
     }
 
     public sealed class Light : Behaviour
     {
-        public LightType type { get; set; } = LightType.Point;
-
         public Color color { get; set; } = Color.white;
 
         public float intensity { get; set; } = 1f;
-
-        public float range { get; set; } = 10f;
-
-        public float spotAngle { get; set; } = 30f;
-
-        public LightShadows shadows { get; set; }
     }
 
     public static class Graphics
     {
         public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix)
-        {
-        }
-
-        public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix, int materialIndex)
-        {
-        }
-
-        public static void DrawMeshNow(Mesh mesh, Vector3 position, Quaternion rotation)
         {
         }
     }
@@ -273,7 +198,5 @@ namespace UnityEngine
         public static Material skybox { get; set; }
 
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-
-        public static bool fog { get; set; }
     }
 }

@@ -1,6 +1,5 @@
-// Stand-in for UnityEngine's textures: Texture (size and sampling state), Texture2D (a readable
-// RGBA pixel array with Unity's bottom-up rows, PNG/JPEG loading and PNG encoding), RenderTexture
-// (size only) and their enums.
+// Stand-in for UnityEngine's textures: Texture (size), Texture2D (an RGBA pixel array with Unity's
+// bottom-up rows, PNG/JPEG loading and PNG encoding), RenderTexture (a named type only) and their enums.
 using System;
 
 namespace UnityEngine
@@ -26,29 +25,6 @@ namespace UnityEngine
         RGBAFloat = 20
     }
 
-    public enum FilterMode
-    {
-        Point,
-        Bilinear,
-        Trilinear
-    }
-
-    public enum TextureWrapMode
-    {
-        Repeat,
-        Clamp,
-        Mirror,
-        MirrorOnce
-    }
-
-    public enum RenderTextureFormat
-    {
-        ARGB32 = 0,
-        Depth = 1,
-        ARGBHalf = 2,
-        Default = 7
-    }
-
     public enum RenderTextureSubElement
     {
         Color = 0,
@@ -59,17 +35,9 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
+        public int width { get; private protected set; }
 
-        public virtual int height { get; set; }
-
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-
-        public TextureWrapMode wrapMode { get; set; }
-
-        public int anisoLevel { get; set; } = 1;
-
-        public virtual bool isReadable => false;
+        public int height { get; private protected set; }
     }
 
     public class Texture2D : Texture
@@ -86,32 +54,10 @@ namespace UnityEngine
             Resize(width, height);
         }
 
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
-            : this(width, height, textureFormat, mipChain)
-        {
-        }
-
         public TextureFormat format { get; private set; }
 
-        public override bool isReadable => true;
-
-        public override int width
-        {
-            get => base.width;
-            set => throw new NotSupportedException("Texture2D.width is read-only");
-        }
-
-        public override int height
-        {
-            get => base.height;
-            set => throw new NotSupportedException("Texture2D.height is read-only");
-        }
-
-        public static Texture2D whiteTexture => Filled(Color.white);
-
-        public static Texture2D blackTexture => Filled(Color.black);
-
-        public Color GetPixel(int x, int y) => _pixels[Index(x, y)];
+        /// <summary>The pixel at (x, y), coordinates clamped to the texture.</summary>
+        public Color GetPixel(int x, int y) => _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 
         public void SetPixel(int x, int y, Color color)
         {
@@ -125,28 +71,8 @@ namespace UnityEngine
 
         public void SetPixels(Color[] colors) => Array.Copy(colors, _pixels, _pixels.Length);
 
-        public Color32[] GetPixels32() => Array.ConvertAll(_pixels, c => (Color32)c);
-
-        public void SetPixels32(Color32[] colors)
-        {
-            for (int i = 0; i < _pixels.Length; i++)
-            {
-                _pixels[i] = colors[i];
-            }
-        }
-
         public void Apply()
         {
-        }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false)
-        {
-        }
-
-        public bool Reinitialize(int width, int height)
-        {
-            Resize(width, height);
-            return true;
         }
 
         /// <summary>Replaces size and pixels with a PNG or JPEG image; false (and nothing changed) for other data.</summary>
@@ -189,51 +115,13 @@ namespace UnityEngine
 
         private void Resize(int w, int h)
         {
-            base.width = w;
-            base.height = h;
+            width = w;
+            height = h;
             _pixels = new Color[w * h];
-        }
-
-        private int Index(int x, int y)
-        {
-            x = wrapMode == TextureWrapMode.Repeat ? ((x % width) + width) % width : Mathf.Clamp(x, 0, width - 1);
-            y = wrapMode == TextureWrapMode.Repeat ? ((y % height) + height) % height : Mathf.Clamp(y, 0, height - 1);
-            return y * width + x;
-        }
-
-        private static Texture2D Filled(Color color)
-        {
-            var texture = new Texture2D(4, 4);
-            Array.Fill(texture._pixels, color);
-            return texture;
         }
     }
 
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth)
-            : this(width, height, depth, RenderTextureFormat.Default)
-        {
-        }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
-        {
-            this.width = width;
-            this.height = height;
-            this.depth = depth;
-            this.format = format;
-        }
-
-        public static RenderTexture active { get; set; }
-
-        public int depth { get; set; }
-
-        public RenderTextureFormat format { get; set; }
-
-        public bool Create() => true;
-
-        public void Release()
-        {
-        }
     }
 }
