@@ -18,7 +18,8 @@
 //   quit                Application.Quit
 // PATH is slash-separated names (a name with spaces in double quotes): the last is the object's own, the others
 // are its ancestors' in order, e.g. LoginForm/LoginBtn; case and "(Clone)" are ignored. The open forms are searched
-// from the most recently opened one, then the other active objects.
+// from the most recently opened one, then the other active objects. A last name ending in #N (as `show` prints
+// widgets that share a path) takes the Nth match.
 // When the input ends, the console quits once the commands before the end are applied, so a piped script needs no quit.
 // Output: "> command" for each command applied, "error: ..." for an unknown command or no match, "[form] Name
 // opened" / "closed", and for forms named *Dialog* or *Tip* their non-empty texts once they settle and when they
@@ -287,13 +288,16 @@ namespace UnityEngine
         private static Component Find(string path, Type type, params Type[] kinds)
         {
             string[] names = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
+            // A last name ending in #N takes the Nth match, as `show` numbers widgets of one path.
+            int nth = 1, hash = names.Length > 0 ? names[^1].LastIndexOf('#') : -1;
+            if (hash > 0 && int.TryParse(names[^1].Substring(hash + 1), out nth)) names[^1] = names[^1].Substring(0, hash);
             if (names.Length > 0)
             {
                 foreach (GameObject go in SearchOrder())
                 {
                     if (!Matches(go, names)) continue;
                     foreach (Component c in go.GetComponents(type))
-                        if (kinds.Length == 0 || Array.Exists(kinds, k => k.IsInstanceOfType(c))) return c;
+                        if ((kinds.Length == 0 || Array.Exists(kinds, k => k.IsInstanceOfType(c))) && --nth == 0) return c;
                 }
             }
             string what = kinds.Length > 0 ? string.Join(" or ", kinds.Select(k => k.Name)) : type == typeof(Transform) ? "object" : type.Name;
@@ -393,6 +397,9 @@ namespace UnityEngine
                     string value = Describe(go, form.Key);
                     if (value != null) lines.Add(new KeyValuePair<string, string>(PathOf(go, form.Key), value));
                 }
+                for (int i = 0, n = 1; i < lines.Count; i++, n = 1)
+                    for (int j = i + 1; j < lines.Count; j++)
+                        if (lines[j].Key == lines[i].Key) lines[j] = new KeyValuePair<string, string>(lines[j].Key + "#" + ++n, lines[j].Value);
                 int width = Math.Min(40, lines.Count > 0 ? lines.Max(l => l.Key.Length) : 0);
                 foreach (KeyValuePair<string, string> line in lines) Write("  " + line.Key.PadRight(width) + "  " + line.Value);
             }

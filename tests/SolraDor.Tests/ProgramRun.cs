@@ -1,0 +1,47 @@
+/*
+ * Starts the program SolraDor (Launcher, built beside the tests) with a console script on standard
+ * input and a data folder of the test's own, and returns what it printed.
+ */
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace SolraDor.Tests
+{
+    public sealed class ProgramRun : IDisposable
+    {
+        public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "SolraDorTest-" + Guid.NewGuid().ToString("N"));
+
+        public int ExitCode { get; private set; }
+
+        public TimeSpan Elapsed { get; private set; }
+
+        public string Run(params string[] commands)
+        {
+            var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "SolraDor.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = AppContext.BaseDirectory
+            };
+            info.Environment["SOLRADOR_PERSISTENT_PATH"] = Path.Combine(DataFolder, "persistent");
+            info.Environment["SOLRADOR_CACHE_PATH"] = Path.Combine(DataFolder, "cache");
+            var clock = Stopwatch.StartNew();
+            using var process = Process.Start(info);
+            var error = process.StandardError.ReadToEndAsync();
+            process.StandardInput.Write(string.Join("\n", commands) + "\n");
+            process.StandardInput.Close();
+            string output = process.StandardOutput.ReadToEnd();
+            if (!process.WaitForExit(120000)) process.Kill(true);
+            Elapsed = clock.Elapsed;
+            ExitCode = process.ExitCode;
+            return output + error.Result;
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(DataFolder)) Directory.Delete(DataFolder, true);
+        }
+    }
+}
