@@ -1056,7 +1056,7 @@ namespace SolraDor.Design
             // Unsaved edits require a confirmation; only confirming runs the exit.
             if (_cutIsDirty)
             {
-                _uiComponent.ShowConfirmCancelDialog(MessageType.WhetherExitCutAudio, execute);
+                _uiComponent.ShowConfirmCancelDialog(MessageType.WhetherExitCutAudio, confirmAction: execute);
                 return;
             }
 

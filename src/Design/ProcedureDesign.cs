@@ -196,7 +196,7 @@ namespace SolraDor.Design {
                     _shapeController.ShowTempShapePoint(point);
 
                     // 如果鼠标左键按下，添加新路径点到鼠标点击位置
-                    if (Input.GetMouseButtonDown((int) MouseButton.LeftMouse)) {
+                    if (Input.GetMouseButtonDown(0)) {
                         AddShapePoint(shapeID, point);
                     }
                 }
