@@ -214,7 +214,7 @@ namespace SolraDor
         /// <summary>
         /// 透明度
         /// </summary>
-        [ProtoBuf.ProtoMemberAttribute(21)] public int alpha = 100;
+        [ProtoBuf.ProtoMemberAttribute(21), System.ComponentModel.DefaultValue(100)] public int alpha = 100;
         /// <summary>
         /// 是否隐藏关键点
         /// </summary>
@@ -391,11 +391,11 @@ namespace SolraDor
         /// <summary>
         /// 贴图x方向重复数
         /// </summary>
-        [ProtoBuf.ProtoMemberAttribute(2)] public float tilingX = 1;
+        [ProtoBuf.ProtoMemberAttribute(2), System.ComponentModel.DefaultValue(1f)] public float tilingX = 1;
         /// <summary>
         /// 贴图y方向重复数
         /// </summary>
-        [ProtoBuf.ProtoMemberAttribute(3)] public float tilingY = 1; 
+        [ProtoBuf.ProtoMemberAttribute(3), System.ComponentModel.DefaultValue(1f)] public float tilingY = 1; 
         /// <summary>
         /// 贴图x方向偏移值
         /// </summary>
@@ -480,7 +480,7 @@ namespace SolraDor
         /// <summary>
         /// 透明度
         /// </summary>
-        [ProtoBuf.ProtoMemberAttribute(12)] public int alpha = 100;
+        [ProtoBuf.ProtoMemberAttribute(12), System.ComponentModel.DefaultValue(100)] public int alpha = 100;
         /// <summary>
         /// 是否锁定数据 灯光改变
         /// </summary>

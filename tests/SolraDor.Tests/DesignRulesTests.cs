@@ -154,8 +154,8 @@ namespace SolraDor.Tests
                         new TakeOffCmdContent { cmdType = CmdType.TakeOff, delayTime = 20, targetHeight = 300 } } }
                 },
                 shapeContent = new ShapeContent { isShow = true, shapeContents = new BaseShapeContent[] {
-                    new BoxShapeContent { shapeType = ShapeType.Box, shapePivot = ShapePivot.Bottom, ySize = 4f, heightNum = 3, alpha = 40,
-                        shapeTextureContent = new ShapeTextureContent { tilingX = 2f } } } },
+                    new BoxShapeContent { shapeType = ShapeType.Box, shapePivot = ShapePivot.Bottom, ySize = 4f, heightNum = 3, alpha = 0,
+                        shapeTextureContent = new ShapeTextureContent { tilingX = 0f } } } },
                 efenceContent = new EfenceContent { minX = -100, maxX = 1500 }
             };
             Directory.CreateDirectory(_dataFolder);
@@ -181,7 +181,7 @@ namespace SolraDor.Tests
             var takeOff = Assert.IsType<TakeOffCmdContent>(item.cmdContents[1]);
             Assert.Equal((20, 300), (takeOff.delayTime, takeOff.targetHeight));
             var box = Assert.IsType<BoxShapeContent>(loaded.shapeContent.shapeContents.Single());
-            Assert.Equal((ShapePivot.Bottom, 4f, 3, 40, 2f), (box.shapePivot, box.ySize, box.heightNum, box.alpha, box.shapeTextureContent.tilingX));
+            Assert.Equal((ShapePivot.Bottom, 4f, 3, 0, 0f), (box.shapePivot, box.ySize, box.heightNum, box.alpha, box.shapeTextureContent.tilingX));
             Assert.Equal((-100, 1500), (loaded.efenceContent.minX, loaded.efenceContent.maxX));
         }
 
