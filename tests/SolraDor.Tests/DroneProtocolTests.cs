@@ -64,9 +64,6 @@ namespace SolraDor.Tests
             stream.Write(report, 0, 3);
             Thread.Sleep(100);
             stream.Write(report.Skip(3).Concat(ack).ToArray());
-            // Connect hands a frame on once the next bytes arrive (its Poll(-1)), so the drone's
-            // heartbeat follows.
-            stream.Write(MKLinkPilotUtility.GetWifiHeartCmd(9));
 
             Assert.True(frames.TryTake(out byte[] first, 5000) & frames.TryTake(out byte[] second, 5000));
             Assert.Equal(new[] { report, ack }, new[] { first, second });
@@ -114,12 +111,13 @@ namespace SolraDor.Tests
         }
 
         [Fact]
-        public void SerialLinkJoinsTheSettingFrameAcrossReadsAndDropsOneWithABadSum()
+        public void SerialLinkJoinsTheSettingFrameAcrossReadsAndDropsStrayHeadBytesAndOneWithABadSum()
         {
             byte[] setting = MKLinkPilotUtility.RW_FRAMES;
             byte[] bad = setting.ToArray();
             bad[^1]++;
-            var frames = Feed(new byte[] { 0x00, 0x13 }.Concat(setting.Take(60)).ToArray(), setting.Skip(60).Concat(bad).Concat(setting).ToArray());
+            // 0x54 starts a head code that no type completes.
+            var frames = Feed(new byte[] { 0x54, 0x99, 0x01 }, new byte[] { 0x00, 0x13 }.Concat(setting.Take(60)).ToArray(), setting.Skip(60).Concat(bad).Concat(setting).ToArray());
 
             Assert.Equal(new[] { setting, setting }, frames);
             var cal = Assert.IsType<OneKeyCalAckData>(MKLinkPilotUtility.ToUSBAckData(frames[0]));

@@ -327,10 +327,10 @@ namespace SyriLia.Commun
 
         private static Boolean IsSocketConnected(Socket socket)
         {
-            // Poll with -1 waits until the socket is readable. Readable with no bytes available
+            // Poll with 0 checks without waiting whether the socket is readable. Readable with no bytes available
             // means the peer has closed, and that case or a false Connected counts as
             // disconnected.
-            return !((socket.Poll(-1, SelectMode.SelectRead) && socket.Available == 0) || !socket.Connected);
+            return !((socket.Poll(0, SelectMode.SelectRead) && socket.Available == 0) || !socket.Connected);
         }
     }
 }

@@ -283,8 +283,8 @@ namespace SyriLia.Commun
         
         /// <summary>
         /// At the start of a frame, leading bytes are dropped until one passes IsSerialHeadCode.
-        /// Once HeadCode is full and more bytes follow, the frame type picks the route: Control
-        /// resets the parser and discards the rest of the chunk; types with a head length go to
+        /// Once HeadCode is full and more bytes follow, the frame type picks the route: Control or
+        /// an unknown code (None) resets the parser and discards the rest of the chunk; types with a head length go to
         /// ReadHead; others go straight to ReadBody with a length from GetSerialBodyLen. Example:
         /// HeadCodeLen 2, index 0 and 5 bytes means 2 bytes fill the head code and 3 move on.
         /// </summary>
@@ -336,7 +336,7 @@ namespace SyriLia.Commun
                 {
                     // 匹配类型
                     var msgPackType = CommunUtility.GetSerialMsgPackType(_msgPack.HeadCode);
-                    if (msgPackType == SerialMsgPackType.Control)
+                    if (msgPackType == SerialMsgPackType.Control || msgPackType == SerialMsgPackType.None)
                     {
                         _msgPack.InitHeadCode();
                         return;
