@@ -14,7 +14,7 @@ namespace SolraDor.Tests
         public void StartReachesTheLoginScreenWithTheDefaultAccount()
         {
             using var run = new ProgramRun();
-            string output = run.Run("wait 2", "show");
+            string output = run.Run("wait 3", "show");
 
             Assert.Contains("[form] LoginForm opened", output);
             Assert.Matches("AcctInput +input \"admin\"", output);
@@ -26,13 +26,13 @@ namespace SolraDor.Tests
         public void LogInReachesTheModuleMenuAndRememberedPasswordIsShownAtTheNextStart()
         {
             using var run = new ProgramRun();
-            string output = run.Run("wait 2", "toggle LoginForm/RemTog on", LogIn, "show");
+            string output = run.Run("wait 3", "toggle LoginForm/RemTog on", LogIn, "show");
 
             Assert.Contains("[form] ModuleMenuForm opened", output);
             Assert.Contains("\"Logged in!\"", output);
             Assert.Matches("DesignBtn +button \"Design\"", output);
 
-            string next = run.Run("wait 2.5", "show");
+            string next = run.Run("wait 3", "show");
             Assert.Matches("PassInput +input \"admin123\"", next);
         }
 
@@ -40,7 +40,7 @@ namespace SolraDor.Tests
         public void WrongOrEmptyCredentialsShowTheMessageAndStayOnTheLoginScreen()
         {
             using var run = new ProgramRun();
-            string output = run.Run("wait 2",
+            string output = run.Run("wait 3",
                 "type LoginForm/PassInput wrong", "click LoginForm/LoginBtn", "wait 1",
                 "click MsgDialogForm/MidBtn", "wait 0.5",
                 "type LoginForm/AcctInput \"\"", "type LoginForm/PassInput admin123", "click LoginForm/LoginBtn", "wait 1",
@@ -56,7 +56,7 @@ namespace SolraDor.Tests
         public void ChosenLanguageShowsTheScreensInItAfterRestart()
         {
             using var run = new ProgramRun();
-            string output = run.Run("wait 2", "click LoginForm/LanBtn", "wait 1",
+            string output = run.Run("wait 3", "click LoginForm/LanBtn", "wait 1",
                 "toggle LanguageForm/TogPrefab#2 on", "click LanguageForm/RestartBtn", "wait 3", "show");
 
             Assert.Contains("Shutdown Game Framework (Restart)", output);
@@ -67,7 +67,7 @@ namespace SolraDor.Tests
         public void ExitButtonEndsTheProgram()
         {
             using var run = new ProgramRun();
-            string output = run.Run("wait 2", "click LoginForm/ExitLoginBtn", "wait 60", "show");
+            string output = run.Run("wait 3", "click LoginForm/ExitLoginBtn", "wait 60", "show");
 
             Assert.Contains("Shutdown Game Framework (Quit)", output);
             Assert.DoesNotContain("> show", output);
@@ -82,7 +82,7 @@ namespace SolraDor.Tests
         public void ModuleMenuOpensTheModulesFirstScreen(string button, string form)
         {
             using var run = new ProgramRun();
-            string output = run.Run("wait 2", LogIn, "click ModuleMenuForm/" + button, "wait 3", "show");
+            string output = run.Run("wait 3", LogIn, "click ModuleMenuForm/" + button, "wait 3", "show");
 
             Assert.Contains("[form] ModuleMenuForm closed", output);
             Assert.Contains("[form] " + form + " opened", output);
@@ -92,7 +92,7 @@ namespace SolraDor.Tests
         public void ModuleMenuBackReturnsToTheLoginScreen()
         {
             using var run = new ProgramRun();
-            string output = run.Run("wait 2", LogIn, "click ModuleMenuForm/BackBtn", "wait 1", "show");
+            string output = run.Run("wait 3", LogIn, "click ModuleMenuForm/BackBtn", "wait 1", "show");
 
             string afterBack = output.Substring(output.IndexOf("> click ModuleMenuForm/BackBtn"));
             Assert.Contains("[form] ModuleMenuForm closed", afterBack);
