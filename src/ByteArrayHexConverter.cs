@@ -2,8 +2,7 @@
  * Newtonsoft converter that writes a byte array as a JSON array of hexadecimal literals, e.g.
  * [0x0A,0xFF]. Newtonsoft's reader accepts such literals as integers and reads an integer array
  * into a byte array, so a file written with this converter also reads back without it (as
- * ExecuteCaseComponent does with exported command files). Reading takes such an array, or a string
- * of hex digit pairs.
+ * ExecuteCaseComponent does with exported command files). Reading takes such an array.
  */
 using System;
 using System.Collections.Generic;
@@ -40,8 +39,6 @@ namespace SolraDor
             {
                 case JsonToken.Null:
                     return null;
-                case JsonToken.String:
-                    return Convert.FromHexString((string)reader.Value);
                 case JsonToken.StartArray:
                     var bytes = new List<byte>();
                     while (reader.Read() && reader.TokenType != JsonToken.EndArray)

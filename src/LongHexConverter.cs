@@ -1,10 +1,9 @@
 /*
  * Newtonsoft converter that writes a long as a hexadecimal literal, e.g. 0xFFFF, the form device
  * addresses are written in. Newtonsoft's reader takes such a literal as an integer, so reading
- * accepts an integer or a hexadecimal string.
+ * takes it back as an integer.
  */
 using System;
-using System.Globalization;
 using Newtonsoft.Json;
 
 namespace SolraDor
@@ -23,9 +22,7 @@ namespace SolraDor
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            return reader.TokenType == JsonToken.String
-                ? long.Parse(((string)reader.Value).Replace("0x", string.Empty), NumberStyles.HexNumber)
-                : Convert.ToInt64(reader.Value);
+            return Convert.ToInt64(reader.Value);
         }
     }
 }

@@ -136,16 +136,6 @@ namespace SolraDor
             return null;
         }
 
-        public Func<Vector3, Vector3> InverseTransformPointFunc(int shapeID)
-        {
-            if (_shapeItemDic.TryGetValue(shapeID, out var shapeItem))
-            {
-                return shapeItem.InverseTransformPoint;
-            }
-
-            return null;
-        }
-
         public void DeselectShapeOnly(int deselectShapeID)
         {
             if (_shapeItemDic.TryGetValue(deselectShapeID, out var shapeItem))
@@ -317,7 +307,6 @@ namespace SolraDor
             public Vector3 EntityPos => _specificShapeItemData.EntityPos;
             public Vector3 RuntimePosition => transform.position;
             public Func<Vector3, Vector3> TransformPoint => _vfxTransform.TransformPoint;
-            public Func<Vector3, Vector3> InverseTransformPoint => _vfxTransform.InverseTransformPoint;
             public SpecificShapeType SpecificShapeType => _specificShapeItemData.SpecificShapeType;
             public SpecificShapeItemData SpecificShapeItemData => _specificShapeItemData;
 

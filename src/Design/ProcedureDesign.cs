@@ -16,7 +16,6 @@ using System.Threading.Tasks;
 using GameFramework.Fsm;
 using GameFramework.Procedure;
 using Newtonsoft.Json;
-using SyriLia;
 using SyriLia.UndoRedoes;
 using SyriLia.UnityTasks;
 using UnityEngine;

@@ -61,7 +61,7 @@ namespace UnityEngine.Processor
         {
             lock (_actions)
             {
-                if (key != null && _actions.TryGetValue(key, out var timedAction))
+                if (_actions.TryGetValue(key, out var timedAction))
                     timedAction.DueTime = _clock.ElapsedMilliseconds + timedAction.Interval;
             }
         }

@@ -28,7 +28,6 @@ namespace SyriLia
         }
 
         private readonly string _name;
-        private readonly ShapeMeshType _shapeMeshType;
         protected readonly MeshPivot _meshPivot;
         protected readonly bool _isDoubleSide;
         protected Vector3 _vertexOffset;
@@ -38,15 +37,11 @@ namespace SyriLia
         protected BaseShapeMesh(string name, ShapeMeshType shapeMeshType, MeshPivot meshPivot, bool isDoubleSide)
         {
             _name = name;
-            _shapeMeshType = shapeMeshType;
             _meshPivot = meshPivot;
             _isDoubleSide = isDoubleSide;
         }
 
-        public string Name => _name;
-        public ShapeMeshType ShapeMeshType => _shapeMeshType;
         public MeshPivot MeshPivot => _meshPivot;
-        public bool IsDoubleSide => _isDoubleSide;
         public Vector3 VertexOffset => _vertexOffset;
 
         public Mesh ShapeMesh

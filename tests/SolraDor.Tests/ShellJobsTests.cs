@@ -82,7 +82,7 @@ namespace SolraDor.Tests
         public void ModuleMenuOpensTheModulesFirstScreen(string button, string form)
         {
             using var run = new ProgramRun();
-            string output = run.Run("wait 3", LogIn, "click ModuleMenuForm/" + button, "wait 3", "show");
+            string output = run.Run("wait 3", LogIn, "click ModuleMenuForm/" + button, "wait 4", "show");
 
             Assert.Contains("[form] ModuleMenuForm closed", output);
             Assert.Contains("[form] " + form + " opened", output);

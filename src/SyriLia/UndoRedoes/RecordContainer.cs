@@ -33,9 +33,9 @@ namespace SyriLia.UndoRedoes
         }
 
         /// <summary>
-        /// When false, Record, Undo and Redo do nothing.
+        /// Always true: nothing switches the history off.
         /// </summary>
-        public bool Enable { get; set; } = true;
+        public bool Enable => true;
 
         public bool CanUndo => _curIndex > 0;
 
@@ -45,7 +45,7 @@ namespace SyriLia.UndoRedoes
 
         public void Record(IRecord record)
         {
-            if (record == null || !Enable || _isExecuting)
+            if (record == null || _isExecuting)
                 return;
 
             RemoveRange(_curIndex, _records.Count - _curIndex);
@@ -63,7 +63,7 @@ namespace SyriLia.UndoRedoes
 
         public void Undo()
         {
-            if (!Enable || _isExecuting || !CanUndo)
+            if (_isExecuting || !CanUndo)
                 return;
 
             var record = _records[--_curIndex];
@@ -73,7 +73,7 @@ namespace SyriLia.UndoRedoes
 
         public void Redo()
         {
-            if (!Enable || _isExecuting || !CanRedo)
+            if (_isExecuting || !CanRedo)
                 return;
 
             var record = _records[_curIndex++];

@@ -39,20 +39,6 @@ namespace UnityGameFramework.Runtime
             return null;
         }
 
-        public static GameFrameworkComponent GetComponent(string typeName)
-        {
-            foreach (var component in s_Components)
-            {
-                var type = component.GetType();
-                if (type.FullName == typeName || type.Name == typeName)
-                {
-                    return component;
-                }
-            }
-
-            return null;
-        }
-
         public static void Shutdown(ShutdownType shutdownType)
         {
             Log.Info("Shutdown Game Framework ({0})...", shutdownType);

@@ -15,7 +15,6 @@ namespace GameFramework
         public GameFrameworkException(string message, Exception innerException) : base(message, innerException) { }
     }
 
-    public delegate void GameFrameworkAction();
     public delegate void GameFrameworkAction<in T>(T obj);
 
     public enum GameFrameworkLogLevel : byte
@@ -69,27 +68,17 @@ namespace GameFramework
     {
         private static readonly Dictionary<Type, Stack<IReference>> s_Pools = new Dictionary<Type, Stack<IReference>>();
 
-        public static int Count
-        {
-            get { lock (s_Pools) { return s_Pools.Count; } }
-        }
-
         public static T Acquire<T>() where T : class, IReference, new()
-        {
-            return (T)Acquire(typeof(T));
-        }
-
-        public static IReference Acquire(Type referenceType)
         {
             lock (s_Pools)
             {
-                if (s_Pools.TryGetValue(referenceType, out var stack) && stack.Count > 0)
+                if (s_Pools.TryGetValue(typeof(T), out var stack) && stack.Count > 0)
                 {
-                    return stack.Pop();
+                    return (T)stack.Pop();
                 }
             }
 
-            return (IReference)Activator.CreateInstance(referenceType);
+            return new T();
         }
 
         public static void Release(IReference reference)
@@ -124,12 +113,9 @@ namespace GameFramework
         }
     }
 
-    /// <summary>A boxed value kept in FSM data and data nodes.</summary>
+    /// <summary>A boxed value kept in FSM data.</summary>
     public abstract class Variable : IReference
     {
-        public abstract Type Type { get; }
-        public abstract object GetValue();
-        public abstract void SetValue(object value);
         public abstract void Clear();
     }
 
@@ -137,19 +123,10 @@ namespace GameFramework
     {
         private T m_Value;
 
-        public override Type Type => typeof(T);
-
         public T Value
         {
             get => m_Value;
             set => m_Value = value;
-        }
-
-        public override object GetValue() => m_Value;
-
-        public override void SetValue(object value)
-        {
-            m_Value = (T)value;
         }
 
         public override void Clear()

@@ -1,9 +1,13 @@
 /*
- * Stand-in for UnityGameFramework.Runtime's components that the project only fetches: debugger,
- * file system, FSM, network and reference pool. They register and do nothing else.
+ * Stand-in for UnityGameFramework.Runtime's components that the project only fetches: data node,
+ * debugger, file system, FSM, network and reference pool. They register and do nothing else.
  */
 namespace UnityGameFramework.Runtime
 {
+    public sealed class DataNodeComponent : GameFrameworkComponent
+    {
+    }
+
     public sealed class DebuggerComponent : GameFrameworkComponent
     {
     }

@@ -12,15 +12,7 @@ namespace GameFramework.Utility
 {
     public static class Text
     {
-        public static string Format(string format, params object[] args)
-        {
-            if (format == null)
-            {
-                throw new GameFrameworkException("Format is invalid.");
-            }
-
-            return string.Format(format, args);
-        }
+        public static string Format(string format, params object[] args) => string.Format(format, args);
     }
 }
 

@@ -1,5 +1,5 @@
 /*
- * Stand-in for UnityGameFramework.Runtime's variable types, kept in FSM data and data nodes, with
+ * Stand-in for UnityGameFramework.Runtime's variable types, kept in FSM data, with
  * implicit conversions to and from their values.
  */
 using GameFramework;
@@ -16,12 +16,6 @@ namespace UnityGameFramework.Runtime
     {
         public static implicit operator VarInt32(int value) => new VarInt32 { Value = value };
         public static implicit operator int(VarInt32 value) => value.Value;
-    }
-
-    public sealed class VarSingle : Variable<float>
-    {
-        public static implicit operator VarSingle(float value) => new VarSingle { Value = value };
-        public static implicit operator float(VarSingle value) => value.Value;
     }
 
     public sealed class VarString : Variable<string>

@@ -5,7 +5,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using GameFramework;
 using GameFramework.Resource;
@@ -19,8 +18,6 @@ namespace UnityGameFramework.Runtime
         private const int ColumnCount = 4;
 
         private readonly Dictionary<string, string> _configs = new Dictionary<string, string>(StringComparer.Ordinal);
-
-        public int Count => _configs.Count;
 
         public void ReadData(string configAssetName, int priority, object userData)
         {
@@ -48,7 +45,7 @@ namespace UnityGameFramework.Runtime
                 (assetName, status, errorMessage, data) => Fail(assetName, errorMessage, data)), userData);
         }
 
-        public bool ParseData(string configString)
+        private bool ParseData(string configString)
         {
             using var reader = new StringReader(configString);
             string line;
@@ -76,9 +73,7 @@ namespace UnityGameFramework.Runtime
             return true;
         }
 
-        public bool HasConfig(string configName) => _configs.ContainsKey(configName);
-
-        public bool AddConfig(string configName, string configValue)
+        private bool AddConfig(string configName, string configValue)
         {
             if (string.IsNullOrEmpty(configName) || _configs.ContainsKey(configName))
             {
@@ -88,10 +83,6 @@ namespace UnityGameFramework.Runtime
             _configs.Add(configName, configValue);
             return true;
         }
-
-        public bool RemoveConfig(string configName) => _configs.Remove(configName);
-
-        public void RemoveAllConfigs() => _configs.Clear();
 
         public string GetString(string configName)
         {
@@ -104,10 +95,6 @@ namespace UnityGameFramework.Runtime
         }
 
         public bool GetBool(string configName) => bool.Parse(GetString(configName));
-
-        public int GetInt(string configName) => int.Parse(GetString(configName), CultureInfo.InvariantCulture);
-
-        public float GetFloat(string configName) => float.Parse(GetString(configName), CultureInfo.InvariantCulture);
 
         private void Fail(string assetName, string errorMessage, object userData)
         {

@@ -5,7 +5,6 @@
  * LoadDataTableSuccess/FailureEventArgs.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using GameFramework;
@@ -29,29 +28,15 @@ namespace GameFramework.DataTable
         }
 
         public string Name { get; }
-        public string FullName => string.IsNullOrEmpty(Name) ? Type.FullName : Type.FullName + "." + Name;
         public abstract Type Type { get; }
-        public abstract int Count { get; }
 
         public abstract void ReadData(string dataTableAssetName, int priority, object userData);
-
-        public abstract bool ParseData(string dataTableString, object userData);
-
-        public abstract bool HasDataRow(int id);
-
-        public abstract void RemoveAllDataRows();
     }
 
-    public interface IDataTable<T> : IEnumerable<T> where T : IDataRow
+    public interface IDataTable<T> where T : IDataRow
     {
-        string Name { get; }
-        int Count { get; }
-        T this[int id] { get; }
-        bool HasDataRow(int id);
-        bool HasDataRow(Predicate<T> condition);
         T GetDataRow(int id);
         T GetDataRow(Predicate<T> condition);
-        T[] GetDataRows(Predicate<T> condition);
         T[] GetAllDataRows();
     }
 }
@@ -78,22 +63,11 @@ namespace UnityGameFramework.Runtime
         }
 
         public override Type Type => typeof(T);
-        public override int Count => _rows.Count;
-        public T this[int id] => GetDataRow(id);
-
-        public override bool HasDataRow(int id) => _rows.ContainsKey(id);
-
-        public bool HasDataRow(Predicate<T> condition) => GetDataRow(condition) != null;
 
         public T GetDataRow(int id) => _rows.TryGetValue(id, out var row) ? row : null;
 
         public T GetDataRow(Predicate<T> condition)
         {
-            if (condition == null)
-            {
-                throw new GameFrameworkException("Condition is invalid.");
-            }
-
             foreach (var row in _rows.Values)
             {
                 if (condition(row))
@@ -105,37 +79,12 @@ namespace UnityGameFramework.Runtime
             return null;
         }
 
-        public T[] GetDataRows(Predicate<T> condition)
-        {
-            if (condition == null)
-            {
-                throw new GameFrameworkException("Condition is invalid.");
-            }
-
-            var results = new List<T>();
-            foreach (var row in _rows.Values)
-            {
-                if (condition(row))
-                {
-                    results.Add(row);
-                }
-            }
-
-            return results.ToArray();
-        }
-
         public T[] GetAllDataRows()
         {
             var results = new T[_rows.Count];
             _rows.Values.CopyTo(results, 0);
             return results;
         }
-
-        public override void RemoveAllDataRows() => _rows.Clear();
-
-        public IEnumerator<T> GetEnumerator() => _rows.Values.GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public override void ReadData(string dataTableAssetName, int priority, object userData)
         {
@@ -167,7 +116,7 @@ namespace UnityGameFramework.Runtime
                 (assetName, status, errorMessage, data) => Fail(assetName, errorMessage, data)), userData);
         }
 
-        public override bool ParseData(string dataTableString, object userData)
+        private bool ParseData(string dataTableString, object userData)
         {
             using var reader = new StringReader(dataTableString);
             string line;
@@ -186,7 +135,7 @@ namespace UnityGameFramework.Runtime
 
                 if (_rows.ContainsKey(row.Id))
                 {
-                    Log.Warning("Already exist '{0}' in data table '{1}'.", row.Id, FullName);
+                    Log.Warning("Already exist '{0}' in data table '{1}'.", row.Id, Type.FullName);
                     return false;
                 }
 
@@ -207,10 +156,6 @@ namespace UnityGameFramework.Runtime
     {
         private readonly List<DataTableBase> _dataTables = new List<DataTableBase>();
 
-        public int Count => _dataTables.Count;
-
-        public bool HasDataTable<T>() where T : IDataRow => GetDataTable(typeof(T), string.Empty) != null;
-
         public IDataTable<T> GetDataTable<T>() where T : IDataRow => (IDataTable<T>)GetDataTable(typeof(T), string.Empty);
 
         public DataTableBase GetDataTable(Type dataRowType, string name)
@@ -226,15 +171,8 @@ namespace UnityGameFramework.Runtime
             return null;
         }
 
-        public DataTableBase[] GetAllDataTables() => _dataTables.ToArray();
-
         public DataTableBase CreateDataTable(Type dataRowType, string name)
         {
-            if (dataRowType == null || !typeof(IDataRow).IsAssignableFrom(dataRowType))
-            {
-                throw new GameFrameworkException("Data row type is invalid.");
-            }
-
             if (GetDataTable(dataRowType, name) != null)
             {
                 throw new GameFrameworkException(Utility.Text.Format("Already exist data table '{0}'.", dataRowType.FullName));
@@ -243,18 +181,6 @@ namespace UnityGameFramework.Runtime
             var dataTable = (DataTableBase)Activator.CreateInstance(typeof(DataTable<>).MakeGenericType(dataRowType), name);
             _dataTables.Add(dataTable);
             return dataTable;
-        }
-
-        public bool DestroyDataTable(Type dataRowType, string name)
-        {
-            var dataTable = GetDataTable(dataRowType, name);
-            if (dataTable == null)
-            {
-                return false;
-            }
-
-            dataTable.RemoveAllDataRows();
-            return _dataTables.Remove(dataTable);
         }
     }
 }

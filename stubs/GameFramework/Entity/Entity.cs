@@ -17,9 +17,6 @@ namespace GameFramework.Entity
 {
     public interface IEntityGroup
     {
-        string Name { get; }
-        int EntityCount { get; }
-        object Helper { get; }
     }
 }
 
@@ -37,7 +34,6 @@ namespace UnityGameFramework.Runtime
     {
         public int Id { get; private set; }
         public string EntityAssetName { get; private set; }
-        public object Handle => gameObject;
         public IEntityGroup EntityGroup { get; private set; }
         public EntityLogic Logic { get; private set; }
 
@@ -72,44 +68,11 @@ namespace UnityGameFramework.Runtime
 
     public abstract class EntityLogic : MonoBehaviour
     {
-        private bool _visible;
-        private Transform _cachedTransform;
-
-        public Entity Entity { get; private set; }
-
-        public string Name
-        {
-            get => gameObject.name;
-            set => gameObject.name = value;
-        }
-
-        public bool Available { get; private set; }
-
-        public bool Visible
-        {
-            get => Available && _visible;
-            set
-            {
-                if (!Available || _visible == value)
-                {
-                    return;
-                }
-
-                _visible = value;
-                InternalSetVisible(value);
-            }
-        }
-
-        public Transform CachedTransform => _cachedTransform;
+        public Transform CachedTransform { get; private set; }
 
         protected internal virtual void OnInit(object userData)
         {
-            if (_cachedTransform == null)
-            {
-                _cachedTransform = transform;
-            }
-
-            Entity = GetComponent<Entity>();
+            CachedTransform = transform;
         }
 
         protected internal virtual void OnRecycle()
@@ -118,23 +81,12 @@ namespace UnityGameFramework.Runtime
 
         protected internal virtual void OnShow(object userData)
         {
-            Available = true;
-            Visible = true;
+            gameObject.SetActive(true);
         }
 
         protected internal virtual void OnHide(bool isShutdown, object userData)
         {
-            Visible = false;
-            Available = false;
-        }
-
-        protected internal virtual void OnUpdate(float elapseSeconds, float realElapseSeconds)
-        {
-        }
-
-        protected virtual void InternalSetVisible(bool visible)
-        {
-            gameObject.SetActive(visible);
+            gameObject.SetActive(false);
         }
     }
 
@@ -167,8 +119,7 @@ namespace UnityGameFramework.Runtime
             }
 
             public string Name { get; }
-            public int EntityCount => Entities.Count;
-            public object Helper { get; }
+            public EntityGroupHelperBase Helper { get; }
         }
 
         private sealed class ShowInfo
@@ -180,7 +131,6 @@ namespace UnityGameFramework.Runtime
         }
 
         public List<EntityGroupSetting> EntityGroups = new List<EntityGroupSetting>();
-        public Transform InstanceRoot;
         public string EntityGroupHelperTypeName = "UnityGameFramework.Runtime.DefaultEntityGroupHelper";
 
         private readonly Dictionary<string, EntityGroup> _entityGroups = new Dictionary<string, EntityGroup>(StringComparer.Ordinal);
@@ -189,55 +139,18 @@ namespace UnityGameFramework.Runtime
 
         private void Start()
         {
-            if (InstanceRoot == null)
-            {
-                InstanceRoot = new GameObject("Entity Instances").transform;
-                InstanceRoot.SetParent(transform);
-                InstanceRoot.localScale = Vector3.one;
-            }
-
+            var instanceRoot = new GameObject("Entity Instances").transform;
+            instanceRoot.SetParent(transform);
+            var helperType = GameEntry.FindType(EntityGroupHelperTypeName) ?? throw new GameFrameworkException(Utility.Text.Format("Can not find helper type '{0}'.", EntityGroupHelperTypeName));
             foreach (var setting in EntityGroups)
             {
-                if (!AddEntityGroup(setting.Name))
-                {
-                    Log.Warning("Add entity group '{0}' failure.", setting.Name);
-                }
+                var groupObject = new GameObject("Entity Group - " + setting.Name);
+                groupObject.transform.SetParent(instanceRoot);
+                _entityGroups.Add(setting.Name, new EntityGroup(setting.Name, (EntityGroupHelperBase)groupObject.AddComponent(helperType)));
             }
         }
 
-        private void Update()
-        {
-            foreach (var entityGroup in new List<EntityGroup>(_entityGroups.Values))
-            {
-                foreach (var entity in entityGroup.Entities.ToArray())
-                {
-                    entity.Logic.OnUpdate(Time.deltaTime, Time.unscaledDeltaTime);
-                }
-            }
-        }
-
-        public bool HasEntityGroup(string entityGroupName) => entityGroupName != null && _entityGroups.ContainsKey(entityGroupName);
-
-        public IEntityGroup GetEntityGroup(string entityGroupName) => entityGroupName != null && _entityGroups.TryGetValue(entityGroupName, out var entityGroup) ? entityGroup : null;
-
-        public bool AddEntityGroup(string entityGroupName)
-        {
-            if (string.IsNullOrEmpty(entityGroupName) || HasEntityGroup(entityGroupName))
-            {
-                return false;
-            }
-
-            var helperType = GameEntry.FindType(EntityGroupHelperTypeName) ?? throw new GameFrameworkException(Utility.Text.Format("Can not find helper type '{0}'.", EntityGroupHelperTypeName));
-            var groupObject = new GameObject("Entity Group - " + entityGroupName);
-            groupObject.transform.SetParent(InstanceRoot);
-            groupObject.transform.localScale = Vector3.one;
-            _entityGroups.Add(entityGroupName, new EntityGroup(entityGroupName, (EntityGroupHelperBase)groupObject.AddComponent(helperType)));
-            return true;
-        }
-
-        public bool HasEntity(int entityId) => GetEntity(entityId) != null;
-
-        public Entity GetEntity(int entityId)
+        private Entity GetEntity(int entityId)
         {
             foreach (var entityGroup in _entityGroups.Values)
             {
@@ -251,49 +164,12 @@ namespace UnityGameFramework.Runtime
             return null;
         }
 
-        public Entity[] GetAllLoadedEntities()
-        {
-            var results = new List<Entity>();
-            foreach (var entityGroup in _entityGroups.Values)
-            {
-                results.AddRange(entityGroup.Entities);
-            }
-
-            return results.ToArray();
-        }
-
-        public bool IsLoadingEntity(int entityId) => _entitiesBeingLoaded.ContainsKey(entityId);
-
         public void ShowEntity(int entityId, Type entityLogicType, string entityAssetName, string entityGroupName, object userData) =>
             ShowEntity(entityId, entityLogicType, entityAssetName, entityGroupName, 0, userData);
 
         public void ShowEntity(int entityId, Type entityLogicType, string entityAssetName, string entityGroupName, int priority, object userData)
         {
-            if (entityLogicType == null)
-            {
-                throw new GameFrameworkException("Entity type is invalid.");
-            }
-
-            if (string.IsNullOrEmpty(entityAssetName))
-            {
-                throw new GameFrameworkException("Entity asset name is invalid.");
-            }
-
-            if (!_entityGroups.TryGetValue(entityGroupName ?? string.Empty, out var entityGroup))
-            {
-                throw new GameFrameworkException(Utility.Text.Format("Entity group '{0}' is not exist.", entityGroupName));
-            }
-
-            if (HasEntity(entityId))
-            {
-                throw new GameFrameworkException(Utility.Text.Format("Entity id '{0}' is already exist.", entityId));
-            }
-
-            if (IsLoadingEntity(entityId))
-            {
-                throw new GameFrameworkException(Utility.Text.Format("Entity '{0}' is already being loaded.", entityId));
-            }
-
+            var entityGroup = _entityGroups[entityGroupName];
             if (entityGroup.FreeInstances.TryGetValue(entityAssetName, out var instances) && instances.Count > 0)
             {
                 var instance = instances[instances.Count - 1];
@@ -322,11 +198,6 @@ namespace UnityGameFramework.Runtime
 
         public void HideEntity(Entity entity, object userData)
         {
-            if (entity == null)
-            {
-                throw new GameFrameworkException("Entity is invalid.");
-            }
-
             var entityGroup = (EntityGroup)entity.EntityGroup;
             int entityId = entity.Id;
             string entityAssetName = entity.EntityAssetName;
@@ -378,7 +249,7 @@ namespace UnityGameFramework.Runtime
         {
             try
             {
-                instance.transform.SetParent(((MonoBehaviour)entityGroup.Helper).transform);
+                instance.transform.SetParent(entityGroup.Helper.transform);
                 var entity = instance.GetComponent<Entity>() ?? instance.AddComponent<Entity>();
                 entity.OnInit(entityId, entityAssetName, entityGroup, entityLogicType, userData);
                 entityGroup.Entities.Add(entity);

@@ -34,8 +34,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(LoadConfigUpdateEventArgs).GetHashCode();
         public override int Id => EventId;
-        public string ConfigAssetName { get; internal set; }
-        public float Progress { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -43,10 +41,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(LoadConfigDependencyAssetEventArgs).GetHashCode();
         public override int Id => EventId;
-        public string ConfigAssetName { get; internal set; }
-        public string DependencyAssetName { get; internal set; }
-        public int LoadedCount { get; internal set; }
-        public int TotalCount { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -72,8 +66,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(LoadDataTableUpdateEventArgs).GetHashCode();
         public override int Id => EventId;
-        public string DataTableAssetName { get; internal set; }
-        public float Progress { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -81,10 +73,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(LoadDataTableDependencyAssetEventArgs).GetHashCode();
         public override int Id => EventId;
-        public string DataTableAssetName { get; internal set; }
-        public string DependencyAssetName { get; internal set; }
-        public int LoadedCount { get; internal set; }
-        public int TotalCount { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -110,8 +98,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(LoadDictionaryUpdateEventArgs).GetHashCode();
         public override int Id => EventId;
-        public string DictionaryAssetName { get; internal set; }
-        public float Progress { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -119,10 +105,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(LoadDictionaryDependencyAssetEventArgs).GetHashCode();
         public override int Id => EventId;
-        public string DictionaryAssetName { get; internal set; }
-        public string DependencyAssetName { get; internal set; }
-        public int LoadedCount { get; internal set; }
-        public int TotalCount { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -148,7 +130,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(LoadSceneUpdateEventArgs).GetHashCode();
         public override int Id => EventId;
-        public string SceneAssetName { get; internal set; }
         public float Progress { get; internal set; }
         public object UserData { get; internal set; }
     }
@@ -157,10 +138,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(LoadSceneDependencyAssetEventArgs).GetHashCode();
         public override int Id => EventId;
-        public string SceneAssetName { get; internal set; }
-        public string DependencyAssetName { get; internal set; }
-        public int LoadedCount { get; internal set; }
-        public int TotalCount { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -205,11 +182,7 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(OpenUIFormUpdateEventArgs).GetHashCode();
         public override int Id => EventId;
-        public int SerialId { get; internal set; }
         public string UIFormAssetName { get; internal set; }
-        public string UIGroupName { get; internal set; }
-        public bool PauseCoveredUIForm { get; internal set; }
-        public float Progress { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -217,13 +190,7 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(OpenUIFormDependencyAssetEventArgs).GetHashCode();
         public override int Id => EventId;
-        public int SerialId { get; internal set; }
         public string UIFormAssetName { get; internal set; }
-        public string UIGroupName { get; internal set; }
-        public bool PauseCoveredUIForm { get; internal set; }
-        public string DependencyAssetName { get; internal set; }
-        public int LoadedCount { get; internal set; }
-        public int TotalCount { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -263,11 +230,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(ShowEntityUpdateEventArgs).GetHashCode();
         public override int Id => EventId;
-        public int EntityId { get; internal set; }
-        public Type EntityLogicType { get; internal set; }
-        public string EntityAssetName { get; internal set; }
-        public string EntityGroupName { get; internal set; }
-        public float Progress { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -275,13 +237,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(ShowEntityDependencyAssetEventArgs).GetHashCode();
         public override int Id => EventId;
-        public int EntityId { get; internal set; }
-        public Type EntityLogicType { get; internal set; }
-        public string EntityAssetName { get; internal set; }
-        public string EntityGroupName { get; internal set; }
-        public string DependencyAssetName { get; internal set; }
-        public int LoadedCount { get; internal set; }
-        public int TotalCount { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -325,12 +280,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(PlaySoundUpdateEventArgs).GetHashCode();
         public override int Id => EventId;
-        public int SerialId { get; internal set; }
-        public string SoundAssetName { get; internal set; }
-        public string SoundGroupName { get; internal set; }
-        public PlaySoundParams PlaySoundParams { get; internal set; }
-        public Entity BindingEntity { get; internal set; }
-        public float Progress { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -338,14 +287,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(PlaySoundDependencyAssetEventArgs).GetHashCode();
         public override int Id => EventId;
-        public int SerialId { get; internal set; }
-        public string SoundAssetName { get; internal set; }
-        public string SoundGroupName { get; internal set; }
-        public PlaySoundParams PlaySoundParams { get; internal set; }
-        public Entity BindingEntity { get; internal set; }
-        public string DependencyAssetName { get; internal set; }
-        public int LoadedCount { get; internal set; }
-        public int TotalCount { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -353,10 +294,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(DownloadStartEventArgs).GetHashCode();
         public override int Id => EventId;
-        public int SerialId { get; internal set; }
-        public string DownloadPath { get; internal set; }
-        public string DownloadUri { get; internal set; }
-        public long CurrentLength { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -364,10 +301,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(DownloadUpdateEventArgs).GetHashCode();
         public override int Id => EventId;
-        public int SerialId { get; internal set; }
-        public string DownloadPath { get; internal set; }
-        public string DownloadUri { get; internal set; }
-        public long CurrentLength { get; internal set; }
         public object UserData { get; internal set; }
     }
 
@@ -397,8 +330,6 @@ namespace UnityGameFramework.Runtime
     {
         public static readonly int EventId = typeof(WebRequestStartEventArgs).GetHashCode();
         public override int Id => EventId;
-        public int SerialId { get; internal set; }
-        public string WebRequestUri { get; internal set; }
         public object UserData { get; internal set; }
     }
 

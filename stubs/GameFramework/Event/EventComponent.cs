@@ -1,7 +1,7 @@
 /*
  * Stand-in for GameFramework's GameEventArgs and UnityGameFramework.Runtime's EventComponent.
  * Fire queues an event, and the queue is delivered in the component's Update, so a handler never
- * runs inside the call that fired it; FireNow delivers at once. Fire may be called from any thread.
+ * runs inside the call that fired it. Fire may be called from any thread.
  */
 using System;
 using System.Collections.Generic;
@@ -27,84 +27,23 @@ namespace UnityGameFramework.Runtime
         private readonly Dictionary<int, List<EventHandler<GameEventArgs>>> _handlers = new Dictionary<int, List<EventHandler<GameEventArgs>>>();
         private readonly Queue<(object Sender, GameEventArgs Args)> _events = new Queue<(object, GameEventArgs)>();
 
-        public int EventHandlerCount
-        {
-            get
-            {
-                int count = 0;
-                foreach (var list in _handlers.Values)
-                {
-                    count += list.Count;
-                }
-
-                return count;
-            }
-        }
-
-        public int EventCount
-        {
-            get { lock (_events) { return _events.Count; } }
-        }
-
-        public int Count(int id)
-        {
-            return _handlers.TryGetValue(id, out var list) ? list.Count : 0;
-        }
-
-        public bool Check(int id, EventHandler<GameEventArgs> handler)
-        {
-            return _handlers.TryGetValue(id, out var list) && list.Contains(handler);
-        }
-
         public void Subscribe(int id, EventHandler<GameEventArgs> handler)
         {
-            if (handler == null)
-            {
-                throw new GameFrameworkException("Event handler is invalid.");
-            }
-
             if (!_handlers.TryGetValue(id, out var list))
             {
                 list = new List<EventHandler<GameEventArgs>>();
                 _handlers.Add(id, list);
             }
-            else if (list.Contains(handler))
-            {
-                throw new GameFrameworkException(Utility.Text.Format("Event '{0}' not allow duplicate handler.", id));
-            }
 
             list.Add(handler);
         }
 
-        public void Unsubscribe(int id, EventHandler<GameEventArgs> handler)
-        {
-            if (handler == null || !_handlers.TryGetValue(id, out var list) || !list.Remove(handler))
-            {
-                throw new GameFrameworkException(Utility.Text.Format("Event '{0}' not exists specified handler.", id));
-            }
-        }
-
         public void Fire(object sender, GameEventArgs e)
         {
-            if (e == null)
-            {
-                throw new GameFrameworkException("Event is invalid.");
-            }
-
             lock (_events)
             {
                 _events.Enqueue((sender, e));
             }
-        }
-
-        public void FireNow(object sender, GameEventArgs e)
-        {
-            if (e == null)
-            {
-                throw new GameFrameworkException("Event is invalid.");
-            }
-
-            HandleEvent(sender, e);
         }
 
         private void Update()

@@ -17,9 +17,6 @@ namespace GameFramework.Procedure
     public interface IProcedureManager
     {
         ProcedureBase CurrentProcedure { get; }
-        float CurrentProcedureTime { get; }
-        bool HasProcedure<T>() where T : ProcedureBase;
-        T GetProcedure<T>() where T : ProcedureBase;
     }
 
     public abstract class ProcedureBase : FsmState<IProcedureManager>
@@ -37,12 +34,6 @@ namespace UnityGameFramework.Runtime
         private Fsm<IProcedureManager> _procedureFsm;
 
         public ProcedureBase CurrentProcedure => (ProcedureBase)_procedureFsm?.CurrentState;
-
-        public float CurrentProcedureTime => _procedureFsm?.CurrentStateTime ?? 0f;
-
-        public bool HasProcedure<T>() where T : ProcedureBase => _procedureFsm != null && _procedureFsm.HasState<T>();
-
-        public T GetProcedure<T>() where T : ProcedureBase => _procedureFsm?.GetState<T>();
 
         private void Start()
         {
@@ -75,7 +66,7 @@ namespace UnityGameFramework.Runtime
                 yield break;
             }
 
-            _procedureFsm = new Fsm<IProcedureManager>(string.Empty, this, procedures.ToArray());
+            _procedureFsm = new Fsm<IProcedureManager>(procedures.ToArray());
             yield return new WaitForEndOfFrame();
             _procedureFsm.Start(entranceType);
         }

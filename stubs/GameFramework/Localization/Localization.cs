@@ -7,7 +7,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using GameFramework;
 using GameFramework.Localization;
 using GameFramework.Resource;
@@ -26,74 +25,32 @@ namespace GameFramework.Localization
 
     public interface ILocalizationManager
     {
-        Language Language { get; set; }
-        int DictionaryCount { get; }
-        bool HasRawString(string key);
-        string GetRawString(string key);
         bool AddRawString(string key, string value);
-        bool RemoveRawString(string key);
-        void RemoveAllRawStrings();
     }
 }
 
 namespace UnityGameFramework.Runtime
 {
-    public abstract class LocalizationHelperBase : MonoBehaviour
+    public abstract class DefaultLocalizationHelper : MonoBehaviour
     {
         public abstract bool ParseData(ILocalizationManager localizationManager, string dictionaryString, object userData);
     }
 
-    /// <summary>Reads 4 tab-separated columns a line: the key in column 1, the value in column 3.</summary>
-    public class DefaultLocalizationHelper : LocalizationHelperBase
-    {
-        private static readonly char[] ColumnSplitSeparator = { '\t' };
-
-        public override bool ParseData(ILocalizationManager localizationManager, string dictionaryString, object userData)
-        {
-            using var reader = new StringReader(dictionaryString);
-            string line;
-            while ((line = reader.ReadLine()) != null)
-            {
-                if (line.Length == 0 || line[0] == '#')
-                {
-                    continue;
-                }
-
-                var columns = line.Split(ColumnSplitSeparator, StringSplitOptions.None);
-                if (columns.Length != 4 || !localizationManager.AddRawString(columns[1], columns[3]))
-                {
-                    Log.Warning("Can not parse dictionary line '{0}'.", line);
-                    return false;
-                }
-            }
-
-            return true;
-        }
-    }
-
     public sealed class LocalizationComponent : GameFrameworkComponent, ILocalizationManager
     {
-        public string LocalizationHelperTypeName = "UnityGameFramework.Runtime.DefaultLocalizationHelper";
+        public string LocalizationHelperTypeName;
 
         private readonly Dictionary<string, string> _dictionary = new Dictionary<string, string>(StringComparer.Ordinal);
         private Language _language = Language.Unspecified;
-        private LocalizationHelperBase _helper;
+        private DefaultLocalizationHelper _helper;
 
         public Language Language
         {
             get => _language;
-            set
-            {
-                if (value == Language.Unspecified)
-                {
-                    throw new GameFrameworkException("Language is invalid.");
-                }
-
-                _language = value;
-            }
+            set => _language = value;
         }
 
-        public Language SystemLanguage
+        private static Language SystemLanguage
         {
             get
             {
@@ -111,8 +68,6 @@ namespace UnityGameFramework.Runtime
                 return culture.StartsWith("ja") ? Language.Japanese : Language.English;
             }
         }
-
-        public int DictionaryCount => _dictionary.Count;
 
         private void Start()
         {
@@ -143,14 +98,14 @@ namespace UnityGameFramework.Runtime
                 (assetName, status, errorMessage, data) => Fail(assetName, errorMessage, data)), userData);
         }
 
-        public bool ParseData(string dictionaryString, object userData)
+        private bool ParseData(string dictionaryString, object userData)
         {
             if (_helper == null)
             {
                 var helperType = GameEntry.FindType(LocalizationHelperTypeName) ?? throw new GameFrameworkException("Can not find localization helper type '" + LocalizationHelperTypeName + "'.");
                 var helperObject = new GameObject("Localization Helper");
                 helperObject.transform.SetParent(transform);
-                _helper = (LocalizationHelperBase)helperObject.AddComponent(helperType);
+                _helper = (DefaultLocalizationHelper)helperObject.AddComponent(helperType);
             }
 
             return _helper.ParseData(this, dictionaryString, userData);
@@ -182,8 +137,6 @@ namespace UnityGameFramework.Runtime
 
         public bool HasRawString(string key) => key != null && _dictionary.ContainsKey(key);
 
-        public string GetRawString(string key) => key != null && _dictionary.TryGetValue(key, out var value) ? value : null;
-
         public bool AddRawString(string key, string value)
         {
             if (string.IsNullOrEmpty(key) || _dictionary.ContainsKey(key))
@@ -194,10 +147,6 @@ namespace UnityGameFramework.Runtime
             _dictionary.Add(key, value ?? string.Empty);
             return true;
         }
-
-        public bool RemoveRawString(string key) => _dictionary.Remove(key);
-
-        public void RemoveAllRawStrings() => _dictionary.Clear();
 
         private void Fail(string assetName, string errorMessage, object userData)
         {

@@ -28,6 +28,7 @@ namespace UnityGameFramework.Runtime
     internal static class HttpTransfer
     {
         internal static readonly HttpClient Client = new HttpClient();
+        internal static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
 
         internal static async Task<byte[]> SendAsync(string uri, HttpContent content)
         {
@@ -46,8 +47,6 @@ namespace UnityGameFramework.Runtime
     public sealed class WebRequestComponent : GameFrameworkComponent
     {
         private int _serial;
-
-        public float Timeout { get; set; } = 30f;
 
         public int AddWebRequest(string webRequestUri, string tag, int priority, object userData) =>
             InternalAddWebRequest(webRequestUri, null, userData);
@@ -71,13 +70,8 @@ namespace UnityGameFramework.Runtime
 
         private int InternalAddWebRequest(string webRequestUri, HttpContent content, object userData)
         {
-            if (string.IsNullOrEmpty(webRequestUri))
-            {
-                throw new GameFrameworkException("Web request uri is invalid.");
-            }
-
             int serialId = ++_serial;
-            EventComponent.FireEvent(this, new WebRequestStartEventArgs { SerialId = serialId, WebRequestUri = webRequestUri, UserData = userData });
+            EventComponent.FireEvent(this, new WebRequestStartEventArgs { UserData = userData });
             _ = RunAsync(serialId, webRequestUri, content, userData);
             return serialId;
         }
@@ -86,7 +80,7 @@ namespace UnityGameFramework.Runtime
         {
             try
             {
-                var bytes = await HttpTransfer.SendAsync(webRequestUri, content).WaitAsync(TimeSpan.FromSeconds(Timeout));
+                var bytes = await HttpTransfer.SendAsync(webRequestUri, content).WaitAsync(HttpTransfer.Timeout);
                 EventComponent.FireEvent(this, new WebRequestSuccessEventArgs { SerialId = serialId, WebRequestUri = webRequestUri, WebResponseBytes = bytes, UserData = userData });
             }
             catch (Exception exception)
@@ -104,19 +98,12 @@ namespace UnityGameFramework.Runtime
     {
         private int _serial;
 
-        public float Timeout { get; set; } = 30f;
-
         public int AddDownload(string downloadPath, string downloadUri, object userData) => AddDownload(downloadPath, downloadUri, null, 0, userData);
 
         public int AddDownload(string downloadPath, string downloadUri, string tag, int priority, object userData)
         {
-            if (string.IsNullOrEmpty(downloadPath) || string.IsNullOrEmpty(downloadUri))
-            {
-                throw new GameFrameworkException("Download path or uri is invalid.");
-            }
-
             int serialId = ++_serial;
-            EventComponent.FireEvent(this, new DownloadStartEventArgs { SerialId = serialId, DownloadPath = downloadPath, DownloadUri = downloadUri, UserData = userData });
+            EventComponent.FireEvent(this, new DownloadStartEventArgs { UserData = userData });
             _ = RunAsync(serialId, downloadPath, downloadUri, userData);
             return serialId;
         }
@@ -125,7 +112,7 @@ namespace UnityGameFramework.Runtime
         {
             try
             {
-                var bytes = await HttpTransfer.SendAsync(downloadUri, null).WaitAsync(TimeSpan.FromSeconds(Timeout));
+                var bytes = await HttpTransfer.SendAsync(downloadUri, null).WaitAsync(HttpTransfer.Timeout);
                 var directory = Path.GetDirectoryName(downloadPath);
                 if (!string.IsNullOrEmpty(directory))
                 {
@@ -133,7 +120,7 @@ namespace UnityGameFramework.Runtime
                 }
 
                 await File.WriteAllBytesAsync(downloadPath, bytes);
-                EventComponent.FireEvent(this, new DownloadUpdateEventArgs { SerialId = serialId, DownloadPath = downloadPath, DownloadUri = downloadUri, CurrentLength = bytes.Length, UserData = userData });
+                EventComponent.FireEvent(this, new DownloadUpdateEventArgs { UserData = userData });
                 EventComponent.FireEvent(this, new DownloadSuccessEventArgs { SerialId = serialId, DownloadPath = downloadPath, DownloadUri = downloadUri, CurrentLength = bytes.Length, UserData = userData });
             }
             catch (Exception exception)

@@ -14,29 +14,19 @@ namespace GameFramework.Resource
     public enum ResourceMode : byte
     {
         Unspecified = 0,
-        Package,
-        Updatable,
-        UpdatableWhilePlaying
+        Package
     }
 
     public enum HasAssetResult : byte
     {
         NotExist = 0,
-        NotReady,
-        AssetOnDisk,
-        AssetOnFileSystem,
-        BinaryOnDisk,
-        BinaryOnFileSystem
+        AssetOnDisk
     }
 
     public enum LoadResourceStatus : byte
     {
         Success = 0,
-        NotExist,
-        NotReady,
-        DependencyError,
-        TypeError,
-        AssetError
+        NotExist
     }
 
     public delegate void InitResourcesCompleteCallback();
@@ -55,16 +45,14 @@ namespace GameFramework.Resource
         public LoadAssetCallbacks(LoadAssetSuccessCallback loadAssetSuccessCallback, LoadAssetFailureCallback loadAssetFailureCallback,
             LoadAssetUpdateCallback loadAssetUpdateCallback, LoadAssetDependencyAssetCallback loadAssetDependencyAssetCallback)
         {
-            LoadAssetSuccessCallback = loadAssetSuccessCallback ?? throw new GameFrameworkException("Load asset success callback is invalid.");
+            LoadAssetSuccessCallback = loadAssetSuccessCallback;
             LoadAssetFailureCallback = loadAssetFailureCallback;
             LoadAssetUpdateCallback = loadAssetUpdateCallback;
-            LoadAssetDependencyAssetCallback = loadAssetDependencyAssetCallback;
         }
 
         public LoadAssetSuccessCallback LoadAssetSuccessCallback { get; }
         public LoadAssetFailureCallback LoadAssetFailureCallback { get; }
         public LoadAssetUpdateCallback LoadAssetUpdateCallback { get; }
-        public LoadAssetDependencyAssetCallback LoadAssetDependencyAssetCallback { get; }
     }
 }
 
@@ -86,40 +74,22 @@ namespace UnityGameFramework.Runtime
 
         public ResourceMode ResourceMode = ResourceMode.Package;
 
-        public string CurrentVariant { get; private set; }
-
         public void InitResources(InitResourcesCompleteCallback initResourcesCompleteCallback)
         {
-            _initCallbacks.Add(initResourcesCompleteCallback ?? throw new GameFrameworkException("Init resources complete callback is invalid."));
+            _initCallbacks.Add(initResourcesCompleteCallback);
         }
 
         public void SetCurrentVariant(string currentVariant)
         {
-            CurrentVariant = currentVariant;
         }
 
         public HasAssetResult HasAsset(string assetName)
         {
-            if (string.IsNullOrEmpty(assetName))
-            {
-                throw new GameFrameworkException("Asset name is invalid.");
-            }
-
             return UnityEditor.AssetDatabase.Exists(assetName) ? HasAssetResult.AssetOnDisk : HasAssetResult.NotExist;
         }
 
         public void LoadAsset(string assetName, Type assetType, int priority, LoadAssetCallbacks loadAssetCallbacks, object userData)
         {
-            if (string.IsNullOrEmpty(assetName))
-            {
-                throw new GameFrameworkException("Asset name is invalid.");
-            }
-
-            if (loadAssetCallbacks == null)
-            {
-                throw new GameFrameworkException("Load asset callbacks is invalid.");
-            }
-
             _requests.Add(new LoadRequest
             {
                 AssetName = assetName,
@@ -128,10 +98,6 @@ namespace UnityGameFramework.Runtime
                 UserData = userData,
                 Stopwatch = Stopwatch.StartNew()
             });
-        }
-
-        public void UnloadAsset(object asset)
-        {
         }
 
         private void Update()

@@ -14,35 +14,15 @@ namespace UnityGameFramework.Runtime
     public sealed class SceneComponent : GameFrameworkComponent
     {
         private readonly List<string> _loadedSceneAssetNames = new List<string>();
-        private readonly List<string> _loadingSceneAssetNames = new List<string>();
-        private readonly List<string> _unloadingSceneAssetNames = new List<string>();
         private List<Action> _pending = new List<Action>();
 
         public string[] GetLoadedSceneAssetNames() => _loadedSceneAssetNames.ToArray();
 
-        public bool SceneIsLoaded(string sceneAssetName) => _loadedSceneAssetNames.Contains(sceneAssetName);
-
-        public bool SceneIsLoading(string sceneAssetName) => _loadingSceneAssetNames.Contains(sceneAssetName);
-
-        public bool SceneIsUnloading(string sceneAssetName) => _unloadingSceneAssetNames.Contains(sceneAssetName);
-
         public void LoadScene(string sceneAssetName, int priority, object userData)
         {
-            if (string.IsNullOrEmpty(sceneAssetName))
-            {
-                throw new GameFrameworkException("Scene asset name is invalid.");
-            }
-
-            if (SceneIsUnloading(sceneAssetName) || SceneIsLoading(sceneAssetName) || SceneIsLoaded(sceneAssetName))
-            {
-                throw new GameFrameworkException(Utility.Text.Format("Scene asset '{0}' is being unloaded, loaded or is already loaded.", sceneAssetName));
-            }
-
-            _loadingSceneAssetNames.Add(sceneAssetName);
             var stopwatch = Stopwatch.StartNew();
             _pending.Add(() =>
             {
-                _loadingSceneAssetNames.Remove(sceneAssetName);
                 try
                 {
                     SceneManager.LoadScene(SceneName(sceneAssetName), LoadSceneMode.Additive);
@@ -55,7 +35,7 @@ namespace UnityGameFramework.Runtime
                 }
 
                 _loadedSceneAssetNames.Add(sceneAssetName);
-                EventComponent.FireEvent(this, new LoadSceneUpdateEventArgs { SceneAssetName = sceneAssetName, Progress = 1f, UserData = userData });
+                EventComponent.FireEvent(this, new LoadSceneUpdateEventArgs { Progress = 1f, UserData = userData });
                 EventComponent.FireEvent(this, new LoadSceneSuccessEventArgs { SceneAssetName = sceneAssetName, Duration = (float)stopwatch.Elapsed.TotalSeconds, UserData = userData });
             });
         }
@@ -64,15 +44,8 @@ namespace UnityGameFramework.Runtime
 
         public void UnloadScene(string sceneAssetName, object userData)
         {
-            if (!SceneIsLoaded(sceneAssetName) || SceneIsUnloading(sceneAssetName))
-            {
-                throw new GameFrameworkException(Utility.Text.Format("Scene asset '{0}' is not loaded or is being unloaded.", sceneAssetName));
-            }
-
-            _unloadingSceneAssetNames.Add(sceneAssetName);
             _pending.Add(() =>
             {
-                _unloadingSceneAssetNames.Remove(sceneAssetName);
                 _loadedSceneAssetNames.Remove(sceneAssetName);
                 try
                 {

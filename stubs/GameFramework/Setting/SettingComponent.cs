@@ -17,8 +17,6 @@ namespace UnityGameFramework.Runtime
 
         private Dictionary<string, string> _settings = new Dictionary<string, string>(StringComparer.Ordinal);
 
-        public int Count => _settings.Count;
-
         private static string FilePath => Path.Combine(Application.persistentDataPath, SettingFileName);
 
         protected override void Awake()
@@ -58,13 +56,7 @@ namespace UnityGameFramework.Runtime
             }
         }
 
-        public string[] GetAllSettingNames() => new List<string>(_settings.Keys).ToArray();
-
         public bool HasSetting(string settingName) => _settings.ContainsKey(settingName);
-
-        public void RemoveSetting(string settingName) => _settings.Remove(settingName);
-
-        public void RemoveAllSettings() => _settings.Clear();
 
         public bool GetBool(string settingName) => _settings.TryGetValue(settingName, out var value) && value == "1";
 

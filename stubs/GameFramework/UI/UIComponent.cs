@@ -1,8 +1,8 @@
 /*
  * Stand-in for UnityGameFramework.Runtime's UIComponent. The launcher sets the UI groups (name and
- * depth) and the helper type names. OpenUIForm returns a serial id at once, loads the form's prefab
- * through the resource component, and in a later frame instantiates it into its group and runs
- * OnInit/OnOpen; a closed form is recycled and reused by the next open of the same asset. Results
+ * depth) and the group helper type name. OpenUIForm returns a serial id at once, loads the form's
+ * prefab through the resource component, and in a later frame instantiates it into its group and
+ * runs OnInit/OnOpen; a closed form is recycled and reused by the next open of the same asset. Results
  * are reported with OpenUIFormSuccess/Failure and CloseUIFormComplete events.
  */
 using System;
@@ -39,71 +39,37 @@ namespace UnityGameFramework.Runtime
             {
                 public UIForm UIForm;
                 public bool Paused;
-                public bool Covered;
             }
 
             // Top form first.
             private readonly List<Entry> _entries = new List<Entry>();
-            private int _depth;
-            private bool _pause;
+            private readonly int _depth;
 
             public UIGroup(string name, int depth, UIGroupHelperBase helper)
             {
                 Name = name;
                 Helper = helper;
-                Depth = depth;
+                _depth = depth;
+                helper.SetDepth(depth);
             }
 
             public string Name { get; }
-            public object Helper { get; }
-            public int UIFormCount => _entries.Count;
-            public IUIForm CurrentUIForm => _entries.Count > 0 ? _entries[0].UIForm : null;
-
-            public int Depth
-            {
-                get => _depth;
-                set
-                {
-                    _depth = value;
-                    ((UIGroupHelperBase)Helper).SetDepth(value);
-                    Refresh();
-                }
-            }
-
-            public bool Pause
-            {
-                get => _pause;
-                set
-                {
-                    _pause = value;
-                    Refresh();
-                }
-            }
-
-            public bool HasUIForm(int serialId) => GetUIForm(serialId) != null;
+            public UIGroupHelperBase Helper { get; }
 
             public bool HasUIForm(string uiFormAssetName) => GetUIForm(uiFormAssetName) != null;
 
-            public IUIForm GetUIForm(int serialId) => _entries.Find(e => e.UIForm.SerialId == serialId)?.UIForm;
+            public UIForm GetUIForm(int serialId) => _entries.Find(e => e.UIForm.SerialId == serialId)?.UIForm;
 
-            public IUIForm GetUIForm(string uiFormAssetName) => _entries.Find(e => e.UIForm.UIFormAssetName == uiFormAssetName)?.UIForm;
-
-            public IUIForm[] GetAllUIForms() => _entries.ConvertAll(e => (IUIForm)e.UIForm).ToArray();
+            public UIForm GetUIForm(string uiFormAssetName) => _entries.Find(e => e.UIForm.UIFormAssetName == uiFormAssetName)?.UIForm;
 
             public void AddUIForm(UIForm uiForm)
             {
-                _entries.Insert(0, new Entry { UIForm = uiForm, Paused = true, Covered = true });
+                _entries.Insert(0, new Entry { UIForm = uiForm, Paused = true });
             }
 
             public void RemoveUIForm(UIForm uiForm)
             {
-                var entry = _entries.Find(e => e.UIForm == uiForm) ?? throw new GameFrameworkException(Utility.Text.Format("Can not find UI form info for serial id '{0}', UI form asset name is '{1}'.", uiForm.SerialId, uiForm.UIFormAssetName));
-                if (!entry.Covered)
-                {
-                    entry.Covered = true;
-                    uiForm.OnCover();
-                }
-
+                var entry = _entries.Find(e => e.UIForm == uiForm);
                 if (!entry.Paused)
                 {
                     entry.Paused = true;
@@ -113,18 +79,10 @@ namespace UnityGameFramework.Runtime
                 _entries.Remove(entry);
             }
 
-            public void RefocusUIForm(UIForm uiForm, object userData)
-            {
-                var entry = _entries.Find(e => e.UIForm == uiForm) ?? throw new GameFrameworkException("Can not find UI form info.");
-                _entries.Remove(entry);
-                _entries.Insert(0, entry);
-            }
-
-            /// <summary>Gives each form its depth, then pauses and covers the forms under a pausing one.</summary>
+            /// <summary>Gives each form its depth, then pauses the forms under a pausing one.</summary>
             public void Refresh()
             {
-                bool pause = _pause;
-                bool cover = false;
+                bool pause = false;
                 int depth = _entries.Count;
                 foreach (var entry in _entries.ToArray())
                 {
@@ -136,12 +94,6 @@ namespace UnityGameFramework.Runtime
                     depth--;
                     if (pause)
                     {
-                        if (!entry.Covered)
-                        {
-                            entry.Covered = true;
-                            entry.UIForm.OnCover();
-                        }
-
                         if (!entry.Paused)
                         {
                             entry.Paused = true;
@@ -160,25 +112,6 @@ namespace UnityGameFramework.Runtime
                     if (entry.UIForm.PauseCoveredUIForm)
                     {
                         pause = true;
-                    }
-
-                    if (cover)
-                    {
-                        if (!entry.Covered)
-                        {
-                            entry.Covered = true;
-                            entry.UIForm.OnCover();
-                        }
-                    }
-                    else
-                    {
-                        if (entry.Covered)
-                        {
-                            entry.Covered = false;
-                            entry.UIForm.OnReveal();
-                        }
-
-                        cover = true;
                     }
                 }
             }
@@ -206,16 +139,13 @@ namespace UnityGameFramework.Runtime
         }
 
         public List<UIGroupSetting> UIGroups = new List<UIGroupSetting>();
-        public Transform InstanceRoot;
-        public string UIGroupHelperTypeName = "UnityGameFramework.Runtime.DefaultUIGroupHelper";
-        public string UIFormHelperTypeName = "UnityGameFramework.Runtime.DefaultUIFormHelper";
+        public string UIGroupHelperTypeName;
 
         private readonly Dictionary<string, UIGroup> _uiGroups = new Dictionary<string, UIGroup>(StringComparer.Ordinal);
         private readonly Dictionary<int, string> _uiFormsBeingLoaded = new Dictionary<int, string>();
         private readonly HashSet<int> _uiFormsToReleaseOnLoad = new HashSet<int>();
         private readonly Queue<UIForm> _recycleQueue = new Queue<UIForm>();
         private readonly Dictionary<string, List<GameObject>> _freeInstances = new Dictionary<string, List<GameObject>>(StringComparer.Ordinal);
-        private UIFormHelperBase _uiFormHelper;
         private int _serial;
 
         public float InstanceAutoReleaseInterval { get; set; } = 60f;
@@ -223,23 +153,17 @@ namespace UnityGameFramework.Runtime
 
         private void Start()
         {
-            if (InstanceRoot == null)
-            {
-                InstanceRoot = new GameObject("UI Form Instances").transform;
-                InstanceRoot.SetParent(transform);
-                InstanceRoot.localScale = Vector3.one;
-            }
-
-            InstanceRoot.gameObject.layer = LayerMask.NameToLayer("UI");
-            var helperObject = new GameObject("UI Form Helper");
-            helperObject.transform.SetParent(transform);
-            _uiFormHelper = (UIFormHelperBase)helperObject.AddComponent(FindHelperType(UIFormHelperTypeName));
+            var instanceRoot = new GameObject("UI Form Instances").transform;
+            instanceRoot.SetParent(transform);
+            instanceRoot.gameObject.layer = LayerMask.NameToLayer("UI");
+            var helperType = GameEntry.FindType(UIGroupHelperTypeName) ?? throw new GameFrameworkException(Utility.Text.Format("Can not find helper type '{0}'.", UIGroupHelperTypeName));
             foreach (var setting in UIGroups)
             {
-                if (!AddUIGroup(setting.Name, setting.Depth))
-                {
-                    Log.Warning("Add UI group '{0}' failure.", setting.Name);
-                }
+                var groupObject = new GameObject("UI Group - " + setting.Name, typeof(RectTransform));
+                groupObject.layer = LayerMask.NameToLayer("UI");
+                groupObject.transform.SetParent(instanceRoot);
+                var helper = (UIGroupHelperBase)groupObject.AddComponent(helperType);
+                _uiGroups.Add(setting.Name, new UIGroup(setting.Name, setting.Depth, helper));
             }
         }
 
@@ -265,38 +189,7 @@ namespace UnityGameFramework.Runtime
             }
         }
 
-        public bool HasUIGroup(string uiGroupName) => uiGroupName != null && _uiGroups.ContainsKey(uiGroupName);
-
         public IUIGroup GetUIGroup(string uiGroupName) => uiGroupName != null && _uiGroups.TryGetValue(uiGroupName, out var uiGroup) ? uiGroup : null;
-
-        public bool AddUIGroup(string uiGroupName, int depth)
-        {
-            if (string.IsNullOrEmpty(uiGroupName) || HasUIGroup(uiGroupName))
-            {
-                return false;
-            }
-
-            var groupObject = new GameObject("UI Group - " + uiGroupName, typeof(RectTransform));
-            groupObject.layer = LayerMask.NameToLayer("UI");
-            groupObject.transform.SetParent(InstanceRoot);
-            groupObject.transform.localScale = Vector3.one;
-            var helper = (UIGroupHelperBase)groupObject.AddComponent(FindHelperType(UIGroupHelperTypeName));
-            _uiGroups.Add(uiGroupName, new UIGroup(uiGroupName, depth, helper));
-            return true;
-        }
-
-        public bool HasUIForm(int serialId)
-        {
-            foreach (var uiGroup in _uiGroups.Values)
-            {
-                if (uiGroup.HasUIForm(serialId))
-                {
-                    return true;
-                }
-            }
-
-            return false;
-        }
 
         public bool HasUIForm(string uiFormAssetName) => GetUIForm(uiFormAssetName) != null;
 
@@ -304,7 +197,8 @@ namespace UnityGameFramework.Runtime
         {
             foreach (var uiGroup in _uiGroups.Values)
             {
-                if (uiGroup.GetUIForm(serialId) is UIForm uiForm)
+                var uiForm = uiGroup.GetUIForm(serialId);
+                if (uiForm != null)
                 {
                     return uiForm;
                 }
@@ -315,14 +209,10 @@ namespace UnityGameFramework.Runtime
 
         public UIForm GetUIForm(string uiFormAssetName)
         {
-            if (string.IsNullOrEmpty(uiFormAssetName))
-            {
-                throw new GameFrameworkException("UI form asset name is invalid.");
-            }
-
             foreach (var uiGroup in _uiGroups.Values)
             {
-                if (uiGroup.GetUIForm(uiFormAssetName) is UIForm uiForm)
+                var uiForm = uiGroup.GetUIForm(uiFormAssetName);
+                if (uiForm != null)
                 {
                     return uiForm;
                 }
@@ -331,44 +221,11 @@ namespace UnityGameFramework.Runtime
             return null;
         }
 
-        public UIForm[] GetAllLoadedUIForms()
-        {
-            var results = new List<UIForm>();
-            foreach (var uiGroup in _uiGroups.Values)
-            {
-                foreach (var uiForm in uiGroup.GetAllUIForms())
-                {
-                    results.Add((UIForm)uiForm);
-                }
-            }
-
-            return results.ToArray();
-        }
-
-        public bool IsLoadingUIForm(int serialId) => _uiFormsBeingLoaded.ContainsKey(serialId);
-
-        public bool IsLoadingUIForm(string uiFormAssetName)
-        {
-            if (string.IsNullOrEmpty(uiFormAssetName))
-            {
-                throw new GameFrameworkException("UI form asset name is invalid.");
-            }
-
-            return _uiFormsBeingLoaded.ContainsValue(uiFormAssetName);
-        }
+        public bool IsLoadingUIForm(string uiFormAssetName) => _uiFormsBeingLoaded.ContainsValue(uiFormAssetName);
 
         public int OpenUIForm(string uiFormAssetName, string uiGroupName, int priority, bool pauseCoveredUIForm, object userData)
         {
-            if (string.IsNullOrEmpty(uiFormAssetName))
-            {
-                throw new GameFrameworkException("UI form asset name is invalid.");
-            }
-
-            if (!_uiGroups.TryGetValue(uiGroupName ?? string.Empty, out var uiGroup))
-            {
-                throw new GameFrameworkException(Utility.Text.Format("UI group '{0}' is not exist.", uiGroupName));
-            }
-
+            var uiGroup = _uiGroups[uiGroupName];
             int serialId = ++_serial;
             if (_freeInstances.TryGetValue(uiFormAssetName, out var instances) && instances.Count > 0)
             {
@@ -399,12 +256,7 @@ namespace UnityGameFramework.Runtime
 
         public void CloseUIForm(UIForm uiForm, object userData)
         {
-            if (uiForm == null)
-            {
-                throw new GameFrameworkException("UI form is invalid.");
-            }
-
-            var uiGroup = (UIGroup)uiForm.UIGroup ?? throw new GameFrameworkException("UI group is invalid.");
+            var uiGroup = (UIGroup)uiForm.UIGroup;
             uiGroup.RemoveUIForm(uiForm);
             uiForm.OnClose(false, userData);
             uiGroup.Refresh();
@@ -413,14 +265,6 @@ namespace UnityGameFramework.Runtime
                 SerialId = uiForm.SerialId, UIFormAssetName = uiForm.UIFormAssetName, UIGroup = uiGroup, UserData = userData
             });
             _recycleQueue.Enqueue(uiForm);
-        }
-
-        public void RefocusUIForm(UIForm uiForm, object userData)
-        {
-            var uiGroup = (UIGroup)uiForm.UIGroup ?? throw new GameFrameworkException("UI group is invalid.");
-            uiGroup.RefocusUIForm(uiForm, userData);
-            uiGroup.Refresh();
-            uiForm.OnRefocus(userData);
         }
 
         private void OnLoadAssetSuccess(string uiFormAssetName, object uiFormAsset, float duration, object userData)
@@ -432,8 +276,9 @@ namespace UnityGameFramework.Runtime
             }
 
             _uiFormsBeingLoaded.Remove(openInfo.SerialId);
-            InternalOpenUIForm(openInfo.SerialId, uiFormAssetName, openInfo.UIGroup, _uiFormHelper.InstantiateUIForm(uiFormAsset),
-                openInfo.PauseCoveredUIForm, true, duration, openInfo.UserData);
+            var instance = Instantiate((GameObject)uiFormAsset);
+            instance.SetActive(true);
+            InternalOpenUIForm(openInfo.SerialId, uiFormAssetName, openInfo.UIGroup, instance, openInfo.PauseCoveredUIForm, true, duration, openInfo.UserData);
         }
 
         private void OnLoadAssetFailure(string uiFormAssetName, LoadResourceStatus status, string errorMessage, object userData)
@@ -449,12 +294,14 @@ namespace UnityGameFramework.Runtime
             FireOpenFailure(openInfo.SerialId, uiFormAssetName, openInfo.UIGroup, openInfo.PauseCoveredUIForm, message, openInfo.UserData);
         }
 
-        private void InternalOpenUIForm(int serialId, string uiFormAssetName, UIGroup uiGroup, object uiFormInstance, bool pauseCoveredUIForm,
+        private void InternalOpenUIForm(int serialId, string uiFormAssetName, UIGroup uiGroup, GameObject uiFormInstance, bool pauseCoveredUIForm,
             bool isNewInstance, float duration, object userData)
         {
             try
             {
-                var uiForm = _uiFormHelper.CreateUIForm(uiFormInstance, uiGroup, userData) ?? throw new GameFrameworkException("Can not create UI form in UI form helper.");
+                uiFormInstance.transform.SetParent(uiGroup.Helper.transform);
+                uiFormInstance.transform.localScale = Vector3.one;
+                var uiForm = uiFormInstance.GetComponent<UIForm>() ?? uiFormInstance.AddComponent<UIForm>();
                 uiForm.OnInit(serialId, uiFormAssetName, uiGroup, pauseCoveredUIForm, isNewInstance, userData);
                 uiGroup.AddUIForm(uiForm);
                 uiForm.OnOpen(userData);
@@ -475,11 +322,6 @@ namespace UnityGameFramework.Runtime
                 SerialId = serialId, UIFormAssetName = uiFormAssetName, UIGroupName = uiGroup.Name,
                 PauseCoveredUIForm = pauseCoveredUIForm, ErrorMessage = errorMessage, UserData = userData
             });
-        }
-
-        private static Type FindHelperType(string typeName)
-        {
-            return GameEntry.FindType(typeName) ?? throw new GameFrameworkException(Utility.Text.Format("Can not find helper type '{0}'.", typeName));
         }
     }
 }

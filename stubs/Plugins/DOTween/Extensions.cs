@@ -53,7 +53,6 @@ namespace DG.Tweening
 
         public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
         {
-            t._autoKill = autoKillOnCompletion;
             return t;
         }
 
@@ -71,7 +70,6 @@ namespace DG.Tweening
 
         public static TweenerCore<string> SetOptions(this TweenerCore<string> t, bool richTextEnabled)
         {
-            t._richTextEnabled = richTextEnabled;
             return t;
         }
     }

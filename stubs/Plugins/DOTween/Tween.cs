@@ -12,7 +12,6 @@ namespace DG.Tweening
         internal object _target;
         internal float _duration;
         internal Ease _ease = Ease.OutQuad;
-        internal bool _autoKill = true;
         internal TweenCallback _onStart;
         internal TweenCallback _onComplete;
         internal bool _active = true;

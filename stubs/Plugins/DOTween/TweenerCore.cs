@@ -14,8 +14,6 @@ namespace DG.Tweening.Core
         private readonly Func<T, T, float, T> _lerp;
         private T _startValue;
 
-        internal bool _richTextEnabled;
-
         internal TweenerCore(DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, Func<T, T, float, T> lerp)
         {
             _getter = getter;

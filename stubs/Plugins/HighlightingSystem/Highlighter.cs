@@ -1,6 +1,5 @@
 /*
- * Stand-in for HighlightingSystem's Highlighter: a component that keeps its highlight state (the
- * constant highlight and its colour, forceRender) and draws nothing.
+ * Stand-in for HighlightingSystem's Highlighter: a component that draws nothing.
  */
 using UnityEngine;
 
@@ -10,19 +9,12 @@ namespace HighlightingSystem
     {
         public bool forceRender;
 
-        public bool Constantly { get; private set; }
-
-        public Color ConstantColor { get; private set; }
-
         public void ConstantOnImmediate(Color color)
         {
-            Constantly = true;
-            ConstantColor = color;
         }
 
         public void ConstantOffImmediate()
         {
-            Constantly = false;
         }
 
         /// <summary>

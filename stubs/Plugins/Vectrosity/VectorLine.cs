@@ -1,5 +1,5 @@
 /*
- * Stand-in for Vectrosity's VectorLine: keeps the line's points, width and colour and owns a
+ * Stand-in for Vectrosity's VectorLine: keeps the line's points and colour and owns a
  * GameObject with a RectTransform that the callers move and scale; it draws nothing.
  */
 using System.Collections.Generic;
@@ -14,13 +14,10 @@ namespace Vectrosity
         public VectorLine(string name, List<Vector2> points, float width)
         {
             _points2 = points;
-            lineWidth = width;
             rectTransform = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
         }
 
         public List<Vector2> points2 => _points2;
-
-        public float lineWidth { get; set; }
 
         public Color color { get; set; } = Color.white;
 

@@ -1,10 +1,9 @@
 /*
  * Stand-in for Unity's legacy Animation component, AnimationClip and AnimationState: a clip
- * keeps its length (set in the prefab as `clipLength`), Play marks the clip's state as playing,
- * and enumerating the component gives that one state. Nothing is animated.
+ * keeps its length (set in the prefab as `clipLength`), and enumerating the component gives
+ * the clip's one state. Nothing is animated.
  */
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -17,35 +16,20 @@ namespace UnityEngine
     {
         public AnimationClip clip;
         public float speed = 1f;
-        public bool enabled;
     }
 
     public class Animation : Behaviour, IEnumerable
     {
         public AnimationClip clip;
         public float clipLength = 1f;
-        private readonly Dictionary<AnimationClip, AnimationState> _states = new Dictionary<AnimationClip, AnimationState>();
+        private AnimationState _state;
 
-        public bool isPlaying { get; private set; }
-
-        private AnimationState State()
-        {
-            if (clip == null) clip = new AnimationClip { length = clipLength };
-            if (!_states.TryGetValue(clip, out var state)) _states[clip] = state = new AnimationState { clip = clip };
-            return state;
-        }
-
-        public bool Play()
-        {
-            State().enabled = isPlaying = true;
-            return true;
-        }
-
-        public void Stop() { State().enabled = isPlaying = false; }
+        public bool Play() => true;
 
         public IEnumerator GetEnumerator()
         {
-            yield return State();
+            if (clip == null) clip = new AnimationClip { length = clipLength };
+            yield return _state ??= new AnimationState { clip = clip };
         }
     }
 }

@@ -1,24 +1,19 @@
 // Stand-in for UnityEngine.AudioSource: plays nothing aloud, but keeps a playback position that
-// advances with the player loop's unscaled time (times pitch), loops or stops at the clip's end,
-// and honours Play/Pause/UnPause/Stop and setting time or timeSamples.
+// advances with the player loop's unscaled time, loops or stops at the clip's end, and honours
+// Play/Pause/Stop and setting time.
 namespace UnityEngine
 {
     public sealed class AudioSource : Behaviour
     {
         private AudioClip _clip;
         private bool _playing;
-        private bool _paused;
         // Position in seconds at _anchor (Time.unscaledTime) while playing, else the held position.
         private float _position;
         private float _anchor;
 
         public float volume { get; set; } = 1f;
 
-        public float pitch { get; set; } = 1f;
-
         public bool loop { get; set; }
-
-        public bool mute { get; set; }
 
         public bool playOnAwake { get; set; } = true;
 
@@ -58,12 +53,6 @@ namespace UnityEngine
             }
         }
 
-        public int timeSamples
-        {
-            get => _clip == null ? 0 : (int)(time * _clip.frequency);
-            set => time = _clip == null ? 0f : (float)value / _clip.frequency;
-        }
-
         public void Play()
         {
             if (_clip == null)
@@ -75,7 +64,6 @@ namespace UnityEngine
                 _position = 0f;
             }
             _playing = true;
-            _paused = false;
             _anchor = Time.unscaledTime;
         }
 
@@ -84,22 +72,12 @@ namespace UnityEngine
             if (isPlaying)
             {
                 _playing = false;
-                _paused = true;
-            }
-        }
-
-        public void UnPause()
-        {
-            if (_paused)
-            {
-                Play();
             }
         }
 
         public void Stop()
         {
             _playing = false;
-            _paused = false;
             _position = 0f;
         }
 
@@ -110,7 +88,7 @@ namespace UnityEngine
                 return;
             }
             float now = Time.unscaledTime;
-            _position += (now - _anchor) * pitch;
+            _position += now - _anchor;
             _anchor = now;
             float length = _clip.length;
             if (_position >= length)

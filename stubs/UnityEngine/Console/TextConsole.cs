@@ -1,10 +1,8 @@
 // The UnityEngine stand-in's text console, standing in for screen, mouse and keyboard.
 //
-// Use: the Launcher calls TextConsole.Start(Console.In, Console.Out) before PlayerLoop.Run. A test calls
-// TextConsole.Start(null, writer) (or passes a StringReader script), queues commands with TextConsole.Execute("..."),
-// runs PlayerLoop.Step() until TextConsole.IsIdle (plus a few frames for what the commands start), reads the writer,
-// and calls TextConsole.Stop() at the end. Lines are read on a background thread; one command is applied a frame, at
-// the frame's start on the main thread (blank and # lines are skipped):
+// Use: the Launcher calls TextConsole.Start(Console.In, Console.Out) before PlayerLoop.Run. Lines are read on a
+// background thread; one command is applied a frame, at the frame's start on the main thread (blank and # lines are
+// skipped):
 //   show                the open UI forms (active objects with a component derived from UIFormLogic) and their
 //                       active widgets, one a line: path from the form's root, kind and value
 //   click PATH          pointer enter, down, up and click on the object, as a mouse click (EventTrigger entries too)
@@ -56,10 +54,7 @@ namespace UnityEngine
         private static float s_WaitUntil;
         private static GameObject s_Hovered;
 
-        /// <summary>True when no command is queued and no wait is pending.</summary>
-        public static bool IsIdle => s_Commands.IsEmpty && Time.unscaledTime >= s_WaitUntil;
-
-        /// <summary>Starts the console: commands from input (may be null: only Execute), output to output (null: Console.Out).</summary>
+        /// <summary>Starts the console: commands from input, output to output (null: Console.Out).</summary>
         public static void Start(TextReader input, TextWriter output)
         {
             Stop();
@@ -67,7 +62,6 @@ namespace UnityEngine
             s_Output = output == null || output == stdout ? stdout : TextWriter.Synchronized(output);
             PlayerLoop.OnFrameStart += OnFrameStart;
             if (s_Output != stdout) Application.logMessageReceivedThreaded += OnLog;
-            if (input == null) return;
             ConcurrentQueue<string> queue = s_Commands;
             new Thread(() =>
             {
@@ -87,9 +81,6 @@ namespace UnityEngine
             s_WaitUntil = 0f;
             s_Hovered = null;
         }
-
-        /// <summary>Queues a command, applied at the start of a coming frame after those queued before it.</summary>
-        public static void Execute(string command) => s_Commands.Enqueue(command ?? string.Empty);
 
         private static void Write(string line) => s_Output?.WriteLine(line);
 
@@ -251,7 +242,7 @@ namespace UnityEngine
 
         private static bool Usable(Selectable widget)
         {
-            if (widget.IsInteractable() && !(widget is InputField field && field.readOnly)) return true;
+            if (widget.IsInteractable()) return true;
             Error(PathOf(widget.gameObject, null) + " is not interactable");
             return false;
         }

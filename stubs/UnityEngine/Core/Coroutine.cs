@@ -82,7 +82,6 @@ namespace UnityEngine
 
         internal readonly MonoBehaviour m_Owner;
         internal readonly IEnumerator m_Routine;
-        internal readonly string m_MethodName;
         private readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         private object m_Wait;
         private float m_ResumeTime;
@@ -91,17 +90,16 @@ namespace UnityEngine
         private static bool s_InEndOfFrame;
         internal bool m_Done;
 
-        private Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        private Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_Owner = owner;
             m_Routine = routine;
-            m_MethodName = methodName;
             m_Stack.Push(routine);
         }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine(owner, routine, methodName);
+            var co = new Coroutine(owner, routine);
             owner.m_Coroutines.Add(co);
             s_Running.Add(co);
             co.Advance();
@@ -218,35 +216,10 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        private Action<AsyncOperation> m_Completed;
-
         public bool isDone { get; private set; }
 
-        public float progress { get; protected internal set; }
+        public float progress => isDone ? 1f : 0f;
 
-        public int priority { get; set; }
-
-        public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone) value(this);
-                else m_Completed += value;
-            }
-            remove => m_Completed -= value;
-        }
-
-        /// <summary>Marks the operation done (progress 1) and calls the completed handlers.</summary>
-        protected internal void SetDone()
-        {
-            if (isDone) return;
-            isDone = true;
-            progress = 1f;
-            Action<AsyncOperation> handlers = m_Completed;
-            m_Completed = null;
-            handlers?.Invoke(this);
-        }
+        protected internal void SetDone() => isDone = true;
     }
 }

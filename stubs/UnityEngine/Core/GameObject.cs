@@ -56,8 +56,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public bool isStatic { get; set; }
-
         public string tag
         {
             get => m_Tag;
@@ -67,8 +65,6 @@ namespace UnityEngine
         public bool CompareTag(string tag) => m_Tag == tag;
 
         public Scene scene => new Scene(m_Transform.root.gameObject.m_Scene);
-
-        public ulong sceneCullingMask => ulong.MaxValue;
 
         #region Active state
 
@@ -111,10 +107,7 @@ namespace UnityEngine
                 return null;
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes<RequireComponent>(true))
-            {
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
-            }
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.m_GameObject = this;
             m_Components.Add(c);
@@ -133,13 +126,6 @@ namespace UnityEngine
         {
             foreach (Component c in m_Components)
                 if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components)
-                if (c.GetType().Name == type || c.GetType().FullName == type) return c;
             return null;
         }
 
@@ -187,16 +173,6 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            foreach (GameObject go in Lifecycle.Descendants(this, includeInactive))
-            {
-                Component c = go.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
-
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -206,23 +182,11 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        private void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
-            results.Clear();
             foreach (GameObject go in Lifecycle.Descendants(this, includeInactive))
                 foreach (Component c in go.m_Components)
                     if (c is T t) results.Add(t);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var result = new List<Component>();
-            foreach (GameObject go in Lifecycle.Descendants(this, includeInactive))
-                foreach (Component c in go.m_Components)
-                    if (type.IsInstanceOfType(c)) result.Add(c);
-            return result.ToArray();
         }
 
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
@@ -236,60 +200,6 @@ namespace UnityEngine
                     if (c is T found) return found;
             }
             return default;
-        }
-
-        public Component GetComponentInParent(Type type, bool includeInactive = false)
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-                Component c = t.m_GameObject.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
-
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var result = new List<T>();
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-                foreach (Component c in t.m_GameObject.m_Components)
-                    if (c is T found) result.Add(found);
-            }
-            return result.ToArray();
-        }
-
-        #endregion
-
-        #region Messages
-
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            foreach (Component c in m_Components.ToArray())
-            {
-                if (!(c is MonoBehaviour mb)) continue;
-                MethodInfo m = MonoBehaviour.FindMethod(mb.GetType(), methodName);
-                if (m == null) continue;
-                received = true;
-                Lifecycle.Call(mb, m, m.GetParameters().Length == 0 ? null : new[] { value });
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError($"SendMessage {methodName} has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (GameObject go in Lifecycle.Descendants(this, false))
-                go.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
 
         #endregion
@@ -314,23 +224,6 @@ namespace UnityEngine
                 if (match && (!rooted || t.m_Parent == null)) return go;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in Lifecycle.SceneObjects())
-                if (go.m_Tag == tag && go.activeInHierarchy) return go;
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var result = new List<GameObject>();
-            foreach (GameObject go in Lifecycle.SceneObjects())
-                if (go.m_Tag == tag && go.activeInHierarchy) result.Add(go);
-            return result.ToArray();
         }
 
         #endregion

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Input: keyboard and mouse state set from outside (the console) instead of
-// read from devices. HoldKeys/HoldMouseButton/SetAxis act for the next frame only; the mouse position stays.
-using System;
+// read from devices. HoldKeys/SetAxis act for the next frame only; the mouse position stays.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -18,27 +17,7 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; private set; }
 
-        public static Vector2 mouseScrollDelta => new Vector2(0f, GetAxis("Mouse ScrollWheel"));
-
-        public static bool mousePresent => true;
-
-        public static bool anyKey => s_Held.Count > 0;
-
-        public static bool anyKeyDown => s_Down.Count > 0;
-
         public static string inputString { get; private set; } = string.Empty;
-
-        public static int touchCount => 0;
-
-        public static bool touchSupported => false;
-
-        public static bool multiTouchEnabled { get; set; }
-
-        public static string compositionString => string.Empty;
-
-        public static Vector2 compositionCursorPos { get; set; }
-
-        public static IMECompositionMode imeCompositionMode { get; set; }
 
         #region Set from outside
 
@@ -48,9 +27,6 @@ namespace UnityEngine
             lock (s_Lock)
                 foreach (KeyCode k in keys) s_Queued.Add(k);
         }
-
-        /// <summary>Holds mouse button 0, 1 or 2 down during the next frame.</summary>
-        public static void HoldMouseButton(int button) => HoldKeys(KeyCode.Mouse0 + button);
 
         /// <summary>Gives an axis ("Mouse ScrollWheel", "Horizontal", "Mouse X"...) a value for the next frame.</summary>
         public static void SetAxis(string axisName, float value)
@@ -90,37 +66,10 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => s_Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
-        public static bool GetKey(string name) => GetKey(KeyFromName(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out float v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static bool GetButton(string buttonName) => GetAxis(buttonName) != 0f;
-        public static bool GetButtonDown(string buttonName) => GetAxis(buttonName) != 0f;
-        public static bool GetButtonUp(string buttonName) => false;
-        public static void ResetInputAxes() => s_Axes.Clear();
-
-        private static KeyCode KeyFromName(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return KeyCode.None;
-            string n = name.Replace(" ", string.Empty);
-            if (n.Length == 1 && char.IsDigit(n[0])) return KeyCode.Alpha0 + (n[0] - '0');
-            if (n == "enter") return KeyCode.Return;
-            if (n == "ctrl" || n == "leftctrl") return KeyCode.LeftControl;
-            if (n == "rightctrl") return KeyCode.RightControl;
-            if (n == "up" || n == "down" || n == "left" || n == "right") n += "arrow";
-            return Enum.TryParse(n, true, out KeyCode key) ? key : KeyCode.None;
-        }
-    }
-
-    public enum IMECompositionMode
-    {
-        Auto = 0,
-        On = 1,
-        Off = 2
     }
 
     public enum KeyCode

@@ -11,7 +11,7 @@ namespace UnityEngine
     {
         internal sealed class Messages
         {
-            public MethodInfo Awake, OnEnable, OnDisable, Start, Update, LateUpdate, FixedUpdate, OnDestroy, OnApplicationQuit;
+            public MethodInfo Awake, OnEnable, OnDisable, Start, Update, LateUpdate, OnDestroy, OnApplicationQuit;
         }
 
         private static readonly Dictionary<Type, Messages> s_Messages = new Dictionary<Type, Messages>();
@@ -42,28 +42,11 @@ namespace UnityEngine
                 if (!go.m_Destroyed && go.m_Transform.root.m_GameObject.m_Scene != 0) yield return go;
         }
 
-        internal static IEnumerable<GameObject> SceneRoots(int scene)
-        {
-            foreach (GameObject go in AllObjects())
-                if (!go.m_Destroyed && go.m_Transform.m_Parent == null && go.m_Scene == scene) yield return go;
-        }
-
-        internal static int RootIndex(Transform t)
-        {
-            int i = 0;
-            foreach (GameObject go in SceneRoots(t.m_GameObject.m_Scene))
-            {
-                if (go.m_Transform == t) return i;
-                i++;
-            }
-            return 0;
-        }
-
-        internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
+        internal static IEnumerable<Object> FindObjects(Type type)
         {
             foreach (GameObject go in SceneObjects())
             {
-                if (!includeInactive && !go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go))
                 {
                     yield return go;
@@ -108,7 +91,6 @@ namespace UnityEngine
                 Start = Find(type, "Start"),
                 Update = Find(type, "Update"),
                 LateUpdate = Find(type, "LateUpdate"),
-                FixedUpdate = Find(type, "FixedUpdate"),
                 OnDestroy = Find(type, "OnDestroy"),
                 OnApplicationQuit = Find(type, "OnApplicationQuit")
             };
@@ -219,11 +201,9 @@ namespace UnityEngine
                 b.m_Started = true;
                 object result = Call(b, GetMessages(b.GetType()).Start);
                 if (result is System.Collections.IEnumerator routine && b is MonoBehaviour mb && IsLive(mb.m_GameObject))
-                    Coroutine.Start(mb, routine, "Start");
+                    Coroutine.Start(mb, routine);
             }
         }
-
-        internal static void RunFixedUpdates() => RunPhase(m => m.FixedUpdate);
 
         internal static void RunUpdates() => RunPhase(m => m.Update);
 
@@ -294,7 +274,6 @@ namespace UnityEngine
         {
             Deactivate(c, false);
             if (c.m_Awoken) Call(c, GetMessages(c.GetType()).OnDestroy);
-            (c as MonoBehaviour)?.CancelDestroyToken();
             c.m_GameObject.m_Components.Remove(c);
             c.m_Destroyed = true;
             s_LiveDirty = true;
@@ -314,10 +293,7 @@ namespace UnityEngine
                     Deactivate(c, false);
             foreach (GameObject g in subtree)
                 foreach (Component c in g.m_Components.ToArray())
-                {
                     if (c.m_Awoken && !c.m_Destroyed) Call(c, GetMessages(c.GetType()).OnDestroy);
-                    (c as MonoBehaviour)?.CancelDestroyToken();
-                }
             foreach (GameObject g in subtree)
             {
                 foreach (Component c in g.m_Components) c.m_Destroyed = true;

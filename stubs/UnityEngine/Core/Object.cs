@@ -26,12 +26,6 @@ namespace UnityEngine
         InstanceID = 1
     }
 
-    public enum FindObjectsInactive
-    {
-        Exclude = 0,
-        Include = 1
-    }
-
     public class Object
     {
         private static int s_NextInstanceId;
@@ -88,18 +82,12 @@ namespace UnityEngine
 
         #region Instantiate
 
-        public static Object Instantiate(Object original) => ObjectCloner.Clone(original, null, false, null, null);
+        public static Object Instantiate(Object original) => ObjectCloner.Clone(original, null, false);
 
         public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false);
 
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) =>
-            ObjectCloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-            ObjectCloner.Clone(original, null, true, position, rotation);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
-            ObjectCloner.Clone(original, parent, true, position, rotation);
+            ObjectCloner.Clone(original, parent, instantiateInWorldSpace);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 
@@ -107,12 +95,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
             (T)Instantiate((Object)original, parent, worldPositionStays);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation, parent);
 
         #endregion
 
@@ -146,54 +128,19 @@ namespace UnityEngine
 
         #region Find
 
-        public static T FindObjectOfType<T>() where T : Object => FindObjectOfType<T>(false);
-
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object =>
-            (T)FindObjectOfType(typeof(T), includeInactive);
-
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
-
-        public static Object FindObjectOfType(Type type, bool includeInactive)
+        public static T FindFirstObjectByType<T>() where T : Object
         {
-            foreach (Object o in Lifecycle.FindObjects(type, includeInactive)) return o;
+            foreach (Object o in Lifecycle.FindObjects(typeof(T))) return (T)o;
             return null;
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
-
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
+        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object
         {
             var result = new List<T>();
-            foreach (Object o in Lifecycle.FindObjects(typeof(T), includeInactive)) result.Add((T)o);
+            foreach (Object o in Lifecycle.FindObjects(typeof(T))) result.Add((T)o);
+            if (sortMode == FindObjectsSortMode.InstanceID) result.Sort((a, b) => a.GetInstanceID().CompareTo(b.GetInstanceID()));
             return result.ToArray();
         }
-
-        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
-
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) =>
-            new List<Object>(Lifecycle.FindObjects(type, includeInactive)).ToArray();
-
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>(false);
-
-        public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object =>
-            FindObjectOfType<T>(findObjectsInactive == FindObjectsInactive.Include);
-
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>(false);
-
-        public static T FindAnyObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object =>
-            FindObjectOfType<T>(findObjectsInactive == FindObjectsInactive.Include);
-
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object =>
-            FindObjectsByType<T>(FindObjectsInactive.Exclude, sortMode);
-
-        public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object
-        {
-            T[] result = FindObjectsOfType<T>(findObjectsInactive == FindObjectsInactive.Include);
-            if (sortMode == FindObjectsSortMode.InstanceID) Array.Sort(result, (a, b) => a.GetInstanceID().CompareTo(b.GetInstanceID()));
-            return result;
-        }
-
-        public static Object[] FindObjectsByType(Type type, FindObjectsSortMode sortMode) => FindObjectsOfType(type, false);
 
         #endregion
     }

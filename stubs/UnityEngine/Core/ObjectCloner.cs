@@ -19,7 +19,7 @@ namespace UnityEngine
         private static readonly object Skip = new object();
         private static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
-        internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Transform parent, bool worldSpace)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -47,12 +47,7 @@ namespace UnityEngine
             {
                 root.m_Scene = SceneManager.ActiveHandle;
             }
-            if (position.HasValue)
-            {
-                rt.position = position.Value;
-                rt.rotation = rotation ?? Quaternion.identity;
-            }
-            else if (parent == null || worldSpace)
+            if (parent == null || worldSpace)
             {
                 rt.position = st.position;
                 rt.rotation = st.rotation;
@@ -98,7 +93,6 @@ namespace UnityEngine
             go.m_ActiveSelf = srcGo.m_ActiveSelf;
             go.tag = srcGo.tag;
             go.layer = srcGo.layer;
-            go.isStatic = srcGo.isStatic;
             go.hideFlags = srcGo.hideFlags;
             map[srcGo] = go;
             if (src is RectTransform srcRect) Transform.MakeRect(go).CopyLayout(srcRect);
@@ -141,7 +135,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    if (IsStandIn(t) || !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false) || f.IsDefined(typeof(SerializeReference), false)))
+                    if (IsStandIn(t) || !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
                         list.Add(f);
                 }
             }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player's main loop. Run builds the scene and runs frames (about 60 a second)
 // until Application.Quit; Step runs one frame in Unity's order: frame-start hooks (console, input),
-// Start, FixedUpdate, Update, coroutines, main-thread continuations, LateUpdate, end of frame, destroys.
+// Start, Update, coroutines, main-thread continuations, LateUpdate, end of frame, destroys.
 // [RuntimeInitializeOnLoadMethod] methods run once before the first scene object exists.
 using System;
 using System.Collections.Generic;
@@ -24,16 +24,8 @@ namespace UnityEngine
         /// <summary>True while Run is running frames.</summary>
         public static bool IsRunning { get; private set; }
 
-        /// <summary>Set by Application.Quit; Run ends after the current frame.</summary>
-        public static bool IsQuitRequested => s_QuitRequested;
-
-        public static int ExitCode { get; private set; }
-
         /// <summary>First thing in every frame, before input is sampled (the console applies its commands here).</summary>
         public static event Action OnFrameStart;
-
-        /// <summary>After Start and FixedUpdate, just before the components' Update.</summary>
-        public static event Action OnBeforeUpdate;
 
         /// <summary>Builds the scene, then runs frames until Application.Quit.</summary>
         public static void Run(Action buildScene)
@@ -50,8 +42,7 @@ namespace UnityEngine
                 {
                     long frameStart = clock.ElapsedMilliseconds;
                     Step();
-                    int frameMs = Application.targetFrameRate > 0 ? 1000 / Application.targetFrameRate : 16;
-                    long rest = frameMs - (clock.ElapsedMilliseconds - frameStart);
+                    long rest = 16 - (clock.ElapsedMilliseconds - frameStart);
                     if (rest > 0 && !s_QuitRequested) Thread.Sleep((int)rest);
                 }
                 Shutdown();
@@ -91,8 +82,6 @@ namespace UnityEngine
             }
             SceneManager.ProcessPending();
             Lifecycle.RunStarts();
-            Lifecycle.RunFixedUpdates();
-            Guard(OnBeforeUpdate);
             Lifecycle.RunUpdates();
             Coroutine.RunFrame();
             s_Context.Execute();
@@ -105,11 +94,7 @@ namespace UnityEngine
         public static void Restart() => s_RestartPending = true;
 
         /// <summary>Called by Application.Quit: Run ends after the current frame.</summary>
-        public static void RequestQuit(int exitCode = 0)
-        {
-            ExitCode = exitCode;
-            s_QuitRequested = true;
-        }
+        public static void RequestQuit() => s_QuitRequested = true;
 
         /// <summary>Sets up the main thread (its SynchronizationContext) and runs the before-scene
         /// [RuntimeInitializeOnLoadMethod] methods; called by Run, Step and the first GameObject.</summary>
@@ -127,7 +112,6 @@ namespace UnityEngine
         private static void Shutdown()
         {
             Lifecycle.RunApplicationQuit();
-            Application.OnQuitting();
             DestroyAll();
         }
 

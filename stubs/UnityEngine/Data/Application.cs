@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: the player's folders, identity and platform.
+// Stand-in for UnityEngine.Application: the player's folders and version.
 // dataPath is <program dir>/Assets unless SOLRADOR_DATA_PATH names another folder;
 // persistentDataPath and temporaryCachePath come from SOLRADOR_PERSISTENT_PATH and
 // SOLRADOR_CACHE_PATH (defaults ~/.local/share/SolraDor and /tmp/SolraDor) and are created on
@@ -20,17 +20,6 @@ namespace UnityEngine
             Ensure(Env("SOLRADOR_CACHE_PATH") ?? Path.Combine(Path.GetTempPath(), "SolraDor"));
 
         public static string version => "1.0.0";
-
-        public static string productName => "SolraDor";
-
-        public static string companyName => "SolraDor";
-
-        public static bool isPlaying => true;
-
-        /// <summary>Opens nothing: the program talks only to this machine.</summary>
-        public static void OpenURL(string url)
-        {
-        }
 
         private static string Env(string name)
         {

@@ -13,9 +13,8 @@
 //     UnityEngine.UI, GameFramework...). `Transform` and `RectTransform` items set values on the
 //     object's own transform instead of adding one.
 //   - Values go to public fields/properties or [SerializeField] fields (base classes included,
-//     name matched exactly, else ignoring case) and are parsed by the member's type: string (may
-//     be double-quoted, with \" \\ \n escapes, to hold ',', ';' or ')'), int, long, float, double,
-//     bool, enum (by name), Vector2 `x,y`, Vector3 `x,y,z`, Color/Color32 `#RRGGBB` or `#RRGGBBAA`.
+//     name matched exactly, else ignoring case) and are parsed by the member's type: string (without
+//     ',', ';' or ')'), int, float, bool, enum (by name), Vector2 `x,y`, Color `#RRGGBB` or `#RRGGBBAA`.
 //   - When any item is a UI component (UnityEngine.UI / UnityEngine.EventSystems types, Canvas,
 //     CanvasGroup, RectTransform) every object of the prefab gets a RectTransform.
 //
@@ -30,7 +29,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -204,77 +202,37 @@ namespace UnityEngine
             var inv = CultureInfo.InvariantCulture;
             if (type == typeof(string))
             {
-                return Unquote(raw);
+                return raw;
             }
             if (type.IsEnum)
             {
                 return Enum.Parse(type, raw, true);
             }
-            if (type == typeof(Vector2) || type == typeof(Vector3))
+            if (type == typeof(Vector2))
             {
                 var parts = raw.Split(',');
-                float F(int i) => i < parts.Length ? float.Parse(parts[i], inv) : 0f;
-                return type == typeof(Vector2) ? new Vector2(F(0), F(1)) : (object)new Vector3(F(0), F(1), F(2));
+                return new Vector2(float.Parse(parts[0], inv), float.Parse(parts[1], inv));
             }
-            if (type == typeof(Color) || type == typeof(Color32))
+            if (type == typeof(Color))
             {
                 if (!ColorUtility.TryParseHtmlString(raw, out var color))
                 {
                     throw new FormatException("'" + raw + "' is not a #RRGGBBAA colour");
                 }
-                return type == typeof(Color) ? color : (object)(Color32)color;
+                return color;
             }
             return System.Convert.ChangeType(raw, type, inv);
         }
 
-        private static string Unquote(string raw)
-        {
-            if (raw.Length < 2 || raw[0] != '"' || raw[raw.Length - 1] != '"')
-            {
-                return raw;
-            }
-            var sb = new StringBuilder();
-            for (int i = 1; i < raw.Length - 1; i++)
-            {
-                char c = raw[i];
-                if (c == '\\' && i + 1 < raw.Length - 1)
-                {
-                    c = raw[++i];
-                    sb.Append(c == 'n' ? '\n' : c);
-                }
-                else
-                {
-                    sb.Append(c);
-                }
-            }
-            return sb.ToString();
-        }
-
-        /// <summary>Splits at <paramref name="separator"/> outside parentheses and double quotes.</summary>
+        /// <summary>Splits at <paramref name="separator"/> outside parentheses.</summary>
         private static List<string> Split(string text, char separator)
         {
             var parts = new List<string>();
             int depth = 0, start = 0;
-            bool quoted = false;
             for (int i = 0; i < text.Length; i++)
             {
                 char c = text[i];
-                if (quoted)
-                {
-                    if (c == '\\')
-                    {
-                        i++;
-                    }
-                    else if (c == '"')
-                    {
-                        quoted = false;
-                    }
-                }
-                else if (c == '"')
-                {
-                    quoted = true;
-                }
-                else if (c == '(')
+                if (c == '(')
                 {
                     depth++;
                 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEditor.AssetDatabase, the editor resource mode's loader: "Assets/..." paths are
 // read from Application.dataPath. .prefab gives a GameObject template (PrefabParser); text files
-// (.txt .xml .json .bytes .csv) give a TextAsset; .png/.jpg a Texture2D (or a Sprite when asked);
+// (.txt .xml .json .bytes) give a TextAsset; .png/.jpg a Texture2D (or a Sprite when asked);
 // .mat a blank Material; .wav/.mp3 an AudioClip. An art path with no file (or an art format that
 // is not decoded) gives a blank placeholder of the asked type. Loaded assets are cached per path
 // and type until destroyed, as Unity shares one asset object among its users.
@@ -16,9 +16,9 @@ namespace UnityEditor
     {
         private static readonly Dictionary<(string, Type), Object> Cache = new Dictionary<(string, Type), Object>();
 
-        private static readonly HashSet<string> TextExtensions = new HashSet<string> { ".txt", ".xml", ".json", ".bytes", ".csv", ".html", ".htm", ".yaml", ".md" };
-        private static readonly HashSet<string> ImageExtensions = new HashSet<string> { ".png", ".jpg", ".jpeg", ".tga", ".bmp", ".psd", ".tif", ".tiff", ".gif", ".exr", ".hdr" };
-        private static readonly HashSet<string> AudioExtensions = new HashSet<string> { ".wav", ".mp3", ".ogg", ".aif", ".aiff" };
+        private static readonly HashSet<string> TextExtensions = new HashSet<string> { ".txt", ".xml", ".json", ".bytes" };
+        private static readonly HashSet<string> ImageExtensions = new HashSet<string> { ".png", ".jpg" };
+        private static readonly HashSet<string> AudioExtensions = new HashSet<string> { ".wav", ".mp3" };
 
         /// <summary>The file an "Assets/..." path names: Application.dataPath stands for "Assets".</summary>
         private static string GetFullPath(string assetPath)

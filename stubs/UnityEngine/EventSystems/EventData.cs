@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems event data: BaseEventData, PointerEventData and AxisEventData.
+// Stand-in for Unity's UnityEngine.EventSystems event data: BaseEventData and PointerEventData.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -16,17 +16,7 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData : AbstractEventData
     {
-        private readonly EventSystem m_EventSystem;
-
-        public BaseEventData(EventSystem eventSystem) => m_EventSystem = eventSystem;
-
-        public BaseInputModule currentInputModule => m_EventSystem != null ? m_EventSystem.currentInputModule : null;
-
-        public GameObject selectedObject
-        {
-            get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
-            set => m_EventSystem?.SetSelectedGameObject(value, this);
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
@@ -70,15 +60,11 @@ namespace UnityEngine.EventSystems
 
         public int clickCount { get; set; }
 
-        public Vector2 scrollDelta { get; set; }
-
         public bool useDragThreshold { get; set; }
 
         public bool dragging { get; set; }
 
         public InputButton button { get; set; }
-
-        public Camera enterEventCamera => pointerCurrentRaycast.module == null ? null : pointerCurrentRaycast.module.eventCamera;
 
         public Camera pressEventCamera => pointerPressRaycast.module == null ? null : pointerPressRaycast.module.eventCamera;
 
@@ -97,25 +83,5 @@ namespace UnityEngine.EventSystems
         private GameObject _pointerPress;
 
         public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
-
-        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
-    }
-
-    public enum MoveDirection
-    {
-        Left,
-        Up,
-        Right,
-        Down,
-        None
-    }
-
-    public class AxisEventData : BaseEventData
-    {
-        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-
-        public Vector2 moveVector { get; set; }
-
-        public MoveDirection moveDir { get; set; }
     }
 }

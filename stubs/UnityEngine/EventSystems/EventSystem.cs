@@ -14,12 +14,6 @@ namespace UnityEngine.EventSystems
         private bool _selecting;
 
         [SerializeField]
-        private GameObject m_FirstSelected;
-
-        [SerializeField]
-        private bool m_sendNavigationEvents = true;
-
-        [SerializeField]
         private int m_DragThreshold = 10;
 
         /// <summary>The first enabled event system; setting one puts it first.</summary>
@@ -33,22 +27,10 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool sendNavigationEvents
-        {
-            get => m_sendNavigationEvents;
-            set => m_sendNavigationEvents = value;
-        }
-
         public int pixelDragThreshold
         {
             get => m_DragThreshold;
             set => m_DragThreshold = value;
-        }
-
-        public GameObject firstSelectedGameObject
-        {
-            get => m_FirstSelected;
-            set => m_FirstSelected = value;
         }
 
         public BaseInputModule currentInputModule => _currentInputModule;
@@ -126,12 +108,6 @@ namespace UnityEngine.EventSystems
             }
             _systems.Remove(this);
             base.OnDisable();
-        }
-
-        protected override void Start()
-        {
-            base.Start();
-            if (m_FirstSelected != null) SetSelectedGameObject(m_FirstSelected);
         }
 
         /// <summary>Activates the first module that wants to run, then lets it process this frame's input.</summary>

@@ -30,8 +30,7 @@ namespace UnityEngine.EventSystems
     public class EventTrigger : MonoBehaviour,
         IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler,
         IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler,
-        IScrollHandler, IUpdateSelectedHandler, ISelectHandler, IDeselectHandler, IMoveHandler, ISubmitHandler,
-        ICancelHandler
+        IUpdateSelectedHandler, ISelectHandler, IDeselectHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData> { }
@@ -71,12 +70,8 @@ namespace UnityEngine.EventSystems
         public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
         public virtual void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
         public virtual void OnDrop(PointerEventData eventData) => Execute(EventTriggerType.Drop, eventData);
-        public virtual void OnScroll(PointerEventData eventData) => Execute(EventTriggerType.Scroll, eventData);
         public virtual void OnUpdateSelected(BaseEventData eventData) => Execute(EventTriggerType.UpdateSelected, eventData);
         public virtual void OnSelect(BaseEventData eventData) => Execute(EventTriggerType.Select, eventData);
         public virtual void OnDeselect(BaseEventData eventData) => Execute(EventTriggerType.Deselect, eventData);
-        public virtual void OnMove(AxisEventData eventData) => Execute(EventTriggerType.Move, eventData);
-        public virtual void OnSubmit(BaseEventData eventData) => Execute(EventTriggerType.Submit, eventData);
-        public virtual void OnCancel(BaseEventData eventData) => Execute(EventTriggerType.Cancel, eventData);
     }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine.EventSystems
         public Vector3 worldPosition;
         public Vector3 worldNormal;
         public Vector2 screenPosition;
-        public int displayIndex;
 
         public bool isValid => module != null && gameObject != null;
 

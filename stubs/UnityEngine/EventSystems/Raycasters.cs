@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.EventSystems raycasters: BaseRaycaster (registered with the event systems while
-// enabled) and PhysicsRaycaster (a ray from the event camera through the pointer against the colliders).
-using System;
+// enabled) and PhysicsRaycaster (the event camera and mask; the project's own subclass casts the ray).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -46,15 +45,12 @@ namespace UnityEngine.EventSystems
     }
 
     [RequireComponent(typeof(Camera))]
-    public class PhysicsRaycaster : BaseRaycaster
+    public abstract class PhysicsRaycaster : BaseRaycaster
     {
         protected const int kNoEventMaskSet = -1;
 
         [SerializeField]
         protected int m_EventMask = kNoEventMaskSet;
-
-        [SerializeField]
-        protected int m_MaxRayIntersections;
 
         protected Camera m_EventCamera;
 
@@ -67,36 +63,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public virtual int depth => 0;
-
         public int finalEventMask => m_EventMask;
-
-        public int maxRayIntersections
-        {
-            get => m_MaxRayIntersections;
-            set => m_MaxRayIntersections = value;
-        }
-
-        /// <summary>Appends the colliders under the pointer, nearest first.</summary>
-        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
-        {
-            if (eventCamera == null) return;
-            var ray = eventCamera.ScreenPointToRay(eventData.position);
-            var hits = Physics.RaycastAll(ray, eventCamera.farClipPlane - eventCamera.nearClipPlane, finalEventMask);
-            Array.Sort(hits, (r1, r2) => r1.distance.CompareTo(r2.distance));
-            foreach (var hit in hits)
-            {
-                resultAppendList.Add(new RaycastResult
-                {
-                    gameObject = hit.collider.gameObject,
-                    module = this,
-                    distance = hit.distance,
-                    worldPosition = hit.point,
-                    worldNormal = hit.normal,
-                    screenPosition = eventData.position,
-                    index = resultAppendList.Count
-                });
-            }
-        }
     }
 }

@@ -15,7 +15,5 @@ namespace UnityEngine.EventSystems
 
         /// <summary>True while the component is enabled on an object active in the hierarchy.</summary>
         public virtual bool IsActive() => isActiveAndEnabled;
-
-        public bool IsDestroyed() => this == null;
     }
 }

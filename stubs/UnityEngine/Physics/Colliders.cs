@@ -1,22 +1,13 @@
-// Stand-in for UnityEngine's colliders: the 3D shapes (box, sphere, capsule, mesh) answer ray
-// queries against their real world-space shape for Physics.Raycast; WheelCollider and the 2D
-// colliders only keep their values. No simulation runs.
+// Stand-in for UnityEngine's colliders: the 3D shapes (box, sphere, mesh) answer ray queries
+// against their real world-space shape for Physics.Raycast; CapsuleCollider, WheelCollider and the
+// 2D colliders only keep their values. No simulation runs.
 using System;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction
-    {
-        UseGlobal = 0,
-        Ignore = 1,
-        Collide = 2
-    }
-
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-
-        public bool isTrigger { get; set; }
 
         /// <summary>World-space axis-aligned box around the collider.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -119,80 +110,6 @@ namespace UnityEngine
     public class CapsuleCollider : Collider
     {
         public Vector3 center { get; set; }
-
-        public float radius { get; set; } = 0.5f;
-
-        public float height { get; set; } = 2f;
-
-        /// <summary>Local axis of the capsule: 0 = X, 1 = Y, 2 = Z.</summary>
-        public int direction { get; set; } = 1;
-
-        public override Bounds bounds
-        {
-            get
-            {
-                var (a, b, r) = Segment();
-                var box = new Bounds(a, Vector3.one * (2f * r));
-                box.Encapsulate(new Bounds(b, Vector3.one * (2f * r)));
-                return box;
-            }
-        }
-
-        /// <summary>World end points of the capsule's axis and its world radius.</summary>
-        private (Vector3, Vector3, float) Segment()
-        {
-            var scale = transform.lossyScale;
-            float r = radius * Math.Max(Math.Abs(scale[(direction + 1) % 3]), Math.Abs(scale[(direction + 2) % 3]));
-            var axis = Vector3.zero;
-            axis[direction] = 1f;
-            var worldAxis = transform.TransformVector(axis);
-            float half = Math.Max(0f, height * 0.5f * worldAxis.magnitude - r);
-            var c = transform.TransformPoint(center);
-            return (c - worldAxis.normalized * half, c + worldAxis.normalized * half, r);
-        }
-
-        internal override bool RaycastShape(Ray ray, out float distance, out Vector3 normal)
-        {
-            var (a, b, r) = Segment();
-            distance = float.MaxValue;
-            normal = Vector3.zero;
-            var ab = b - a;
-            float length = ab.magnitude;
-            var axis = length > 0f ? ab / length : Vector3.up;
-            // Cylinder body: solve |(p - a) - ((p - a)·axis) axis| = r for p on the ray.
-            var d = ray.direction - Vector3.Dot(ray.direction, axis) * axis;
-            var o = ray.origin - a - Vector3.Dot(ray.origin - a, axis) * axis;
-            float qa = d.sqrMagnitude, qb = 2f * Vector3.Dot(d, o), qc = o.sqrMagnitude - r * r;
-            float disc = qb * qb - 4f * qa * qc;
-            if (qa > 1e-12f && disc >= 0f)
-            {
-                float sq = (float)Math.Sqrt(disc);
-                foreach (float t in new[] { (-qb - sq) / (2f * qa), (-qb + sq) / (2f * qa) })
-                {
-                    float along = Vector3.Dot(ray.GetPoint(Math.Max(t, 0f)) - a, axis);
-                    if (t >= 0f && along >= 0f && along <= length && t < distance)
-                    {
-                        distance = t;
-                    }
-                }
-            }
-            foreach (var cap in new[] { a, b })
-            {
-                if (Geometry.RaySphere(ray, cap, r, out float t) && t < distance)
-                {
-                    distance = t;
-                }
-            }
-            // A ray starting inside the capsule does not report it, as in Unity.
-            float s = Mathf.Clamp(Vector3.Dot(ray.origin - a, axis), 0f, length);
-            if (distance == float.MaxValue || (a + axis * s - ray.origin).sqrMagnitude < r * r)
-            {
-                return false;
-            }
-            var p = ray.GetPoint(distance);
-            normal = (p - (a + axis * Mathf.Clamp(Vector3.Dot(p - a, axis), 0f, length))).normalized;
-            return true;
-        }
     }
 
     public class MeshCollider : Collider
@@ -237,8 +154,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public Vector2 offset { get; set; }
-
-        public bool isTrigger { get; set; }
     }
 
     public class BoxCollider2D : Collider2D

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Physics ray queries and RaycastHit: rays are tested against every
 // enabled 3D collider on an active object whose layer is in the mask (see Colliders.cs); a ray
 // starting inside a collider does not report it.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -21,14 +20,9 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
-            var hits = RaycastAll(ray, maxDistance, layerMask, queryTriggerInteraction);
+            var hits = RaycastAll(ray, maxDistance, layerMask);
             hitInfo = default;
             foreach (var hit in hits)
             {
@@ -40,38 +34,19 @@ namespace UnityEngine
             return hitInfo.collider != null;
         }
 
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(ray, out _, maxDistance, layerMask, queryTriggerInteraction);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(new Ray(origin, direction), out _, maxDistance, layerMask, queryTriggerInteraction);
-
-        /// <summary>Every collider the ray hits within maxDistance, in no particular order (as in Unity).</summary>
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        /// <summary>Every collider the ray hits within maxDistance, in no particular order (as in Unity), triggers too.</summary>
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
         {
-            // UseGlobal follows Unity's default setting, which hits triggers.
-            bool hitTriggers = queryTriggerInteraction != QueryTriggerInteraction.Ignore;
             var hits = new List<RaycastHit>();
             foreach (var collider in Object.FindObjectsByType<Collider>(FindObjectsSortMode.None))
             {
                 if (collider.enabled && collider.gameObject.activeInHierarchy && (layerMask & (1 << collider.gameObject.layer)) != 0 &&
-                    (hitTriggers || !collider.isTrigger) && collider.Raycast(ray, out var hit, maxDistance))
+                    collider.Raycast(ray, out var hit, maxDistance))
                 {
                     hits.Add(hit);
                 }
             }
             return hits.ToArray();
         }
-
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            RaycastAll(new Ray(origin, direction), maxDistance, layerMask, queryTriggerInteraction);
     }
 }

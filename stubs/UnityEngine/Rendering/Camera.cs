@@ -65,8 +65,6 @@ namespace UnityEngine
 
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-
         public Vector3 ScreenToViewportPoint(Vector3 position) =>
             new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
 

@@ -75,12 +75,6 @@ namespace UnityEngine
             set => SetColor(ColorId, value);
         }
 
-        public Texture mainTexture
-        {
-            get => GetTexture(MainTexId);
-            set => SetTexture(MainTexId, value);
-        }
-
         public Vector2 mainTextureOffset
         {
             get => GetTextureOffset(MainTexId);
@@ -212,12 +206,9 @@ namespace UnityEngine
         public ComputeBuffer(int count, int stride)
         {
             this.count = count;
-            this.stride = stride;
         }
 
         public int count { get; }
-
-        public int stride { get; }
 
         public void Release()
         {

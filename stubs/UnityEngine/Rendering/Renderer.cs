@@ -10,8 +10,6 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        private Material[] _sharedMaterials = Array.Empty<Material>();
-
         public bool enabled { get; set; } = true;
 
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
@@ -24,51 +22,13 @@ namespace UnityEngine
 
         public bool allowOcclusionWhenDynamic { get; set; } = true;
 
-        public Material sharedMaterial
-        {
-            get => _sharedMaterials.Length > 0 ? _sharedMaterials[0] : null;
-            set
-            {
-                if (_sharedMaterials.Length == 0)
-                {
-                    _sharedMaterials = new Material[1];
-                }
-                _sharedMaterials[0] = value;
-            }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get => (Material[])_sharedMaterials.Clone();
-            set => _sharedMaterials = (Material[])(value ?? Array.Empty<Material>()).Clone();
-        }
+        public Material sharedMaterial { get; set; }
 
         /// <summary>This renderer's own copy of the shared material, made on first access (a blank one if none).</summary>
         public Material material
         {
-            get
-            {
-                if (_sharedMaterials.Length == 0)
-                {
-                    _sharedMaterials = new Material[1];
-                }
-                _sharedMaterials[0] = Instance(_sharedMaterials[0]);
-                return _sharedMaterials[0];
-            }
+            get => sharedMaterial = Instance(sharedMaterial);
             set => sharedMaterial = value;
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                for (int i = 0; i < _sharedMaterials.Length; i++)
-                {
-                    _sharedMaterials[i] = Instance(_sharedMaterials[i]);
-                }
-                return (Material[])_sharedMaterials.Clone();
-            }
-            set => sharedMaterials = value;
         }
 
         /// <summary>World-space box around what is drawn: the mesh's bounds for a mesh renderer.</summary>
@@ -196,7 +156,5 @@ namespace UnityEngine
     public static class RenderSettings
     {
         public static Material skybox { get; set; }
-
-        public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
     }
 }

@@ -47,19 +47,6 @@ namespace UnityEngine.Rendering
         Back = 2
     }
 
-    public enum CompareFunction
-    {
-        Disabled = 0,
-        Never = 1,
-        Less = 2,
-        Equal = 3,
-        LessEqual = 4,
-        Greater = 5,
-        NotEqual = 6,
-        GreaterEqual = 7,
-        Always = 8
-    }
-
     public enum RenderQueue
     {
         Background = 1000,

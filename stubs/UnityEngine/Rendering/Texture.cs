@@ -50,14 +50,8 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
-            format = textureFormat;
             Resize(width, height);
         }
-
-        public TextureFormat format { get; private set; }
-
-        /// <summary>The pixel at (x, y), coordinates clamped to the texture.</summary>
-        public Color GetPixel(int x, int y) => _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 
         public void SetPixel(int x, int y, Color color)
         {
@@ -66,8 +60,6 @@ namespace UnityEngine
                 _pixels[y * width + x] = color;
             }
         }
-
-        public Color[] GetPixels() => (Color[])_pixels.Clone();
 
         public void SetPixels(Color[] colors) => Array.Copy(colors, _pixels, _pixels.Length);
 

@@ -1,12 +1,11 @@
-// Stand-in for Unity's UnityEngine.UI.Button: a left click or a submit on an active, interactable button invokes
-// onClick.
+// Stand-in for Unity's UnityEngine.UI.Button: a left click on an active, interactable button invokes onClick.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -20,18 +19,10 @@ namespace UnityEngine.UI
             set => m_OnClick = value;
         }
 
-        private void Press()
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            m_OnClick.Invoke();
-        }
-
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            Press();
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
+            m_OnClick.Invoke();
         }
-
-        public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 }

@@ -1,33 +1,12 @@
-// Stand-in for Unity's UnityEngine.Canvas, CanvasGroup and RenderMode: sorting and group settings kept as state,
+// Stand-in for Unity's UnityEngine.Canvas and CanvasGroup: sorting and group settings kept as state,
 // read by the UI raycaster and by Selectable.
 namespace UnityEngine
 {
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
-    }
-
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
-
-        public Camera worldCamera { get; set; }
-
         public bool overrideSorting { get; set; }
 
         public int sortingOrder { get; set; }
-
-        public int sortingLayerID { get; set; }
-
-        public string sortingLayerName { get; set; } = "Default";
-
-        public float planeDistance { get; set; } = 100f;
-
-        public float scaleFactor { get; set; } = 1f;
-
-        public bool pixelPerfect { get; set; }
 
         /// <summary>True when no Canvas sits above this one.</summary>
         public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
@@ -48,8 +27,6 @@ namespace UnityEngine
 
         /// <summary>The order this canvas sorts in: its own when it overrides sorting or is a root, else its root's.</summary>
         public int renderOrder => overrideSorting || isRootCanvas ? sortingOrder : rootCanvas.sortingOrder;
-
-        public static void ForceUpdateCanvases() { }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -68,5 +45,18 @@ namespace UnityEngine
         public bool blocksRaycasts { get; set; } = true;
 
         public bool ignoreParentGroups { get; set; }
+
+        /// <summary>False when an enabled group at or above t (up to one ignoring its parents) has the flag off.</summary>
+        internal static bool Allows(Transform t, System.Func<CanvasGroup, bool> flag)
+        {
+            for (; t != null; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group == null || !group.enabled) continue;
+                if (!flag(group)) return false;
+                if (group.ignoreParentGroups) break;
+            }
+            return true;
+        }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI.Dropdown: a list of options and the chosen index. Setting value fires
-// onValueChanged (SetValueWithoutNotify does not) and shows the option in captionText. No list is drawn: Show and
-// Hide only mark it expanded.
+// onValueChanged (SetValueWithoutNotify does not) and shows the option in captionText. No list is drawn, so a click
+// ends here.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -16,44 +16,14 @@ namespace UnityEngine.UI
             [SerializeField]
             private string m_Text;
 
-            [SerializeField]
-            private Sprite m_Image;
-
             public OptionData() { }
 
             public OptionData(string text) => m_Text = text;
-
-            public OptionData(Sprite image) => m_Image = image;
-
-            public OptionData(string text, Sprite image)
-            {
-                m_Text = text;
-                m_Image = image;
-            }
 
             public string text
             {
                 get => m_Text;
                 set => m_Text = value;
-            }
-
-            public Sprite image
-            {
-                get => m_Image;
-                set => m_Image = value;
-            }
-        }
-
-        [Serializable]
-        public class OptionDataList
-        {
-            [SerializeField]
-            private List<OptionData> m_Options = new List<OptionData>();
-
-            public List<OptionData> options
-            {
-                get => m_Options;
-                set => m_Options = value;
             }
         }
 
@@ -67,25 +37,13 @@ namespace UnityEngine.UI
         private Text m_CaptionText;
 
         [SerializeField]
-        private Image m_CaptionImage;
-
-        [SerializeField]
-        private Text m_ItemText;
-
-        [SerializeField]
-        private Image m_ItemImage;
-
-        [SerializeField]
         private int m_Value;
 
         [SerializeField]
-        private OptionDataList m_Options = new OptionDataList();
+        private List<OptionData> m_Options = new List<OptionData>();
 
         [SerializeField]
         private DropdownEvent m_OnValueChanged = new DropdownEvent();
-
-        [SerializeField]
-        private float m_AlphaFadeSpeed = 0.15f;
 
         /// <summary>The list's template; without one set, the child named Template, made (inactive) if missing.</summary>
         public RectTransform template
@@ -124,30 +82,12 @@ namespace UnityEngine.UI
             set => m_CaptionText = value;
         }
 
-        public Image captionImage
-        {
-            get => m_CaptionImage;
-            set => m_CaptionImage = value;
-        }
-
-        public Text itemText
-        {
-            get => m_ItemText;
-            set => m_ItemText = value;
-        }
-
-        public Image itemImage
-        {
-            get => m_ItemImage;
-            set => m_ItemImage = value;
-        }
-
         public List<OptionData> options
         {
-            get => m_Options.options;
+            get => m_Options;
             set
             {
-                m_Options.options = value;
+                m_Options = value;
                 RefreshShownValue();
             }
         }
@@ -157,14 +97,6 @@ namespace UnityEngine.UI
             get => m_OnValueChanged;
             set => m_OnValueChanged = value;
         }
-
-        public float alphaFadeSpeed
-        {
-            get => m_AlphaFadeSpeed;
-            set => m_AlphaFadeSpeed = value;
-        }
-
-        public bool IsExpanded { get; private set; }
 
         public int value
         {
@@ -187,26 +119,9 @@ namespace UnityEngine.UI
         {
             var data = options.Count > 0 ? options[Mathf.Clamp(m_Value, 0, options.Count - 1)] : new OptionData();
             if (captionText != null) captionText.text = data.text ?? string.Empty;
-            if (m_CaptionImage != null)
-            {
-                m_CaptionImage.sprite = data.image;
-                m_CaptionImage.enabled = data.image != null;
-            }
-        }
-
-        public void AddOptions(List<OptionData> options)
-        {
-            this.options.AddRange(options);
-            RefreshShownValue();
         }
 
         public void AddOptions(List<string> options)
-        {
-            foreach (var option in options) this.options.Add(new OptionData(option));
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<Sprite> options)
         {
             foreach (var option in options) this.options.Add(new OptionData(option));
             RefreshShownValue();
@@ -219,30 +134,12 @@ namespace UnityEngine.UI
             RefreshShownValue();
         }
 
-        public void Show()
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            IsExpanded = true;
-        }
-
-        public void Hide() => IsExpanded = false;
-
-        public virtual void OnPointerClick(PointerEventData eventData) => Show();
-
-        public virtual void OnSubmit(BaseEventData eventData) => Show();
-
-        public virtual void OnCancel(BaseEventData eventData) => Hide();
+        public virtual void OnPointerClick(PointerEventData eventData) { }
 
         protected override void Start()
         {
             base.Start();
             RefreshShownValue();
-        }
-
-        protected override void OnDisable()
-        {
-            Hide();
-            base.OnDisable();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Font, CharacterInfo, FontStyle and TextAnchor. There is no font file here: every
+// Stand-in for Unity's UnityEngine.Font, CharacterInfo and FontStyle. There is no font file here: every
 // font measures its glyphs with the proportional advance widths of a plain sans-serif face, scaled by the size
 // asked for, so text widths come out as real numbers.
 
@@ -12,40 +12,9 @@ namespace UnityEngine
         BoldAndItalic = 3
     }
 
-    public enum TextAnchor
-    {
-        UpperLeft = 0,
-        UpperCenter = 1,
-        UpperRight = 2,
-        MiddleLeft = 3,
-        MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8
-    }
-
     public struct CharacterInfo
     {
-        public int index;
-        public int size;
-        public FontStyle style;
-
         public int advance { get; set; }
-
-        public int glyphWidth { get; set; }
-
-        public int glyphHeight { get; set; }
-
-        public int bearing { get; set; }
-
-        public int minX => bearing;
-
-        public int maxX => bearing + glyphWidth;
-
-        public int minY { get; set; }
-
-        public int maxY => minY + glyphHeight;
     }
 
     public sealed class Font : Object
@@ -59,40 +28,18 @@ namespace UnityEngine
         /// <summary>The font a Text uses when none is set.</summary>
         internal static Font Builtin => _builtin ??= new Font("LegacyRuntime");
 
-        private int _fontSize = 16;
-
-        public int fontSize => _fontSize;
-
-        public bool dynamic => true;
-
-        public int lineHeight => Mathf.CeilToInt(_fontSize * 1.15f);
+        private const int FontSize = 16;
 
         public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal) { }
-
-        public bool HasCharacter(char c) => !char.IsControl(c);
-
-        public bool GetCharacterInfo(char ch, out CharacterInfo info) => GetCharacterInfo(ch, out info, 0, FontStyle.Normal);
-
-        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size) => GetCharacterInfo(ch, out info, size, FontStyle.Normal);
 
         /// <summary>Fills the glyph's metrics at the given size (0: the font's own size); bold glyphs are a tenth wider.</summary>
         public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style)
         {
-            var pixelSize = size > 0 ? size : _fontSize;
+            var pixelSize = size > 0 ? size : FontSize;
             var em = Em(ch);
             if (style == FontStyle.Bold || style == FontStyle.BoldAndItalic) em *= 1.1f;
-            info = new CharacterInfo
-            {
-                index = ch,
-                size = size,
-                style = style,
-                advance = Mathf.RoundToInt(em * pixelSize),
-                glyphWidth = Mathf.RoundToInt(em * pixelSize * 0.9f),
-                glyphHeight = pixelSize,
-                bearing = Mathf.RoundToInt(em * pixelSize * 0.05f),
-                minY = -Mathf.RoundToInt(pixelSize * 0.2f)
-            };
-            return HasCharacter(ch);
+            info = new CharacterInfo { advance = Mathf.RoundToInt(em * pixelSize) };
+            return !char.IsControl(ch);
         }
 
         /// <summary>Advance width of a character in ems.</summary>

@@ -2,25 +2,8 @@
 // state.
 namespace UnityEngine.UI
 {
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
-        public enum FillMethod
-        {
-            Horizontal,
-            Vertical,
-            Radial90,
-            Radial180,
-            Radial360
-        }
-
         [SerializeField]
         private Sprite m_Sprite;
 
@@ -33,20 +16,6 @@ namespace UnityEngine.UI
             set => m_Sprite = value;
         }
 
-        public Sprite overrideSprite { get; set; }
-
-        public Type type { get; set; } = Type.Simple;
-
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-
-        public int fillOrigin { get; set; }
-
-        public bool fillClockwise { get; set; } = true;
-
-        public bool fillCenter { get; set; } = true;
-
-        public bool preserveAspect { get; set; }
-
         /// <summary>Share of the image shown when Filled, kept between 0 and 1.</summary>
         public float fillAmount
         {
@@ -55,26 +24,15 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         [SerializeField]
         private Texture m_Texture;
-
-        [SerializeField]
-        private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
         public Texture texture
         {
             get => m_Texture;
             set => m_Texture = value;
         }
-
-        public Rect uvRect
-        {
-            get => m_UVRect;
-            set => m_UVRect = value;
-        }
-
-        public override Texture mainTexture => m_Texture;
     }
 }

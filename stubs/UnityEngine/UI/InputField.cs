@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class InputField : Selectable, IPointerClickHandler, ISubmitHandler, IUpdateSelectedHandler
+    public class InputField : Selectable, IPointerClickHandler, IUpdateSelectedHandler
     {
         public enum ContentType
         {
@@ -22,13 +22,6 @@ namespace UnityEngine.UI
             Password,
             Pin,
             Custom
-        }
-
-        public enum LineType
-        {
-            SingleLine,
-            MultiLineSubmit,
-            MultiLineNewline
         }
 
         [Serializable]
@@ -46,21 +39,10 @@ namespace UnityEngine.UI
         [SerializeField]
         protected string m_Text = string.Empty;
 
-        [SerializeField]
-        private int m_CharacterLimit;
-
         private string _originalText = string.Empty;
         private bool _wasCanceled;
 
         public ContentType contentType { get; set; } = ContentType.Standard;
-
-        public LineType lineType { get; set; } = LineType.SingleLine;
-
-        public bool readOnly { get; set; }
-
-        public bool shouldActivateOnSelect { get; set; } = true;
-
-        public char asteriskChar { get; set; } = '*';
 
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 
@@ -69,12 +51,6 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
         public bool isFocused { get; private set; }
-
-        public bool wasCanceled => _wasCanceled;
-
-        public bool multiLine => lineType != LineType.SingleLine;
-
-        public int caretPosition { get; set; }
 
         /// <summary>The Text showing the value; without one set, the first Text child that is not the placeholder.</summary>
         public Text textComponent
@@ -109,17 +85,6 @@ namespace UnityEngine.UI
             set => m_Placeholder = value;
         }
 
-        /// <summary>Most characters kept; 0 means no limit.</summary>
-        public int characterLimit
-        {
-            get => m_CharacterLimit;
-            set
-            {
-                m_CharacterLimit = Math.Max(0, value);
-                if (m_CharacterLimit > 0 && m_Text.Length > m_CharacterLimit) SetText(m_Text.Substring(0, m_CharacterLimit), true);
-            }
-        }
-
         public string text
         {
             get => m_Text;
@@ -131,10 +96,8 @@ namespace UnityEngine.UI
         protected virtual void SetText(string value, bool sendCallback)
         {
             value ??= string.Empty;
-            if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit) value = value.Substring(0, m_CharacterLimit);
             if (m_Text == value) return;
             m_Text = value;
-            caretPosition = value.Length;
             if (sendCallback) onValueChanged.Invoke(m_Text);
             UpdateLabel();
         }
@@ -144,7 +107,7 @@ namespace UnityEngine.UI
         {
             var label = textComponent;
             if (label != null)
-                label.text = contentType == ContentType.Password || contentType == ContentType.Pin ? new string(asteriskChar, m_Text.Length) : m_Text;
+                label.text = contentType == ContentType.Password || contentType == ContentType.Pin ? new string('*', m_Text.Length) : m_Text;
             var hint = placeholder;
             if (hint != null) hint.enabled = m_Text.Length == 0;
         }
@@ -157,7 +120,6 @@ namespace UnityEngine.UI
             _originalText = m_Text;
             _wasCanceled = false;
             isFocused = true;
-            caretPosition = m_Text.Length;
         }
 
         /// <summary>Ends the edit: a cancelled edit restores the text it started with, then onEndEdit gets the text.</summary>
@@ -172,7 +134,7 @@ namespace UnityEngine.UI
         public override void OnSelect(BaseEventData eventData)
         {
             base.OnSelect(eventData);
-            if (shouldActivateOnSelect) ActivateInputField();
+            ActivateInputField();
         }
 
         public override void OnDeselect(BaseEventData eventData)
@@ -185,11 +147,6 @@ namespace UnityEngine.UI
         {
             if (eventData.button != PointerEventData.InputButton.Left) return;
             ActivateInputField();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            if (IsActive() && IsInteractable() && !isFocused) ActivateInputField();
         }
 
         /// <summary>
@@ -209,22 +166,20 @@ namespace UnityEngine.UI
             var submit = Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter);
             foreach (var ch in Input.inputString)
             {
-                if (readOnly) break;
                 if (ch == '\b')
                 {
                     if (m_Text.Length > 0) SetText(m_Text.Substring(0, m_Text.Length - 1), true);
                 }
                 else if (ch == '\n' || ch == '\r')
                 {
-                    if (lineType == LineType.MultiLineNewline) SetText(m_Text + '\n', true);
-                    else submit = true;
+                    submit = true;
                 }
                 else if (!char.IsControl(ch))
                 {
                     SetText(m_Text + ch, true);
                 }
             }
-            if (submit && lineType != LineType.MultiLineNewline)
+            if (submit)
             {
                 onSubmit.Invoke(m_Text);
                 DeactivateInputField();

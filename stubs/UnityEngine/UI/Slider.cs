@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.UI.Slider and Scrollbar: a value kept inside its range (and rounded when whole
-// numbers or steps ask for it). Setting value fires onValueChanged only when the kept value changes;
+// numbers ask for it). Setting value fires onValueChanged only when the kept value changes;
 // SetValueWithoutNotify never fires it. Nothing is drawn, so dragging the handle moves nothing.
 using System;
 using UnityEngine.Events;
@@ -9,14 +9,6 @@ namespace UnityEngine.UI
 {
     public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
     {
-        public enum Direction
-        {
-            LeftToRight,
-            RightToLeft,
-            BottomToTop,
-            TopToBottom
-        }
-
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
 
@@ -34,12 +26,6 @@ namespace UnityEngine.UI
 
         [SerializeField]
         private SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public RectTransform fillRect { get; set; }
-
-        public RectTransform handleRect { get; set; }
-
-        public Direction direction { get; set; } = Direction.LeftToRight;
 
         public SliderEvent onValueChanged
         {
@@ -86,12 +72,6 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         private float ClampValue(float input)
@@ -115,14 +95,6 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable, IBeginDragHandler, IDragHandler, IInitializePotentialDragHandler
     {
-        public enum Direction
-        {
-            LeftToRight,
-            RightToLeft,
-            BottomToTop,
-            TopToBottom
-        }
-
         [Serializable]
         public class ScrollEvent : UnityEvent<float> { }
 
@@ -133,14 +105,7 @@ namespace UnityEngine.UI
         private float m_Size = 0.2f;
 
         [SerializeField]
-        private int m_NumberOfSteps;
-
-        [SerializeField]
         private ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-        public RectTransform handleRect { get; set; }
-
-        public Direction direction { get; set; } = Direction.LeftToRight;
 
         public ScrollEvent onValueChanged
         {
@@ -148,15 +113,10 @@ namespace UnityEngine.UI
             set => m_OnValueChanged = value;
         }
 
-        /// <summary>Position between 0 and 1, snapped to the steps when there are more than one.</summary>
+        /// <summary>Position between 0 and 1.</summary>
         public float value
         {
-            get
-            {
-                var v = m_Value;
-                if (m_NumberOfSteps > 1) v = Mathf.Round(v * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1);
-                return v;
-            }
+            get => m_Value;
             set => Set(value, true);
         }
 
@@ -167,24 +127,14 @@ namespace UnityEngine.UI
             set => m_Size = Mathf.Clamp01(value);
         }
 
-        public int numberOfSteps
-        {
-            get => m_NumberOfSteps;
-            set
-            {
-                m_NumberOfSteps = value;
-                Set(m_Value, true);
-            }
-        }
-
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         protected virtual void Set(float input, bool sendCallback)
         {
-            var currentValue = value;
-            m_Value = Mathf.Clamp01(input);
-            if (currentValue == value) return;
-            if (sendCallback) m_OnValueChanged.Invoke(value);
+            var newValue = Mathf.Clamp01(input);
+            if (m_Value == newValue) return;
+            m_Value = newValue;
+            if (sendCallback) m_OnValueChanged.Invoke(newValue);
         }
 
         public virtual void OnBeginDrag(PointerEventData eventData) { }

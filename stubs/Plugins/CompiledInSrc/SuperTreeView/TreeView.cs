@@ -1,10 +1,9 @@
 /*
  * Stand-in for SuperTreeView's TreeView: a component holding the root list of rows and one
- * ItemPool per row template. Templates come from mItemPrefabDataList and from the view's own
- * children that carry a TreeViewItem; AppendItem takes a copy of the template of that name from
- * its pool. Rows are kept as children of the view in tree order, and a row is active only while
+ * ItemPool per row template. Templates are the view's own children that carry a TreeViewItem;
+ * AppendItem takes a copy of the template of that name from its pool. Rows are kept as children of the view in tree order, and a row is active only while
  * every row above it is expanded. The callers' hooks are single delegates, assigned, not added.
- * Compiled into src, since it uses src/SuperTreeView's ItemPool and ItemPrefabConfData.
+ * Compiled into src, since it uses src/SuperTreeView's ItemPool.
  */
 using System;
 using System.Collections.Generic;
@@ -14,8 +13,6 @@ namespace SuperTreeView
 {
     public class TreeView : MonoBehaviour
     {
-        public List<ItemPrefabConfData> mItemPrefabDataList = new List<ItemPrefabConfData>();
-
         public Action<TreeList> OnTreeListAddOneItem;
         public Action<TreeList> OnTreeListDeleteOneItem;
         public Action<TreeViewItem> OnItemExpandBegin;
@@ -25,24 +22,17 @@ namespace SuperTreeView
         private readonly Dictionary<string, ItemPool> _itemPoolDic = new Dictionary<string, ItemPool>();
         private TreeList _treeList;
 
-        public TreeList TreeList => _treeList;
-
         /// <summary>
         /// Makes the pools on the first call and empties the root list.
         /// </summary>
         public void InitView()
         {
-            foreach (var data in mItemPrefabDataList)
-            {
-                AddPool(data.mItemPrefab, data.mInitCreateCount);
-            }
-
             // A copy handed out by a pool has its prefab name set; a template has none.
             foreach (var item in GetComponentsInChildren<TreeViewItem>(true))
             {
                 if (item.transform.parent == transform && item.ItemPrefabName == null)
                 {
-                    AddPool(item.gameObject, 0);
+                    AddPool(item.gameObject);
                 }
             }
 
@@ -72,14 +62,14 @@ namespace SuperTreeView
             Refresh(_treeList, true);
         }
 
-        private void AddPool(GameObject prefab, int createCount)
+        private void AddPool(GameObject prefab)
         {
-            if (prefab == null || _itemPoolDic.ContainsKey(prefab.name))
+            if (_itemPoolDic.ContainsKey(prefab.name))
             {
                 return;
             }
 
-            var pool = new ItemPool(prefab, createCount);
+            var pool = new ItemPool(prefab, 0);
             pool.Init();
             _itemPoolDic.Add(prefab.name, pool);
         }
