@@ -14,6 +14,7 @@
 //   key NAME...         holds the keys (KeyCode names: Escape, Return, LeftControl S, F5, 1...) during one frame
 //   wait SECONDS        applies no further command until that much unscaled time has passed
 //   quit                Application.Quit
+//   scene, drag, scroll the 3D view and the mouse moving it (TextConsole.Scene.cs)
 // PATH is slash-separated names (a name with spaces in double quotes): the last is the object's own, the others
 // are its ancestors' in order, e.g. LoginForm/LoginBtn; case and "(Clone)" are ignored. The open forms are searched
 // from the most recently opened one, then the other active objects. A last name ending in #N (as `show` prints
@@ -34,7 +35,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine
 {
-    public static class TextConsole
+    public static partial class TextConsole
     {
         private sealed class Form
         {
@@ -184,8 +185,17 @@ namespace UnityEngine
                 case "quit":
                     Application.Quit();
                     break;
+                case "scene":
+                    Scene(Token(ref rest));
+                    break;
+                case "drag":
+                    Drag(rest);
+                    break;
+                case "scroll":
+                    Scroll(rest);
+                    break;
                 default:
-                    Error("unknown command '" + verb + "' (show, click, type, toggle, choose, slide, key, wait, quit)");
+                    Error("unknown command '" + verb + "' (show, click, type, toggle, choose, slide, key, wait, quit, scene, drag, scroll)");
                     break;
             }
         }
