@@ -1,0 +1,106 @@
+/*
+ * The design module's case jobs, each started from the program's start and driven through its
+ * console as a user would: a new case opens the design window, the case list opens and deletes
+ * cases, save and save-as-new, and leaving the module.
+ */
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace SolraDor.Tests
+{
+    public class DesignCaseJobsTests
+    {
+        /// <summary>From the start to the design module's first form.</summary>
+        private const string ToDesign = "wait 3\n" + ShellJobsTests.LogIn + "\nclick ModuleMenuForm/DesignBtn\nwait 4";
+
+        /// <summary>The new-case form filled in and confirmed; the design window has opened after the wait.</summary>
+        private static string NewCase(string name) =>
+            "type NewCaseForm/NameInput " + name + "\ntype NewCaseForm/NumInput 10\ntype NewCaseForm/GridXInput 20\n" +
+            "type NewCaseForm/GridYInput 20\nclick NewCaseForm/ConfirmBtn\nwait 5";
+
+        /// <summary>The output after the first line that starts with command.</summary>
+        private static string After(string output, string command) => output.Substring(output.IndexOf("> " + command));
+
+        [Fact]
+        public void NewCaseOpensTheDesignWindowWithItsDronesAndGroundAndHoldsTheDroneCountAtTheLimit()
+        {
+            using var run = new ProgramRun();
+            string output = run.Run(ToDesign, "type NewCaseForm/NumInput 100000", "show", NewCase("show1"),
+                "click DroneTreeForm/DroneHomePrefab/ExpandBtn", "show");
+
+            Assert.Matches("NumInput +input \"1000\"", output);
+            string window = After(output, "click DroneTreeForm");
+            Assert.Matches("CaseNameInput +input \"show1\"", window);
+            Assert.Matches("DronePrefab/NumberInput#10 +input \"10\"", window);
+            Assert.DoesNotContain("NumberInput#11", window);
+            Assert.Matches("GridItemPrefab#2 +clickable \"20m X 20m\" \\| \"✓\"", window);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void CaseListOpensAndDeletesCasesAndTheNameFieldRenamesTheOpenCase()
+        {
+            using var run = new ProgramRun();
+            string output = run.Run(ToDesign, NewCase("show1"),
+                "click DesignMainForm/FileImg", "click DesignMainForm/NewCaseItem", "wait 1", NewCase("show2"),
+                "click DesignMainForm/FileImg", "click DesignMainForm/OpenCaseItem", "wait 1", "show",
+                "click CaseListForm/ItemPrefab#2", "wait 5",
+                "click DesignMainForm/FileImg", "click DesignMainForm/OpenCaseItem", "wait 1",
+                "click CaseListForm/DelBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 1", "show",
+                "click CaseListForm/CloseBtn", "wait 1", "type DesignMainForm/CaseNameInput  renamed ", "show");
+
+            string list = After(output, "show");
+            Assert.Matches("ItemPrefab/NameTxt +text \"1.show2\"", list);
+            Assert.Matches("ItemPrefab/NameTxt#2 +text \"2.show1\"", list);
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Cannot recovered case, delete case \"show2\"?\" | \"OK\" | \"Cancel\"", output);
+            string afterDelete = After(output, "click MsgDialogForm/LeftBtn");
+            Assert.Matches("ItemPrefab/NameTxt +text \"1.show1\"", afterDelete);
+            Assert.DoesNotContain("show2", afterDelete);
+            string renamed = After(output, "type DesignMainForm/CaseNameInput");
+            Assert.Matches("CaseNameInput +input \"renamed\"", renamed);
+            Assert.Matches("Asterisk +text \"\\*\"", renamed);
+        }
+
+        [Fact]
+        public void SaveClearsTheUnsavedMarkSaveAsNewAddsACaseAndLeavingUnsavedAsks()
+        {
+            using var run = new ProgramRun();
+            string output = run.Run(ToDesign, NewCase("show1"),
+                "type DesignMainForm/CaseNameInput name A", "show",
+                "click DesignMainForm/FileImg", "click DesignMainForm/FileImg", "key LeftControl S", "wait 0.5", "show",
+                "type DesignMainForm/CaseNameInput name B", "click DesignMainForm/FileImg", "click DesignMainForm/SaveCaseItem", "wait 0.5", "show",
+                "click DesignMainForm/FileImg", "click DesignMainForm/SaveAsNewItem", "wait 3",
+                "click DesignMainForm/FileImg", "click DesignMainForm/OpenCaseItem", "wait 1", "show",
+                "click CaseListForm/CloseBtn", "type DesignMainForm/CaseNameInput name C",
+                "click DesignMainForm/ExitBtn", "wait 1", "click MsgDialogForm/RightBtn", "wait 1", "show");
+
+            Assert.Matches("Asterisk +text \"\\*\"", After(output, "type DesignMainForm/CaseNameInput name A"));
+            string saved = After(output, "key LeftControl S");
+            Assert.DoesNotContain("Asterisk", saved.Substring(0, saved.IndexOf("> type")));
+            Assert.Contains("TipMessage                               text \"Save case successful!\"", saved);
+            string savedFromMenu = After(output, "click DesignMainForm/SaveCaseItem");
+            Assert.DoesNotContain("Asterisk", savedFromMenu.Substring(0, savedFromMenu.IndexOf("> click DesignMainForm/SaveAsNewItem")));
+            string list = After(output, "click DesignMainForm/OpenCaseItem");
+            Assert.Matches("ItemPrefab/NameTxt +text \"1.name B\\(Copy\\)\"", list);
+            Assert.Matches("ItemPrefab/NameTxt#2 +text \"2.name B\"", list);
+            string config = File.ReadAllText(Path.Combine(run.DataFolder, "persistent", "DesignCase", "Config.txt"));
+            Assert.Equal(2, Regex.Matches(config, "\"caseID\":\"([^\"]+)\"").Select(m => m.Groups[1].Value).Distinct().Count());
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Case not saved, whether save case?\" | \"Yes\" | \"No\" | \"Cancel\"", output);
+            Assert.Matches("CaseNameInput +input \"name C\"", After(output, "click MsgDialogForm/RightBtn"));
+        }
+
+        [Fact]
+        public void ExitReturnsToTheModuleMenu()
+        {
+            using var run = new ProgramRun();
+            string output = run.Run(ToDesign, NewCase("show1"), "click DesignMainForm/ExitBtn", "wait 4", "show");
+
+            string exit = After(output, "click DesignMainForm/ExitBtn");
+            Assert.Contains("[form] DesignMainForm closed", exit);
+            Assert.Contains("[form] ModuleMenuForm opened", exit);
+            Assert.Matches("DesignBtn +button \"Design\"", exit);
+        }
+    }
+}
