@@ -5,7 +5,9 @@
 // skipped):
 //   show                the open UI forms (active objects with a component derived from UIFormLogic) and their
 //                       active widgets, one a line: path from the form's root, kind and value
-//   click PATH          pointer enter, down, up and click on the object, as a mouse click (EventTrigger entries too)
+//   click PATH [KEY...] pointer enter, down, up and click on the object, as a mouse click (EventTrigger entries too),
+//                       with the keys (e.g. LeftControl, LeftShift) held during it
+//   rclick PATH [KEY...] the same with the right mouse button (a context menu on a tree row)
 //   type PATH TEXT      selects the InputField, sets its text (onValueChanged) and ends the edit (onEndEdit);
 //                       TEXT is the rest of the line, "" for an empty text
 //   toggle PATH on|off  Toggle.isOn
@@ -130,7 +132,9 @@ namespace UnityEngine
                     Show();
                     break;
                 case "click":
-                    if (Find(Token(ref rest), typeof(Transform)) is Transform target) Click(target.gameObject);
+                case "rclick":
+                    if (Find(Token(ref rest), typeof(Transform)) is Transform target && HoldModifiers(rest))
+                        Click(target.gameObject, verb == "click" ? PointerEventData.InputButton.Left : PointerEventData.InputButton.Right);
                     break;
                 case "type":
                     if (Find(Token(ref rest), typeof(InputField)) is InputField field && Usable(field))
@@ -185,13 +189,30 @@ namespace UnityEngine
                     Application.Quit();
                     break;
                 default:
-                    Error("unknown command '" + verb + "' (show, click, type, toggle, choose, slide, key, wait, quit)");
+                    Error("unknown command '" + verb + "' (show, click, rclick, type, toggle, choose, slide, key, wait, quit)");
                     break;
             }
         }
 
+        /// <summary>Holds the keys (KeyCode names) in rest from now to the end of this frame, so that a click sees them; false after an error line for an unknown one.</summary>
+        private static bool HoldModifiers(string rest)
+        {
+            var keys = new List<KeyCode>();
+            for (string name = Token(ref rest); name.Length > 0; name = Token(ref rest))
+            {
+                if (!char.IsLetter(name[0]) || !Enum.TryParse(name, true, out KeyCode key))
+                {
+                    Error("no key named " + name);
+                    return false;
+                }
+                keys.Add(key);
+            }
+            Input.HoldKeysNow(keys.ToArray());
+            return true;
+        }
+
         /// <summary>A mouse click as the input module sends it: the pointer moves onto the object, presses and releases.</summary>
-        private static void Click(GameObject target)
+        private static void Click(GameObject target, PointerEventData.InputButton button)
         {
             GameObject down = ExecuteEvents.GetEventHandler<IPointerDownHandler>(target);
             GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
@@ -204,7 +225,7 @@ namespace UnityEngine
             EventSystem system = EventSystem.current;
             var data = new PointerEventData(system)
             {
-                button = PointerEventData.InputButton.Left,
+                button = button,
                 position = Input.mousePosition,
                 pointerEnter = target,
                 eligibleForClick = true,

@@ -28,6 +28,16 @@ namespace UnityEngine
                 foreach (KeyCode k in keys) s_Queued.Add(k);
         }
 
+        /// <summary>Holds the keys down from now (GetKey, not GetKeyDown) to the end of the next frame, for a click with modifiers.</summary>
+        internal static void HoldKeysNow(params KeyCode[] keys)
+        {
+            lock (s_Lock)
+            {
+                s_Held.UnionWith(keys);
+                s_Queued.UnionWith(keys);
+            }
+        }
+
         /// <summary>Gives an axis ("Mouse ScrollWheel", "Horizontal", "Mouse X"...) a value for the next frame.</summary>
         public static void SetAxis(string axisName, float value)
         {
