@@ -319,11 +319,14 @@ namespace UnityEngine
 
         private static IEnumerable<GameObject> SearchOrder()
         {
+            // Each object once, so that #N counts the forms' widgets only once.
+            var seen = new HashSet<GameObject>(ReferenceEqualityComparer.Instance);
             foreach (KeyValuePair<GameObject, Form> form in s_Forms.OrderByDescending(p => p.Value.Order).ToList())
                 if (form.Key != null && form.Key.activeInHierarchy)
-                    foreach (GameObject go in Lifecycle.Descendants(form.Key, false)) yield return go;
+                    foreach (GameObject go in Lifecycle.Descendants(form.Key, false))
+                        if (seen.Add(go)) yield return go;
             foreach (GameObject go in Lifecycle.SceneObjects())
-                if (go.activeInHierarchy) yield return go;
+                if (go.activeInHierarchy && seen.Add(go)) yield return go;
         }
 
         private static bool Matches(GameObject go, string[] names)
