@@ -27,6 +27,8 @@ namespace SolraDor.Tests
             };
             info.Environment["SOLRADOR_PERSISTENT_PATH"] = Path.Combine(DataFolder, "persistent");
             info.Environment["SOLRADOR_CACHE_PATH"] = Path.Combine(DataFolder, "cache");
+            // As dotnet run starts it: with the stand-in for the wireless adapter and the pty modem lines.
+            info.Environment["LD_PRELOAD"] = Path.Combine(AppContext.BaseDirectory, "libsolrador_preload.so");
             var clock = Stopwatch.StartNew();
             using var process = Process.Start(info);
             var error = process.StandardError.ReadToEndAsync();

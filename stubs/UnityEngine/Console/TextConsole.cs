@@ -14,6 +14,13 @@
 //   key NAME...         holds the keys (KeyCode names: Escape, Return, LeftControl S, F5, 1...) during one frame
 //   wait SECONDS        applies no further command until that much unscaled time has passed
 //   quit                Application.Quit
+// While a file dialog is open (the comdlg32 stand-in, stubs/Native/comdlg32.c, blocks the calling thread), the console
+// prints `[dialog] open "TITLE" PATTERNS` or `[dialog] save "TITLE" PATTERNS "DEFAULT NAME"` and the next command
+// answers it:
+//   file PATH           chooses PATH (relative paths from the working folder); an open dialog asks again for a
+//                       missing file
+//   cancel              closes the dialog without a choice
+// `wait` waits as ever; other commands are refused until the dialog is answered; the end of the input cancels it.
 // PATH is slash-separated names (a name with spaces in double quotes): the last is the object's own, the others
 // are its ancestors' in order, e.g. LoginForm/LoginBtn; case and "(Clone)" are ignored. The open forms are searched
 // from the most recently opened one, then the other active objects. A last name ending in #N (as `show` prints
@@ -28,6 +35,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -53,6 +62,7 @@ namespace UnityEngine
         private static int s_OpenCount;
         private static float s_WaitUntil;
         private static GameObject s_Hovered;
+        private static readonly DialogAnswerer s_DialogAnswerer = AnswerDialog;
 
         /// <summary>Starts the console: commands from input, output to output (null: Console.Out).</summary>
         public static void Start(TextReader input, TextWriter output)
@@ -61,6 +71,7 @@ namespace UnityEngine
             TextWriter stdout = System.Console.Out;
             s_Output = output == null || output == stdout ? stdout : TextWriter.Synchronized(output);
             PlayerLoop.OnFrameStart += OnFrameStart;
+            SolraDorSetDialogAnswerer(s_DialogAnswerer);
             if (s_Output != stdout) Application.logMessageReceivedThreaded += OnLog;
             ConcurrentQueue<string> queue = s_Commands;
             new Thread(() =>
@@ -437,6 +448,56 @@ namespace UnityEngine
         }
 
         private static string Quote(string text) => "\"" + text.Replace("\r", string.Empty).Replace("\n", "\\n") + "\"";
+
+        #endregion
+
+        #region File dialog
+
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        private delegate int DialogAnswerer(int save, [MarshalAs(UnmanagedType.LPUTF8Str)] string title, [MarshalAs(UnmanagedType.LPUTF8Str)] string filter,
+            [MarshalAs(UnmanagedType.LPUTF8Str)] string defaultName, [MarshalAs(UnmanagedType.LPUTF8Str)] string note, IntPtr answer, int answerSize);
+
+        [DllImport("Comdlg32.dll", CallingConvention = CallingConvention.Cdecl)]
+        private static extern void SolraDorSetDialogAnswerer(DialogAnswerer answerer);
+
+        /// <summary>Shows the open or save dialog and takes the next commands until one answers it: 1 with the path in answer, or 0.</summary>
+        private static int AnswerDialog(int save, string title, string filter, string defaultName, string note, IntPtr answer, int answerSize)
+        {
+            ConcurrentQueue<string> queue = s_Commands;
+            if (note != null) Write("[dialog] " + note);
+            Write("[dialog] " + (save != 0 ? "save " : "open ") + Quote(title) + " " + filter + (save != 0 ? " " + Quote(defaultName) : string.Empty));
+            while (true)
+            {
+                string line;
+                while (!queue.TryDequeue(out line)) Thread.Sleep(10);
+                if (line == EndOfInput)
+                {
+                    Write("> cancel (end of input)");
+                    queue.Enqueue(EndOfInput);
+                    return 0;
+                }
+                line = line.Trim();
+                if (line.Length == 0 || line[0] == '#') continue;
+                Write("> " + line);
+                string rest = line;
+                string verb = Token(ref rest).ToLowerInvariant();
+                if (verb == "cancel") return 0;
+                if (verb == "wait" && float.TryParse(Token(ref rest), NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(Math.Max(0f, seconds)));
+                    continue;
+                }
+                string path = rest.Trim();
+                if (path.Length >= 2 && path[0] == '"' && path[path.Length - 1] == '"') path = path.Substring(1, path.Length - 2);
+                byte[] bytes = Encoding.UTF8.GetBytes(path + "\0");
+                if (verb == "file" && path.Length > 0 && bytes.Length <= answerSize)
+                {
+                    Marshal.Copy(bytes, 0, answer, bytes.Length);
+                    return 1;
+                }
+                Error("the dialog takes file PATH or cancel");
+            }
+        }
 
         #endregion
     }
