@@ -154,7 +154,7 @@ int open(const char *path, int flags, ...)
         real = (int (*)(const char *, int, ...))Real("open");
     va_list args;
     va_start(args, flags);
-    mode_t mode = (flags & (O_CREAT | O_TMPFILE)) != 0 ? va_arg(args, mode_t) : 0;
+    mode_t mode = ((flags & O_CREAT) != 0 || (flags & O_TMPFILE) == O_TMPFILE) ? va_arg(args, mode_t) : 0;
     va_end(args);
     return IsRouteFile(path, flags) ? OpenRouteFile(real) : real(path, flags, mode);
 }
@@ -166,7 +166,7 @@ int open64(const char *path, int flags, ...)
         real = (int (*)(const char *, int, ...))Real("open64");
     va_list args;
     va_start(args, flags);
-    mode_t mode = (flags & (O_CREAT | O_TMPFILE)) != 0 ? va_arg(args, mode_t) : 0;
+    mode_t mode = ((flags & O_CREAT) != 0 || (flags & O_TMPFILE) == O_TMPFILE) ? va_arg(args, mode_t) : 0;
     va_end(args);
     return IsRouteFile(path, flags) ? OpenRouteFile(real) : real(path, flags, mode);
 }
