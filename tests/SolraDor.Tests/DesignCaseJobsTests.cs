@@ -13,15 +13,15 @@ namespace SolraDor.Tests
     public class DesignCaseJobsTests
     {
         /// <summary>From the start to the design module's first form.</summary>
-        private const string ToDesign = "wait 3\n" + ShellJobsTests.LogIn + "\nclick ModuleMenuForm/DesignBtn\nwait 4";
+        internal const string ToDesign = "wait 3\n" + ShellJobsTests.LogIn + "\nclick ModuleMenuForm/DesignBtn\nwait 4";
 
         /// <summary>The new-case form filled in and confirmed; the design window has opened after the wait.</summary>
-        private static string NewCase(string name) =>
+        internal static string NewCase(string name) =>
             "type NewCaseForm/NameInput " + name + "\ntype NewCaseForm/NumInput 10\ntype NewCaseForm/GridXInput 20\n" +
             "type NewCaseForm/GridYInput 20\nclick NewCaseForm/ConfirmBtn\nwait 5";
 
         /// <summary>The output after the first line that starts with command.</summary>
-        private static string After(string output, string command) => output.Substring(output.IndexOf("> " + command));
+        internal static string After(string output, string command) => output.Substring(output.IndexOf("> " + command));
 
         [Fact]
         public void NewCaseOpensTheDesignWindowWithItsDronesAndGroundAndHoldsTheDroneCountAtTheLimit()
