@@ -226,7 +226,9 @@ namespace SolraDor
             // counts only if it is an 802.11 wireless interface, and its first IPv4 unicast
             // address and first IPv4 gateway are taken.
             var networkInterface = NetworkInterface.GetAllNetworkInterfaces()
-                .FirstOrDefault(@interface => @interface.Id.ToLower().Contains(interfaceGuid.ToLower()));
+                .FirstOrDefault(@interface => @interface.Id.ToLower().Contains(interfaceGuid.ToLower())
+                    // .NET off Windows has no interface GUID (Id is the interface's name): the 802.11 interface is taken
+                    || !OperatingSystem.IsWindows() && @interface.NetworkInterfaceType == NetworkInterfaceType.Wireless80211);
             
             if (networkInterface != null && networkInterface.NetworkInterfaceType == NetworkInterfaceType.Wireless80211)
             {
