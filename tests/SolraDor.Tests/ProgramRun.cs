@@ -5,6 +5,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Xunit;
+
+// Each test starts the program, and the device stand-ins listen at the ports the code fixes: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SolraDor.Tests
 {
