@@ -1,7 +1,8 @@
 /*
  * The launcher scene, built in code as the Unity player would load it: the GameFramework root
  * holding SolraDor.GameEntry, the GF components and the project's custom components with their
- * inspector settings, an EventSystem with the project's input module, and the main camera.
+ * inspector settings, an EventSystem with the project's input module, the main camera and the
+ * directional light (the one Preview's brightness dims).
  */
 using System;
 using System.Reflection;
@@ -51,6 +52,7 @@ namespace SolraDor.Launcher
         {
             var camera = new GameObject("Main Camera", typeof(Camera), typeof(CustomPhysicsRaycaster));
             camera.tag = "MainCamera";
+            new GameObject("Directional Light", typeof(Light));
             new GameObject("EventSystem", typeof(EventSystem), typeof(CustomInputModule));
 
             // Components register in Awake, so the root is filled while inactive and woken at the end.
