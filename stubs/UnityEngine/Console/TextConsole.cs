@@ -4,7 +4,8 @@
 // background thread; one command is applied a frame, at the frame's start on the main thread (blank and # lines are
 // skipped):
 //   show                the open UI forms (active objects with a component derived from UIFormLogic) and their
-//                       active widgets, one a line: path from the form's root, kind and value
+//                       active widgets, one a line: path from the form's root, kind and value (an Image the code
+//                       tinted other than white: its colour, position and width, as the screen shows a bar or swatch)
 //   click PATH          pointer enter, down, up and click on the object, as a mouse click (EventTrigger entries too)
 //   type PATH TEXT      selects the InputField, sets its text (onValueChanged) and ends the edit (onEndEdit);
 //                       TEXT is the rest of the line, "" for an empty text
@@ -405,7 +406,12 @@ namespace UnityEngine
                 for (Transform t = go.transform.parent; t != null && t.gameObject != root; t = t.parent)
                     if (Widget(t.gameObject) != null) return null;
                 Text text = go.GetComponent<Text>();
-                return text != null && text.isActiveAndEnabled ? "text " + Quote(text.text) : null;
+                if (text != null && text.isActiveAndEnabled) return "text " + Quote(text.text);
+                Image image = go.GetComponent<Image>();
+                if (image == null || !image.isActiveAndEnabled || image.color == Color.white) return null;
+                Color32 c = image.color;
+                RectTransform rect = go.GetComponent<RectTransform>();
+                return $"image #{c.r:X2}{c.g:X2}{c.b:X2}" + (rect == null ? string.Empty : FormattableString.Invariant($" at {rect.anchoredPosition.x:0.#} width {rect.sizeDelta.x:0.#}"));
             }
             string disabled = widget is Selectable s && !s.IsInteractable() ? " (disabled)" : string.Empty;
             switch (widget)
