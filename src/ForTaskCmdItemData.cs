@@ -117,7 +117,7 @@ namespace SolraDor
                 {
                     var endVector3 = new Vector3(startVector3.x, landData.height, startVector3.z);
                     distance = Vector3.Distance(startVector3, endVector3);
-                    vectors = new Vector3[num];
+                    vectors = num > 0 ? new Vector3[num] : new[] {endVector3};
                     var deltaVector3 = endVector3 - startVector3;
                     for (var i = 0; i < num; i++)
                     {
