@@ -8,7 +8,7 @@ namespace SolraDor.Tests
 {
     public class ShellJobsTests
     {
-        private const string LogIn = "type LoginForm/PassInput admin123\nclick LoginForm/LoginBtn\nwait 1.5";
+        internal const string LogIn = "type LoginForm/PassInput admin123\nclick LoginForm/LoginBtn\nwait 1.5";
 
         [Fact]
         public void StartReachesTheLoginScreenWithTheDefaultAccount()
