@@ -89,5 +89,120 @@ namespace SolraDor.Tests
             Assert.Matches("PlayBtn +button \"Play\"", end);
             Assert.Matches("LoopTog +toggle off", end);
         }
+        [Fact]
+        public void DronePanelShowsEachDronesTaskPositionAndSpeedAndTheNumberToggleIsKept()
+        {
+            using var run = new ProgramRun();
+            ImportCross(run);
+            string output = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/DronePanelBtn", "wait 1",
+                "slide TimeForm/TimeSlider 125", "wait 0.3", "show", "toggle DroneInfoForm/ShowNumTog off", "wait 0.3");
+            string next = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/DronePanelBtn", "wait 1", "show");
+
+            string panel = After(output, "show");
+            Assert.Matches("PosTxt +text \"\\(10.0,0.0,3.0\\)\"", panel);
+            Assert.Matches("TaskTxt#2 +text \"Move3 d\"", panel);
+            Assert.Matches("StepTxt#2 +text \"3\"", panel);
+            Assert.Matches("PosTxt#2 +text \"\\(5.0,2.0,3.0\\)\"", panel);
+            Assert.Matches("SpeedTxt#2 +text \"6.00m/s\"", panel);
+            Assert.Matches("ShowNumTog +toggle off", next);
+        }
+
+        [Fact]
+        public void CheckLimitsShowTheOverSpeedAndCollisionPeriodsAndRaisingTheSpeedLimitClearsThem()
+        {
+            using var run = new ProgramRun();
+            ImportCross(run);
+            string output = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/DronePanelBtn", "wait 1",
+                "click PreviewMainForm/CheckBtn", "wait 1", "show", "click CheckForm/SpeedSubBtn", "wait 1",
+                "click DroneInfoForm/SpeedBtn", "wait 0.31", "show", "click DroneInfoForm/CollideBtn", "wait 0.32", "show",
+                "click CheckForm/SpeedAddBtn", "wait 1", "show");
+
+            string limits = output.Substring(output.IndexOf("CheckForm:"));
+            Assert.Matches("SpeedTxt +text \"8.0m/s\"", limits);
+            Assert.Matches("CollideTxt +text \"1.5m\"", limits);
+            Assert.DoesNotContain("SpeedBtn", output.Substring(output.IndexOf("DroneInfoForm:"), output.IndexOf("CheckForm:") - output.IndexOf("DroneInfoForm:")));
+            string speed = After(output, "wait 0.31");
+            Assert.Matches("SpeedTxt +text \"5.0m/s\"", speed);
+            Assert.Matches("TempTitle +text \"Speed: drone 2\"", speed);
+            Assert.Matches("TempTime/KeyItem +image #0000FF at 738.5 width 67.7", speed);
+            string collide = After(output, "wait 0.32");
+            Assert.Matches("TempTitle +text \"Collision: drone \"", collide);
+            Assert.Matches("TempTime/KeyItem +image #0000FF at 369.2 width 129.2", collide);
+            string cleared = After(output, "click CheckForm/SpeedAddBtn");
+            Assert.Matches("SpeedTxt +text \"8.0m/s\"", cleared);
+            Assert.DoesNotContain("SpeedBtn", cleared);
+            Assert.Matches("DroneInfoPrefab/CollideBtn#2 +button", cleared);
+            Assert.DoesNotContain("TempTitle", cleared);
+        }
+
+        [Fact]
+        public void SettingsCycleTheEnvironmentAndAreAsSetAfterARestart()
+        {
+            using var run = new ProgramRun();
+            ImportCross(run);
+            string output = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/SettingBtn", "wait 1", "show",
+                "click SettingForm/SkyboxAddBtn", "click SettingForm/SkyboxAddBtn", "click SettingForm/SkyboxAddBtn",
+                "click SettingForm/GroundSubBtn", "type SettingForm/GridXInput 20", "wait 2", "type SettingForm/GridYInput 500", "wait 2",
+                "slide SettingForm/BrightSlider 0.5", "wait 0.3", "show");
+            string next = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/SettingBtn", "wait 1", "show");
+
+            Assert.Matches("SkyboxTxt +text \"Sky 1\"", output);
+            Assert.Matches("BrightSlider +slider 0.7", output);
+            foreach (string shown in new[] { After(output, "show"), next })
+            {
+                Assert.Matches("SkyboxTxt +text \"Sky 2\"", shown);
+                Assert.Matches("GroundTxt +text \"Ground 2\"", shown);
+                Assert.Matches("GridXInput +input \"20\"", shown);
+                Assert.Matches("GridYInput +input \"200\"", shown);
+                Assert.Matches("BrightSlider +slider 0.5", shown);
+            }
+        }
+
+        [Fact]
+        public void HotKeyListShowsEveryCameraAndPreviewKeyAndThePreviewKeysAct()
+        {
+            using var run = new ProgramRun();
+            ImportCross(run);
+            string output = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/HotKeyBtn", "wait 1", "show",
+                "click HotKeyForm/Mask", "wait 0.5", "key Space", "wait 1", "key PageDown", "key LeftShift PageUp", "wait 0.3",
+                "click PreviewMainForm/SettingBtn", "wait 1", "show");
+
+            string list = output.Substring(output.IndexOf("HotKeyForm:"));
+            Assert.Equal(21, list.Split('\n').Count(line => line.Contains("ItemPrefab/Tip/TipTxt")));
+            Assert.Matches("Text#3 +text \"Camera back view\"\n +Content/ItemPrefab/Tip/TipTxt#3 +text \"Ctrl \\+ Keypad1\"", list);
+            Assert.Matches("Text#15 +text \"Camera pan\"\n +Content/ItemPrefab/Tip/TipTxt#15 +text \"MiddleMouse \\+ Shift\"", list);
+            Assert.Matches("Text#21 +text \"Preview next ground tex\"\n +Content/ItemPrefab/Tip/TipTxt#21 +text \"Shift \\+ PageDown\"", list);
+            string after = After(output, "show");
+            Assert.Matches("PauseBtn +button \"Pause\"", after);
+            Assert.DoesNotMatch("TimeTxt +text \"0/130\"", after);
+            Assert.Matches("SkyboxTxt +text \"Sky 2\"", after);
+            Assert.Matches("GroundTxt +text \"Ground 2\"", after);
+        }
+
+        [Fact]
+        public void ExitAsksAndReturnsToTheModuleMenu()
+        {
+            using var run = new ProgramRun();
+            ImportCross(run);
+            string output = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/ExitBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 4", "show");
+
+            Assert.Contains("\"Whether exit module?\"", output);
+            string after = After(output, "show");
+            Assert.Contains("[form] PreviewMainForm closed", output);
+            Assert.Matches("ModuleMenuForm:\n +TitleTxt +text \"Modules\"", after);
+        }
+
+        [Fact]
+        public void ADesignCasesLandTakesNoTimeAndLeavesTheDroneOnTheGround()
+        {
+            // DataUtility gives the last Land step the time its take-off ended at.
+            var takeOff = new TaskCommand { taskType = TaskType.TakeOff, time = 80, taskData = new TakeOffData(new byte[2], 3f) };
+            var land = new TaskCommand { taskType = TaskType.Land, time = 80, taskData = new LandData(new byte[18], 0f) };
+            var path = new ForTaskCmdData(new[] { takeOff, land }, new Vector3(1, 0, 2));
+
+            Assert.Equal(new Vector3(1, 1.5f, 2), path.GetVector3(40));
+            Assert.Equal(new Vector3(1, 0, 2), path.GetVector3(80));
+            Assert.Equal(TaskType.Land, path.GetTaskType(81));
+        }
     }
 }
