@@ -1,12 +1,12 @@
 /*
  * The preview module's jobs, each started from the program's start and driven through its console
- * as a user would: open a case, play, the drone panel, checks, settings, hot keys and exit. The
- * imported case is Data/Cross.json, a command file as Design exports it: drone 1 flies from (0,0)
- * to (10,0) and drone 2 from (5,-5) to (5,5), both at 3 m from time 20 to 120, so both are at
- * (5,0,3) at time 70, where drone 1 turns from red to green; drone 2 then flies back 6 m in 1 s.
+ * as a user would: open a case, play, the drone panel, checks, settings, hot keys and exit. The case
+ * is imported through Add and the file dialog from Data/Cross.json, a command file as Design exports
+ * it: drone 1 flies from (0,0) to (10,0) and drone 2 from (5,-5) to (5,5), both at 3 m from time
+ * 20 to 120, so both are at (5,0,3) at time 70, where drone 1 turns from red to green; drone 2 then
+ * flies back 6 m in 1 s.
  */
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -16,17 +16,9 @@ namespace SolraDor.Tests
     public class PreviewJobsTests
     {
         private const string OpenPreview = ShellJobsTests.LogIn + "\nclick ModuleMenuForm/PreviewBtn\nwait 4";
+        private const string Import = "click ExeCasesForm/AddBtn\nfile Data/Cross.json\nwait 2";
         private const string OpenFirstCase = OpenPreview + "\nclick ExeCasesForm/Toggle\nclick ExeCasesForm/SelectBtn\nwait 4";
-
-        /// <summary>Puts Data/Cross.json in the run's library of imported cases, as an import does.</summary>
-        private static void ImportCross(ProgramRun run)
-        {
-            string folder = Path.Combine(run.DataFolder, "persistent", "ExeCase");
-            Directory.CreateDirectory(folder);
-            string id = Guid.NewGuid().ToString();
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "Cross.json"), Path.Combine(folder, id + ".json"));
-            File.WriteAllText(Path.Combine(folder, "Config.txt"), "[{\"caseName\":\"Cross\",\"caseID\":\"" + id + "\",\"lastTimeTicks\":1}]");
-        }
+        private const string ImportAndOpen = OpenPreview + "\n" + Import + "\nclick ExeCasesForm/Toggle\nclick ExeCasesForm/SelectBtn\nwait 4";
 
         private static string After(string output, string command) => output.Substring(output.LastIndexOf("> " + command, StringComparison.Ordinal));
 
@@ -36,9 +28,8 @@ namespace SolraDor.Tests
             using var run = new ProgramRun();
             run.Run("wait 3", ShellJobsTests.LogIn, "click ModuleMenuForm/DesignBtn", "wait 4",
                 "type NewCaseForm/NameInput Square", "type NewCaseForm/NumInput 3", "click NewCaseForm/ConfirmBtn", "wait 4");
-            ImportCross(run);
 
-            string output = run.Run("wait 3", OpenPreview, "show", "click ExeCasesForm/Toggle#2", "click ExeCasesForm/SelectBtn", "wait 4",
+            string output = run.Run("wait 3", OpenPreview, "click ExeCasesForm/AddBtn", "cancel", "wait 1", Import, "show", "click ExeCasesForm/Toggle#2", "click ExeCasesForm/SelectBtn", "wait 4",
                 "click PreviewMainForm/DronePanelBtn", "wait 1", "show",
                 "click PreviewMainForm/CaseBtn", "wait 1", "click ExeCasesForm/DelBtn#2", "wait 1", "click MsgDialogForm/MidBtn", "wait 0.5",
                 "click ExeCasesForm/DelBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 1", "show");
@@ -50,6 +41,8 @@ namespace SolraDor.Tests
             Assert.Matches("TitleTxt +text \"Square\"", panel);
             Assert.Matches("DroneInfoForm:\n +TitleTxt +text \"Drones: 3\"", panel);
             Assert.Matches("PosTxt#3 +text \"\\(1.8,0.2,0.0\\)\"", panel);
+            Assert.Contains("[form] TipShowForm: \"Cancel import case!\"", output);
+            Assert.Contains("[form] TipShowForm: \"Import case successful!\"", output);
             Assert.Contains("\"Cannot del cur case!\"", output);
             Assert.Contains("delete case \"Cross\"?", output);
             Assert.DoesNotContain("Cross", list);
@@ -61,8 +54,7 @@ namespace SolraDor.Tests
         public void PlayPauseSeekLoopAndSpeedMoveTheDronesThroughTheCase()
         {
             using var run = new ProgramRun();
-            ImportCross(run);
-            string output = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/DronePanelBtn", "wait 1",
+            string output = run.Run("wait 3", ImportAndOpen, "click PreviewMainForm/DronePanelBtn", "wait 1",
                 "show", "click TimeForm/PlayBtn", "wait 1", "show", "click TimeForm/PauseBtn",
                 "slide TimeForm/TimeSlider 70", "wait 0.3", "show",
                 "click TimeForm/TimeScaleAddBtn", "click TimeForm/TimeScaleAddBtn", "click TimeForm/TimeScaleAddBtn", "wait 0.21", "show",
@@ -93,8 +85,7 @@ namespace SolraDor.Tests
         public void DronePanelShowsEachDronesTaskPositionAndSpeedAndTheNumberToggleIsKept()
         {
             using var run = new ProgramRun();
-            ImportCross(run);
-            string output = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/DronePanelBtn", "wait 1",
+            string output = run.Run("wait 3", ImportAndOpen, "click PreviewMainForm/DronePanelBtn", "wait 1",
                 "slide TimeForm/TimeSlider 125", "wait 0.3", "show", "toggle DroneInfoForm/ShowNumTog off", "wait 0.3");
             string next = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/DronePanelBtn", "wait 1", "show");
 
@@ -111,8 +102,7 @@ namespace SolraDor.Tests
         public void CheckLimitsShowTheOverSpeedAndCollisionPeriodsAndRaisingTheSpeedLimitClearsThem()
         {
             using var run = new ProgramRun();
-            ImportCross(run);
-            string output = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/DronePanelBtn", "wait 1",
+            string output = run.Run("wait 3", ImportAndOpen, "click PreviewMainForm/DronePanelBtn", "wait 1",
                 "click PreviewMainForm/CheckBtn", "wait 1", "show", "click CheckForm/SpeedSubBtn", "wait 1",
                 "click DroneInfoForm/SpeedBtn", "wait 0.31", "show", "click DroneInfoForm/CollideBtn", "wait 0.32", "show",
                 "click CheckForm/SpeedAddBtn", "wait 1", "show");
@@ -139,8 +129,7 @@ namespace SolraDor.Tests
         public void SettingsCycleTheEnvironmentAndAreAsSetAfterARestart()
         {
             using var run = new ProgramRun();
-            ImportCross(run);
-            string output = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/SettingBtn", "wait 1", "show",
+            string output = run.Run("wait 3", ImportAndOpen, "click PreviewMainForm/SettingBtn", "wait 1", "show",
                 "click SettingForm/SkyboxAddBtn", "click SettingForm/SkyboxAddBtn", "click SettingForm/SkyboxAddBtn",
                 "click SettingForm/GroundSubBtn", "type SettingForm/GridXInput 20", "wait 2", "type SettingForm/GridYInput 500", "wait 2",
                 "slide SettingForm/BrightSlider 0.5", "wait 0.3", "show");
@@ -162,8 +151,7 @@ namespace SolraDor.Tests
         public void HotKeyListShowsEveryCameraAndPreviewKeyAndThePreviewKeysAct()
         {
             using var run = new ProgramRun();
-            ImportCross(run);
-            string output = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/HotKeyBtn", "wait 1", "show",
+            string output = run.Run("wait 3", ImportAndOpen, "click PreviewMainForm/HotKeyBtn", "wait 1", "show",
                 "click HotKeyForm/Mask", "wait 0.5", "key Space", "wait 1", "key PageDown", "key LeftShift PageUp", "wait 0.3",
                 "click PreviewMainForm/SettingBtn", "wait 1", "show");
 
@@ -183,8 +171,7 @@ namespace SolraDor.Tests
         public void ExitAsksAndReturnsToTheModuleMenu()
         {
             using var run = new ProgramRun();
-            ImportCross(run);
-            string output = run.Run("wait 3", OpenFirstCase, "click PreviewMainForm/ExitBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 4", "show");
+            string output = run.Run("wait 3", ImportAndOpen, "click PreviewMainForm/ExitBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 4", "show");
 
             Assert.Contains("\"Whether exit module?\"", output);
             string after = After(output, "show");
