@@ -107,12 +107,12 @@ namespace SolraDor.Tests
         {
             using var run = new ProgramRun();
             string output = run.Run(Design,
-                "click DesignMainForm/SceneImg", "click SceneMenu/GridItem", "click GridTog/GridItemPrefab", "wait 2",
+                "click DesignMainForm/SceneImg", "click SceneMenu/GridItem", "click GridTog/GridItemPrefab", "wait 4",
                 "scene Ground/TileItemRoot", "scene BaseStationPole",
                 "click DesignMainForm/SceneImg", "click SceneMenu/EnvItem", "click EnvTog/EnvItemPrefab#2", "wait 0.5", "scene",
                 "click DesignMainForm/SceneImg", "click SceneMenu/GridSizeItem", "wait 1",
                 "type GridSizeForm/GridXInput 30", "type GridSizeForm/GridYInput 500", "show",
-                "type GridSizeForm/GridYInput 12", "click GridSizeForm/ConfirmBtn", "wait 3",
+                "type GridSizeForm/GridYInput 12", "click GridSizeForm/ConfirmBtn", "wait 6",
                 "scene Ground/BlockItemRoot", "scene Label", "click DesignMainForm/SceneImg", "show");
 
             Assert.Matches("Ground/TileItemRoot  active .* children 100 \\(100 active\\)", Block(output, "scene Ground/TileItemRoot"));
