@@ -1,11 +1,13 @@
 /*
  * The design module's case jobs, each started from the program's start and driven through its
  * console as a user would: a new case opens the design window, the case list opens and deletes
- * cases, save and save-as-new, and leaving the module.
+ * cases, save and save-as-new, export and import through the file dialog, the command file and its
+ * import in Preview and Controller, and leaving the module.
  */
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace SolraDor.Tests
@@ -101,6 +103,68 @@ namespace SolraDor.Tests
             Assert.Contains("[form] DesignMainForm closed", exit);
             Assert.Contains("[form] ModuleMenuForm opened", exit);
             Assert.Matches("DesignBtn +button \"Design\"", exit);
+        }
+
+        [Fact]
+        public void ExportedZbinAndBinFilesImportBackAsTheSameCaseAndCancelShowsTheTip()
+        {
+            using var run = new ProgramRun();
+            Directory.CreateDirectory(run.DataFolder);
+            string zbin = Path.Combine(run.DataFolder, "show1.zbin"), bin = Path.Combine(run.DataFolder, "show1.bin");
+            string output = run.Run(ToDesign, NewCase("show1"),
+                "click DesignMainForm/FileImg", "click DesignMainForm/ExportItem", "file " + zbin, "wait 2",
+                "click DesignMainForm/FileImg", "click DesignMainForm/ExportItem", "file " + bin, "wait 2",
+                "click DesignMainForm/FileImg", "click DesignMainForm/ImportItem", "file " + zbin, "wait 5",
+                "click DroneTreeForm/DroneHomePrefab/ExpandBtn", "click DroneTreeForm/DronePrefab#3", "wait 1", "show",
+                "click DesignMainForm/FileImg", "click DesignMainForm/ImportItem", "file " + bin, "wait 5",
+                "click DroneTreeForm/DronePrefab#3", "wait 1", "show",
+                "click DesignMainForm/FileImg", "click DesignMainForm/ImportItem", "cancel", "wait 1.5",
+                "click DesignMainForm/FileImg", "click DesignMainForm/OpenCaseItem", "wait 1", "show");
+
+            Assert.Contains("[dialog] save \"Export case\" *.zbin;*.bin \"show1\"", output);
+            Assert.True(File.Exists(zbin) && File.Exists(bin));
+            string[] imports = output.Split("> click DroneTreeForm/DronePrefab#3");
+            Assert.Equal(3, imports.Length);
+            foreach (string imported in imports.Skip(1))
+            {
+                Assert.Matches("DronePrefab/NumberInput#10 +input \"10\"", imported);
+                Assert.DoesNotContain("NumberInput#11", imported);
+                Assert.Matches("ItemPrefab/LabelTxt#\\d +text \"Take off \\(3.0s~8.0s\\)\"", imported);
+                Assert.Matches("ItemPrefab/LabelTxt#\\d +text \"Land \\(8.0s~13.0s\\)\"", imported);
+            }
+            Assert.Contains("[form] TipShowForm: \"Import case successful!\"", output);
+            Assert.Contains("[form] TipShowForm: \"Cancel import case!\"", output);
+            Assert.Matches("ItemPrefab/NameTxt#3 +text \"3.show1\"", After(output, "click DesignMainForm/OpenCaseItem"));
+        }
+
+        [Fact]
+        public void CommandFileHoldsEachDronesTaskAndLightItemsAndPreviewAndControllerImportIt()
+        {
+            using var run = new ProgramRun();
+            Directory.CreateDirectory(run.DataFolder);
+            string json = Path.Combine(run.DataFolder, "show1.json");
+            string output = run.Run(ToDesign, NewCase("show1"),
+                "click DesignMainForm/FileImg", "click DesignMainForm/ExportAsCmdItem", "file " + json, "wait 1", "show",
+                "click DesignMainForm/ExitBtn", "wait 4", "click ModuleMenuForm/PreviewBtn", "wait 4",
+                "click ExeCasesForm/AddBtn", "file " + json, "wait 2", "show",
+                "click ExeCasesForm/CloseBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 4",
+                "click ModuleMenuForm/ControlBtn", "wait 4", "click ExeCasesForm/AddBtn", "file " + json, "wait 2", "show");
+
+            Assert.Contains("TipMessage                               text \"Exported the commands to show1!\"", output);
+            var commands = JObject.Parse(Regex.Replace(File.ReadAllText(json), "0x([0-9a-f]{2})", m => System.Convert.ToInt32(m.Groups[1].Value, 16).ToString()));
+            Assert.Equal(10, commands["starts"].Count());
+            for (int i = 0; i < 10; i++)
+            {
+                Assert.Equal(new[] { 0, 1, 2 }, commands["cmdSequence"][i].Select(t => (int)t));
+                Assert.Equal(3, commands["dataSequence"][i].Count());
+                Assert.Equal(3, commands["color"][i].Count());
+                Assert.Equal(3, commands["colorTime"][i].Count());
+            }
+            string preview = After(output, "click ModuleMenuForm/PreviewBtn");
+            Assert.Single(Regex.Matches(preview.Substring(0, preview.IndexOf("> click ExeCasesForm/CloseBtn")), "TypeTxt(#\\d+)? +text \"Only execute\""));
+            Assert.Contains("[form] TipShowForm: \"Import case successful!\"", preview);
+            string controller = After(output, "click ModuleMenuForm/ControlBtn");
+            Assert.Equal(2, Regex.Matches(controller, "TypeTxt(#\\d+)? +text \"Only execute\"").Count);
         }
     }
 }
