@@ -4,9 +4,11 @@
  * cases, save and save-as-new, export and import through the file dialog, the command file and its
  * import in Preview and Controller, and leaving the module.
  */
+using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -165,6 +167,25 @@ namespace SolraDor.Tests
             Assert.Contains("[form] TipShowForm: \"Import case successful!\"", preview);
             string controller = After(output, "click ModuleMenuForm/ControlBtn");
             Assert.Equal(2, Regex.Matches(controller, "TypeTxt(#\\d+)? +text \"Only execute\"").Count);
+        }
+
+        [Fact]
+        public void EveryLabelKeyOfTheViewsIsInBothDictionaries()
+        {
+            string assets = Path.Combine(AppContext.BaseDirectory, "Assets", "GameMain");
+            foreach (string language in new[] { "English", "ChineseSimplified" })
+            {
+                var keys = Directory.GetFiles(Path.Combine(assets, "Localization", language, "Dictionaries"), "*.xml")
+                    .SelectMany(file => XDocument.Load(file).Descendants("String")).Select(e => (string)e.Attribute("Key")).ToHashSet();
+                foreach (string prefab in Directory.GetFiles(Path.Combine(assets, "UI", "UIForm"), "*.prefab"))
+                {
+                    // A label holding a dot is a dictionary key; others (+, -, *, the tick) are shown as written.
+                    foreach (Match label in Regex.Matches(File.ReadAllText(prefab), "Text\\(text=([^;)]*\\.[^;)]*)"))
+                    {
+                        Assert.True(keys.Contains(label.Groups[1].Value), language + " lacks " + label.Groups[1].Value + " of " + Path.GetFileName(prefab));
+                    }
+                }
+            }
         }
     }
 }
