@@ -1,0 +1,98 @@
+/*
+ * Device stand-ins for the controller, one program for every link:
+ *   Devices usb N [--version V] [--first-id ID] [--bad-check ID] [--anchor-off]
+ * starts the USB ground radio with N drones (ids ID, ID+1, ...; 1 by default), each reporting
+ * formation-info version V (6 by default). It prints the line SOLRADOR_SERIAL_DEVICES=... that the
+ * program's serial-device list reads, then takes lines on standard input:
+ *   move ID X Y Z   puts a drone at X Y Z centimetres     drop ID / back ID   takes it out of / into range
+ *   state           prints every drone's state           quit
+ * --bad-check ID makes that drone's check code come out wrong; --anchor-off moves the fourth
+ * anchor off the x axis, so the one-key calibration measures it there.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Devices
+{
+    public static class Program
+    {
+        private const string VendorId = "1A86";
+        private const string ProductId = "7523";
+
+        public static int Main(string[] args)
+        {
+            if (args.Length < 2 || args[0] != "usb" || !int.TryParse(args[1], out int count))
+            {
+                Console.Error.WriteLine("usage: Devices usb N [--version V] [--first-id ID] [--bad-check ID] [--anchor-off]");
+                return 2;
+            }
+            byte version = (byte)Option(args, "--version", 6);
+            int firstId = Option(args, "--first-id", 1);
+            int badCheck = Option(args, "--bad-check", -1);
+            var drones = new List<Drone>();
+            for (int i = 0; i < count; i++)
+            {
+                var drone = new Drone(firstId + i, version, (short)(100 + i % 10 * 100), (short)(100 + i / 10 * 100));
+                if (drone.Id == badCheck) drone.CheckFault = 1;
+                drone.Log += Console.WriteLine;
+                drones.Add(drone);
+            }
+            int[][] anchors =
+            {
+                new[] { 0, 0, 0 }, new[] { 0, 3000, 0 }, new[] { 2000, 3000, 0 },
+                new[] { 2000, args.Contains("--anchor-off") ? 500 : 0, 0 }
+            };
+
+            var radio = new UsbRadio(drones, anchors);
+            radio.Open();
+            Console.WriteLine($"SOLRADOR_SERIAL_DEVICES={VendorId},{ProductId},RADIO0001,{radio.PortName}");
+            Console.Out.Flush();
+
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0) continue;
+                if (words[0] == "quit") break;
+                if (words[0] == "state")
+                {
+                    foreach (Drone d in drones)
+                        Console.WriteLine($"drone {d.Id}: at {d.X},{d.Y},{d.Z} {(d.Dropped ? "dropped" : d.Running ? "running" : "idle")} check {d.CheckCode} light {d.Light}");
+                    continue;
+                }
+                Drone drone = words.Length > 1 && int.TryParse(words[1], out int id) ? drones.FirstOrDefault(d => d.Id == id) : null;
+                if (drone == null)
+                {
+                    Console.WriteLine("no such drone: " + line);
+                    continue;
+                }
+                switch (words[0])
+                {
+                    case "move" when words.Length == 5:
+                        drone.X = short.Parse(words[2]);
+                        drone.Y = short.Parse(words[3]);
+                        drone.Z = short.Parse(words[4]);
+                        break;
+                    case "drop":
+                        drone.Dropped = true;
+                        break;
+                    case "back":
+                        drone.Dropped = false;
+                        break;
+                    default:
+                        Console.WriteLine("unknown: " + line);
+                        continue;
+                }
+                Console.WriteLine($"drone {drone.Id}: {line}");
+            }
+            return 0;
+        }
+
+        private static int Option(string[] args, string name, int fallback)
+        {
+            int at = Array.IndexOf(args, name);
+            return at >= 0 && at + 1 < args.Length && int.TryParse(args[at + 1], out int value) ? value : fallback;
+        }
+    }
+}
