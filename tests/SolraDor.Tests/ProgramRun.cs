@@ -3,6 +3,7 @@
  * input and a data folder of the test's own, and returns what it printed.
  */
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -16,6 +17,9 @@ namespace SolraDor.Tests
 
         public TimeSpan Elapsed { get; private set; }
 
+        /// <summary>Further environment variables for the program, e.g. a device stand-in's serial port.</summary>
+        public Dictionary<string, string> Environment { get; } = new Dictionary<string, string>();
+
         public string Run(params string[] commands)
         {
             var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "SolraDor.dll"))
@@ -27,6 +31,7 @@ namespace SolraDor.Tests
             };
             info.Environment["SOLRADOR_PERSISTENT_PATH"] = Path.Combine(DataFolder, "persistent");
             info.Environment["SOLRADOR_CACHE_PATH"] = Path.Combine(DataFolder, "cache");
+            foreach (KeyValuePair<string, string> pair in Environment) info.Environment[pair.Key] = pair.Value;
             var clock = Stopwatch.StartNew();
             using var process = Process.Start(info);
             var error = process.StandardError.ReadToEndAsync();
