@@ -178,6 +178,64 @@ namespace SolraDor.Tests
         }
 
         [Fact]
+        public void LightsCycleOnASlotsLedAndAChosenColourGoesToOneDrone()
+        {
+            using var run = new ProgramRun();
+            using var radio = new Radio(run, "4");
+            string output = run.Run(OpenCase(run), StartLink, "click OrderItemPrefab/Order50/Led", "wait 5",
+                                    "click MainBroad/ItemContent/OrderItemPrefab#2", "wait 1", "click InfoPanel/OpenColorBtn",
+                                    "type InfoPanel/RInput 0", "type InfoPanel/GInput 255", "type InfoPanel/BInput 0", "click InfoPanel/LightBtn", "wait 2", "show");
+
+            Assert.Matches("InfoPanel/IdentityTxt +text \"2\"", output);
+            Assert.Matches("ColorBroad/GInput +input \"255\"", output);
+            string lights = string.Join("\n", radio.Output.Split('\n').Where(l => l.Contains(": light ")).Select(l => l.Trim()));
+            // Timer.RGBValue's red, green and blue, Timer.RGBLoopTimes over, on drone 1 only.
+            Assert.StartsWith(string.Join("\n", Enumerable.Repeat("drone 1: light 255,0,0\ndrone 1: light 0,255,0\ndrone 1: light 0,0,255", 3)), lights);
+            Assert.EndsWith("drone 2: light 0,255,0", lights);
+            Assert.DoesNotContain("drone 3: light", lights);
+        }
+
+        [Fact]
+        public void WrittenCaseCodeIsReadBackFromTheDronesAfterARestart()
+        {
+            using var run = new ProgramRun();
+            using var radio = new Radio(run, "4");
+            string output = run.Run(OpenCase(run), StartLink, "click SendTaskBtn", "wait 10", "click ToolBtn", "wait 0.5", "click ToolBroad/WriteTaskBtn", "wait 2");
+
+            Assert.Contains("[form] TipShowForm: \"Write task data!\"", After(output, "click ToolBroad/WriteTaskBtn"));
+            string[] codes = radio.Output.Split('\n').Where(l => l.Contains(": case code ")).Select(l => l.Trim().Substring(l.Trim().IndexOf("code ", StringComparison.Ordinal))).ToArray();
+            Assert.Equal(4, codes.Length);
+            Assert.Single(codes.Distinct());
+
+            // A new start: the drones report the written code with their check codes, so every slot
+            // verifies without sending the task again, and none is left to read.
+            string again = run.Run("wait 3", LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on",
+                                   "click ExeCasesForm/SelectBtn", "wait 3", StartLink, "wait 2", "show", "click ToolBtn", "wait 0.5", "click ToolBroad/ReadTaskBtn", "wait 1");
+            Assert.Matches("Checksum +clickable \"4\"", again);
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"None read task data!\"", again);
+            Assert.Equal(4, radio.Output.Split('\n').Count(l => l.Contains("tasks cleared")));
+        }
+
+        [Fact]
+        public void DronesBoundToSlotsStayBoundAfterARestartUntilTheRecordsAreDeleted()
+        {
+            using var run = new ProgramRun();
+            using var radio = new Radio(run, "4");
+            run.Run(OpenCase(run), StartLink, "wait 1");
+            string settings = Path.Combine(run.DataFolder, "persistent", "GameFrameworkSetting.json");
+            Assert.Matches("DroneRecord.*droneID.*droneID.*droneID.*droneID", File.ReadAllText(settings));
+
+            string output = run.Run("wait 3", LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on",
+                                    "click ExeCasesForm/SelectBtn", "wait 3", "show", "click ToolBtn", "wait 0.5", "click ToolBroad/DelRecordBtn", "wait 1",
+                                    "click MsgDialogForm/LeftBtn", "wait 1");
+
+            // Bound slots open as disconnected, which shows no voltage or height.
+            Assert.Matches("OrderItemPrefab#4 +button \"4\"\n", output.Replace("\r", string.Empty));
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Cannot recovered record, whether del device record?\"", output);
+            Assert.Contains("\"Setting.Control.DroneRecord\":\"[]\"", File.ReadAllText(settings));
+        }
+
+        [Fact]
         public void ExitLeavesTheControllerForTheModuleMenu()
         {
             using var run = new ProgramRun();
