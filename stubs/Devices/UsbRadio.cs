@@ -21,7 +21,7 @@ namespace Devices
         private const byte SettingIdle = 0x01;
         private const byte SettingCalibrating = 0x08;
         private const int SettingLength = 128;
-        private const int CalibrationPolls = 3;
+        private const int CalibrationPolls = 4;
 
         private readonly List<Drone> _drones;
         private readonly int[][] _anchors;

@@ -236,6 +236,30 @@ namespace SolraDor.Tests
         }
 
         [Fact]
+        public void OneKeyCalibrationMapsTheAnchorsAndAnAnchorOffTheAxisBringsTheErrorDialog()
+        {
+            const string calibrate = "click CommunPanel/OneKeyBtn\nwait 1\nclick OneKeyCalForm/OneKeyBtn\nwait 4\nshow";
+            using var run = new ProgramRun();
+            string output;
+            using (var radio = new Radio(run, "4"))
+            {
+                output = run.Run(OpenCase(run), StartLink, calibrate);
+            }
+
+            Assert.Contains("[form] OneKeyCalForm opened", output);
+            Assert.Contains("[form] TipShowForm: \"One key successful!\"", output);
+            Assert.Matches("A3Txt +text \"2, 0, 0\"", output);
+            Assert.Matches("A0_A1Txt +text \"3.00m\"", output);
+            Assert.Matches("A2_A3Txt +text \"3.00m\"", output);
+
+            using var offRun = new ProgramRun();
+            using var offRadio = new Radio(offRun, "4 --anchor-off");
+            string off = offRun.Run(OpenCase(offRun), StartLink, calibrate);
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Numeric anomalies!\"", off);
+            Assert.Matches("A3Txt +text \"2, 0.500, 0\"", off);
+        }
+
+        [Fact]
         public void ExitLeavesTheControllerForTheModuleMenu()
         {
             using var run = new ProgramRun();
