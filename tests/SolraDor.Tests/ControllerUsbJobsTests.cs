@@ -259,6 +259,58 @@ namespace SolraDor.Tests
             Assert.Matches("A3Txt +text \"2, 0.500, 0\"", off);
         }
 
+        /// <summary>
+        /// A Design case with an e-fence (x -1..6 m, ground y -1..3 m, widened by Control.XExtend and
+        /// ZExtend), put into the run's case library by the Design module's own .bin import.
+        /// </summary>
+        private static void AddFencedDesignCase(ProgramRun run)
+        {
+            var caseContent = new CaseContent
+            {
+                caseID = "fenced", caseName = "Fenced", gridX = 10, gridZ = 10, version = "1.0.0",
+                itemContents = Enumerable.Range(1, 4).Select(i => new ItemContent
+                {
+                    itemNumber = i, x = i, z = 1f, cmdContents = new BaseCmdContent[]
+                    {
+                        new CalCmdContent { cmdType = CmdType.Cal, delayTime = 10 },
+                        new TakeOffCmdContent { cmdType = CmdType.TakeOff, delayTime = 20, targetHeight = 300 },
+                        new LandCmdContent { cmdType = CmdType.Land, delayTime = 100 }
+                    }
+                }).ToArray(),
+                efenceContent = new EfenceContent { minX = -100, maxX = 600, minY = -100, maxY = 300 }
+            };
+            Directory.CreateDirectory(run.DataFolder);
+            string file = Path.Combine(run.DataFolder, "Fenced.bin");
+            using (var stream = File.Create(file)) ProtoBuf.Serializer.Serialize(stream, caseContent);
+            string persistent = System.Environment.GetEnvironmentVariable("SOLRADOR_PERSISTENT_PATH");
+            System.Environment.SetEnvironmentVariable("SOLRADOR_PERSISTENT_PATH", Path.Combine(run.DataFolder, "persistent"));
+            var library = new UnityEngine.GameObject("DesignCaseComponent").AddComponent<DesignCaseComponent>();
+            library.InitComponent();
+            library.ImportBinCaseFile(file);
+            System.Environment.SetEnvironmentVariable("SOLRADOR_PERSISTENT_PATH", persistent);
+        }
+
+        [Fact]
+        public void EfenceLandsARunningDroneOutsideTheFenceOnlyWhileItIsOn()
+        {
+            using var run = new ProgramRun();
+            AddFencedDesignCase(run);
+            using var radio = new Radio(run, "4");
+            radio.SendAfter(12, "move 3 2000 2000 300");
+            string output = run.Run("wait 3", LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on", "click ExeCasesForm/SelectBtn", "wait 3",
+                                    StartLink, "click ToolBtn", "wait 0.5", "click ToolBroad/CloseEfenceBtn", "click SendTaskBtn", "wait 10",
+                                    "click TakeOffBtn", "wait 8", "show", "click ToolBroad/OpenEfenceBtn", "wait 2", "show");
+
+            Assert.Matches("SysPanel/NameTxt +text \"Fenced\"", output);
+            string off = After(output, "click ToolBroad/CloseEfenceBtn"), on = After(off, "click ToolBroad/OpenEfenceBtn");
+            Assert.Matches("RunTasker +clickable \"4\"", off.Substring(0, off.Length - on.Length));
+            Assert.DoesNotContain("Beyond efence", off.Substring(0, off.Length - on.Length));
+            Assert.Contains("Beyond efence", on);
+            Assert.Matches("RunTasker +clickable \"3\"", on);
+            Assert.Contains("drone 3: land", radio.Output);
+            Assert.DoesNotContain("drone 2: land", radio.Output);
+        }
+
         [Fact]
         public void ExitLeavesTheControllerForTheModuleMenu()
         {
