@@ -312,15 +312,24 @@ namespace SolraDor.Tests
         }
 
         [Fact]
-        public void ExitLeavesTheControllerForTheModuleMenu()
+        public void PreviewFromTheControllerAndBackThenExitToTheModuleMenu()
         {
             using var run = new ProgramRun();
-            string output = run.Run(OpenCase(run), "click ControllerForm/ExitModBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 4", "show");
+            string output = run.Run(OpenCase(run), "click SysPanel/PreviewBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 5", "show",
+                                    "click PreviewMainForm/ExitBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 5", "show",
+                                    "click ControllerForm/ExitModBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 4", "show");
 
-            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Whether exit module?\"", output);
-            string after = After(output, "click MsgDialogForm/LeftBtn");
-            Assert.Contains("[form] ControllerForm closed", after);
-            Assert.Contains("[form] ModuleMenuForm opened", after);
+            string preview = After(output, "click SysPanel/PreviewBtn");
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Whether exit module?\"", preview);
+            Assert.Contains("[form] PreviewMainForm opened", preview);
+            Assert.Matches("PreviewMainForm:\n +TitleTxt +text \"Show4\"", preview.Replace("\r", string.Empty));
+            string back = After(output, "click PreviewMainForm/ExitBtn");
+            Assert.Contains("[form] PreviewMainForm closed", back);
+            Assert.Contains("[form] ControllerForm opened", back);
+            Assert.Matches("SysPanel/NameTxt +text \"Show4\"", back);
+            string exit = After(back, "click ControllerForm/ExitModBtn");
+            Assert.Contains("[form] ControllerForm closed", exit);
+            Assert.Contains("[form] ModuleMenuForm opened", exit);
         }
     }
 }
