@@ -178,21 +178,25 @@ namespace SolraDor.Tests
         }
 
         [Fact]
-        public void LightsCycleOnASlotsLedAndAChosenColourGoesToOneDrone()
+        public void LightsCycleOnASlotsLedAChosenColourGoesToOneDroneAndAllLightFromTheToolPanel()
         {
             using var run = new ProgramRun();
             using var radio = new Radio(run, "4");
             string output = run.Run(OpenCase(run), StartLink, "click OrderItemPrefab/Order50/Led", "wait 5",
                                     "click MainBroad/ItemContent/OrderItemPrefab#2", "wait 1", "click InfoPanel/OpenColorBtn",
-                                    "type InfoPanel/RInput 0", "type InfoPanel/GInput 255", "type InfoPanel/BInput 0", "click InfoPanel/LightBtn", "wait 2", "show");
+                                    "type InfoPanel/RInput 0", "type InfoPanel/GInput 255", "type InfoPanel/BInput 0", "click InfoPanel/LightBtn", "wait 2", "show",
+                                    "click ToolBtn", "wait 0.5", "click ToolBroad/AutoSortBtn", "wait 2", "click AutoSortForm/TurnOnBtn", "wait 1");
 
             Assert.Matches("InfoPanel/IdentityTxt +text \"2\"", output);
             Assert.Matches("ColorBroad/GInput +input \"255\"", output);
             string lights = string.Join("\n", radio.Output.Split('\n').Where(l => l.Contains(": light ")).Select(l => l.Trim()));
             // Timer.RGBValue's red, green and blue, Timer.RGBLoopTimes over, on drone 1 only.
             Assert.StartsWith(string.Join("\n", Enumerable.Repeat("drone 1: light 255,0,0\ndrone 1: light 0,255,0\ndrone 1: light 0,0,255", 3)), lights);
-            Assert.EndsWith("drone 2: light 0,255,0", lights);
-            Assert.DoesNotContain("drone 3: light", lights);
+            Assert.Contains("drone 2: light 0,255,0\ndrone 1: light 255,255,255", lights);
+            Assert.DoesNotContain("drone 3: light 0,255,0", lights);
+            // All lights from the tool panel's auto-sort form, in the chosen light colour (white).
+            Assert.Contains("[form] AutoSortForm opened", output);
+            Assert.EndsWith(string.Join("\n", Enumerable.Range(1, 4).Select(id => $"drone {id}: light 255,255,255")), lights);
         }
 
         [Fact]
