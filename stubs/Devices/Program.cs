@@ -1,13 +1,14 @@
 /*
  * Device stand-ins for the controller, one program for every link:
- *   Devices usb N [--version V] [--first-id ID] [--bad-check ID] [--anchor-off]
+ *   Devices usb N [--version V] [--first-id ID] [--bad-check ID] [--anchor-off] [--at X,Y/X,Y/...]
  * starts the USB ground radio with N drones (ids ID, ID+1, ...; 1 by default), each reporting
  * formation-info version V (6 by default). It prints the line SOLRADOR_SERIAL_DEVICES=... that the
  * program's serial-device list reads, then takes lines on standard input:
  *   move ID X Y Z   puts a drone at X Y Z centimetres     drop ID / back ID   takes it out of / into range
  *   state           prints every drone's state           quit
  * --bad-check ID makes that drone's check code come out wrong; --anchor-off moves the fourth
- * anchor off the x axis, so the one-key calibration measures it there.
+ * anchor off the x axis, so the one-key calibration measures it there. --at puts the drones, in id
+ * order, at the given X,Y centimetres (as `move` takes them) instead of 1 m apart in rows of 10.
  */
 using System;
 using System.Collections.Generic;
@@ -37,6 +38,13 @@ namespace Devices
                 if (drone.Id == badCheck) drone.CheckFault = 1;
                 drone.Log += Console.WriteLine;
                 drones.Add(drone);
+            }
+            string[] at = Array.IndexOf(args, "--at") is int atIndex && atIndex >= 0 && atIndex + 1 < args.Length ? args[atIndex + 1].Split('/') : Array.Empty<string>();
+            for (int i = 0; i < Math.Min(at.Length, drones.Count); i++)
+            {
+                string[] xy = at[i].Split(',');
+                drones[i].X = short.Parse(xy[0]);
+                drones[i].Y = short.Parse(xy[1]);
             }
             int[][] anchors =
             {
