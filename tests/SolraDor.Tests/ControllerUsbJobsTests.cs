@@ -46,13 +46,13 @@ namespace SolraDor.Tests
         }
 
         /// <summary>The output from the line of the given command on.</summary>
-        private static string After(string output, string command) => output.Substring(output.IndexOf("> " + command, StringComparison.Ordinal));
+        internal static string After(string output, string command) => output.Substring(output.IndexOf("> " + command, StringComparison.Ordinal));
 
         /// <summary>
         /// The USB radio stand-in with its drones, started as `Devices usb ARGS`; it announces its
         /// pseudo-terminal to the program's serial-device list.
         /// </summary>
-        private sealed class Radio : IDisposable
+        internal sealed class Radio : IDisposable
         {
             private readonly Process _process;
             private readonly StringBuilder _output = new StringBuilder();
