@@ -35,7 +35,8 @@ namespace SolraDor.Tests
                                     ",\"dataSequence\":" + Each(i => "[" + Data(44, 1) + "," + Data(44, 1, 100, 0, 150 + i * 10) + "," + Data() + "]") +
                                     ",\"timeSequence\":" + Each(_ => "[20,60,100]") + ",\"color\":" + Each(_ => "[[255,0,0],[0,255,0]]") +
                                     ",\"colorTime\":" + Each(_ => "[20,60]") + "}");
-            return "wait 3\n" + ShellJobsTests.LogIn + "\nclick ModuleMenuForm/ControlBtn\nwait 4\nclick ExeCasesForm/AddBtn\nfile " + path + "\nwait 2\n" +
+            // The log-in form types the remembered account in over a second once it shows; under load it shows late.
+            return "wait 5\n" + ShellJobsTests.LogIn + "\nclick ModuleMenuForm/ControlBtn\nwait 4\nclick ExeCasesForm/AddBtn\nfile " + path + "\nwait 2\n" +
                    "toggle ExeCasesForm/Toggle on\nclick ExeCasesForm/SelectBtn\nwait 3\nclick CommunPanel/StartBtn\nwait 3\n" +
                    "click ToolBtn\nwait 0.5\nclick ToolBroad/AutoSortBtn\nwait 2";
         }
@@ -61,6 +62,8 @@ namespace SolraDor.Tests
 
             Assert.Contains("[form] AutoSortForm opened", output);
             Assert.Equal(Columns, Markers(output).Select(m => m.At));
+            // Nothing to apply before a sort.
+            Assert.Matches("ApplyBtn +button \"Apply\" \\(disabled\\)", output);
             // The planned slots: 1-3 on the bottom row, 4-6 above, at 1, 2 and 3 m.
             Assert.Matches("OriginalPrefab#6 +image #72A0C1 at 175.6", output);
             // Drone 2 (the leftmost, at 0.97 m) is out of range: its marker goes.
