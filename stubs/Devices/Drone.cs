@@ -1,6 +1,7 @@
 /*
- * Stands in for one drone of a light show: its position, battery, flight state, the task items it
- * holds and its case code. It takes the drone frames the ground station passes on (0xFA | len | 0 |
+ * Stands in for one drone of a light show: its position, battery, flight state, clock, the task
+ * items it holds and its case code. It takes the drone frames the ground station passes on or its
+ * Wi-Fi link carries (0xFA | len | 0 |
  * main | sub | payload | crc16), clears and stores its task items, computes its check code from
  * them as the drone does (the sum of the item type bytes; from version 5 a CRC-16/MODBUS over each
  * item's time, type and data), and builds its formation-info report from its own state.
@@ -8,6 +9,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 namespace Devices
 {
@@ -17,6 +19,8 @@ namespace Devices
         private const byte MainControl = 2;
         private const byte MainMission = 3;
         private const byte MissionClear = 0;
+        private const byte MissionTaskCtrl = 0;
+        private const byte MissionTaskItem = 2;
         private const byte MissionSingleTaskCtrl = 4;
         private const byte MissionTaskIdItem = 5;
         private const byte MissionNewTaskItem = 6;
@@ -29,7 +33,7 @@ namespace Devices
 
         private readonly object _lock = new object();
         private readonly SortedDictionary<int, (int time, byte type, byte[] data)> _items = new SortedDictionary<int, (int, byte, byte[])>();
-        private readonly DateTime _bornAt = DateTime.UtcNow;
+        private long _clockZero = DateTime.UtcNow.Ticks - TimeSpan.TicksPerSecond;
         private byte[] _caseCode = new byte[16];
         private uint _startTime;
 
@@ -63,10 +67,16 @@ namespace Devices
         /// <summary>Added to the computed check code, to play a drone whose task memory is corrupt.</summary>
         public ushort CheckFault { get; set; }
 
+        /// <summary>Ignores the start command, to play a drone that does not take off.</summary>
+        public bool StartFault { get; set; }
+
         public (byte r, byte g, byte b) Light { get; private set; }
 
         /// <summary>The drone's clock in hundredths of a second since it was switched on.</summary>
-        public uint Timing => (uint)((DateTime.UtcNow - _bornAt).TotalMilliseconds / 10) + 100;
+        public uint Timing => (uint)((DateTime.UtcNow.Ticks - Interlocked.Read(ref _clockZero)) / (TimeSpan.TicksPerMillisecond * 10));
+
+        /// <summary>Sets the drone's clock to timing hundredths of a second (the Wi-Fi time sync).</summary>
+        public void SetClock(uint timing) => Interlocked.Exchange(ref _clockZero, DateTime.UtcNow.Ticks - timing * TimeSpan.TicksPerMillisecond * 10);
 
         public event Action<string> Log;
 
@@ -85,13 +95,17 @@ namespace Devices
 
         private void Mission(byte sub, byte[] payload)
         {
+            // Over the drone's own Wi-Fi link the clear and the old task items come without its id.
+            if (sub == MissionTaskCtrl || sub == MissionTaskItem) payload = BitConverter.GetBytes(Id).Concat(payload).ToArray();
             if (payload.Length < 5 || BitConverter.ToInt32(payload, 0) != Id) return;
             switch (sub)
             {
+                case MissionTaskCtrl when payload[4] == MissionClear:
                 case MissionSingleTaskCtrl when payload[4] == MissionClear:
                     _items.Clear();
                     Log?.Invoke($"drone {Id}: tasks cleared");
                     break;
+                case MissionTaskItem:
                 case MissionTaskIdItem:
                 case MissionNewTaskItem:
                     // item: total u16, index u16, time i32, type, data (12 or 18 bytes)
@@ -116,7 +130,7 @@ namespace Devices
                     Running = payload[0] == 1;
                     Log?.Invoke($"drone {Id}: {(Running ? "take off" : "land")}");
                     break;
-                case CtrlTaskCtrl when payload.Length >= 5 && payload[0] == 1:
+                case CtrlTaskCtrl when payload.Length >= 5 && payload[0] == 1 && !StartFault:
                     _startTime = BitConverter.ToUInt32(payload, 1);
                     if (!Running) Log?.Invoke($"drone {Id}: show starts at {_startTime * 0.1:F1} s");
                     Running = true;
@@ -165,7 +179,7 @@ namespace Devices
             report.AddRange(BitConverter.GetBytes(Y));
             report.AddRange(BitConverter.GetBytes(Z));
             report.Add(Voltage);
-            report.Add((byte)((Running ? 1 : 0) | 2 | 4));
+            report.Add((byte)((Running && Timing / 10 >= _startTime ? 1 : 0) | 2 | 4)); // running from the start time on
             report.AddRange(BitConverter.GetBytes(CheckCode));
             uint timing = Timing;
             report.AddRange(BitConverter.GetBytes((ushort)(Running && _startTime > 0 ? Math.Max(0, (int)(timing / 10) - (int)_startTime) : 0)));
@@ -176,7 +190,7 @@ namespace Devices
             return report.ToArray();
         }
 
-        private static ushort Crc16(byte[] bytes, int start, int count, ushort crc = 0xFFFF)
+        internal static ushort Crc16(byte[] bytes, int start, int count, ushort crc = 0xFFFF)
         {
             for (int i = start; i < start + count; i++)
             {

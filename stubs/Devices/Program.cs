@@ -8,6 +8,10 @@
  *   state           prints every drone's state           quit
  * --bad-check ID makes that drone's check code come out wrong; --anchor-off moves the fourth
  * anchor off the x axis, so the one-key calibration measures it there.
+ *   Devices wifi N [--version V] [--first-id ID] [--bad-check ID] [--no-start ID] [--port P]
+ * starts N Wi-Fi drones on loopback that hear the program's broadcasts at UDP port P (9001, the
+ * config's Socket.PortWifiTarget) and connect to the server it announces (WifiDrones.cs); same
+ * lines on standard input. --no-start ID makes that drone ignore the start command.
  */
 using System;
 using System.Collections.Generic;
@@ -22,9 +26,9 @@ namespace Devices
 
         public static int Main(string[] args)
         {
-            if (args.Length < 2 || args[0] != "usb" || !int.TryParse(args[1], out int count))
+            if (args.Length < 2 || args[0] != "usb" && args[0] != "wifi" || !int.TryParse(args[1], out int count))
             {
-                Console.Error.WriteLine("usage: Devices usb N [--version V] [--first-id ID] [--bad-check ID] [--anchor-off]");
+                Console.Error.WriteLine("usage: Devices usb|wifi N [--version V] [--first-id ID] [--bad-check ID] [--anchor-off] [--no-start ID] [--port P]");
                 return 2;
             }
             byte version = (byte)Option(args, "--version", 6);
@@ -35,6 +39,7 @@ namespace Devices
             {
                 var drone = new Drone(firstId + i, version, (short)(100 + i % 10 * 100), (short)(100 + i / 10 * 100));
                 if (drone.Id == badCheck) drone.CheckFault = 1;
+                drone.StartFault = drone.Id == Option(args, "--no-start", -1);
                 drone.Log += Console.WriteLine;
                 drones.Add(drone);
             }
@@ -44,9 +49,19 @@ namespace Devices
                 new[] { 2000, args.Contains("--anchor-off") ? 500 : 0, 0 }
             };
 
-            var radio = new UsbRadio(drones, anchors);
-            radio.Open();
-            Console.WriteLine($"SOLRADOR_SERIAL_DEVICES={VendorId},{ProductId},RADIO0001,{radio.PortName}");
+            WifiDrones wifi = null;
+            if (args[0] == "wifi")
+            {
+                wifi = new WifiDrones(drones, Option(args, "--port", 9001), 10);
+                wifi.Start();
+                Console.WriteLine($"wifi: {count} drones hearing on UDP port {Option(args, "--port", 9001)}");
+            }
+            else
+            {
+                var radio = new UsbRadio(drones, anchors);
+                radio.Open();
+                Console.WriteLine($"SOLRADOR_SERIAL_DEVICES={VendorId},{ProductId},RADIO0001,{radio.PortName}");
+            }
             Console.Out.Flush();
 
             string line;
@@ -58,7 +73,9 @@ namespace Devices
                 if (words[0] == "state")
                 {
                     foreach (Drone d in drones)
-                        Console.WriteLine($"drone {d.Id}: at {d.X},{d.Y},{d.Z} {(d.Dropped ? "dropped" : d.Running ? "running" : "idle")} check {d.CheckCode} light {d.Light}");
+                        Console.WriteLine($"drone {d.Id}: at {d.X},{d.Y},{d.Z} {(d.Dropped ? "dropped" : d.Running ? "running" : "idle")} check {d.CheckCode} light {d.Light}" +
+                                          (wifi == null ? "" : $" timing {d.Timing} {(wifi.IsConnected(d) ? "connected" : "not connected")}"));
+                    if (wifi != null) Console.WriteLine("wifi: " + wifi.Heard);
                     continue;
                 }
                 Drone drone = words.Length > 1 && int.TryParse(words[1], out int id) ? drones.FirstOrDefault(d => d.Id == id) : null;
