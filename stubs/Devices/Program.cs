@@ -12,6 +12,10 @@
  * starts N Wi-Fi drones on loopback that hear the program's broadcasts at UDP port P (9001, the
  * config's Socket.PortWifiTarget) and connect to the server it announces (WifiDrones.cs); same
  * lines on standard input. --no-start ID makes that drone ignore the start command.
+ *   Devices uwb N [--version V] [--first-id ID] [--bad-check ID] [--port P]
+ * starts the UWB relay with N drones at UDP 127.0.0.1:P (9101, the config's Socket.PortUwbTarget;
+ * UwbRelay.cs); same lines on standard input, and `noack STEP` / `ack STEP` to stop and resume
+ * one of its answers (status, flag3, flag1, droneid, page, data, flag2).
  */
 using System;
 using System.Collections.Generic;
@@ -26,9 +30,9 @@ namespace Devices
 
         public static int Main(string[] args)
         {
-            if (args.Length < 2 || args[0] != "usb" && args[0] != "wifi" || !int.TryParse(args[1], out int count))
+            if (args.Length < 2 || args[0] != "usb" && args[0] != "wifi" && args[0] != "uwb" || !int.TryParse(args[1], out int count))
             {
-                Console.Error.WriteLine("usage: Devices usb|wifi N [--version V] [--first-id ID] [--bad-check ID] [--anchor-off] [--no-start ID] [--port P]");
+                Console.Error.WriteLine("usage: Devices usb|wifi|uwb N [--version V] [--first-id ID] [--bad-check ID] [--anchor-off] [--no-start ID] [--port P]");
                 return 2;
             }
             byte version = (byte)Option(args, "--version", 6);
@@ -50,7 +54,14 @@ namespace Devices
             };
 
             WifiDrones wifi = null;
-            if (args[0] == "wifi")
+            UwbRelay relay = null;
+            if (args[0] == "uwb")
+            {
+                relay = new UwbRelay(drones, Option(args, "--port", 9101), 10);
+                relay.Start();
+                Console.WriteLine($"relay: {count} drones, listening on UDP 127.0.0.1:{Option(args, "--port", 9101)}");
+            }
+            else if (args[0] == "wifi")
             {
                 wifi = new WifiDrones(drones, Option(args, "--port", 9001), 10);
                 wifi.Start();
@@ -70,6 +81,7 @@ namespace Devices
                 string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0) continue;
                 if (words[0] == "quit") break;
+                if (relay != null && relay.Command(words)) continue;
                 if (words[0] == "state")
                 {
                     foreach (Drone d in drones)

@@ -153,6 +153,10 @@ namespace SyriLia.Commun
                 }
             }
 
+            // A receive aborted by Close ends the loop: re-arming on the closed socket throws, which
+            // .NET, unlike Mono, lets end the process from this thread-pool callback.
+            if (e.SocketError == SocketError.OperationAborted) return;
+
             // Tell the socket to receive more data, if the IO
             // is not pending.  If the IO is pending, the remAsyncCompleted
             // instance will be called when the IO completes.
