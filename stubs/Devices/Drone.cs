@@ -1,10 +1,10 @@
 /*
  * Stands in for one drone of a light show: its position, battery, flight state, clock, the task
  * items it holds and its case code. It takes the drone frames the ground station passes on or its
- * Wi-Fi link carries (0xFA | len | 0 |
- * main | sub | payload | crc16), clears and stores its task items, computes its check code from
- * them as the drone does (the sum of the item type bytes; from version 5 a CRC-16/MODBUS over each
- * item's time, type and data), and builds its formation-info report from its own state.
+ * Wi-Fi link carries (0xFA | len | 0 | main | sub | payload | crc16), clears and stores its task
+ * items, computes its check code from them as the drone does (the sum of the item type bytes;
+ * from version 5 a CRC-16/MODBUS over each item's time, type and data), and builds its
+ * formation-info report from its own state.
  */
 using System;
 using System.Collections.Generic;
@@ -67,7 +67,7 @@ namespace Devices
         /// <summary>Added to the computed check code, to play a drone whose task memory is corrupt.</summary>
         public ushort CheckFault { get; set; }
 
-        /// <summary>Ignores the start command, to play a drone that does not take off.</summary>
+        /// <summary>Ignores start commands until it is told to land, to play a drone that misses a take-off.</summary>
         public bool StartFault { get; set; }
 
         public (byte r, byte g, byte b) Light { get; private set; }
@@ -128,6 +128,7 @@ namespace Devices
             {
                 case CtrlModeCtrl when payload.Length > 0:
                     Running = payload[0] == 1;
+                    StartFault &= Running;
                     Log?.Invoke($"drone {Id}: {(Running ? "take off" : "land")}");
                     break;
                 case CtrlTaskCtrl when payload.Length >= 5 && payload[0] == 1 && !StartFault:

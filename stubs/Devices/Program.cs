@@ -11,7 +11,8 @@
  *   Devices wifi N [--version V] [--first-id ID] [--bad-check ID] [--no-start ID] [--port P]
  * starts N Wi-Fi drones on loopback that hear the program's broadcasts at UDP port P (9001, the
  * config's Socket.PortWifiTarget) and connect to the server it announces (WifiDrones.cs); same
- * lines on standard input. --no-start ID makes that drone ignore the start command.
+ * lines on standard input. --no-start ID makes that drone miss the start commands until it is
+ * next told to land.
  */
 using System;
 using System.Collections.Generic;

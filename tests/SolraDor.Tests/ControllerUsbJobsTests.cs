@@ -18,7 +18,7 @@ namespace SolraDor.Tests
         private const string LogIn = "type LoginForm/PassInput admin123\nclick LoginForm/LoginBtn\nwait 1.5";
 
         /// <summary>Logs in, opens the controller, imports Show4.json from the data folder through Add and the file dialog, and opens it.</summary>
-        private static string OpenCase(ProgramRun run) =>
+        internal static string OpenCase(ProgramRun run) =>
             "wait 3\n" + LogIn + "\nclick ModuleMenuForm/ControlBtn\nwait 4\nclick ExeCasesForm/AddBtn\nfile " + WriteCase(run) + "\nwait 2\n" +
             "toggle ExeCasesForm/Toggle on\nclick ExeCasesForm/SelectBtn\nwait 3";
 
@@ -46,7 +46,7 @@ namespace SolraDor.Tests
         }
 
         /// <summary>The output from the line of the given command on.</summary>
-        private static string After(string output, string command) => output.Substring(output.IndexOf("> " + command, StringComparison.Ordinal));
+        internal static string After(string output, string command) => output.Substring(output.IndexOf("> " + command, StringComparison.Ordinal));
 
         /// <summary>
         /// The USB radio stand-in with its drones, started as `Devices usb ARGS`; it announces its

@@ -24,6 +24,9 @@ namespace SolraDor.Tests
         /// <summary>Further environment variables for the program, e.g. a device stand-in's serial port.</summary>
         public Dictionary<string, string> Environment { get; } = new Dictionary<string, string>();
 
+        /// <summary>Called with each line the program prints, as it prints it, e.g. to drive a device stand-in in step.</summary>
+        public Action<string> OnLine { get; set; }
+
         public string Run(params string[] commands)
         {
             var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "SolraDor.dll"))
@@ -43,7 +46,13 @@ namespace SolraDor.Tests
             var error = process.StandardError.ReadToEndAsync();
             process.StandardInput.Write(string.Join("\n", commands) + "\n");
             process.StandardInput.Close();
-            string output = process.StandardOutput.ReadToEnd();
+            var output = new System.Text.StringBuilder();
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null)
+            {
+                output.AppendLine(line);
+                OnLine?.Invoke(line);
+            }
             if (!process.WaitForExit(120000)) process.Kill(true);
             Elapsed = clock.Elapsed;
             ExitCode = process.ExitCode;
