@@ -178,6 +178,140 @@ namespace SolraDor.Tests
         }
 
         [Fact]
+        public void LightsCycleOnASlotsLedAndAChosenColourGoesToOneDrone()
+        {
+            using var run = new ProgramRun();
+            using var radio = new Radio(run, "4");
+            string output = run.Run(OpenCase(run), StartLink, "click OrderItemPrefab/Order50/Led", "wait 5",
+                                    "click MainBroad/ItemContent/OrderItemPrefab#2", "wait 1", "click InfoPanel/OpenColorBtn",
+                                    "type InfoPanel/RInput 0", "type InfoPanel/GInput 255", "type InfoPanel/BInput 0", "click InfoPanel/LightBtn", "wait 2", "show");
+
+            Assert.Matches("InfoPanel/IdentityTxt +text \"2\"", output);
+            Assert.Matches("ColorBroad/GInput +input \"255\"", output);
+            string lights = string.Join("\n", radio.Output.Split('\n').Where(l => l.Contains(": light ")).Select(l => l.Trim()));
+            // Timer.RGBValue's red, green and blue, Timer.RGBLoopTimes over, on drone 1 only.
+            Assert.StartsWith(string.Join("\n", Enumerable.Repeat("drone 1: light 255,0,0\ndrone 1: light 0,255,0\ndrone 1: light 0,0,255", 3)), lights);
+            Assert.EndsWith("drone 2: light 0,255,0", lights);
+            Assert.DoesNotContain("drone 3: light", lights);
+        }
+
+        [Fact]
+        public void WrittenCaseCodeIsReadBackFromTheDronesAfterARestart()
+        {
+            using var run = new ProgramRun();
+            using var radio = new Radio(run, "4");
+            string output = run.Run(OpenCase(run), StartLink, "click SendTaskBtn", "wait 10", "click ToolBtn", "wait 0.5", "click ToolBroad/WriteTaskBtn", "wait 2");
+
+            Assert.Contains("[form] TipShowForm: \"Write task data!\"", After(output, "click ToolBroad/WriteTaskBtn"));
+            string[] codes = radio.Output.Split('\n').Where(l => l.Contains(": case code ")).Select(l => l.Trim().Substring(l.Trim().IndexOf("code ", StringComparison.Ordinal))).ToArray();
+            Assert.Equal(4, codes.Length);
+            Assert.Single(codes.Distinct());
+
+            // A new start: the drones report the written code with their check codes, so every slot
+            // verifies without sending the task again, and none is left to read.
+            string again = run.Run("wait 3", LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on",
+                                   "click ExeCasesForm/SelectBtn", "wait 3", StartLink, "wait 2", "show", "click ToolBtn", "wait 0.5", "click ToolBroad/ReadTaskBtn", "wait 1");
+            Assert.Matches("Checksum +clickable \"4\"", again);
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"None read task data!\"", again);
+            Assert.Equal(4, radio.Output.Split('\n').Count(l => l.Contains("tasks cleared")));
+        }
+
+        [Fact]
+        public void DronesBoundToSlotsStayBoundAfterARestartUntilTheRecordsAreDeleted()
+        {
+            using var run = new ProgramRun();
+            using var radio = new Radio(run, "4");
+            run.Run(OpenCase(run), StartLink, "wait 1");
+            string settings = Path.Combine(run.DataFolder, "persistent", "GameFrameworkSetting.json");
+            Assert.Matches("DroneRecord.*droneID.*droneID.*droneID.*droneID", File.ReadAllText(settings));
+
+            string output = run.Run("wait 3", LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on",
+                                    "click ExeCasesForm/SelectBtn", "wait 3", "show", "click ToolBtn", "wait 0.5", "click ToolBroad/DelRecordBtn", "wait 1",
+                                    "click MsgDialogForm/LeftBtn", "wait 1");
+
+            // Bound slots open as disconnected, which shows no voltage or height.
+            Assert.Matches("OrderItemPrefab#4 +button \"4\"\n", output.Replace("\r", string.Empty));
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Cannot recovered record, whether del device record?\"", output);
+            Assert.Contains("\"Setting.Control.DroneRecord\":\"[]\"", File.ReadAllText(settings));
+        }
+
+        [Fact]
+        public void OneKeyCalibrationMapsTheAnchorsAndAnAnchorOffTheAxisBringsTheErrorDialog()
+        {
+            const string calibrate = "click CommunPanel/OneKeyBtn\nwait 1\nclick OneKeyCalForm/OneKeyBtn\nwait 4\nshow";
+            using var run = new ProgramRun();
+            string output;
+            using (var radio = new Radio(run, "4"))
+            {
+                output = run.Run(OpenCase(run), StartLink, calibrate);
+            }
+
+            Assert.Contains("[form] OneKeyCalForm opened", output);
+            Assert.Contains("[form] TipShowForm: \"One key successful!\"", output);
+            Assert.Matches("A3Txt +text \"2, 0, 0\"", output);
+            Assert.Matches("A0_A1Txt +text \"3.00m\"", output);
+            Assert.Matches("A2_A3Txt +text \"3.00m\"", output);
+
+            using var offRun = new ProgramRun();
+            using var offRadio = new Radio(offRun, "4 --anchor-off");
+            string off = offRun.Run(OpenCase(offRun), StartLink, calibrate);
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Numeric anomalies!\"", off);
+            Assert.Matches("A3Txt +text \"2, 0.500, 0\"", off);
+        }
+
+        /// <summary>
+        /// A Design case with an e-fence (x -1..6 m, ground y -1..3 m, widened by Control.XExtend and
+        /// ZExtend), put into the run's case library by the Design module's own .bin import.
+        /// </summary>
+        private static void AddFencedDesignCase(ProgramRun run)
+        {
+            var caseContent = new CaseContent
+            {
+                caseID = "fenced", caseName = "Fenced", gridX = 10, gridZ = 10, version = "1.0.0",
+                itemContents = Enumerable.Range(1, 4).Select(i => new ItemContent
+                {
+                    itemNumber = i, x = i, z = 1f, cmdContents = new BaseCmdContent[]
+                    {
+                        new CalCmdContent { cmdType = CmdType.Cal, delayTime = 10 },
+                        new TakeOffCmdContent { cmdType = CmdType.TakeOff, delayTime = 20, targetHeight = 300 },
+                        new LandCmdContent { cmdType = CmdType.Land, delayTime = 100 }
+                    }
+                }).ToArray(),
+                efenceContent = new EfenceContent { minX = -100, maxX = 600, minY = -100, maxY = 300 }
+            };
+            Directory.CreateDirectory(run.DataFolder);
+            string file = Path.Combine(run.DataFolder, "Fenced.bin");
+            using (var stream = File.Create(file)) ProtoBuf.Serializer.Serialize(stream, caseContent);
+            string persistent = System.Environment.GetEnvironmentVariable("SOLRADOR_PERSISTENT_PATH");
+            System.Environment.SetEnvironmentVariable("SOLRADOR_PERSISTENT_PATH", Path.Combine(run.DataFolder, "persistent"));
+            var library = new UnityEngine.GameObject("DesignCaseComponent").AddComponent<DesignCaseComponent>();
+            library.InitComponent();
+            library.ImportBinCaseFile(file);
+            System.Environment.SetEnvironmentVariable("SOLRADOR_PERSISTENT_PATH", persistent);
+        }
+
+        [Fact]
+        public void EfenceLandsARunningDroneOutsideTheFenceOnlyWhileItIsOn()
+        {
+            using var run = new ProgramRun();
+            AddFencedDesignCase(run);
+            using var radio = new Radio(run, "4");
+            radio.SendAfter(12, "move 3 2000 2000 300");
+            string output = run.Run("wait 3", LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on", "click ExeCasesForm/SelectBtn", "wait 3",
+                                    StartLink, "click ToolBtn", "wait 0.5", "click ToolBroad/CloseEfenceBtn", "click SendTaskBtn", "wait 10",
+                                    "click TakeOffBtn", "wait 8", "show", "click ToolBroad/OpenEfenceBtn", "wait 2", "show");
+
+            Assert.Matches("SysPanel/NameTxt +text \"Fenced\"", output);
+            string off = After(output, "click ToolBroad/CloseEfenceBtn"), on = After(off, "click ToolBroad/OpenEfenceBtn");
+            Assert.Matches("RunTasker +clickable \"4\"", off.Substring(0, off.Length - on.Length));
+            Assert.DoesNotContain("Beyond efence", off.Substring(0, off.Length - on.Length));
+            Assert.Contains("Beyond efence", on);
+            Assert.Matches("RunTasker +clickable \"3\"", on);
+            Assert.Contains("drone 3: land", radio.Output);
+            Assert.DoesNotContain("drone 2: land", radio.Output);
+        }
+
+        [Fact]
         public void ExitLeavesTheControllerForTheModuleMenu()
         {
             using var run = new ProgramRun();
