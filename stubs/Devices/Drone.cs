@@ -140,6 +140,9 @@ namespace Devices
                     Light = (payload[0], payload[1], payload[2]);
                     Log?.Invoke($"drone {Id}: light {payload[0]},{payload[1]},{payload[2]}");
                     break;
+                case CtrlReadOrWrite when payload.Length == 1 && payload[0] == 0:
+                    Log?.Invoke($"drone {Id}: task ID read, case code {new Guid(_caseCode)}");
+                    break;
                 case CtrlReadOrWrite when payload.Length >= 17 && payload[0] == 1:
                     _caseCode = payload.Skip(1).Take(16).ToArray();
                     Log?.Invoke($"drone {Id}: case code {new Guid(_caseCode)}");

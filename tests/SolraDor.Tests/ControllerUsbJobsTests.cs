@@ -15,7 +15,7 @@ namespace SolraDor.Tests
 {
     public class ControllerUsbJobsTests
     {
-        private const string LogIn = "type LoginForm/PassInput admin123\nclick LoginForm/LoginBtn\nwait 1.5";
+        internal const string LogIn = "type LoginForm/PassInput admin123\nclick LoginForm/LoginBtn\nwait 1.5";
 
         /// <summary>Logs in, opens the controller, imports Show4.json from the data folder through Add and the file dialog, and opens it.</summary>
         internal static string OpenCase(ProgramRun run) =>
@@ -263,7 +263,7 @@ namespace SolraDor.Tests
         /// A Design case with an e-fence (x -1..6 m, ground y -1..3 m, widened by Control.XExtend and
         /// ZExtend), put into the run's case library by the Design module's own .bin import.
         /// </summary>
-        private static void AddFencedDesignCase(ProgramRun run)
+        internal static void AddFencedDesignCase(ProgramRun run)
         {
             var caseContent = new CaseContent
             {

@@ -77,6 +77,7 @@ namespace SolraDor.Tests
         {
             using var run = new ProgramRun();
             using var drones = new Drones("4");
+            drones.Send("move 3 300 100 30");
             drones.SendAt(run, "show", "state");
             drones.SendAt(run, "wait 5", "drop 3");
             string output = run.Run(ControllerUsbJobsTests.OpenCase(run), StartWifi, "click CommunPanel/RouterIcon", "wait 0.5",
@@ -98,9 +99,11 @@ namespace SolraDor.Tests
             Assert.True(sync.Success, drones.Output);
             double timing = double.Parse(Regex.Match(shown, "InfoPanel/CurTimeTxt +text \"([0-9.]+)\"").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
             Assert.InRange(timing, int.Parse(sync.Groups[1].Value) - 2, int.Parse(sync.Groups[1].Value) + 1);
+            // Slots take the drones in the order they first report; drone 3 is the one 0.30 m up.
+            string slot = Regex.Match(shown, "OrderItemPrefab(#\\d)? +button \"(\\d)\" \\| \"4.0v\" \\| \"0.30m\"").Groups[2].Value;
             string dropped = After(output, "wait 5");
             Assert.Matches("Online +clickable \"3\"", dropped);
-            Assert.Matches("OrderItemPrefab#3 +button \"3\"\n", dropped.Replace("\r", string.Empty));
+            Assert.Matches($"button \"{slot}\"\n", dropped.Replace("\r", string.Empty));
         }
 
         [Fact]
@@ -146,6 +149,41 @@ namespace SolraDor.Tests
             Assert.Contains("[form] TipShowForm: \"Send land command!\"", landOne);
             Assert.Matches("RunTasker +clickable \"3\"", landOne);
             Assert.Matches("RunTasker +clickable \"0\"", After(output, "click LanAllBtn"));
+        }
+
+        [Fact]
+        public void LightsTaskIdsAndTheEfenceLandingGoToTheDronesOverTheirConnections()
+        {
+            using var run = new ProgramRun();
+            ControllerUsbJobsTests.AddFencedDesignCase(run);
+            using var drones = new Drones("4");
+            drones.SendAt(run, "wait 8", "move 3 2000 2000 300");
+            string output = run.Run("wait 3", ControllerUsbJobsTests.LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on",
+                                    "click ExeCasesForm/SelectBtn", "wait 3", StartWifi, "click OrderItemPrefab/Order50/Led", "wait 5",
+                                    "click MainBroad/ItemContent/OrderItemPrefab#2", "wait 1", "click InfoPanel/OpenColorBtn",
+                                    "type InfoPanel/RInput 0", "type InfoPanel/GInput 255", "type InfoPanel/BInput 0", "click InfoPanel/LightBtn",
+                                    "click ToolBtn", "wait 0.5", "click ToolBroad/ReadTaskBtn", "click ToolBroad/CloseEfenceBtn", "click SendTaskBtn", "wait 10",
+                                    "click ToolBroad/WriteTaskBtn", "wait 1", "click TakeOffBtn", "wait 8", "show", "click ToolBroad/OpenEfenceBtn", "wait 2", "show");
+
+            // Slots take the drones in the order they first report: slot 1's LED cycles Timer.RGBValue
+            // Timer.RGBLoopTimes over on its drone, and slot 2's drone gets the chosen green.
+            string lights = string.Join("\n", drones.Output.Split('\n').Where(l => l.Contains(": light ")).Select(l => l.Trim()));
+            Assert.Matches(@"^(drone (\d): light 255,0,0\ndrone \2: light 0,255,0\ndrone \2: light 0,0,255\n){3}drone (?!\2)\d: light 0,255,0$", lights);
+            // Read goes to the drones not yet verified, write to the verified ones: the case's code.
+            Assert.Contains("[form] TipShowForm: \"Read task data!\"", After(output, "click ToolBroad/ReadTaskBtn"));
+            Assert.Equal(4, Regex.Matches(drones.Output, @"drone \d: task ID read").Count);
+            Assert.Contains("[form] TipShowForm: \"Write task data!\"", After(output, "click ToolBroad/WriteTaskBtn"));
+            string[] codes = Regex.Matches(drones.Output, @"drone \d: case code (\S+)").Select(m => m.Groups[1].Value).ToArray();
+            Assert.Equal(4, codes.Length);
+            Assert.Single(codes.Distinct());
+            Assert.NotEqual(Guid.Empty.ToString(), codes[0]);
+            string off = After(output, "click TakeOffBtn"), on = After(off, "click ToolBroad/OpenEfenceBtn");
+            Assert.Matches("RunTasker +clickable \"4\"", off.Substring(0, off.Length - on.Length));
+            Assert.DoesNotContain("Beyond efence", off.Substring(0, off.Length - on.Length));
+            Assert.Contains("Beyond efence", on);
+            Assert.Matches("RunTasker +clickable \"3\"", on);
+            Assert.Contains("drone 3: land", drones.Output);
+            Assert.DoesNotContain("drone 2: land", drones.Output);
         }
 
         [Fact]
