@@ -8,8 +8,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
+using SyriLia.Commun;
 using Xunit;
 
 namespace SolraDor.Tests
@@ -184,6 +187,34 @@ namespace SolraDor.Tests
             Assert.Matches("RunTasker +clickable \"3\"", on);
             Assert.Contains("drone 3: land", drones.Output);
             Assert.DoesNotContain("drone 2: land", drones.Output);
+        }
+
+        [Fact]
+        public void BroadcastsFromTheAdaptersAddressReachDronesHearingOnAnyAddressOfThisMachine()
+        {
+            // The program sends from its Wi-Fi address (127.0.0.1 on the stand-in adapter) to that
+            // address with the last byte 255.
+            IPAddress target = GameUtility.GetBroadcastIP(IPAddress.Loopback);
+            Assert.Equal(IPAddress.Parse("127.0.0.255"), target);
+            using var drones = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
+            var broadcast = new UdpBroadcast();
+            broadcast.Start(new IPEndPoint(IPAddress.Loopback, 0));
+            byte[] ip = MKLinkPilotUtility.GetIPBuff(IPAddress.Loopback);
+            broadcast.SendMsg(new IPEndPoint(target, ((IPEndPoint)drones.Client.LocalEndPoint).Port), ip);
+            var heard = drones.ReceiveAsync();
+            Assert.True(heard.Wait(5000));
+            broadcast.Close();
+            Assert.Equal(ip, heard.Result.Buffer);
+            Assert.Equal(IPAddress.Loopback, new IPAddress(heard.Result.Buffer[5..9]));
+        }
+
+        [Fact]
+        public void SignalBarsCountTheReportsOfOneConnectIntervalAgainstTheWifiRate()
+        {
+            // Timer.ConnectInr 1000 ms, Timer.WifiHZ 10: the drones stream 10 reports a second;
+            // 80, 50 and 20 percent of them are the bands' lower edges.
+            Assert.Equal(new[] { SignalQuality.High, SignalQuality.High, SignalQuality.Medium, SignalQuality.Medium, SignalQuality.Low, SignalQuality.None },
+                         new[] { 10, 8, 7, 5, 2, 1 }.Select(reports => GameUtility.GetSignalQuality(reports, 1000, 10)));
         }
 
         [Fact]
