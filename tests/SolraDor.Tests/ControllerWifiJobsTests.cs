@@ -164,14 +164,16 @@ namespace SolraDor.Tests
             string output = run.Run("wait 3", ControllerUsbJobsTests.LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on",
                                     "click ExeCasesForm/SelectBtn", "wait 3", StartWifi, "click OrderItemPrefab/Order50/Led", "wait 5",
                                     "click MainBroad/ItemContent/OrderItemPrefab#2", "wait 1", "click InfoPanel/OpenColorBtn",
-                                    "type InfoPanel/RInput 0", "type InfoPanel/GInput 255", "type InfoPanel/BInput 0", "click InfoPanel/LightBtn",
-                                    "click ToolBtn", "wait 0.5", "click ToolBroad/ReadTaskBtn", "click ToolBroad/CloseEfenceBtn", "click SendTaskBtn", "wait 10",
+                                    "type InfoPanel/RInput 0", "type InfoPanel/GInput 255", "type InfoPanel/BInput 0", "click InfoPanel/LightBtn", "wait 1",
+                                    "click ToolBtn", "wait 0.5", "click ToolBroad/AutoSortBtn", "wait 2", "click AutoSortForm/TurnOnBtn", "wait 1", "click ToolBroad/ReadTaskBtn", "click ToolBroad/CloseEfenceBtn", "click SendTaskBtn", "wait 10",
                                     "click ToolBroad/WriteTaskBtn", "wait 1", "click TakeOffBtn", "wait 8", "show", "click ToolBroad/OpenEfenceBtn", "wait 2", "show");
 
             // Slots take the drones in the order they first report: slot 1's LED cycles Timer.RGBValue
-            // Timer.RGBLoopTimes over on its drone, and slot 2's drone gets the chosen green.
+            // Timer.RGBLoopTimes over on its drone, slot 2's drone gets the chosen green, and the
+            // tool panel's auto-sort form lights all four in its light colour (white).
             string lights = string.Join("\n", drones.Output.Split('\n').Where(l => l.Contains(": light ")).Select(l => l.Trim()));
-            Assert.Matches(@"^(drone (\d): light 255,0,0\ndrone \2: light 0,255,0\ndrone \2: light 0,0,255\n){3}drone (?!\2)\d: light 0,255,0$", lights);
+            Assert.Matches(@"^(drone (\d): light 255,0,0\ndrone \2: light 0,255,0\ndrone \2: light 0,0,255\n){3}drone (?!\2)\d: light 0,255,0(\ndrone \d: light 255,255,255){4}$", lights);
+            Assert.Equal(4, lights.Split('\n').Where(l => l.EndsWith("255,255,255")).Distinct().Count());
             // Read goes to the drones not yet verified, write to the verified ones: the case's code.
             Assert.Contains("[form] TipShowForm: \"Read task data!\"", After(output, "click ToolBroad/ReadTaskBtn"));
             Assert.Equal(4, Regex.Matches(drones.Output, @"drone \d: task ID read").Count);
