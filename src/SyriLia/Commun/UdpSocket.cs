@@ -153,16 +153,20 @@ namespace SyriLia.Commun
                 }
             }
 
-            // A receive aborted by Close ends the loop: re-arming on the closed socket throws, which
-            // .NET, unlike Mono, lets end the process from this thread-pool callback.
-            if (e.SocketError == SocketError.OperationAborted) return;
-
             // Tell the socket to receive more data, if the IO
             // is not pending.  If the IO is pending, the remAsyncCompleted
             // instance will be called when the IO completes.
-            if (!_socket.ReceiveFromAsync(e))
+            try
             {
-                ReceiveAsyncCompleted(_socket, _asyncReceiveEventArgs);
+                if (!_socket.ReceiveFromAsync(e))
+                {
+                    ReceiveAsyncCompleted(_socket, _asyncReceiveEventArgs);
+                }
+            }
+            catch (ObjectDisposedException)
+            {
+                // Closed meanwhile: the loop ends here. .NET, unlike Mono, ends the process on an
+                // exception left to escape this thread-pool callback.
             }
         }
 
