@@ -144,7 +144,7 @@ namespace Devices
                 case 3:
                     _packages = null;
                     _ids = null;
-                    if (_status != StatusNormal) Console.WriteLine("relay: reset, status normal");
+                    Console.WriteLine("relay: reset, status normal");
                     _status = StatusNormal;
                     Answer("flag3", CmdFlag, 3);
                     break;
