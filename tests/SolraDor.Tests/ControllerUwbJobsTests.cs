@@ -23,6 +23,9 @@ namespace SolraDor.Tests
     {
         private const string StartUwb = "choose CommunPanel/CommunDL 1\nclick CommunPanel/StartBtn\nwait 3";
 
+        /// <summary>The USB tests' log-in and case import, 2 s later, as the Wi-Fi tests take it on a loaded machine.</summary>
+        private static string OpenCase(ProgramRun run) => "wait 2\n" + ControllerUsbJobsTests.OpenCase(run);
+
         private static string After(string output, string command) => ControllerUsbJobsTests.After(output, command);
 
         private static int Count(string output, string line) => output.Split('\n').Count(l => l.StartsWith(line, StringComparison.Ordinal));
@@ -85,7 +88,7 @@ namespace SolraDor.Tests
             relay.SendAt(run, "wait 1.3", "ack status");
             // The icon's state shows as its hover text; pointing at the Wi-Fi state in between moves the pointer off it.
             const string hover = "click CommunPanel/Wifi\nclick CommunPanel/UwbIcon\nwait 0.5";
-            string output = run.Run(ControllerUsbJobsTests.OpenCase(run), "choose CommunPanel/CommunDL 1", "click CommunPanel/UwbIcon", "wait 0.5",
+            string output = run.Run(OpenCase(run), "choose CommunPanel/CommunDL 1", "click CommunPanel/UwbIcon", "wait 0.5",
                                     "click CommunPanel/StartBtn", "wait 3", hover, "show", "wait 1.6", hover, "wait 1.3", hover);
 
             Assert.Contains("[form] TipShowForm: \"Communication: None\"", After(output, "click CommunPanel/UwbIcon"));
@@ -107,7 +110,7 @@ namespace SolraDor.Tests
             using var relay = new Relay("4");
             relay.Send("noack page");
             relay.SendAt(run, "wait 4.5", "ack page");
-            string output = run.Run(ControllerUsbJobsTests.OpenCase(run), StartUwb, "click SendTaskBtn", "wait 5", "wait 4.5", "click SendTaskBtn", "wait 6", "show");
+            string output = run.Run(OpenCase(run), StartUwb, "click SendTaskBtn", "wait 5", "wait 4.5", "click SendTaskBtn", "wait 6", "show");
 
             string failed = After(output, "click SendTaskBtn"), sent = After(failed, "wait 4.5");
             failed = failed.Substring(0, failed.Length - sent.Length);
@@ -132,7 +135,7 @@ namespace SolraDor.Tests
         {
             using var run = new ProgramRun();
             using var relay = new Relay("4");
-            string output = run.Run(ControllerUsbJobsTests.OpenCase(run), StartUwb, "click ToolBtn", "wait 0.5", "click ToolBroad/ReadTaskBtn", "wait 1",
+            string output = run.Run(OpenCase(run), StartUwb, "click ToolBtn", "wait 0.5", "click ToolBroad/ReadTaskBtn", "wait 1",
                                     "click SendTaskBtn", "wait 5", "click TakeOffBtn", "wait 5", "show",
                                     "click MainBroad/ItemContent/OrderItemPrefab", "wait 1", "click InfoPanel/LandBtn", "wait 2", "show",
                                     "click LanAllBtn", "wait 3", "show", "key LeftControl LeftShift L", "wait 0.5", "click TakeOffAllBtn", "wait 1",
