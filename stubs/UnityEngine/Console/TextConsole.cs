@@ -11,6 +11,8 @@
 //   toggle PATH on|off  Toggle.isOn
 //   choose PATH INDEX   Dropdown.value
 //   slide PATH VALUE    Slider or Scrollbar value
+//   drag PATH DX [DY]   a left-button drag of the object from its position by DX, DY screen pixels (potential drag,
+//                       begin drag, four drag steps, end drag), the pointer following it
 //   key NAME...         holds the keys (KeyCode names: Escape, Return, LeftControl S, F5, 1...) during one frame
 //   wait SECONDS        applies no further command until that much unscaled time has passed
 //   quit                Application.Quit
@@ -167,6 +169,9 @@ namespace UnityEngine
                         else ((Scrollbar)bar).value = value;
                     }
                     break;
+                case "drag":
+                    if (Find(Token(ref rest), typeof(Transform)) is Transform dragged) Drag(dragged.gameObject, rest);
+                    break;
                 case "key":
                     var keys = new List<KeyCode>();
                     for (string name = Token(ref rest); name.Length > 0; name = Token(ref rest))
@@ -185,7 +190,7 @@ namespace UnityEngine
                     Application.Quit();
                     break;
                 default:
-                    Error("unknown command '" + verb + "' (show, click, type, toggle, choose, slide, key, wait, quit)");
+                    Error("unknown command '" + verb + "' (show, click, type, toggle, choose, slide, drag, key, wait, quit)");
                     break;
             }
         }
@@ -230,6 +235,53 @@ namespace UnityEngine
             ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
             if (press != null && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
                 ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>
+        /// A left-button drag as the input module sends it: the object that handles drags gets the potential drag and
+        /// the begin drag at the object's position, then drags as the pointer moves by dx, dy in four steps, then the end
+        /// drag. On a screen-space overlay canvas a world position is a screen position.
+        /// </summary>
+        private static void Drag(GameObject target, string rest)
+        {
+            if (!float.TryParse(Token(ref rest), NumberStyles.Float, CultureInfo.InvariantCulture, out float dx))
+            {
+                Error("drag takes DX [DY] in pixels");
+                return;
+            }
+            string second = Token(ref rest);
+            float.TryParse(second.Length > 0 ? second : "0", NumberStyles.Float, CultureInfo.InvariantCulture, out float dy);
+            GameObject handler = ExecuteEvents.GetEventHandler<IDragHandler>(target);
+            if (handler == null)
+            {
+                Error("nothing handles a drag on " + PathOf(target, null));
+                return;
+            }
+            Vector2 start = target.transform.position, move = new Vector2(dx, dy);
+            Input.SetMousePosition(start);
+            var data = new PointerEventData(EventSystem.current)
+            {
+                button = PointerEventData.InputButton.Left,
+                position = start,
+                pressPosition = start,
+                pointerEnter = target,
+                rawPointerPress = target,
+                pointerDrag = handler
+            };
+            ExecuteEvents.Execute(handler, data, ExecuteEvents.initializePotentialDrag);
+            data.dragging = true;
+            ExecuteEvents.Execute(handler, data, ExecuteEvents.beginDragHandler);
+            const int steps = 4;
+            for (int i = 1; i <= steps; i++)
+            {
+                Vector2 position = start + move * i / steps;
+                data.delta = position - data.position;
+                data.position = position;
+                Input.SetMousePosition(position);
+                ExecuteEvents.Execute(handler, data, ExecuteEvents.dragHandler);
+            }
+            data.dragging = false;
+            ExecuteEvents.Execute(handler, data, ExecuteEvents.endDragHandler);
         }
 
         /// <summary>The object and its ancestors, the object first; empty for none.</summary>
