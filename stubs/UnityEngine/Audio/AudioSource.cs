@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.AudioSource: plays nothing aloud, but keeps a playback position that
 // advances with the player loop's unscaled time, loops or stops at the clip's end, and honours
-// Play/Pause/Stop and setting time.
+// Play/Pause/Stop and setting time (Play starts from the position set).
 namespace UnityEngine
 {
     public sealed class AudioSource : Behaviour
@@ -59,10 +59,9 @@ namespace UnityEngine
             {
                 return;
             }
-            if (_playing)
-            {
-                _position = 0f;
-            }
+            // Plays on from the position last set or reached: src seeks with time and then calls Play, also on a
+            // source that is already playing (AudioController.SetAudioCurCutTime).
+            Advance();
             _playing = true;
             _anchor = Time.unscaledTime;
         }
