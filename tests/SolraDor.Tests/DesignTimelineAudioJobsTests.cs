@@ -85,8 +85,7 @@ namespace SolraDor.Tests
         #region Jobs
 
         /// <summary>From the start to an open new case of three drones (cal 3 s, take-off 5 s, landing 5 s).</summary>
-        private const string ToNewCase = "wait 3\n" + ShellJobsTests.LogIn + "\nclick ModuleMenuForm/DesignBtn\nwait 4\n" +
-                                         "type NewCaseForm/NumInput 3\nclick NewCaseForm/ConfirmBtn\nwait 5";
+        private const string ToNewCase = DesignCaseJobsTests.ToDesign + "\ntype NewCaseForm/NumInput 3\nclick NewCaseForm/ConfirmBtn\nwait 5";
 
         /// <summary>The timeline switched to audio mode, which opens the audio list while no track is bound.</summary>
         private const string ToAudioList = ToNewCase + "\nclick TimelineForm/AudioModeBtn\nwait 1";
@@ -253,8 +252,7 @@ namespace SolraDor.Tests
                 "click CutAudioForm/CloseBtn", "wait 1",
                 "toggle AudioListForm/OrgItemPrefab/Toggle on", "click AudioListForm/OrgItemPrefab/SelectBtn", "wait 1",
                 "click TimelineForm/DesModeBtn", "click DesignMainForm/FileImg", "click DesignMainForm/SaveCaseItem", "wait 1");
-            string output = run.Run("wait 3", ShellJobsTests.LogIn, "click ModuleMenuForm/DesignBtn", "wait 4",
-                "click CaseListForm/ItemPrefab", "wait 5", "show",
+            string output = run.Run(DesignCaseJobsTests.ToDesign, "click CaseListForm/ItemPrefab", "wait 5", "show",
                 "click TimelineForm/AudioModeBtn", "wait 2", "click TimelineForm/AudioBtn", "wait 1", "toggle AudioListForm/ClipTog on", "show");
 
             string reopened = After(output, "click CaseListForm/ItemPrefab");
