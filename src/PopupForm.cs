@@ -386,9 +386,9 @@ namespace SolraDor
             _cmdItemDic[CmdType.IntDev].Disable = !cmdInPackOption.CanInsertColor;
             _cmdItemDic[CmdType.RGBGradient].Disable = !cmdInPackOption.CanInsertColor;
 
-            // The batch command entries stay hidden here as well; their Disable flags are still
-            // set from the same Can* values as the single entries.
-            SetBatchItemsActive(false);
+            // The batch command entries are shown here, enabled from the same Can* values as the
+            // single entries.
+            SetBatchItemsActive(true);
 
             _batchCmdItemDic[CmdType.Move3D].Disable = !cmdInPackOption.CanInsertMove3D;
             _batchCmdItemDic[CmdType.Around].Disable = !cmdInPackOption.CanInsertAround;

@@ -676,8 +676,7 @@ namespace SolraDor.Design
         /// <summary>
         /// Mirrors inserts into the drone tree without touching the model. Each tuple's first item
         /// is an anchor ID, tried as a pack, then as an ordinary command, then as a color command.
-        /// The first kind found decides how the copied data is shown, and copied data whose type
-        /// does not fit that anchor is skipped.
+        /// The first kind found decides how the copied data is shown.
         /// </summary>
         private void UIInsertAfterCmdOutPack(int ownerDroneID, (string, BaseCopied)[] tuples)
         {
@@ -692,6 +691,10 @@ namespace SolraDor.Design
                         // the copy carries.
                         var newPackID = packCopied.PackTuple.PackID;
                         _uiController.InsertAfterPack(ownerDroneID, cmdID, newPackID);
+                    }
+                    else if (baseCopied is OrdinaryCmdCopied ordinaryCmdCopied)
+                    {
+                        _uiController.InsertAfterPack(ownerDroneID, cmdID, ordinaryCmdCopied.OrdinaryCmdTuple.Item1);
                     }
                 }
                 else
@@ -708,6 +711,10 @@ namespace SolraDor.Design
                         {
                             var newOrdinaryCmdID = ordinaryCmdCopiedData.OrdinaryCmdTuple.Item1;
                             _uiController.InsertAfterOrdinaryCmd(ownerDroneID, cmdID, newOrdinaryCmdID);
+                        }
+                        else if (baseCopied is PackCopied packCopied)
+                        {
+                            _uiController.InsertAfterOrdinaryCmd(ownerDroneID, cmdID, packCopied.PackTuple.PackID);
                         }
                     }
                     else

@@ -1,7 +1,7 @@
 /*
  * Stand-in for SuperTreeView's TreeView: a component holding the root list of rows and one
  * ItemPool per row template. Templates are the view's own children that carry a TreeViewItem;
- * AppendItem takes a copy of the template of that name from its pool. Rows are kept as children of the view in tree order, and a row is active only while
+ * AppendItem takes a new copy of the template of that name from its pool; a deleted row is destroyed. Rows are kept as children of the view in tree order, and a row is active only while
  * every row above it is expanded. The callers' hooks are single delegates, assigned, not added.
  * Compiled into src, since it uses src/SuperTreeView's ItemPool.
  */
@@ -49,9 +49,15 @@ namespace SuperTreeView
             return item;
         }
 
+        /// <summary>
+        /// A deleted row is destroyed, not handed out again: callers add their row scripts to every
+        /// row they append (CmdTreeForm adds a CmdItem or a PackItem), so a reused row would keep
+        /// the script of its last use.
+        /// </summary>
         internal void RecycleItem(TreeViewItem item)
         {
-            _itemPoolDic[item.ItemPrefabName].RecycleItem(item);
+            item.gameObject.SetActive(false);
+            Destroy(item.gameObject);
         }
 
         /// <summary>
