@@ -5,6 +5,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Xunit;
+
+// Each test starts the program, and the device stand-ins listen at the ports the code fixes: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SolraDor.Tests
 {
@@ -27,6 +31,8 @@ namespace SolraDor.Tests
             };
             info.Environment["SOLRADOR_PERSISTENT_PATH"] = Path.Combine(DataFolder, "persistent");
             info.Environment["SOLRADOR_CACHE_PATH"] = Path.Combine(DataFolder, "cache");
+            // As dotnet run starts it: with the stand-in for the wireless adapter and the pty modem lines.
+            info.Environment["LD_PRELOAD"] = Path.Combine(AppContext.BaseDirectory, "libsolrador_preload.so");
             var clock = Stopwatch.StartNew();
             using var process = Process.Start(info);
             var error = process.StandardError.ReadToEndAsync();
