@@ -17,7 +17,7 @@ namespace SolraDor.Tests
     public class DesignCaseJobsTests
     {
         /// <summary>From the start to the design module's first form.</summary>
-        private const string ToDesign = "wait 3\n" + ShellJobsTests.LogIn + "\nclick ModuleMenuForm/DesignBtn\nwait 4";
+        internal const string ToDesign = "wait 3\n" + ShellJobsTests.LogIn + "\nclick ModuleMenuForm/DesignBtn\nwait 4";
 
         /// <summary>The new-case form filled in and confirmed; the design window has opened after the wait.</summary>
         private static string NewCase(string name) =>

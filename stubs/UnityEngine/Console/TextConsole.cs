@@ -247,9 +247,12 @@ namespace UnityEngine
             List<GameObject> left = Chain(s_Hovered), entered = Chain(target);
             foreach (GameObject go in left)
                 if (!entered.Contains(go)) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
+            // The object that takes the pointer's enter gets it again on a second click, as the input module may have
+            // moved the hover to whatever its raycast finds under the unmoved mouse since the last click.
+            GameObject enterHandler = ExecuteEvents.GetEventHandler<IPointerEnterHandler>(target);
             foreach (GameObject go in entered)
             {
-                if (!left.Contains(go)) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
+                if (!left.Contains(go) || go == enterHandler) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
                 data.hovered.Add(go);
             }
             s_Hovered = target;
