@@ -3,6 +3,7 @@
  * input and a data folder of the test's own, and returns what it printed.
  */
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Xunit;
@@ -20,6 +21,9 @@ namespace SolraDor.Tests
 
         public TimeSpan Elapsed { get; private set; }
 
+        /// <summary>Further environment variables for the program, e.g. a device stand-in's serial port.</summary>
+        public Dictionary<string, string> Environment { get; } = new Dictionary<string, string>();
+
         public string Run(params string[] commands)
         {
             var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "SolraDor.dll"))
@@ -33,6 +37,7 @@ namespace SolraDor.Tests
             info.Environment["SOLRADOR_CACHE_PATH"] = Path.Combine(DataFolder, "cache");
             // As dotnet run starts it: with the stand-in for the wireless adapter and the pty modem lines.
             info.Environment["LD_PRELOAD"] = Path.Combine(AppContext.BaseDirectory, "libsolrador_preload.so");
+            foreach (KeyValuePair<string, string> pair in Environment) info.Environment[pair.Key] = pair.Value;
             var clock = Stopwatch.StartNew();
             using var process = Process.Start(info);
             var error = process.StandardError.ReadToEndAsync();
