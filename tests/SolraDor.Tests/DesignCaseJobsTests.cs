@@ -131,8 +131,8 @@ namespace SolraDor.Tests
             {
                 Assert.Matches("DronePrefab/NumberInput#10 +input \"10\"", imported);
                 Assert.DoesNotContain("NumberInput#11", imported);
-                Assert.Matches("ItemPrefab/LabelTxt#\\d +text \"Take off \\(3.0s~8.0s\\)\"", imported);
-                Assert.Matches("ItemPrefab/LabelTxt#\\d +text \"Land \\(8.0s~13.0s\\)\"", imported);
+                Assert.Matches("ItemPrefab/ColorImg/LabelTxt#\\d +text \"Take off \\(3.0s~8.0s\\)\"", imported);
+                Assert.Matches("ItemPrefab/ColorImg/LabelTxt#\\d +text \"Land \\(8.0s~13.0s\\)\"", imported);
             }
             Assert.Contains("[form] TipShowForm: \"Import case successful!\"", output);
             Assert.Contains("[form] TipShowForm: \"Cancel import case!\"", output);
