@@ -6,7 +6,9 @@
 //   show                the open UI forms (active objects with a component derived from UIFormLogic) and their
 //                       active widgets, one a line: path from the form's root, kind and value (an Image the code
 //                       tinted other than white: its colour, position and width, as the screen shows a bar or swatch)
-//   click PATH          pointer enter, down, up and click on the object, as a mouse click (EventTrigger entries too)
+//   click PATH [KEY...] pointer enter, down, up and click on the object, as a mouse click (EventTrigger entries too),
+//                       with the keys (e.g. LeftControl, LeftShift) held during it
+//   rclick PATH [KEY...] the same with the right mouse button (a context menu on a tree row)
 //   type PATH TEXT      selects the InputField, sets its text (onValueChanged) and ends the edit (onEndEdit);
 //                       TEXT is the rest of the line, "" for an empty text
 //   toggle PATH on|off  Toggle.isOn
@@ -144,7 +146,9 @@ namespace UnityEngine
                     Show();
                     break;
                 case "click":
-                    if (Find(Token(ref rest), typeof(Transform)) is Transform target) Click(target.gameObject);
+                case "rclick":
+                    if (Find(Token(ref rest), typeof(Transform)) is Transform target && HoldModifiers(rest))
+                        Click(target.gameObject, verb == "click" ? PointerEventData.InputButton.Left : PointerEventData.InputButton.Right);
                     break;
                 case "type":
                     if (Find(Token(ref rest), typeof(InputField)) is InputField field && Usable(field))
@@ -202,13 +206,30 @@ namespace UnityEngine
                     Application.Quit();
                     break;
                 default:
-                    Error("unknown command '" + verb + "' (show, click, type, toggle, choose, slide, drag, key, wait, quit)");
+                    Error("unknown command '" + verb + "' (show, click, rclick, type, toggle, choose, slide, drag, key, wait, quit)");
                     break;
             }
         }
 
+        /// <summary>Holds the keys (KeyCode names) in rest from now to the end of this frame, so that a click sees them; false after an error line for an unknown one.</summary>
+        private static bool HoldModifiers(string rest)
+        {
+            var keys = new List<KeyCode>();
+            for (string name = Token(ref rest); name.Length > 0; name = Token(ref rest))
+            {
+                if (!char.IsLetter(name[0]) || !Enum.TryParse(name, true, out KeyCode key))
+                {
+                    Error("no key named " + name);
+                    return false;
+                }
+                keys.Add(key);
+            }
+            Input.HoldKeysNow(keys.ToArray());
+            return true;
+        }
+
         /// <summary>A mouse click as the input module sends it: the pointer moves onto the object, presses and releases.</summary>
-        private static void Click(GameObject target)
+        private static void Click(GameObject target, PointerEventData.InputButton button)
         {
             GameObject down = ExecuteEvents.GetEventHandler<IPointerDownHandler>(target);
             GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
@@ -221,7 +242,7 @@ namespace UnityEngine
             EventSystem system = EventSystem.current;
             var data = new PointerEventData(system)
             {
-                button = PointerEventData.InputButton.Left,
+                button = button,
                 position = Input.mousePosition,
                 pointerEnter = target,
                 eligibleForClick = true,
@@ -231,9 +252,12 @@ namespace UnityEngine
             List<GameObject> left = Chain(s_Hovered), entered = Chain(target);
             foreach (GameObject go in left)
                 if (!entered.Contains(go)) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
+            // The object that takes the pointer's enter gets it again on a second click, as the input module may have
+            // moved the hover to whatever its raycast finds under the unmoved mouse since the last click.
+            GameObject enterHandler = ExecuteEvents.GetEventHandler<IPointerEnterHandler>(target);
             foreach (GameObject go in entered)
             {
-                if (!left.Contains(go)) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
+                if (!left.Contains(go) || go == enterHandler) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
                 data.hovered.Add(go);
             }
             s_Hovered = target;
@@ -362,11 +386,14 @@ namespace UnityEngine
 
         private static IEnumerable<GameObject> SearchOrder()
         {
+            // Each object once, so that #N counts the forms' widgets only once.
+            var seen = new HashSet<GameObject>(ReferenceEqualityComparer.Instance);
             foreach (KeyValuePair<GameObject, Form> form in s_Forms.OrderByDescending(p => p.Value.Order).ToList())
                 if (form.Key != null && form.Key.activeInHierarchy)
-                    foreach (GameObject go in Lifecycle.Descendants(form.Key, false)) yield return go;
+                    foreach (GameObject go in Lifecycle.Descendants(form.Key, false))
+                        if (seen.Add(go)) yield return go;
             foreach (GameObject go in Lifecycle.SceneObjects())
-                if (go.activeInHierarchy) yield return go;
+                if (go.activeInHierarchy && seen.Add(go)) yield return go;
         }
 
         private static bool Matches(GameObject go, string[] names)
