@@ -156,9 +156,17 @@ namespace SyriLia.Commun
             // Tell the socket to receive more data, if the IO
             // is not pending.  If the IO is pending, the remAsyncCompleted
             // instance will be called when the IO completes.
-            if (!_socket.ReceiveFromAsync(e))
+            try
             {
-                ReceiveAsyncCompleted(_socket, _asyncReceiveEventArgs);
+                if (!_socket.ReceiveFromAsync(e))
+                {
+                    ReceiveAsyncCompleted(_socket, _asyncReceiveEventArgs);
+                }
+            }
+            catch (ObjectDisposedException)
+            {
+                // Closed meanwhile: the loop ends here. .NET, unlike Mono, ends the process on an
+                // exception left to escape this thread-pool callback.
             }
         }
 

@@ -3,7 +3,7 @@
 //   scene [PATH]        without PATH: the skybox and the main camera; with PATH: every scene object the path matches,
 //                       active or not, one a line: path, active state, position, rotation, scale, children (active
 //                       ones), and what it shows (line points and colour, text, renderer and material, projection)
-//   drag DX DY KEY...   holds the keys (Mouse0 left, Mouse1 right, Mouse2 middle button, LeftShift...) during one frame
+//   mouse DX DY KEY...  holds the keys (Mouse0 left, Mouse1 right, Mouse2 middle button, LeftShift...) during one frame
 //                       while the mouse moves by DX, DY (the "Mouse X" and "Mouse Y" axes)
 //   scroll AMOUNT       turns the mouse wheel by AMOUNT (the "Mouse ScrollWheel" axis) during one frame
 using System;
@@ -62,12 +62,12 @@ namespace UnityEngine
             return rounded == 0f ? 0f : rounded;
         }
 
-        private static void Drag(string rest)
+        private static void MouseMove(string rest)
         {
             if (!float.TryParse(Token(ref rest), NumberStyles.Float, CultureInfo.InvariantCulture, out float dx) ||
                 !float.TryParse(Token(ref rest), NumberStyles.Float, CultureInfo.InvariantCulture, out float dy))
             {
-                Error("drag takes the mouse movement DX DY, then the keys held");
+                Error("mouse takes the movement DX DY, then the keys held");
                 return;
             }
             var keys = new List<KeyCode>();
