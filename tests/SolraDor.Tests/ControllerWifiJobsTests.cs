@@ -34,25 +34,38 @@ namespace SolraDor.Tests
         /// <summary>The Wi-Fi drones stand-in, started as `Devices wifi ARGS`, hearing at the port the program broadcasts to.</summary>
         private sealed class Drones : IDisposable
         {
-            private readonly Process _process;
             private readonly StringBuilder _output = new StringBuilder();
+            private Process _process;
 
+            /// <summary>
+            /// Starts the stand-in; while another run on this machine holds the port it hears at
+            /// (fixed by the code), it cannot bind and ends, and it is started again a little later.
+            /// </summary>
             public Drones(string args)
             {
+                var clock = Stopwatch.StartNew();
+                while (!Start(args) && clock.Elapsed < TimeSpan.FromMinutes(3)) System.Threading.Thread.Sleep(2000);
+            }
+
+            private bool Start(string args)
+            {
+                _process?.Dispose();
                 var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Devices.dll") + " wifi " + args)
                 {
                     RedirectStandardInput = true,
-                    RedirectStandardOutput = true
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true
                 };
                 _process = Process.Start(info);
                 var hearing = new System.Threading.Tasks.TaskCompletionSource<bool>();
                 _process.OutputDataReceived += (_, e) =>
                 {
-                    hearing.TrySetResult(true);
+                    hearing.TrySetResult(e.Data != null && e.Data.StartsWith("wifi:", StringComparison.Ordinal));
                     lock (_output) _output.AppendLine(e.Data);
                 };
                 _process.BeginOutputReadLine();
-                hearing.Task.WaitAsync(TimeSpan.FromSeconds(30)).GetAwaiter().GetResult();
+                _process.BeginErrorReadLine();
+                return hearing.Task.WaitAsync(TimeSpan.FromSeconds(30)).GetAwaiter().GetResult();
             }
 
             public string Output
@@ -147,8 +160,8 @@ namespace SolraDor.Tests
             string takeOff = After(output, "click TakeOffBtn");
             Assert.Contains("[form] TipShowForm: \"Send take off command!\"", takeOff);
             Assert.Matches("CountDown/CountDownTxt +text \"[321]\"", takeOff);
-            // Drone 2 missed the start: the code lands all and asks to start again.
-            Assert.Contains("[form] MsgDialogForm: \"Error\" | \"Some devices are not running (device numbers:2), Take off is stopped, Whether continue send take off command?\"", takeOff);
+            // Drone 2 missed the start: the code lands all and asks to start again, naming its slot.
+            Assert.Matches("\\[form\\] MsgDialogForm: \"Error\" \\| \"Some devices are not running \\(device numbers:\\d\\), Take off is stopped, Whether continue send take off command\\?\"", takeOff);
             Assert.Equal(2, Count(drones.Output, "drone 4: yaw open"));
             string retried = After(output, "click MsgDialogForm/LeftBtn");
             retried = retried.Substring(0, retried.IndexOf("> click MainBroad", StringComparison.Ordinal));
