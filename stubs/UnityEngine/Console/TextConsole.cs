@@ -12,6 +12,12 @@
 //   choose PATH INDEX   Dropdown.value
 //   slide PATH VALUE    Slider or Scrollbar value
 //   key NAME...         holds the keys (KeyCode names: Escape, Return, LeftControl S, F5, 1...) during one frame
+//   point X Y           moves the mouse pointer to screen pixel (X, Y), (0, 0) bottom left, and prints what the event
+//                       system finds under it; the input module then sends enter/exit, and drag while a button is held
+//   point PATH          the same, onto the screen point of a scene object (its collider's or renderer's centre, else
+//                       its position) through the main camera
+//   press [BUTTON]      presses and holds a mouse button (left, right or middle; left when none) where the pointer is
+//   release [BUTTON]    releases it (up, click, end drag)
 //   wait SECONDS        applies no further command until that much unscaled time has passed
 //   quit                Application.Quit
 // PATH is slash-separated names (a name with spaces in double quotes): the last is the object's own, the others
@@ -177,6 +183,13 @@ namespace UnityEngine
                     }
                     Input.HoldKeys(keys.ToArray());
                     break;
+                case "point":
+                    Point(rest);
+                    break;
+                case "press":
+                case "release":
+                    PressOrRelease(verb == "press", Token(ref rest));
+                    break;
                 case "wait":
                     if (float.TryParse(Token(ref rest), NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds)) s_WaitUntil = Time.unscaledTime + seconds;
                     else Error("wait takes a number of seconds");
@@ -185,7 +198,7 @@ namespace UnityEngine
                     Application.Quit();
                     break;
                 default:
-                    Error("unknown command '" + verb + "' (show, click, type, toggle, choose, slide, key, wait, quit)");
+                    Error("unknown command '" + verb + "' (show, click, type, toggle, choose, slide, key, point, press, release, wait, quit)");
                     break;
             }
         }
@@ -269,6 +282,79 @@ namespace UnityEngine
             }
             rest = end < rest.Length ? rest.Substring(end) : string.Empty;
             return token;
+        }
+
+        #endregion
+
+        #region Pointer
+
+        /// <summary>Moves the mouse pointer to a pixel or onto a scene object and prints what lies under it.</summary>
+        private static void Point(string rest)
+        {
+            string first = Token(ref rest), second = Token(ref rest);
+            Vector3 position;
+            if (float.TryParse(first, NumberStyles.Float, CultureInfo.InvariantCulture, out float x) &&
+                float.TryParse(second, NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+            {
+                position = new Vector3(x, y, 0f);
+            }
+            else
+            {
+                Camera camera = Camera.main;
+                GameObject target = FindSceneObject(first);
+                if (target == null) return;
+                if (camera == null)
+                {
+                    Error("no main camera");
+                    return;
+                }
+                Vector3 screen = camera.WorldToScreenPoint(CentreOf(target));
+                if (screen.z <= 0f)
+                {
+                    Error(PathOf(target, null) + " is behind the camera");
+                    return;
+                }
+                position = new Vector3(screen.x, screen.y, 0f);
+            }
+            Input.SetMousePosition(position);
+            string at = "pointer at " + position.x.ToString("0", CultureInfo.InvariantCulture) + " " + position.y.ToString("0", CultureInfo.InvariantCulture);
+            EventSystem system = EventSystem.current;
+            if (system == null)
+            {
+                Write(at);
+                return;
+            }
+            var results = new List<RaycastResult>();
+            system.RaycastAll(new PointerEventData(system) { position = position }, results);
+            GameObject over = results.Count > 0 ? results[0].gameObject : null;
+            Write(at + (over != null ? " over " + PathOf(over, null) : " over nothing"));
+        }
+
+        private static void PressOrRelease(bool press, string button)
+        {
+            int index = Array.IndexOf(new[] { "left", "right", "middle" }, button.Length == 0 ? "left" : button.ToLowerInvariant());
+            if (index < 0) Error((press ? "press" : "release") + " takes left, right or middle");
+            else Input.SetMouseButton(index, press);
+        }
+
+        /// <summary>The first active scene object outside the UI forms that path matches, or null after an error line.</summary>
+        private static GameObject FindSceneObject(string path)
+        {
+            string[] names = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
+            if (names.Length > 0)
+            {
+                foreach (GameObject go in Lifecycle.SceneObjects())
+                    if (go.activeInHierarchy && go.GetComponentInParent<Canvas>() == null && Matches(go, names)) return go;
+            }
+            Error("no active scene object matches '" + path + "'");
+            return null;
+        }
+
+        private static Vector3 CentreOf(GameObject go)
+        {
+            if (go.GetComponent<Collider>() is Collider collider && collider.enabled) return collider.bounds.center;
+            if (go.GetComponent<Renderer>() is Renderer renderer) return renderer.bounds.center;
+            return go.transform.position;
         }
 
         #endregion

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Input: keyboard and mouse state set from outside (the console) instead of
-// read from devices. HoldKeys/SetAxis act for the next frame only; the mouse position stays.
+// read from devices. HoldKeys/SetAxis act for the next frame only; the mouse position and the mouse buttons
+// pressed with SetMouseButton stay until changed.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,6 +9,7 @@ namespace UnityEngine
     {
         private static readonly object s_Lock = new object();
         private static readonly HashSet<KeyCode> s_Queued = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> s_Pressed = new HashSet<KeyCode>();
         private static readonly Dictionary<string, float> s_QueuedAxes = new Dictionary<string, float>();
         private static HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         private static HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
@@ -42,12 +44,23 @@ namespace UnityEngine
 
         public static void SetMousePosition(Vector3 position) => mousePosition = position;
 
+        /// <summary>Presses (down) or releases a mouse button (0 left, 1 right, 2 middle) from the next frame on.</summary>
+        public static void SetMouseButton(int button, bool down)
+        {
+            lock (s_Lock)
+            {
+                if (down) s_Pressed.Add(KeyCode.Mouse0 + button);
+                else s_Pressed.Remove(KeyCode.Mouse0 + button);
+            }
+        }
+
         /// <summary>Called by the player loop at the start of every frame.</summary>
         internal static void BeginFrame()
         {
             lock (s_Lock)
             {
                 var held = new HashSet<KeyCode>(s_Queued);
+                held.UnionWith(s_Pressed);
                 s_Down = new HashSet<KeyCode>(held);
                 s_Down.ExceptWith(s_Held);
                 s_Up = new HashSet<KeyCode>(s_Held);
