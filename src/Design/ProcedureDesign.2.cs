@@ -817,7 +817,7 @@ namespace SolraDor.Design
             SetShapePointPos(ownerShapeID, shapePointID, posInt, true);
         }
 
-        public void SetShapePointPos(int ownerShapeID, int shapePointID, Vector3Int posInt, bool isRecord)
+        public void SetShapePointPos(int ownerShapeID, int shapePointID, Vector3Int posInt, bool isRecord = true)
         {
             // The current position goes through the same ToCommandVector3Int conversion, so two
             // positions that convert to the same integers count as unchanged.
@@ -844,7 +844,7 @@ namespace SolraDor.Design
             SetShapePosition(shapeID, posInt, true);
         }
     
-        public void SetShapePosition(int shapeID, Vector3Int posInt, bool isRecord)
+        public void SetShapePosition(int shapeID, Vector3Int posInt, bool isRecord = true)
         {
             // Each axis is clamped to ShapeMinVector..ShapeMaxVector before the comparison, so the
             // controller and the record both get the clamped value. Example: with limits -1000 and
