@@ -316,6 +316,12 @@ namespace UnityEngine
                 }
                 position = new Vector3(screen.x, screen.y, 0f);
             }
+            if (position.x < 0f || position.y < 0f || position.x >= Screen.width || position.y >= Screen.height)
+            {
+                Error("point " + position.x.ToString("0", CultureInfo.InvariantCulture) + " " + position.y.ToString("0", CultureInfo.InvariantCulture) +
+                      " is off the " + Screen.width + "x" + Screen.height + " screen");
+                return;
+            }
             Input.SetMousePosition(position);
             string at = "pointer at " + position.x.ToString("0", CultureInfo.InvariantCulture) + " " + position.y.ToString("0", CultureInfo.InvariantCulture);
             EventSystem system = EventSystem.current;
