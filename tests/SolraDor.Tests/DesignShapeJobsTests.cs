@@ -126,6 +126,30 @@ namespace SolraDor.Tests
         }
 
         [Fact]
+        public void DroneShapeAndCommandMarkerAreHoveredAndSelectedInTheView()
+        {
+            using var run = new ProgramRun();
+            string output = run.Run("wait 5", ShellJobsTests.LogIn, "click ModuleMenuForm/DesignBtn", "wait 4",
+                "type NewCaseForm/NumInput 1", "click NewCaseForm/ConfirmBtn", "wait 5", AddShape(1), "toggle ShapeForm/ShowKeyPointTog off",
+                "point PlaneShape", "click DroneTreeForm/DeselectBtn", "wait 0.5", "press", "release", "wait 0.5", "show",
+                "click DroneTreeForm/DroneHomePrefab/ExpandBtn", "click DroneTreeForm/DronePrefab", "key F", "wait 1.5",
+                "click DesignMainForm/ShowImg", "click DesignMainForm/ShowCmdItem", "click DroneTreeForm/DeselectBtn", "wait 0.5",
+                "point Drone", "press", "release", "wait 0.5", "show",
+                "click DesignMainForm/ShowImg", "click DesignMainForm/ShowCmdItem", "wait 0.5", "point CalCmd", "press", "release", "wait 0.5", "show");
+
+            string shape = output.Substring(output.IndexOf("> point PlaneShape"), output.IndexOf("> click DroneTreeForm/DroneHomePrefab/ExpandBtn") - output.IndexOf("> point PlaneShape"));
+            Assert.Matches("pointer at \\d+ \\d+ over .*PlaneShape/VFX_p/VFX", shape);
+            Assert.Contains("[form] ShapeForm opened", shape.Substring(shape.IndexOf("> press")));
+            string drone = output.Substring(output.IndexOf("> point Drone"));
+            Assert.Matches("pointer at 960 540 over .*DroneItemRoot/Drone", drone);
+            Assert.Contains("[form] CmdTreeForm opened", drone);
+            Assert.Matches("StartPosTxt +text \"\\(75, 25, 0\\)\"", drone);
+            string marker = After(output, "point CalCmd");
+            Assert.Matches("pointer at \\d+ \\d+ over .*CalCmdRoot/CalCmd", marker);
+            Assert.Matches("ColorImg#2 +image #3D3D3D", marker);
+        }
+
+        [Fact]
         public void ShapesTexturesAndSettingsComeBackWhenTheSavedCaseIsReopened()
         {
             using var run = new ProgramRun();
