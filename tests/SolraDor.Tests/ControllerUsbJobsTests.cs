@@ -52,7 +52,7 @@ namespace SolraDor.Tests
         /// The USB radio stand-in with its drones, started as `Devices usb ARGS`; it announces its
         /// pseudo-terminal to the program's serial-device list.
         /// </summary>
-        private sealed class Radio : IDisposable
+        internal sealed class Radio : IDisposable
         {
             private readonly Process _process;
             private readonly StringBuilder _output = new StringBuilder();

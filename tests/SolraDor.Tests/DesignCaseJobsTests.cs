@@ -17,7 +17,7 @@ namespace SolraDor.Tests
     public class DesignCaseJobsTests
     {
         /// <summary>From the start to the design module's first form.</summary>
-        private const string ToDesign = "wait 3\n" + ShellJobsTests.LogIn + "\nclick ModuleMenuForm/DesignBtn\nwait 4";
+        internal const string ToDesign = "wait 3\n" + ShellJobsTests.LogIn + "\nclick ModuleMenuForm/DesignBtn\nwait 4";
 
         /// <summary>The new-case form filled in and confirmed; the design window has opened after the wait.</summary>
         private static string NewCase(string name) =>
@@ -131,8 +131,8 @@ namespace SolraDor.Tests
             {
                 Assert.Matches("DronePrefab/NumberInput#10 +input \"10\"", imported);
                 Assert.DoesNotContain("NumberInput#11", imported);
-                Assert.Matches("ItemPrefab/LabelTxt#\\d +text \"Take off \\(3.0s~8.0s\\)\"", imported);
-                Assert.Matches("ItemPrefab/LabelTxt#\\d +text \"Land \\(8.0s~13.0s\\)\"", imported);
+                Assert.Matches("ItemPrefab/ColorImg/LabelTxt#\\d +text \"Take off \\(3.0s~8.0s\\)\"", imported);
+                Assert.Matches("ItemPrefab/ColorImg/LabelTxt#\\d +text \"Land \\(8.0s~13.0s\\)\"", imported);
             }
             Assert.Contains("[form] TipShowForm: \"Import case successful!\"", output);
             Assert.Contains("[form] TipShowForm: \"Cancel import case!\"", output);

@@ -6,12 +6,16 @@
 //   show                the open UI forms (active objects with a component derived from UIFormLogic) and their
 //                       active widgets, one a line: path from the form's root, kind and value (an Image the code
 //                       tinted other than white: its colour, position and width, as the screen shows a bar or swatch)
-//   click PATH          pointer enter, down, up and click on the object, as a mouse click (EventTrigger entries too)
+//   click PATH [KEY...] pointer enter, down, up and click on the object, as a mouse click (EventTrigger entries too),
+//                       with the keys (e.g. LeftControl, LeftShift) held during it
+//   rclick PATH [KEY...] the same with the right mouse button (a context menu on a tree row)
 //   type PATH TEXT      selects the InputField, sets its text (onValueChanged) and ends the edit (onEndEdit);
 //                       TEXT is the rest of the line, "" for an empty text
 //   toggle PATH on|off  Toggle.isOn
 //   choose PATH INDEX   Dropdown.value
 //   slide PATH VALUE    Slider or Scrollbar value
+//   drag PATH DX [DY]   a left-button drag of the object from its position by DX, DY screen pixels (potential drag,
+//                       begin drag, four drag steps, end drag), the pointer following it
 //   key NAME...         holds the keys (KeyCode names: Escape, Return, LeftControl S, F5, 1...) during one frame
 //   point X Y           moves the mouse pointer to screen pixel (X, Y), (0, 0) bottom left, and prints what the event
 //                       system finds under it; the input module then sends enter/exit, and drag while a button is held
@@ -148,7 +152,9 @@ namespace UnityEngine
                     Show();
                     break;
                 case "click":
-                    if (Find(Token(ref rest), typeof(Transform)) is Transform target) Click(target.gameObject);
+                case "rclick":
+                    if (Find(Token(ref rest), typeof(Transform)) is Transform target && HoldModifiers(rest))
+                        Click(target.gameObject, verb == "click" ? PointerEventData.InputButton.Left : PointerEventData.InputButton.Right);
                     break;
                 case "type":
                     if (Find(Token(ref rest), typeof(InputField)) is InputField field && Usable(field))
@@ -185,6 +191,9 @@ namespace UnityEngine
                         else ((Scrollbar)bar).value = value;
                     }
                     break;
+                case "drag":
+                    if (Find(Token(ref rest), typeof(Transform)) is Transform dragged) Drag(dragged.gameObject, rest);
+                    break;
                 case "key":
                     var keys = new List<KeyCode>();
                     for (string name = Token(ref rest); name.Length > 0; name = Token(ref rest))
@@ -210,13 +219,30 @@ namespace UnityEngine
                     Application.Quit();
                     break;
                 default:
-                    Error("unknown command '" + verb + "' (show, click, type, toggle, choose, slide, key, point, press, release, wait, quit)");
+                    Error("unknown command '" + verb + "' (show, click, rclick, type, toggle, choose, slide, drag, key, point, press, release, wait, quit)");
                     break;
             }
         }
 
+        /// <summary>Holds the keys (KeyCode names) in rest from now to the end of this frame, so that a click sees them; false after an error line for an unknown one.</summary>
+        private static bool HoldModifiers(string rest)
+        {
+            var keys = new List<KeyCode>();
+            for (string name = Token(ref rest); name.Length > 0; name = Token(ref rest))
+            {
+                if (!char.IsLetter(name[0]) || !Enum.TryParse(name, true, out KeyCode key))
+                {
+                    Error("no key named " + name);
+                    return false;
+                }
+                keys.Add(key);
+            }
+            Input.HoldKeysNow(keys.ToArray());
+            return true;
+        }
+
         /// <summary>A mouse click as the input module sends it: the pointer moves onto the object, presses and releases.</summary>
-        private static void Click(GameObject target)
+        private static void Click(GameObject target, PointerEventData.InputButton button)
         {
             GameObject down = ExecuteEvents.GetEventHandler<IPointerDownHandler>(target);
             GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
@@ -229,7 +255,7 @@ namespace UnityEngine
             EventSystem system = EventSystem.current;
             var data = new PointerEventData(system)
             {
-                button = PointerEventData.InputButton.Left,
+                button = button,
                 position = Input.mousePosition,
                 pointerEnter = target,
                 eligibleForClick = true,
@@ -239,9 +265,12 @@ namespace UnityEngine
             List<GameObject> left = Chain(s_Hovered), entered = Chain(target);
             foreach (GameObject go in left)
                 if (!entered.Contains(go)) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
+            // The object that takes the pointer's enter gets it again on a second click, as the input module may have
+            // moved the hover to whatever its raycast finds under the unmoved mouse since the last click.
+            GameObject enterHandler = ExecuteEvents.GetEventHandler<IPointerEnterHandler>(target);
             foreach (GameObject go in entered)
             {
-                if (!left.Contains(go)) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
+                if (!left.Contains(go) || go == enterHandler) ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
                 data.hovered.Add(go);
             }
             s_Hovered = target;
@@ -255,6 +284,53 @@ namespace UnityEngine
             ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
             if (press != null && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
                 ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>
+        /// A left-button drag as the input module sends it: the object that handles drags gets the potential drag and
+        /// the begin drag at the object's position, then drags as the pointer moves by dx, dy in four steps, then the end
+        /// drag. On a screen-space overlay canvas a world position is a screen position.
+        /// </summary>
+        private static void Drag(GameObject target, string rest)
+        {
+            if (!float.TryParse(Token(ref rest), NumberStyles.Float, CultureInfo.InvariantCulture, out float dx))
+            {
+                Error("drag takes DX [DY] in pixels");
+                return;
+            }
+            string second = Token(ref rest);
+            float.TryParse(second.Length > 0 ? second : "0", NumberStyles.Float, CultureInfo.InvariantCulture, out float dy);
+            GameObject handler = ExecuteEvents.GetEventHandler<IDragHandler>(target);
+            if (handler == null)
+            {
+                Error("nothing handles a drag on " + PathOf(target, null));
+                return;
+            }
+            Vector2 start = target.transform.position, move = new Vector2(dx, dy);
+            Input.SetMousePosition(start);
+            var data = new PointerEventData(EventSystem.current)
+            {
+                button = PointerEventData.InputButton.Left,
+                position = start,
+                pressPosition = start,
+                pointerEnter = target,
+                rawPointerPress = target,
+                pointerDrag = handler
+            };
+            ExecuteEvents.Execute(handler, data, ExecuteEvents.initializePotentialDrag);
+            data.dragging = true;
+            ExecuteEvents.Execute(handler, data, ExecuteEvents.beginDragHandler);
+            const int steps = 4;
+            for (int i = 1; i <= steps; i++)
+            {
+                Vector2 position = start + move * i / steps;
+                data.delta = position - data.position;
+                data.position = position;
+                Input.SetMousePosition(position);
+                ExecuteEvents.Execute(handler, data, ExecuteEvents.dragHandler);
+            }
+            data.dragging = false;
+            ExecuteEvents.Execute(handler, data, ExecuteEvents.endDragHandler);
         }
 
         /// <summary>The object and its ancestors, the object first; empty for none.</summary>
@@ -402,11 +478,14 @@ namespace UnityEngine
 
         private static IEnumerable<GameObject> SearchOrder()
         {
+            // Each object once, so that #N counts the forms' widgets only once.
+            var seen = new HashSet<GameObject>(ReferenceEqualityComparer.Instance);
             foreach (KeyValuePair<GameObject, Form> form in s_Forms.OrderByDescending(p => p.Value.Order).ToList())
                 if (form.Key != null && form.Key.activeInHierarchy)
-                    foreach (GameObject go in Lifecycle.Descendants(form.Key, false)) yield return go;
+                    foreach (GameObject go in Lifecycle.Descendants(form.Key, false))
+                        if (seen.Add(go)) yield return go;
             foreach (GameObject go in Lifecycle.SceneObjects())
-                if (go.activeInHierarchy) yield return go;
+                if (go.activeInHierarchy && seen.Add(go)) yield return go;
         }
 
         private static bool Matches(GameObject go, string[] names)
