@@ -150,6 +150,27 @@ namespace SolraDor.Tests
         }
 
         [Fact]
+        public void CommandMarkerDraggedAlongXMovesTheCommandAndUndoPutsItBack()
+        {
+            using var run = new ProgramRun();
+            string output = run.Run("wait 5", ShellJobsTests.LogIn, "click ModuleMenuForm/DesignBtn", "wait 4",
+                "type NewCaseForm/NumInput 1", "click NewCaseForm/ConfirmBtn", "wait 5",
+                "click DroneTreeForm/DroneHomePrefab/ExpandBtn", "click DroneTreeForm/DronePrefab/LabelTxt", "wait 1",
+                "rclick CmdTreeForm/LabelTxt#4", "wait 0.5", "click PopupForm/CmdItemPrefab#1", "wait 1", "click CmdTreeForm/LabelTxt#5", "wait 0.5",
+                "type CommandForm/Move3DXInput 500", "type CommandForm/Move3DYInput 1000", "type CommandForm/Move3DZInput 300",
+                "click CmdTreeForm/LabelTxt#5", "wait 0.5", "key F", "wait 1.5", "point Move3DCmd", "press", "release", "wait 0.3",
+                "key X", "wait 0.3", "press", "point 1060 540", "point 1160 540", "release", "wait 0.5", "show",
+                "click DesignMainForm/UndoBtn", "wait 1", "show");
+
+            Assert.Matches("pointer at 960 540 over .*Move3DCmdRoot/Move3DCmd", output);
+            string dragged = output.Substring(output.IndexOf("> release", output.IndexOf("> key X")), output.IndexOf("> click DesignMainForm/UndoBtn") - output.IndexOf("> release", output.IndexOf("> key X")));
+            Assert.Matches("Move3DXInput +input \"(?!500\")-?\\d+\"", dragged);
+            Assert.Matches("Move3DYInput +input \"1000\"", dragged);
+            Assert.Matches("Move3DZInput +input \"300\"", dragged);
+            Assert.Matches("Move3DXInput +input \"500\"", After(output, "click DesignMainForm/UndoBtn"));
+        }
+
+        [Fact]
         public void ShapesTexturesAndSettingsComeBackWhenTheSavedCaseIsReopened()
         {
             using var run = new ProgramRun();
