@@ -111,15 +111,15 @@ namespace SolraDor.Tests
             string output = run.Run(NewCase, AddShape(1), "toggle ShapeForm/ShowKeyPointTog off", AddShape(6),
                 "click DroneTreeForm/ShapeHomePrefab/ExpandBtn", "toggle DroneTreeForm/LockTog on", "toggle DroneTreeForm/HideTog#3 on", "wait 0.3",
                 "point SphereShape", "point 1000 600", "press", "point 1200 650", "release", "wait 0.5", "show",
-                "click DroneTreeForm/ShapePrefab#2", "click DesignMainForm/EditImg", "click DesignMainForm/DuplicateItem", "wait 1", "show",
-                "click DroneTreeForm/ShapePrefab#3", "click DesignMainForm/EditImg", "click DesignMainForm/DeleteItem", "wait 1", "show",
+                "rclick DroneTreeForm/ShapePrefab/LabelTxt#2", "wait 0.5", "click PopupForm/DuplicateItem", "wait 1", "show",
+                "rclick DroneTreeForm/ShapePrefab/LabelTxt#3", "wait 0.5", "click PopupForm/DeleteItem", "wait 1", "show",
                 "toggle DroneTreeForm/ShapeHomePrefab/HideTog on", "wait 0.3", "point PlaneShape");
 
             string locked = After(output, "release");
             Assert.Contains("error: no active scene object matches 'SphereShape'", output);
             Assert.Matches("PosZInput +input \"150\"", locked);
             Assert.Matches("ShapePrefab/LabelTxt#3 +text \"Sphere\"", output);
-            string removed = After(output, "click DesignMainForm/DeleteItem");
+            string removed = After(output, "click PopupForm/DeleteItem");
             Assert.DoesNotContain("LabelTxt#3", removed);
             Assert.Matches("ShapePrefab/LabelTxt#2 +text \"Sphere\"", removed);
             Assert.Contains("error: no active scene object matches 'PlaneShape'", After(output, "toggle DroneTreeForm/ShapeHomePrefab/HideTog on"));
