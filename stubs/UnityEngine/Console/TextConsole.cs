@@ -25,6 +25,7 @@
 //   release [BUTTON]    releases it (up, click, end drag)
 //   wait SECONDS        applies no further command until that much unscaled time has passed
 //   quit                Application.Quit
+//   scene, mouse, scroll the 3D view and the mouse moving it (TextConsole.Scene.cs)
 // While a file dialog is open (the comdlg32 stand-in, stubs/Native/comdlg32.c, blocks the calling thread), the console
 // prints `[dialog] open "TITLE" PATTERNS` or `[dialog] save "TITLE" PATTERNS "DEFAULT NAME"` and the next command
 // answers it:
@@ -54,7 +55,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine
 {
-    public static class TextConsole
+    public static partial class TextConsole
     {
         private sealed class Form
         {
@@ -218,8 +219,17 @@ namespace UnityEngine
                 case "quit":
                     Application.Quit();
                     break;
+                case "scene":
+                    Scene(Token(ref rest));
+                    break;
+                case "mouse":
+                    MouseMove(rest);
+                    break;
+                case "scroll":
+                    Scroll(rest);
+                    break;
                 default:
-                    Error("unknown command '" + verb + "' (show, click, rclick, type, toggle, choose, slide, drag, key, point, press, release, wait, quit)");
+                    Error("unknown command '" + verb + "' (show, click, rclick, type, toggle, choose, slide, drag, key, point, press, release, wait, quit, scene, mouse, scroll)");
                     break;
             }
         }
