@@ -15,7 +15,7 @@ namespace SolraDor.Tests
 {
     public class ControllerUsbJobsTests
     {
-        internal const string LogIn = "type LoginForm/PassInput admin123\nclick LoginForm/LoginBtn\nwait 1.5";
+        internal const string LogIn = ShellJobsTests.LogIn;
 
         /// <summary>Logs in, opens the controller, imports Show4.json from the data folder through Add and the file dialog, and opens it.</summary>
         internal static string OpenCase(ProgramRun run) =>

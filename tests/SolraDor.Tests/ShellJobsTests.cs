@@ -8,7 +8,8 @@ namespace SolraDor.Tests
 {
     public class ShellJobsTests
     {
-        internal const string LogIn = "type LoginForm/PassInput admin123\nclick LoginForm/LoginBtn\nwait 1.5";
+        // The login form fills in the saved account over a second after it opens: the script waits for it first.
+        internal const string LogIn = "wait 2\ntype LoginForm/PassInput admin123\nclick LoginForm/LoginBtn\nwait 1.5";
 
         [Fact]
         public void StartReachesTheLoginScreenWithTheDefaultAccount()
