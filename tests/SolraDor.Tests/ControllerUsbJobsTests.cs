@@ -9,6 +9,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace SolraDor.Tests
@@ -175,6 +176,37 @@ namespace SolraDor.Tests
             Assert.Matches("RunTasker +clickable \"0\"", After(output, "click LanAllBtn"));
             Assert.Contains("drone 1: land", radio.Output);
             Assert.Contains("drone 4: land", radio.Output);
+        }
+
+        [Fact]
+        public void TakeOffPlaysTheMusicBoundToADesignCaseAlongWithTheShow()
+        {
+            using var run = new ProgramRun();
+            Directory.CreateDirectory(run.DataFolder);
+            string wav = Path.Combine(run.DataFolder, "tone.wav");
+            DesignTimelineAudioJobsTests.WriteToneWav(wav, 20f);
+            run.Run(DesignCaseJobsTests.ToDesign, "type NewCaseForm/NumInput 4", "click NewCaseForm/ConfirmBtn", "wait 5",
+                    "click TimelineForm/AudioModeBtn", "wait 1", DesignTimelineAudioJobsTests.Import(wav),
+                    "toggle AudioListForm/OrgItemPrefab/Toggle on", "click AudioListForm/OrgItemPrefab/SelectBtn", "wait 1",
+                    "click TimelineForm/DesModeBtn", "click DesignMainForm/FileImg", "click DesignMainForm/SaveCaseItem", "wait 1");
+            using var radio = new Radio(run, "4");
+            string output = run.Run("wait 3", LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on",
+                                    "click ExeCasesForm/SelectBtn", "wait 3", "show", StartLink, "click SendTaskBtn", "wait 10",
+                                    "click TakeOffBtn", "wait 6", "show");
+
+            string opened = After(output, "show"), flying = After(output, "click TakeOffBtn");
+            opened = opened.Substring(0, opened.IndexOf("> click CommunPanel/StartBtn", StringComparison.Ordinal));
+            Assert.Matches("SysPanel/NameTxt +text \"New case\"", opened);
+            Assert.Matches("SysPanel/AudioTxt +text \"tone.wav\"", opened);
+            Assert.Matches("AudioPanel/TimeTxt +text \"00:00.0\"", opened);
+            Assert.Matches("AudioPanel/PlayBtn +button", opened);
+            // The take-off rewinds the music and plays it: its time follows the show's running time.
+            Assert.Matches("RunTasker +clickable \"4\"", flying);
+            Assert.Matches("AudioPanel/PauseBtn +button", flying);
+            double Seconds(string name) => TimeSpan.ParseExact(Regex.Match(flying, name + " +text \"(\\d\\d:\\d\\d\\.\\d)\"").Groups[1].Value,
+                                                               "mm\\:ss\\.f", null).TotalSeconds;
+            Assert.InRange(Seconds("AudioPanel/TimeTxt"), 1.0, 4.0);
+            Assert.InRange(Seconds("AudioPanel/TimeTxt"), Seconds("RunningTimeTxt") - 0.3, Seconds("RunningTimeTxt") + 0.3);
         }
 
         [Fact]

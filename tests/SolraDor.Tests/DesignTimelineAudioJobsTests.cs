@@ -91,7 +91,7 @@ namespace SolraDor.Tests
         private const string ToAudioList = ToNewCase + "\nclick TimelineForm/AudioModeBtn\nwait 1";
 
         /// <summary>The audio list's import button, answered in the open dialog with path.</summary>
-        private static string Import(string path) => "click AudioListForm/AddBtn\nfile " + path + "\nwait 3";
+        internal static string Import(string path) => "click AudioListForm/AddBtn\nfile " + path + "\nwait 3";
 
         /// <summary>The output after the first line that starts with command.</summary>
         private static string After(string output, string command) => output.Substring(output.IndexOf("> " + command, StringComparison.Ordinal));
