@@ -157,8 +157,8 @@ namespace SolraDor.Tests
         {
             using var run = new ProgramRun();
             string output = run.Run(Design, "scene", "key W", "scene", "key A", "scene", "key E", "scene", "key LeftShift W", "scene",
-                "key Keypad7", "wait 2", "scene", "key Keypad1", "wait 2", "scene", "key LeftControl Keypad1", "wait 2", "scene",
-                "key LeftControl Keypad3", "wait 2", "scene", "key Keypad3", "wait 2", "scene", "key F", "wait 2", "scene",
+                "key Keypad7", "wait 3", "scene", "key Keypad1", "wait 3", "scene", "key LeftControl Keypad1", "wait 3", "scene",
+                "key LeftControl Keypad3", "wait 3", "scene", "key Keypad3", "wait 3", "scene", "key F", "wait 3", "scene",
                 "mouse 3 0 Mouse2", "scene", "mouse 3 0 LeftShift Mouse2", "scene", "mouse 3 0 Mouse1", "scene", "scroll 0.1", "scene", "key F", "wait 2",
                 "click DroneTreeForm/DroneHomePrefab/ExpandBtn", "click DronePrefab#2", "wait 0.5", "key F", "wait 2", "scene");
 
