@@ -15,13 +15,14 @@ namespace Devices
 {
     public sealed class Drone
     {
+        internal const byte HeadCode = 0xFA;
         private const byte MainStatus = 1;
-        private const byte MainControl = 2;
-        private const byte MainMission = 3;
+        internal const byte MainControl = 2;
+        internal const byte MainMission = 3;
         private const byte MissionClear = 0;
         private const byte MissionTaskCtrl = 0;
         private const byte MissionTaskItem = 2;
-        private const byte MissionSingleTaskCtrl = 4;
+        internal const byte MissionSingleTaskCtrl = 4;
         private const byte MissionTaskIdItem = 5;
         private const byte MissionNewTaskItem = 6;
         private const byte CtrlModeCtrl = 3;
@@ -29,6 +30,7 @@ namespace Devices
         private const byte CtrlDeviceExt = 11;
         private const byte CtrlWidthId = 15;
         private const byte CtrlReadOrWrite = 18;
+        internal const byte CtrlYawAdjust = 19;
         private const byte FormationInfoSub = 8;
 
         private readonly object _lock = new object();
@@ -83,7 +85,7 @@ namespace Devices
         /// <summary>Takes a whole drone frame; frames for other drones and bad checksums are ignored.</summary>
         public void Receive(byte[] frame)
         {
-            if (frame.Length < 7 || frame[1] + 7 != frame.Length || Crc16(frame, 1, frame.Length - 3) != (ushort)(frame[^2] | frame[^1] << 8)) return;
+            if (!IsFrame(frame)) return;
             byte main = frame[3], sub = frame[4];
             byte[] payload = frame.Skip(5).Take(frame[1]).ToArray();
             lock (_lock)
@@ -193,6 +195,25 @@ namespace Devices
             lock (_lock) report.AddRange(_caseCode);
             return report.ToArray();
         }
+
+        /// <summary>0xFA | len | 0 | main | sub | payload | CRC-16/MODBUS of bytes 1..4+len.</summary>
+        internal static byte[] Frame(byte main, byte sub, byte[] payload)
+        {
+            var frame = new byte[payload.Length + 7];
+            frame[0] = HeadCode;
+            frame[1] = (byte)payload.Length;
+            frame[3] = main;
+            frame[4] = sub;
+            payload.CopyTo(frame, 5);
+            ushort crc = Crc16(frame, 1, payload.Length + 4);
+            frame[^2] = (byte)crc;
+            frame[^1] = (byte)(crc >> 8);
+            return frame;
+        }
+
+        internal static bool IsFrame(byte[] frame) =>
+            frame.Length >= 7 && frame[0] == HeadCode && frame[1] + 7 == frame.Length &&
+            Crc16(frame, 1, frame.Length - 3) == (ushort)(frame[^2] | frame[^1] << 8);
 
         internal static ushort Crc16(byte[] bytes, int start, int count, ushort crc = 0xFFFF)
         {

@@ -25,7 +25,6 @@ namespace Devices
     public sealed class UwbRelay
     {
         private const byte HeadCode = 0x66;
-        private const byte DroneHeadCode = 0xFA;
         private const byte CmdFlag = 1;
         private const byte CmdDroneId = 2;
         private const byte CmdPage = 3;
@@ -34,10 +33,6 @@ namespace Devices
         private const byte CmdUnFormInfo = 8;
         private const byte StatusNormal = 1;
         private const byte StatusAbnormal = 2;
-        private const byte MainControl = 2;
-        private const byte MainMission = 3;
-        private const byte MissionSingleTaskCtrl = 4;
-        private const byte CtrlYawAdjust = 19;
         private const int PageSize = 32;
         private const int StatusMs = 40;
 
@@ -129,8 +124,8 @@ namespace Devices
                     _packages[(drone, package)] = data.Skip(4).ToArray();
                     Answer("data", CmdData, data[0], data[1], data[2], data[3]);
                     break;
-                case CmdUnFormInfo when data.Length >= 7 && data[0] == DroneHeadCode:
-                    if (data[3] == MainControl && data[4] == CtrlYawAdjust) Console.WriteLine($"relay: yaw {(data[5] == 1 ? "open" : "closed")} to every drone");
+                case CmdUnFormInfo when data.Length >= 7 && data[0] == Drone.HeadCode:
+                    if (data[3] == Drone.MainControl && data[4] == Drone.CtrlYawAdjust) Console.WriteLine($"relay: yaw {(data[5] == 1 ? "open" : "closed")} to every drone");
                     foreach (Drone d in _drones.Where(d => !d.Dropped)) d.Receive(data);
                     break;
             }
@@ -171,7 +166,7 @@ namespace Devices
             {
                 Drone drone = _drones.FirstOrDefault(d => d.Id == _ids[i] && !d.Dropped);
                 if (drone == null) continue;
-                drone.Receive(Frame(MainMission, MissionSingleTaskCtrl, BitConverter.GetBytes(drone.Id).Append((byte)0).ToArray()));
+                drone.Receive(Drone.Frame(Drone.MainMission, Drone.MissionSingleTaskCtrl, BitConverter.GetBytes(drone.Id).Append((byte)0).ToArray()));
                 foreach (var pair in _packages.Where(p => p.Key.drone == i)) drone.Receive(pair.Value);
             }
         }
@@ -188,7 +183,7 @@ namespace Devices
                 foreach (Drone drone in _drones.Where(d => !d.Dropped))
                 {
                     byte[] report = drone.Report();
-                    Send(Frame(report[0], report[1], report.Skip(2).ToArray()));
+                    Send(Drone.Frame(report[0], report[1], report.Skip(2).ToArray()));
                 }
             }
         }
@@ -211,21 +206,6 @@ namespace Devices
             catch (SocketException)
             {
             }
-        }
-
-        /// <summary>0xFA | len | 0 | main | sub | payload | CRC-16/MODBUS of bytes 1..4+len.</summary>
-        private static byte[] Frame(byte main, byte sub, byte[] payload)
-        {
-            var frame = new byte[payload.Length + 7];
-            frame[0] = DroneHeadCode;
-            frame[1] = (byte)payload.Length;
-            frame[3] = main;
-            frame[4] = sub;
-            payload.CopyTo(frame, 5);
-            ushort crc = Drone.Crc16(frame, 1, payload.Length + 4);
-            frame[^2] = (byte)crc;
-            frame[^1] = (byte)(crc >> 8);
-            return frame;
         }
     }
 }

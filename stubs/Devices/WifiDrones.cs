@@ -21,15 +21,11 @@ namespace Devices
 {
     public sealed class WifiDrones
     {
-        private const byte HeadCode = 0xFA;
         private const byte MainSystem = 0;
-        private const byte MainControl = 2;
-        private const byte MainMission = 3;
         private const byte SystemAck = 1;
         private const byte SystemHeart = 3;
         private const byte CtrlStatInfo = 1;
         private const byte CtrlTimeSyn = 9;
-        private const byte CtrlYawAdjust = 19;
         private const byte MissionServerIp = 3;
         private const uint SyncCountTiming = 100;
 
@@ -76,9 +72,9 @@ namespace Devices
             while (true)
             {
                 byte[] frame = udp.Receive(ref from);
-                if (!IsFrame(frame)) continue;
+                if (!Drone.IsFrame(frame)) continue;
                 byte main = frame[3], sub = frame[4];
-                if (main == MainMission && sub == MissionServerIp && frame[1] == 4)
+                if (main == Drone.MainMission && sub == MissionServerIp && frame[1] == 4)
                 {
                     var server = new IPEndPoint(new IPAddress(frame.Skip(5).Take(4).ToArray()), from.Port);
                     foreach (Drone drone in _drones.Where(d => !d.Dropped && !IsConnected(d))) Connect(drone, server);
@@ -87,7 +83,7 @@ namespace Devices
                 {
                     if (_heartbeats++ == 0) Console.WriteLine("drones: heartbeat heard");
                 }
-                else if (main == MainControl && sub == CtrlTimeSyn && frame[1] >= 4)
+                else if (main == Drone.MainControl && sub == CtrlTimeSyn && frame[1] >= 4)
                 {
                     _lastSync = BitConverter.ToUInt32(frame, 5);
                     foreach (Drone drone in _drones.Where(d => !d.Dropped)) drone.SetClock(_lastSync * SyncCountTiming);
@@ -123,18 +119,18 @@ namespace Devices
                 while (true)
                 {
                     ReadExactly(link.Stream, head, 0, 1);
-                    if (head[0] != HeadCode) continue;
+                    if (head[0] != Drone.HeadCode) continue;
                     ReadExactly(link.Stream, head, 1, 1);
                     var frame = new byte[head[1] + 7];
-                    frame[0] = HeadCode;
+                    frame[0] = Drone.HeadCode;
                     frame[1] = head[1];
                     ReadExactly(link.Stream, frame, 2, frame.Length - 2);
-                    if (drone.Dropped || !IsFrame(frame)) continue;
+                    if (drone.Dropped || !Drone.IsFrame(frame)) continue;
                     byte main = frame[3], sub = frame[4];
-                    if (main == MainControl && sub == CtrlStatInfo) link.Streaming = frame[5] == 1;
-                    else if (main == MainControl && sub == CtrlYawAdjust) Console.WriteLine($"drone {drone.Id}: yaw {(frame[5] == 1 ? "open" : "closed")}");
+                    if (main == Drone.MainControl && sub == CtrlStatInfo) link.Streaming = frame[5] == 1;
+                    else if (main == Drone.MainControl && sub == Drone.CtrlYawAdjust) Console.WriteLine($"drone {drone.Id}: yaw {(frame[5] == 1 ? "open" : "closed")}");
                     drone.Receive(frame);
-                    Send(drone, link, Frame(MainSystem, SystemAck, new byte[] { 0, main, sub }));
+                    Send(drone, link, Drone.Frame(MainSystem, SystemAck, new byte[] { 0, main, sub }));
                 }
             }
             catch (Exception e) when (e is System.IO.IOException || e is ObjectDisposedException)
@@ -165,7 +161,7 @@ namespace Devices
                 {
                     if (drone.Dropped || !link.Streaming) continue;
                     byte[] report = drone.Report();
-                    Send(drone, link, Frame(report[0], report[1], report.Skip(2).ToArray()));
+                    Send(drone, link, Drone.Frame(report[0], report[1], report.Skip(2).ToArray()));
                 }
             }
         }
@@ -193,24 +189,5 @@ namespace Devices
             link.Client.Dispose();
             Console.WriteLine($"drone {drone.Id}: connection closed");
         }
-
-        /// <summary>0xFA | len | 0 | main | sub | payload | CRC-16/MODBUS of bytes 1..4+len.</summary>
-        private static byte[] Frame(byte main, byte sub, byte[] payload)
-        {
-            var frame = new byte[payload.Length + 7];
-            frame[0] = HeadCode;
-            frame[1] = (byte)payload.Length;
-            frame[3] = main;
-            frame[4] = sub;
-            payload.CopyTo(frame, 5);
-            ushort crc = Drone.Crc16(frame, 1, payload.Length + 4);
-            frame[^2] = (byte)crc;
-            frame[^1] = (byte)(crc >> 8);
-            return frame;
-        }
-
-        private static bool IsFrame(byte[] frame) =>
-            frame.Length >= 7 && frame[0] == HeadCode && frame[1] + 7 == frame.Length &&
-            Drone.Crc16(frame, 1, frame.Length - 3) == (ushort)(frame[^2] | frame[^1] << 8);
     }
 }

@@ -8,7 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
-using Radio = SolraDor.Tests.ControllerUsbJobsTests.Radio;
 
 namespace SolraDor.Tests
 {
@@ -56,7 +55,7 @@ namespace SolraDor.Tests
         public void AutoSortShowsTheDronesWhereTheyStandAndADroppedDroneLeavesTheGrid()
         {
             using var run = new ProgramRun();
-            using var radio = new Radio(run, Drones);
+            using var radio = ControllerUsbJobsTests.Radio(run, Drones);
             radio.SendAfter(32, "drop 2");
             string output = run.Run(OpenAutoSort(run), "show", "wait 18", "show");
 
@@ -74,7 +73,7 @@ namespace SolraDor.Tests
         public void EachStartCornerNumbersTheDronesFromThatCornerRowByRow()
         {
             using var run = new ProgramRun();
-            using var radio = new Radio(run, Drones);
+            using var radio = ControllerUsbJobsTests.Radio(run, Drones);
             string Sort(string corner) => "toggle AutoSortForm/" + corner + " on\nclick AutoSortForm/SortBtn\nwait 1\nshow";
             string output = run.Run(OpenAutoSort(run), "click AutoSortForm/SortBtn", "wait 1", "show",
                                     Sort("LeftTopTog"), Sort("RightTopTog"), Sort("RightBotTog"));
@@ -93,7 +92,7 @@ namespace SolraDor.Tests
         public void LightInOrderLightsTheDronesOneAfterAnotherAndStopsAndAllLightsGoOnAndOff()
         {
             using var run = new ProgramRun();
-            using var radio = new Radio(run, Drones);
+            using var radio = ControllerUsbJobsTests.Radio(run, Drones);
             string output = run.Run(OpenAutoSort(run), "click AutoSortForm/SortBtn", "wait 1", "click AutoSortForm/StartLightBtn", "wait 1.2", "show",
                                     "click AutoSortForm/StopLightBtn", "wait 2", "click AutoSortForm/StartLightBtn", "wait 4", "show",
                                     "click AutoSortForm/TurnOnBtn", "wait 1", "click AutoSortForm/TurnOffBtn", "wait 1");
@@ -114,7 +113,7 @@ namespace SolraDor.Tests
         public void ApplySavesTheNumberingAsSlotRecordsAndTheSlotsHoldThoseDrones()
         {
             using var run = new ProgramRun();
-            using var radio = new Radio(run, Drones);
+            using var radio = ControllerUsbJobsTests.Radio(run, Drones);
             string output = run.Run(OpenAutoSort(run), "click AutoSortForm/SortBtn", "wait 1", "click AutoSortForm/ApplyBtn", "wait 1", "show",
                                     "click AutoSortForm/CloseBtn", "wait 3", "click MainBroad/ItemContent/OrderItemPrefab", "wait 1", "show",
                                     "click MainBroad/ItemContent/OrderItemPrefab#6", "wait 1", "show");

@@ -5,10 +5,8 @@
  * format Design exports and ExecuteCaseComponent reads.
  */
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -50,48 +48,16 @@ namespace SolraDor.Tests
         internal static string After(string output, string command) => output.Substring(output.IndexOf("> " + command, StringComparison.Ordinal));
 
         /// <summary>
-        /// The USB radio stand-in with its drones, started as `Devices usb ARGS`; it announces its
+        /// Starts the USB radio stand-in with its drones, `Devices usb ARGS`, and announces its
         /// pseudo-terminal to the program's serial-device list.
         /// </summary>
-        internal sealed class Radio : IDisposable
+        internal static Device Radio(ProgramRun run, string args)
         {
-            private readonly Process _process;
-            private readonly StringBuilder _output = new StringBuilder();
-
-            public Radio(ProgramRun run, string args)
-            {
-                var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Devices.dll") + " usb " + args)
-                {
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true
-                };
-                _process = Process.Start(info);
-                var announced = new System.Threading.Tasks.TaskCompletionSource<string>();
-                _process.OutputDataReceived += (_, e) =>
-                {
-                    announced.TrySetResult(e.Data ?? string.Empty);
-                    lock (_output) _output.AppendLine(e.Data);
-                };
-                _process.BeginOutputReadLine();
-                // The first line names the port: SOLRADOR_SERIAL_DEVICES=vendor,product,serial,port.
-                string[] announce = announced.Task.WaitAsync(TimeSpan.FromSeconds(30)).GetAwaiter().GetResult().Split('=', 2);
-                run.Environment[announce[0]] = announce[^1];
-            }
-
-            public string Output
-            {
-                get { lock (_output) return _output.ToString(); }
-            }
-
-            /// <summary>Types a line on the stand-in's standard input after the given seconds.</summary>
-            public void SendAfter(double seconds, string line) =>
-                System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(seconds)).ContinueWith(_ => _process.StandardInput.WriteLine(line));
-
-            public void Dispose()
-            {
-                if (!_process.HasExited) _process.Kill();
-                _process.Dispose();
-            }
+            var radio = new Device("usb", args);
+            // The first line names the port: SOLRADOR_SERIAL_DEVICES=vendor,product,serial,port.
+            string[] announce = radio.FirstLine.Split('=', 2);
+            run.Environment[announce[0]] = announce[^1];
+            return radio;
         }
 
         [Fact]
@@ -121,7 +87,7 @@ namespace SolraDor.Tests
             }
 
             using var run = new ProgramRun();
-            using var radio = new Radio(run, "4");
+            using var radio = Radio(run, "4");
             radio.SendAfter(30, "drop 2");
             string output2 = run.Run(OpenCase(run), StartLink, "show", "wait 18", "show");
 
@@ -139,7 +105,7 @@ namespace SolraDor.Tests
         public void SendTaskChecksEveryDronesCheckCodeAndRetriesTheOneThatReportsAWrongCode()
         {
             using var run = new ProgramRun();
-            using var radio = new Radio(run, "4 --bad-check 3");
+            using var radio = Radio(run, "4 --bad-check 3");
             string output = run.Run(OpenCase(run), StartLink, "click SendTaskBtn", "wait 40", "show");
 
             string sent = After(output, "click SendTaskBtn");
@@ -156,7 +122,7 @@ namespace SolraDor.Tests
         public void TakeOffCountsDownStartsTheShowAndTheDronesLandOneAndAll()
         {
             using var run = new ProgramRun();
-            using var radio = new Radio(run, "4");
+            using var radio = Radio(run, "4");
             string output = run.Run(OpenCase(run), StartLink, "click SendTaskBtn", "wait 10", "click TakeOffBtn", "wait 1", "show", "wait 5", "show",
                                     "click MainBroad/ItemContent/OrderItemPrefab", "wait 1", "click InfoPanel/LandBtn", "wait 2", "show",
                                     "click LanAllBtn", "wait 3", "show");
@@ -189,7 +155,7 @@ namespace SolraDor.Tests
                     "click TimelineForm/AudioModeBtn", "wait 1", DesignTimelineAudioJobsTests.Import(wav),
                     "toggle AudioListForm/OrgItemPrefab/Toggle on", "click AudioListForm/OrgItemPrefab/SelectBtn", "wait 1",
                     "click TimelineForm/DesModeBtn", "click DesignMainForm/FileImg", "click DesignMainForm/SaveCaseItem", "wait 1");
-            using var radio = new Radio(run, "4");
+            using var radio = Radio(run, "4");
             string output = run.Run("wait 3", LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on",
                                     "click ExeCasesForm/SelectBtn", "wait 3", "show", StartLink, "click SendTaskBtn", "wait 10",
                                     "click TakeOffBtn", "wait 6", "show");
@@ -213,7 +179,7 @@ namespace SolraDor.Tests
         public void LightsCycleOnASlotsLedAChosenColourGoesToOneDroneAndAllLightFromTheToolPanel()
         {
             using var run = new ProgramRun();
-            using var radio = new Radio(run, "4");
+            using var radio = Radio(run, "4");
             string output = run.Run(OpenCase(run), StartLink, "click OrderItemPrefab/Order50/Led", "wait 5",
                                     "click MainBroad/ItemContent/OrderItemPrefab#2", "wait 1", "click InfoPanel/OpenColorBtn",
                                     "type InfoPanel/RInput 0", "type InfoPanel/GInput 255", "type InfoPanel/BInput 0", "click InfoPanel/LightBtn", "wait 2", "show",
@@ -235,7 +201,7 @@ namespace SolraDor.Tests
         public void WrittenCaseCodeIsReadBackFromTheDronesAfterARestart()
         {
             using var run = new ProgramRun();
-            using var radio = new Radio(run, "4");
+            using var radio = Radio(run, "4");
             string output = run.Run(OpenCase(run), StartLink, "click SendTaskBtn", "wait 10", "click ToolBtn", "wait 0.5", "click ToolBroad/WriteTaskBtn", "wait 2");
 
             Assert.Contains("[form] TipShowForm: \"Write task data!\"", After(output, "click ToolBroad/WriteTaskBtn"));
@@ -256,7 +222,7 @@ namespace SolraDor.Tests
         public void DronesBoundToSlotsStayBoundAfterARestartUntilTheRecordsAreDeleted()
         {
             using var run = new ProgramRun();
-            using var radio = new Radio(run, "4");
+            using var radio = Radio(run, "4");
             run.Run(OpenCase(run), StartLink, "wait 1");
             string settings = Path.Combine(run.DataFolder, "persistent", "GameFrameworkSetting.json");
             Assert.Matches("DroneRecord.*droneID.*droneID.*droneID.*droneID", File.ReadAllText(settings));
@@ -277,7 +243,7 @@ namespace SolraDor.Tests
             const string calibrate = "click CommunPanel/OneKeyBtn\nwait 1\nclick OneKeyCalForm/OneKeyBtn\nwait 4\nshow";
             using var run = new ProgramRun();
             string output;
-            using (var radio = new Radio(run, "4"))
+            using (var radio = Radio(run, "4"))
             {
                 output = run.Run(OpenCase(run), StartLink, calibrate);
             }
@@ -289,7 +255,7 @@ namespace SolraDor.Tests
             Assert.Matches("A2_A3Txt +text \"3.00m\"", output);
 
             using var offRun = new ProgramRun();
-            using var offRadio = new Radio(offRun, "4 --anchor-off");
+            using var offRadio = Radio(offRun, "4 --anchor-off");
             string off = offRun.Run(OpenCase(offRun), StartLink, calibrate);
             Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Numeric anomalies!\"", off);
             Assert.Matches("A3Txt +text \"2, 0.500, 0\"", off);
@@ -331,7 +297,7 @@ namespace SolraDor.Tests
         {
             using var run = new ProgramRun();
             AddFencedDesignCase(run);
-            using var radio = new Radio(run, "4");
+            using var radio = Radio(run, "4");
             radio.SendAfter(12, "move 3 2000 2000 300");
             string output = run.Run("wait 3", LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on", "click ExeCasesForm/SelectBtn", "wait 3",
                                     StartLink, "click ToolBtn", "wait 0.5", "click ToolBroad/CloseEfenceBtn", "click SendTaskBtn", "wait 10",

@@ -6,12 +6,10 @@
  * the program's console commands.
  */
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using SyriLia.Commun;
@@ -30,60 +28,11 @@ namespace SolraDor.Tests
 
         private static int Count(string output, string line) => output.Split('\n').Count(l => l.StartsWith(line, StringComparison.Ordinal));
 
-        /// <summary>The UWB relay stand-in with its drones, started as `Devices uwb ARGS`.</summary>
-        private sealed class Relay : IDisposable
-        {
-            private readonly Process _process;
-            private readonly StringBuilder _output = new StringBuilder();
-
-            public Relay(string args)
-            {
-                var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Devices.dll") + " uwb " + args)
-                {
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true
-                };
-                _process = Process.Start(info);
-                var listening = new System.Threading.Tasks.TaskCompletionSource<bool>();
-                _process.OutputDataReceived += (_, e) =>
-                {
-                    listening.TrySetResult(true);
-                    lock (_output) _output.AppendLine(e.Data);
-                };
-                _process.BeginOutputReadLine();
-                listening.Task.WaitAsync(TimeSpan.FromSeconds(30)).GetAwaiter().GetResult();
-            }
-
-            public string Output
-            {
-                get { lock (_output) return _output.ToString(); }
-            }
-
-            public void Send(string line) => _process.StandardInput.WriteLine(line);
-
-            /// <summary>Sends a line to the relay when the program applies the given console command.</summary>
-            public void SendAt(ProgramRun run, string command, string line)
-            {
-                Action<string> before = run.OnLine;
-                run.OnLine = output =>
-                {
-                    before?.Invoke(output);
-                    if (output == "> " + command) Send(line);
-                };
-            }
-
-            public void Dispose()
-            {
-                if (!_process.HasExited) _process.Kill();
-                _process.Dispose();
-            }
-        }
-
         [Fact]
         public void TheUwbIconIsOnWhileTheRelaysStatusAcksComeAndDropsWhenTheyStop()
         {
             using var run = new ProgramRun();
-            using var relay = new Relay("4");
+            using var relay = new Device("uwb", "4");
             relay.SendAt(run, "wait 1.6", "noack status");
             relay.SendAt(run, "wait 1.3", "ack status");
             // The icon's state shows as its hover text; pointing at the Wi-Fi state in between moves the pointer off it.
@@ -107,7 +56,7 @@ namespace SolraDor.Tests
         public void SendTaskRunsTheRelaysHandshakeAndAStepWhoseAckNeverComesFailsAfterTheResends()
         {
             using var run = new ProgramRun();
-            using var relay = new Relay("4");
+            using var relay = new Device("uwb", "4");
             relay.Send("noack page");
             relay.SendAt(run, "wait 4.5", "ack page");
             string output = run.Run(OpenCase(run), StartUwb, "click SendTaskBtn", "wait 5", "wait 4.5", "click SendTaskBtn", "wait 6", "show");
@@ -134,7 +83,7 @@ namespace SolraDor.Tests
         public void TakeOffLandingLightsTaskIdsAndYawGoOverTheRelay()
         {
             using var run = new ProgramRun();
-            using var relay = new Relay("4");
+            using var relay = new Device("uwb", "4");
             string output = run.Run(OpenCase(run), StartUwb, "click ToolBtn", "wait 0.5", "click ToolBroad/ReadTaskBtn", "wait 1",
                                     "click SendTaskBtn", "wait 5", "click TakeOffBtn", "wait 5", "show",
                                     "click MainBroad/ItemContent/OrderItemPrefab", "wait 1", "click InfoPanel/LandBtn", "wait 2", "show",

@@ -5,12 +5,10 @@
  * drones, imported through ExeCasesForm. The stand-in is driven in step with the program's output.
  */
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
 using SyriLia.Commun;
 using Xunit;
@@ -31,74 +29,11 @@ namespace SolraDor.Tests
 
         private static int Count(string output, string line) => output.Split('\n').Count(l => l.StartsWith(line, StringComparison.Ordinal));
 
-        /// <summary>The Wi-Fi drones stand-in, started as `Devices wifi ARGS`, hearing at the port the program broadcasts to.</summary>
-        private sealed class Drones : IDisposable
-        {
-            private readonly StringBuilder _output = new StringBuilder();
-            private Process _process;
-
-            /// <summary>
-            /// Starts the stand-in; while another run on this machine holds the port it hears at
-            /// (fixed by the code), it cannot bind and ends, and it is started again a little later.
-            /// </summary>
-            public Drones(string args)
-            {
-                var clock = Stopwatch.StartNew();
-                while (!Start(args) && clock.Elapsed < TimeSpan.FromMinutes(3)) System.Threading.Thread.Sleep(2000);
-            }
-
-            private bool Start(string args)
-            {
-                _process?.Dispose();
-                var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Devices.dll") + " wifi " + args)
-                {
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true
-                };
-                _process = Process.Start(info);
-                var hearing = new System.Threading.Tasks.TaskCompletionSource<bool>();
-                _process.OutputDataReceived += (_, e) =>
-                {
-                    hearing.TrySetResult(e.Data != null && e.Data.StartsWith("wifi:", StringComparison.Ordinal));
-                    lock (_output) _output.AppendLine(e.Data);
-                };
-                _process.BeginOutputReadLine();
-                _process.BeginErrorReadLine();
-                return hearing.Task.WaitAsync(TimeSpan.FromSeconds(30)).GetAwaiter().GetResult();
-            }
-
-            public string Output
-            {
-                get { lock (_output) return _output.ToString(); }
-            }
-
-            /// <summary>Types a line on the stand-in's standard input.</summary>
-            public void Send(string line) => _process.StandardInput.WriteLine(line);
-
-            /// <summary>Sends a line to the stand-in when the program applies the given console command.</summary>
-            public void SendAt(ProgramRun run, string command, string line)
-            {
-                Action<string> before = run.OnLine;
-                run.OnLine = output =>
-                {
-                    before?.Invoke(output);
-                    if (output == "> " + command) Send(line);
-                };
-            }
-
-            public void Dispose()
-            {
-                if (!_process.HasExited) _process.Kill();
-                _process.Dispose();
-            }
-        }
-
         [Fact]
         public void StartJoinsTheDronesNetworkTheDronesConnectAndFollowTheTimeSyncAndADroppedDroneTurnsDisconnected()
         {
             using var run = new ProgramRun();
-            using var drones = new Drones("4");
+            using var drones = new Device("wifi", "4");
             drones.Send("move 3 300 100 30");
             drones.SendAt(run, "show", "state");
             drones.SendAt(run, "wait 5", "drop 3");
@@ -133,7 +68,7 @@ namespace SolraDor.Tests
         public void SendTaskGoesOverTcpAndTheDroneReportingAWrongCodeFailsAfterTheRetries()
         {
             using var run = new ProgramRun();
-            using var drones = new Drones("4 --bad-check 3");
+            using var drones = new Device("wifi", "4 --bad-check 3");
             string output = run.Run(OpenCase(run), StartWifi, "click SendTaskBtn", "wait 40", "show");
 
             string sent = After(output, "click SendTaskBtn");
@@ -151,7 +86,7 @@ namespace SolraDor.Tests
         public void TakeOffStartsTheShowAtTheSyncedTimeAfterARetryForAMissedStartThenLandsOneAndAll()
         {
             using var run = new ProgramRun();
-            using var drones = new Drones("4 --no-start 2");
+            using var drones = new Device("wifi", "4 --no-start 2");
             string output = run.Run(OpenCase(run), StartWifi, "click SendTaskBtn", "wait 8", "click TakeOffBtn", "wait 1", "show",
                                     "wait 6", "click MsgDialogForm/LeftBtn", "wait 8", "show",
                                     "click MainBroad/ItemContent/OrderItemPrefab", "wait 1", "click InfoPanel/LandBtn", "wait 2", "show",
@@ -180,7 +115,7 @@ namespace SolraDor.Tests
         {
             using var run = new ProgramRun();
             ControllerUsbJobsTests.AddFencedDesignCase(run);
-            using var drones = new Drones("4");
+            using var drones = new Device("wifi", "4");
             drones.SendAt(run, "wait 8", "move 3 2000 2000 300");
             string output = run.Run("wait 5", ControllerUsbJobsTests.LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on",
                                     "click ExeCasesForm/SelectBtn", "wait 3", StartWifi, "click OrderItemPrefab/Order50/Led", "wait 5",
@@ -244,7 +179,7 @@ namespace SolraDor.Tests
         public void SendTaskIsRefusedWithTheLinkStoppedOrNoDroneOnlineAndAskedAboutWithSomeOffline()
         {
             using var run = new ProgramRun();
-            using var drones = new Drones("4");
+            using var drones = new Device("wifi", "4");
             for (int id = 1; id <= 4; id++) drones.Send("drop " + id);
             for (int id = 1; id <= 3; id++) drones.SendAt(run, "wait 6", "back " + id);
             string output = run.Run(OpenCase(run), "choose CommunPanel/CommunDL 0", "click SendTaskBtn", "wait 1",
