@@ -304,13 +304,22 @@ namespace SolraDor.Tests
                                     "click TakeOffBtn", "wait 8", "show", "click ToolBroad/OpenEfenceBtn", "wait 2", "show");
 
             Assert.Matches("SysPanel/NameTxt +text \"Fenced\"", output);
-            string off = After(output, "click ToolBroad/CloseEfenceBtn"), on = After(off, "click ToolBroad/OpenEfenceBtn");
+            AssertFenceLandsDrone3(After(output, "click ToolBroad/CloseEfenceBtn"), radio.Output);
+        }
+
+        /// <summary>
+        /// With the fence off (from the given output on) all 4 drones run; once it is on, drone 3,
+        /// moved outside it, is landed alone.
+        /// </summary>
+        internal static void AssertFenceLandsDrone3(string off, string devices)
+        {
+            string on = After(off, "click ToolBroad/OpenEfenceBtn");
             Assert.Matches("RunTasker +clickable \"4\"", off.Substring(0, off.Length - on.Length));
             Assert.DoesNotContain("Beyond efence", off.Substring(0, off.Length - on.Length));
             Assert.Contains("Beyond efence", on);
             Assert.Matches("RunTasker +clickable \"3\"", on);
-            Assert.Contains("drone 3: land", radio.Output);
-            Assert.DoesNotContain("drone 2: land", radio.Output);
+            Assert.Contains("drone 3: land", devices);
+            Assert.DoesNotContain("drone 2: land", devices);
         }
 
         [Fact]

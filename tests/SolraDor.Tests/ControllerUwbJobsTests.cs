@@ -14,19 +14,13 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using SyriLia.Commun;
 using Xunit;
+using static SolraDor.Tests.ControllerWifiJobsTests;
 
 namespace SolraDor.Tests
 {
     public class ControllerUwbJobsTests
     {
         private const string StartUwb = "choose CommunPanel/CommunDL 1\nclick CommunPanel/StartBtn\nwait 3";
-
-        /// <summary>The USB tests' log-in and case import, 2 s later, as the Wi-Fi tests take it on a loaded machine.</summary>
-        private static string OpenCase(ProgramRun run) => "wait 2\n" + ControllerUsbJobsTests.OpenCase(run);
-
-        private static string After(string output, string command) => ControllerUsbJobsTests.After(output, command);
-
-        private static int Count(string output, string line) => output.Split('\n').Count(l => l.StartsWith(line, StringComparison.Ordinal));
 
         [Fact]
         public void TheUwbIconIsOnWhileTheRelaysStatusAcksComeAndDropsWhenTheyStop()

@@ -23,11 +23,11 @@ namespace SolraDor.Tests
         /// The USB tests' log-in and case import, 2 s later: the log-in form writes its saved fields
         /// over a second after it opens, which on a loaded machine ends after the shared script's wait.
         /// </summary>
-        private static string OpenCase(ProgramRun run) => "wait 2\n" + ControllerUsbJobsTests.OpenCase(run);
+        internal static string OpenCase(ProgramRun run) => "wait 2\n" + ControllerUsbJobsTests.OpenCase(run);
 
-        private static string After(string output, string command) => ControllerUsbJobsTests.After(output, command);
+        internal static string After(string output, string command) => ControllerUsbJobsTests.After(output, command);
 
-        private static int Count(string output, string line) => output.Split('\n').Count(l => l.StartsWith(line, StringComparison.Ordinal));
+        internal static int Count(string output, string line) => output.Split('\n').Count(l => l.StartsWith(line, StringComparison.Ordinal));
 
         [Fact]
         public void StartJoinsTheDronesNetworkTheDronesConnectAndFollowTheTimeSyncAndADroppedDroneTurnsDisconnected()
@@ -138,13 +138,7 @@ namespace SolraDor.Tests
             Assert.Equal(4, codes.Length);
             Assert.Single(codes.Distinct());
             Assert.NotEqual(Guid.Empty.ToString(), codes[0]);
-            string off = After(output, "click TakeOffBtn"), on = After(off, "click ToolBroad/OpenEfenceBtn");
-            Assert.Matches("RunTasker +clickable \"4\"", off.Substring(0, off.Length - on.Length));
-            Assert.DoesNotContain("Beyond efence", off.Substring(0, off.Length - on.Length));
-            Assert.Contains("Beyond efence", on);
-            Assert.Matches("RunTasker +clickable \"3\"", on);
-            Assert.Contains("drone 3: land", drones.Output);
-            Assert.DoesNotContain("drone 2: land", drones.Output);
+            ControllerUsbJobsTests.AssertFenceLandsDrone3(After(output, "click TakeOffBtn"), drones.Output);
         }
 
         [Fact]
