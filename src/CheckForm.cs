@@ -271,6 +271,7 @@ namespace SolraDor
             // _checkSpeeds.
             SetCheckSpeed(_procedurePreview.SpeedCheckValue);
             SetCheckCollide(_procedurePreview.CollideCheckValue);
+            SetShowRange(_procedurePreview.ShowRange);
         }
 
         private void InitCheckSpeeds()

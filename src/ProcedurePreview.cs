@@ -375,6 +375,8 @@ namespace SolraDor
         /// </summary>
         public string CaseID => _forInfo?.caseID;
 
+        public bool ShowRange => _showRange;
+
         public bool ShowNum => _showNum;
 
         public float SpeedCheckValue => _speedCheckValue;

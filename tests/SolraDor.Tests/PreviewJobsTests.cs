@@ -103,9 +103,12 @@ namespace SolraDor.Tests
         {
             using var run = new ProgramRun();
             string output = run.Run("wait 3", ImportAndOpen, "click PreviewMainForm/DronePanelBtn", "wait 1",
-                "click PreviewMainForm/CheckBtn", "wait 1", "show", "click CheckForm/SpeedSubBtn", "wait 1",
+                "click PreviewMainForm/CheckBtn", "wait 1", "show", "scene PreviewDrone/Range", "click CheckForm/SpeedSubBtn", "wait 1",
                 "click DroneInfoForm/SpeedBtn", "wait 0.31", "show", "click DroneInfoForm/CollideBtn", "wait 0.32", "show",
-                "click CheckForm/SpeedAddBtn", "wait 1", "show");
+                "click CheckForm/SpeedAddBtn", "wait 1", "show", "toggle CheckForm/ShowCollideTog off", "wait 0.33", "scene PreviewDrone/Range",
+                "click PreviewMainForm/ExitBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 4", "click ModuleMenuForm/BackBtn", "wait 2",
+                "click LoginForm/LanBtn", "wait 1", "click LanguageForm/RestartBtn", "wait 3", OpenFirstCase,
+                "click PreviewMainForm/CheckBtn", "wait 1", "show", "scene PreviewDrone/Range");
 
             string limits = output.Substring(output.IndexOf("CheckForm:"));
             Assert.Matches("SpeedTxt +text \"8.0m/s\"", limits);
@@ -123,6 +126,18 @@ namespace SolraDor.Tests
             Assert.DoesNotContain("SpeedBtn", cleared);
             Assert.Matches("DroneInfoPrefab/CollideBtn#2 +button", cleared);
             Assert.DoesNotContain("TempTitle", cleared);
+            string opened = output.Substring(output.IndexOf("CheckForm:"), output.IndexOf("> click CheckForm/SpeedSubBtn") - output.IndexOf("CheckForm:"));
+            string off = output.Substring(output.IndexOf("> wait 0.33"), output.IndexOf("> click PreviewMainForm/ExitBtn") - output.IndexOf("> wait 0.33"));
+            string restarted = After(output, "show");
+            Assert.Matches("ShowCollideTog +toggle on", opened);
+            Assert.Matches("ShowCollideTog +toggle off", restarted);
+            Assert.Contains("Shutdown Game Framework (Restart)", output);
+            Assert.Matches("Range +active", opened);
+            foreach (string hidden in new[] { off, restarted })
+            {
+                Assert.Matches("Range +inactive", hidden);
+                Assert.DoesNotMatch("Range +active", hidden);
+            }
         }
 
         [Fact]
