@@ -696,8 +696,7 @@ namespace SolraDor.Design {
             }
 
             void SaveAndExport() {
-                SaveCaseOnly();
-                WithoutSaveExport();
+                SaveCaseOnly(WithoutSaveExport);
             }
 
             void WithoutSaveExport() {
@@ -718,8 +717,7 @@ namespace SolraDor.Design {
             }
 
             void SaveAndExportCmd() {
-                SaveCaseOnly();
-                WithoutSaveExportCmd();
+                SaveCaseOnly(WithoutSaveExportCmd);
             }
 
             void WithoutSaveExportCmd() {

@@ -107,14 +107,18 @@ namespace SolraDor.Tests
             Assert.Matches("DesignBtn +button \"Design\"", exit);
         }
 
+        /// <summary>An unsaved eleventh drone, then the export menu entry and Yes to saving first.</summary>
+        private static string AddDroneAndSayYes(string exportItem) =>
+            "click DroneTreeForm/DroneHomePrefab/AddBtn\nwait 1\nclick DesignMainForm/FileImg\nclick DesignMainForm/" + exportItem +
+            "\nwait 1\nclick MsgDialogForm/LeftBtn";
+
         [Fact]
         public void ExportedZbinAndBinFilesImportBackAsTheSameCaseAndCancelShowsTheTip()
         {
             using var run = new ProgramRun();
             Directory.CreateDirectory(run.DataFolder);
             string zbin = Path.Combine(run.DataFolder, "show1.zbin"), bin = Path.Combine(run.DataFolder, "show1.bin");
-            string output = run.Run(ToDesign, NewCase("show1"),
-                "click DesignMainForm/FileImg", "click DesignMainForm/ExportItem", "file " + zbin, "wait 2",
+            string output = run.Run(ToDesign, NewCase("show1"), AddDroneAndSayYes("ExportItem"), "file " + zbin, "wait 2", "show",
                 "click DesignMainForm/FileImg", "click DesignMainForm/ExportItem", "file " + bin, "wait 2",
                 "click DesignMainForm/FileImg", "click DesignMainForm/ImportItem", "file " + zbin, "wait 5",
                 "click DroneTreeForm/DroneHomePrefab/ExpandBtn", "click DroneTreeForm/DronePrefab#3", "wait 1", "show",
@@ -124,13 +128,14 @@ namespace SolraDor.Tests
                 "click DesignMainForm/FileImg", "click DesignMainForm/OpenCaseItem", "wait 1", "show");
 
             Assert.Contains("[dialog] save \"Export case\" *.zbin;*.bin \"show1\"", output);
+            Assert.DoesNotContain("Asterisk", After(output, "file " + zbin).Split("> click")[0]);
             Assert.True(File.Exists(zbin) && File.Exists(bin));
             string[] imports = output.Split("> click DroneTreeForm/DronePrefab#3");
             Assert.Equal(3, imports.Length);
             foreach (string imported in imports.Skip(1))
             {
-                Assert.Matches("DronePrefab/NumberInput#10 +input \"10\"", imported);
-                Assert.DoesNotContain("NumberInput#11", imported);
+                Assert.Matches("DronePrefab/NumberInput#11 +input \"11\"", imported);
+                Assert.DoesNotContain("NumberInput#12", imported);
                 Assert.Matches("ItemPrefab/ColorImg/LabelTxt#\\d +text \"Take off \\(3.0s~8.0s\\)\"", imported);
                 Assert.Matches("ItemPrefab/ColorImg/LabelTxt#\\d +text \"Land \\(8.0s~13.0s\\)\"", imported);
             }
@@ -145,8 +150,7 @@ namespace SolraDor.Tests
             using var run = new ProgramRun();
             Directory.CreateDirectory(run.DataFolder);
             string json = Path.Combine(run.DataFolder, "show1.json");
-            string output = run.Run(ToDesign, NewCase("show1"),
-                "click DesignMainForm/FileImg", "click DesignMainForm/ExportAsCmdItem", "file " + json, "wait 1", "show",
+            string output = run.Run(ToDesign, NewCase("show1"), AddDroneAndSayYes("ExportAsCmdItem"), "file " + json, "wait 1", "show",
                 "click DesignMainForm/ExitBtn", "wait 4", "click ModuleMenuForm/PreviewBtn", "wait 4",
                 "click ExeCasesForm/AddBtn", "file " + json, "wait 2", "show",
                 "click ExeCasesForm/CloseBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 4",
@@ -154,8 +158,8 @@ namespace SolraDor.Tests
 
             Assert.Contains("TipMessage                               text \"Exported the commands to show1!\"", output);
             var commands = JObject.Parse(Regex.Replace(File.ReadAllText(json), "0x([0-9a-f]{2})", m => System.Convert.ToInt32(m.Groups[1].Value, 16).ToString()));
-            Assert.Equal(10, commands["starts"].Count());
-            for (int i = 0; i < 10; i++)
+            Assert.Equal(11, commands["starts"].Count());
+            for (int i = 0; i < 11; i++)
             {
                 Assert.Equal(new[] { 0, 1, 2 }, commands["cmdSequence"][i].Select(t => (int)t));
                 Assert.Equal(3, commands["dataSequence"][i].Count());
