@@ -1190,9 +1190,9 @@ namespace SolraDor.Design
 
         /// <summary>
         /// Removes one movement command and its colour commands, and returns the previous command's
-        /// id plus a copy for undo; the previous command's own id is returned even when it is in a
-        /// pack. The command must not be first in the chain. Later commands are then re-chained
-        /// from the previous command.
+        /// id plus a copy for undo; when the previous command is in a pack, its pack id is returned,
+        /// as RemovePack does. The command must not be first in the chain. Later commands are then
+        /// re-chained from the previous command.
         /// </summary>
         private (string ownerCmdID, OrdinaryCmdCopied ordinaryCmdCopied) RemoveCmdOutPack(OrdinaryCmd ordinaryCmd,
             bool isDeltaMove)
@@ -1212,7 +1212,7 @@ namespace SolraDor.Design
             _cmdDic.Remove(selectedCmdID);
             cmdLinkedList.Remove(ordinaryCmd);
             OnUpdateCmdDelayTimeAndVector3(preCmd, isDeltaMove);
-            return (preCmd.CmdID, ordinaryCmdCopied);
+            return (string.IsNullOrEmpty(preCmd.OwnerPackID) ? preCmd.CmdID : preCmd.OwnerPackID, ordinaryCmdCopied);
         }
         
         /// <summary>

@@ -284,7 +284,7 @@ namespace SolraDor.Design
         /// <summary>
         /// Inserts copies at drone level, outside any pack; each tuple is (ID to insert after,
         /// copy). Only ownerDroneID is refreshed, so all anchors are expected to belong to that
-        /// drone. The total time is not rechecked here.
+        /// drone.
         /// </summary>
         public void InsertAfterCmdOutPack(int ownerDroneID, (string, BaseCopied)[] tuples, bool isDeltaMove,
             bool isRecord, Action selectAction = null)
@@ -295,6 +295,12 @@ namespace SolraDor.Design
                 .ContinueWith(_ =>
                 {
                     EndLoading();
+
+                    var totalTime = _cmdController.GetTotalTime();
+                    if (totalTime != _totalTime)
+                    {
+                        SetTotalTime(totalTime);
+                    }
 
                     ResetDroneEntityValues(ownerDroneID, _curTime);
                     ReloadPathAndCmdEntityActive(ownerDroneID, _curTime);

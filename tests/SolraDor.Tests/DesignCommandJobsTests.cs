@@ -173,7 +173,11 @@ namespace SolraDor.Tests
                 "click DesignMainForm/UndoBtn", "wait 1", "click DesignMainForm/UndoBtn", "wait 1", "show",
                 "click DesignMainForm/UndoBtn", "wait 1", "show",
                 "key LeftControl Y", "wait 1", "click DesignMainForm/RedoBtn", "wait 1", "show",
-                "click DesignMainForm/RedoBtn", "wait 1", "click DesignMainForm/RedoBtn", "wait 1", "show");
+                "click DesignMainForm/RedoBtn", "wait 1", "click DesignMainForm/RedoBtn", "wait 1", "show",
+                // A move deleted after a move, then one deleted after a pack, come back in place with the show's length.
+                Insert(5, 1), Insert(6, 1), Menu("CmdTreeForm", 6, "DeleteItem"), "key LeftControl Z", "wait 1", "show",
+                "click CmdTreeForm/LabelTxt#5", "click CmdTreeForm/LabelTxt#6 LeftShift", Menu("CmdTreeForm", 6, "PackageItem"),
+                Menu("CmdTreeForm", 6, "DeleteItem"), "key LeftControl Z", "wait 1", "show", "click DesignMainForm/RedoBtn", "wait 1", "show");
 
             // Ctrl-click adds a second command, so the single-command panel closes; a click selects one again.
             Assert.Matches("LabelTxt#6 LeftControl\\n\\[form\\] CommandForm closed", output);
@@ -187,6 +191,12 @@ namespace SolraDor.Tests
             Assert.Contains("TakeOffCmd/TakeOffTimeInput", beforeInsert);
             Assert.StartsWith("Move3", Rows(Shown(output, 5), "CmdTreeForm")[4]);
             Assert.Matches("Move3DXInput +input \"500\"", Shown(output, 6));
+            Assert.StartsWith("Move3 d (14.0s~17.0s)", Rows(Shown(output, 7), "CmdTreeForm")[6]);
+            Assert.Matches("TimeTxt +text \"00:00.0/00:22.0\"", Shown(output, 7));
+            Assert.Equal(new[] { "Package", "Move3", "Land" }, Rows(Shown(output, 8), "CmdTreeForm").Skip(4).Take(3).Select(r => r.Split(' ')[0]));
+            Assert.Matches("TimeTxt +text \"00:00.0/00:22.0\"", Shown(output, 8));
+            Assert.StartsWith("Land (14.0s~19.0s)", Rows(Shown(output, 9), "CmdTreeForm")[5]);
+            Assert.Matches("TimeTxt +text \"00:00.0/00:19.0\"", Shown(output, 9));
         }
 
         [Fact]
