@@ -51,6 +51,11 @@ namespace SolraDor.Tests
 
         private static string Numbers(string output) => string.Join(",", Markers(output).Select(m => m.Number));
 
+        /// <summary>The corner toggles on in the first show of the output.</summary>
+        private static string Corners(string output) =>
+            string.Join(",", Regex.Matches(output.Substring(0, output.IndexOf("ShowOrgTog", StringComparison.Ordinal)), @"((?:Left|Right)(?:Top|Bot)Tog) +toggle on")
+                                  .Select(m => m.Groups[1].Value));
+
         [Fact]
         public void AutoSortShowsTheDronesWhereTheyStandAndADroppedDroneLeavesTheGrid()
         {
@@ -74,17 +79,21 @@ namespace SolraDor.Tests
         {
             using var run = new ProgramRun();
             using var radio = ControllerUsbJobsTests.Radio(run, Drones);
-            string Sort(string corner) => "toggle AutoSortForm/" + corner + " on\nclick AutoSortForm/SortBtn\nwait 1\nshow";
+            string Sort(string corner) => "click AutoSortForm/" + corner + "\nclick AutoSortForm/SortBtn\nwait 1\nshow";
             string output = run.Run(OpenAutoSort(run), "click AutoSortForm/SortBtn", "wait 1", "show",
-                                    Sort("LeftTopTog"), Sort("RightTopTog"), Sort("RightBotTog"));
+                                    Sort("LeftTopTog"), Sort("RightTopTog"), Sort("RightBotTog"), "click AutoSortForm/LeftBotTog", Sort("LeftBotTog"));
 
             Assert.Contains("[form] TipShowForm: \"Auto sort successful!\"", output);
             Assert.Matches("LeftBotTog +toggle on", output);
             // Numbers of the markers from left to right (drones 2, 3, 6, 5, 4, 1).
             Assert.Equal("1,4,2,5,3,6", Numbers(ControllerUsbJobsTests.After(output, "click AutoSortForm/SortBtn")));
-            Assert.Equal("4,1,5,2,6,3", Numbers(ControllerUsbJobsTests.After(output, "toggle AutoSortForm/LeftTopTog")));
-            Assert.Equal("6,3,5,2,4,1", Numbers(ControllerUsbJobsTests.After(output, "toggle AutoSortForm/RightTopTog")));
-            Assert.Equal("3,6,2,5,1,4", Numbers(ControllerUsbJobsTests.After(output, "toggle AutoSortForm/RightBotTog")));
+            Assert.Equal("4,1,5,2,6,3", Numbers(ControllerUsbJobsTests.After(output, "click AutoSortForm/LeftTopTog")));
+            Assert.Equal("6,3,5,2,4,1", Numbers(ControllerUsbJobsTests.After(output, "click AutoSortForm/RightTopTog")));
+            Assert.Equal("3,6,2,5,1,4", Numbers(ControllerUsbJobsTests.After(output, "click AutoSortForm/RightBotTog")));
+            // The corners are one group: only the one chosen is on; Left bottom chosen twice stays on and numbers from its corner.
+            foreach (string corner in new[] { "LeftTopTog", "RightTopTog", "RightBotTog", "LeftBotTog" })
+                Assert.Equal(corner, Corners(ControllerUsbJobsTests.After(output, "click AutoSortForm/" + corner)));
+            Assert.Equal("1,4,2,5,3,6", Numbers(ControllerUsbJobsTests.After(output, "click AutoSortForm/LeftBotTog")));
             Assert.Matches("ApplyBtn +button \"Apply\"\n", output.Replace("\r", string.Empty));
         }
 

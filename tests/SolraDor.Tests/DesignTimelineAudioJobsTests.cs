@@ -214,7 +214,8 @@ namespace SolraDor.Tests
                 "click CutAudioForm/FadeIn", "click CutAudioForm/FadeOut", "show",
                 "toggle CutAudioForm/VolumeTog on", "slide CutAudioForm/VolumeSlider 0.8",
                 "type CutAudioForm/NameInput tone cut", "click CutAudioForm/UndoBtn", "show", "click CutAudioForm/RedoBtn",
-                "click CutAudioForm/SaveBtn", "wait 3", "click CutAudioForm/CloseBtn", "wait 1", "toggle AudioListForm/ClipTog on", "show");
+                "click CutAudioForm/SaveBtn", "wait 3", "click CutAudioForm/CloseBtn", "wait 1", "toggle AudioListForm/ClipTog on", "show",
+                "click AudioListForm/OrgTog", Import(Wav("tone2.wav", 2f)), "show");
 
             string range = After(output, "show");
             Assert.Matches("StartSecInput +input \"01\"", range);
@@ -228,10 +229,16 @@ namespace SolraDor.Tests
             Assert.Matches("FadeInOption +clickable \"Fade in 1.0s\"", faded);
             Assert.Matches("FadeOutOption +clickable \"Fade out 1.0s\"", faded);
             Assert.Matches("NameInput +input \"tone\"", After(output, "click CutAudioForm/UndoBtn"));
+            // Each tab shows its own view alone: Volume hides the cut menu, Clips the original audio, and an import shows the original audio.
+            Assert.DoesNotContain("CutMenu/", After(output, "click CutAudioForm/UndoBtn"));
             string list = After(output, "toggle AudioListForm/ClipTog on");
             Assert.Matches("ClipItemPrefab/NameTxt +text \"tone cut\"", list);
             Assert.Matches("ClipItemPrefab/TimeTxt +text \"00:02.5\"", list);
             Assert.Matches("ClipItemPrefab/TypeTxt +text \".mp3\"", list);
+            Assert.DoesNotContain("OrgAudioView", list.Remove(list.IndexOf("> click AudioListForm/OrgTog", StringComparison.Ordinal)));
+            string imported = After(output, "click AudioListForm/OrgTog");
+            Assert.Matches("OrgItemPrefab/NameTxt +text \"tone2\"", imported);
+            Assert.DoesNotContain("ClipAudioView", imported);
 
             string clip = Directory.GetFiles(Path.Combine(run.DataFolder, "persistent", "Audio"), "*.mp3", SearchOption.AllDirectories).Single();
             AudioClip decoded = Load(clip);
@@ -253,13 +260,13 @@ namespace SolraDor.Tests
                 "toggle AudioListForm/OrgItemPrefab/Toggle on", "click AudioListForm/OrgItemPrefab/SelectBtn", "wait 1",
                 "click TimelineForm/DesModeBtn", "click DesignMainForm/FileImg", "click DesignMainForm/SaveCaseItem", "wait 1");
             string output = run.Run(DesignCaseJobsTests.ToDesign, "click CaseListForm/ItemPrefab", "wait 5", "show",
-                "click TimelineForm/AudioModeBtn", "wait 2", "click TimelineForm/AudioBtn", "wait 1", "toggle AudioListForm/ClipTog on", "show");
+                "click TimelineForm/AudioModeBtn", "wait 2", "click TimelineForm/AudioBtn", "wait 1", "show", "toggle AudioListForm/ClipTog on", "show");
 
             string reopened = After(output, "click CaseListForm/ItemPrefab");
             Assert.Matches("TimelineForm:(?s:.*)NameTxt +text \"tone\"", reopened);
             string audio = After(output, "toggle AudioListForm/ClipTog on");
             Assert.Matches("AudioTimeTxt +text \"00:00.0\\|00:04.0\"", audio);
-            Assert.Matches("OrgItemPrefab/Toggle +toggle on", audio);
+            Assert.Matches("OrgItemPrefab/Toggle +toggle on", After(output, "click TimelineForm/AudioBtn"));
             Assert.Matches("ClipItemPrefab/NameTxt +text \"tone cut\"", audio);
             Assert.Matches("ClipItemPrefab/TimeTxt +text \"00:03.0\"", audio);
         }

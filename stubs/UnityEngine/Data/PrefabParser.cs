@@ -15,6 +15,8 @@
 //   - Values go to public fields/properties or [SerializeField] fields (base classes included,
 //     name matched exactly, else ignoring case) and are parsed by the member's type: string (without
 //     ',', ';' or ')'), int, float, bool, enum (by name), Vector2 `x,y`, Color `#RRGGBB` or `#RRGGBBAA`.
+//     A member of a component type takes the name of an object of the prefab (the first of that name, on any
+//     line) and gets that object's component of the type, e.g. `Toggle(group=TabGroup)`.
 //   - When any item is a UI component (UnityEngine.UI / UnityEngine.EventSystems types, Canvas,
 //     CanvasGroup, RectTransform) every object of the prefab gets a RectTransform.
 //
@@ -24,6 +26,8 @@
 //     LoginBtn: Image, Button
 //       Text: Text(text=Login.Button; fontSize=14)
 //     Row: inactive, Image(color=#FFFFFF80)
+//     TabGroup: ToggleGroup
+//     TabTog: Toggle(isOn=true; group=TabGroup)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -91,6 +95,8 @@ namespace UnityEngine
 
             GameObject root = null;
             var parents = new List<GameObject>();
+            var objects = new List<GameObject>();
+            var references = new List<(Component component, MemberInfo member, string name, int number)>();
             foreach (var line in lines)
             {
                 var go = GameObject.CreateAsset(line.Name);
@@ -108,6 +114,7 @@ namespace UnityEngine
                 }
                 parents.RemoveRange(Math.Min(line.Depth, parents.Count), parents.Count - Math.Min(line.Depth, parents.Count));
                 parents.Add(go);
+                objects.Add(go);
                 if (ui)
                 {
                     go.AddComponent(typeof(RectTransform));
@@ -121,13 +128,19 @@ namespace UnityEngine
                     }
                     if (values != null)
                     {
-                        Assign(component, values, source, line.Number);
+                        Assign(component, values, source, line.Number, references);
                     }
                 }
                 if (line.Inactive)
                 {
                     go.SetActive(false);
                 }
+            }
+            foreach (var (component, member, name, number) in references)
+            {
+                var type = MemberType(member);
+                SetValue(member, component, objects.Find(go => go.name == name)?.GetComponent(type) ??
+                                            throw Error(source, number, "no object '" + name + "' with a " + type.Name));
             }
             return root;
         }
@@ -136,7 +149,8 @@ namespace UnityEngine
             type.Namespace == "UnityEngine.UI" || type.Namespace == "UnityEngine.EventSystems" ||
             type == typeof(RectTransform) || type.Name == "Canvas" || type.Name == "CanvasGroup";
 
-        private static void Assign(Component component, string values, string source, int number)
+        private static void Assign(Component component, string values, string source, int number,
+                                   List<(Component, MemberInfo, string, int)> references)
         {
             foreach (string assignment in Split(values, ';'))
             {
@@ -153,22 +167,35 @@ namespace UnityEngine
                 string raw = assignment.Substring(eq + 1).Trim();
                 var member = FindMember(component.GetType(), name) ??
                              throw Error(source, number, component.GetType().Name + " has no settable field '" + name + "'");
+                if (typeof(Component).IsAssignableFrom(MemberType(member)))
+                {
+                    // An object named here may come on a later line: set once all are made.
+                    references.Add((component, member, raw, number));
+                    continue;
+                }
                 try
                 {
-                    if (member is FieldInfo field)
-                    {
-                        field.SetValue(component, Convert(raw, field.FieldType));
-                    }
-                    else
-                    {
-                        var property = (PropertyInfo)member;
-                        property.SetValue(component, Convert(raw, property.PropertyType));
-                    }
+                    SetValue(member, component, Convert(raw, MemberType(member)));
                 }
                 catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException)
                 {
                     throw Error(source, number, name + ": " + e.Message);
                 }
+            }
+        }
+
+        private static Type MemberType(MemberInfo member) =>
+            member is FieldInfo field ? field.FieldType : ((PropertyInfo)member).PropertyType;
+
+        private static void SetValue(MemberInfo member, Component component, object value)
+        {
+            if (member is FieldInfo field)
+            {
+                field.SetValue(component, value);
+            }
+            else
+            {
+                ((PropertyInfo)member).SetValue(component, value);
             }
         }
 

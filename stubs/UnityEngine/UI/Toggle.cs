@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.UI.Toggle. A left click flips isOn.
+// Stand-in for Unity's UnityEngine.UI.Toggle. A left click flips isOn. In a ToggleGroup (group), switching one on
+// switches the others off, and the one that is on stays on.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -13,7 +14,22 @@ namespace UnityEngine.UI
         [SerializeField]
         private bool m_IsOn;
 
+        [SerializeField]
+        private ToggleGroup m_Group;
+
         public ToggleEvent onValueChanged = new ToggleEvent();
+
+        /// <summary>The group it belongs to while it is enabled.</summary>
+        public ToggleGroup group
+        {
+            get => m_Group;
+            set
+            {
+                if (m_OnEnabled) m_Group?.UnregisterToggle(this);
+                m_Group = value;
+                if (m_OnEnabled) m_Group?.RegisterToggle(this);
+            }
+        }
 
         public bool isOn
         {
@@ -27,7 +43,25 @@ namespace UnityEngine.UI
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
+            // In a group: switched on, it switches the others off; switched off with none other on, it is on again and says so.
+            if (m_Group != null && m_Group.isActiveAndEnabled && IsActive() && (m_IsOn || !m_Group.AnyTogglesOn()))
+            {
+                m_IsOn = true;
+                m_Group.NotifyToggleOn(this, sendCallback);
+            }
             if (sendCallback) onValueChanged.Invoke(m_IsOn);
+        }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            m_Group?.RegisterToggle(this);
+        }
+
+        protected override void OnDisable()
+        {
+            m_Group?.UnregisterToggle(this);
+            base.OnDisable();
         }
 
         private void InternalToggle()
