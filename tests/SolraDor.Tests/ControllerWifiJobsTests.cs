@@ -39,7 +39,9 @@ namespace SolraDor.Tests
             drones.SendAt(run, "wait 5", "drop 3");
             string output = run.Run(OpenCase(run), StartWifi, "click CommunPanel/RouterIcon", "wait 0.5",
                                     "click MainBroad/ItemContent/OrderItemPrefab/Order50/SigQuaImg#2", "wait 0.5",
-                                    "click MainBroad/ItemContent/OrderItemPrefab#2", "wait 1", "show", "wait 5", "show");
+                                    "click MainBroad/ItemContent/OrderItemPrefab#2", "wait 1", "show", "wait 5", "show",
+                                    "click ControllerForm/ExitModBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 4",
+                                    "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on", "click ExeCasesForm/SelectBtn", "wait 3", StartWifi, "quit");
 
             string started = After(output, "click CommunPanel/RouterIcon");
             Assert.Contains("[form] TipShowForm: \"Communication: Normal\"", started);
@@ -62,6 +64,10 @@ namespace SolraDor.Tests
             string dropped = After(output, "wait 5");
             Assert.Matches("Online +clickable \"3\"", dropped);
             Assert.Matches($"button \"{slot}\"\n", dropped.Replace("\r", string.Empty));
+            // Leaving the module and quitting with the link on: the TCP server's accept loop ends at Close.
+            Assert.Contains("[form] ModuleMenuForm opened", After(output, "click ControllerForm/ExitModBtn"));
+            Assert.DoesNotContain("Unhandled exception", output);
+            Assert.Equal(0, run.ExitCode);
         }
 
         [Fact]

@@ -106,6 +106,13 @@ namespace SyriLia.Commun
 
         private void AcceptAsyncCompleted(object sender, SocketAsyncEventArgs e)
         {
+            // Close nulls the arguments: a completion queued after it ends the loop here. .NET,
+            // unlike Mono, ends the process on an exception left to escape this thread-pool callback.
+            if (e is null)
+            {
+                return;
+            }
+
             try
             {
                 Socket accepted = null;
