@@ -8,7 +8,9 @@
  * program's frames (0xFA | len | 0 | main | sub | payload | crc16), hands them to its Drone, acks
  * each one (System 1 {0 ok, main, sub}), and streams its formation-info report Hz times a second
  * once the program asks for it (Control StatInfoCtrl {1}). A dropped drone neither hears nor
- * reports, but keeps its connection, as a drone out of range does.
+ * reports, but keeps its connection, as a drone out of range does. The others close their connections
+ * when no heartbeat has come for HeartLossMs (the program left its link), and connect again at the
+ * next server announcement.
  */
 using System;
 using System.Collections.Generic;
@@ -28,6 +30,7 @@ namespace Devices
         private const byte CtrlTimeSyn = 9;
         private const byte MissionServerIp = 3;
         private const uint SyncCountTiming = 100;
+        private const long HeartLossMs = 5000;
 
         private sealed class Link
         {
@@ -41,6 +44,7 @@ namespace Devices
         private readonly int _hz;
         private readonly Dictionary<Drone, Link> _links = new Dictionary<Drone, Link>();
         private int _heartbeats;
+        private long _lastHeart;
         private uint _lastSync;
 
         public WifiDrones(List<Drone> drones, int udpPort, int hz)
@@ -81,6 +85,7 @@ namespace Devices
                 }
                 else if (main == MainSystem && sub == SystemHeart)
                 {
+                    _lastHeart = Environment.TickCount64;
                     if (_heartbeats++ == 0) Console.WriteLine("drones: heartbeat heard");
                 }
                 else if (main == Drone.MainControl && sub == CtrlTimeSyn && frame[1] >= 4)
@@ -157,9 +162,11 @@ namespace Devices
                 Thread.Sleep(1000 / _hz);
                 KeyValuePair<Drone, Link>[] links;
                 lock (_links) links = _links.ToArray();
+                bool heartLost = _heartbeats > 0 && Environment.TickCount64 - _lastHeart > HeartLossMs;
                 foreach (var (drone, link) in links)
                 {
-                    if (drone.Dropped || !link.Streaming) continue;
+                    if (heartLost && !drone.Dropped) Drop(drone, link);
+                    if (drone.Dropped || !link.Streaming || heartLost) continue;
                     byte[] report = drone.Report();
                     Send(drone, link, Drone.Frame(report[0], report[1], report.Skip(2).ToArray()));
                 }

@@ -41,7 +41,7 @@ namespace SolraDor.Tests
                                     "click MainBroad/ItemContent/OrderItemPrefab/Order50/SigQuaImg#2", "wait 0.5",
                                     "click MainBroad/ItemContent/OrderItemPrefab#2", "wait 1", "show", "wait 5", "show",
                                     "click ControllerForm/ExitModBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 4",
-                                    "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on", "click ExeCasesForm/SelectBtn", "wait 3", StartWifi, "quit");
+                                    "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on", "click ExeCasesForm/SelectBtn", "wait 3", StartWifi, "show", "quit");
 
             string started = After(output, "click CommunPanel/RouterIcon");
             Assert.Contains("[form] TipShowForm: \"Communication: Normal\"", started);
@@ -65,7 +65,11 @@ namespace SolraDor.Tests
             Assert.Matches("Online +clickable \"3\"", dropped);
             Assert.Matches($"button \"{slot}\"\n", dropped.Replace("\r", string.Empty));
             // Leaving the module and quitting with the link on: the TCP server's accept loop ends at Close.
-            Assert.Contains("[form] ModuleMenuForm opened", After(output, "click ControllerForm/ExitModBtn"));
+            string left = After(output, "click ControllerForm/ExitModBtn");
+            Assert.Contains("[form] ModuleMenuForm opened", left);
+            // With no heartbeat the drones close their connections and join the new link (drone 3 stays dropped).
+            Assert.Matches("Online +clickable \"3\"", After(left, "show"));
+            foreach (int id in new[] { 1, 2, 4 }) Assert.Equal(2, Count(drones.Output, $"drone {id}: connected to"));
             Assert.DoesNotContain("Unhandled exception", output);
             Assert.Equal(0, run.ExitCode);
         }

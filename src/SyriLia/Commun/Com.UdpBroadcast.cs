@@ -128,6 +128,12 @@ namespace SyriLia.Commun
 
         private void SendAsyncCompleted(Object sender, SocketAsyncEventArgs e)
         {
+            // Close frees the arguments: a completion queued after it has none and ends here.
+            if (e is null)
+            {
+                return;
+            }
+
             Tuple<IPEndPoint, Byte[]> msgPack;
             msgPack = e.UserToken as Tuple<IPEndPoint, Byte[]>;
 
