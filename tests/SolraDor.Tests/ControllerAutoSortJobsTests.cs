@@ -78,7 +78,7 @@ namespace SolraDor.Tests
             string output = run.Run(OpenAutoSort(run), "click AutoSortForm/SortBtn", "wait 1", "show",
                                     Sort("LeftTopTog"), Sort("RightTopTog"), Sort("RightBotTog"));
 
-            Assert.Contains("[form] TipShowForm: \"Auto sort successful!\"", output);
+            Assert.Contains("[form] TipShowForm: \"Auto sort done!\"", output);
             Assert.Matches("LeftBotTog +toggle on", output);
             // Numbers of the markers from left to right (drones 2, 3, 6, 5, 4, 1).
             Assert.Equal("1,4,2,5,3,6", Numbers(ControllerUsbJobsTests.After(output, "click AutoSortForm/SortBtn")));
@@ -118,7 +118,7 @@ namespace SolraDor.Tests
                                     "click AutoSortForm/CloseBtn", "wait 3", "click MainBroad/ItemContent/OrderItemPrefab", "wait 1", "show",
                                     "click MainBroad/ItemContent/OrderItemPrefab#6", "wait 1", "show");
 
-            Assert.Contains("[form] TipShowForm: \"Apply auto sort successful!\"", output);
+            Assert.Contains("[form] TipShowForm: \"Auto sort applied!\"", output);
             Assert.Matches("ApplyBtn +button \"Apply\" \\(disabled\\)", output);
             string settings = File.ReadAllText(Path.Combine(run.DataFolder, "persistent", "GameFrameworkSetting.json")).Replace("\\u0022", "\"");
             // Drone 2 (bottom left) in the first slot ... drone 1 (top right) in the sixth.

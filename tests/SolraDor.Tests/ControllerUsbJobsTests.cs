@@ -66,14 +66,14 @@ namespace SolraDor.Tests
             using var run = new ProgramRun();
             string output = run.Run(OpenCase(run), "choose CommunPanel/CommunDL 0", "choose CommunPanel/CommunDL 2", "wait 1", "show");
 
-            Assert.Contains("[form] TipShowForm: \"Import case successful!\"", output);
+            Assert.Contains("[form] TipShowForm: \"Case imported!\"", output);
             Assert.Contains("[form] ControllerForm opened", output);
             Assert.Matches("SysPanel/NameTxt +text \"Show4\"", output);
             Assert.Matches("SysPanel/CountTxt +text \"4\"", output);
             Assert.Matches("SysPanel/TimeTxt +text \"00:10.0\"", output);
             for (int slot = 1; slot <= 4; slot++) Assert.Contains($"button \"{slot}\" | \"0.0v\" | \"0.00m\"", output);
             Assert.DoesNotContain("button \"5\"", output);
-            Assert.Matches("CommunPanel/CommunDL +dropdown 2 \"Usb\"", output);
+            Assert.Matches("CommunPanel/CommunDL +dropdown 2 \"USB\"", output);
             Assert.Matches("CommunPanel/StartBtn +button \"Start\"\n", output.Replace("\r", string.Empty));
         }
 
@@ -83,7 +83,7 @@ namespace SolraDor.Tests
             using (var alone = new ProgramRun())
             {
                 string output = alone.Run(OpenCase(alone), StartLink);
-                Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Open serial fail!\"", After(output, "click CommunPanel/StartBtn"));
+                Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Cannot open the serial port!\"", After(output, "click CommunPanel/StartBtn"));
             }
 
             using var run = new ProgramRun();
@@ -110,8 +110,8 @@ namespace SolraDor.Tests
 
             string sent = After(output, "click SendTaskBtn");
             Assert.Contains("[form] LoadingForm opened", sent);
-            Assert.Contains("[form] TipShowForm: \"Send formation task!\"", sent);
-            Assert.Contains("[form] MsgDialogForm: \"Error\" | \"Checksum fail, whether resend formation task?\"", sent);
+            Assert.Contains("[form] TipShowForm: \"Started sending the formation task!\"", sent);
+            Assert.Contains("[form] MsgDialogForm: \"Error\" | \"Check failed, resend the formation task?\"", sent);
             Assert.Matches("Checksum +clickable \"3\"", sent);
             // Drone 3 got the task once and again on each of the code's three retries.
             Assert.Equal(4, radio.Output.Split('\n').Count(l => l.StartsWith("drone 3: tasks cleared")));
@@ -128,15 +128,15 @@ namespace SolraDor.Tests
                                     "click LanAllBtn", "wait 3", "show");
 
             string sent = After(output, "click SendTaskBtn");
-            Assert.Contains("[form] TipShowForm: \"Completed send formation task!\"", sent);
+            Assert.Contains("[form] TipShowForm: \"Formation task sent!\"", sent);
             Assert.Matches("Checksum +clickable \"4\"", sent);
             string takeOff = After(output, "click TakeOffBtn");
-            Assert.Contains("[form] TipShowForm: \"Send take off command!\"", takeOff);
+            Assert.Contains("[form] TipShowForm: \"Take-off command sent!\"", takeOff);
             Assert.Matches("CountDown/CountDownTxt +text \"[321]\"", takeOff);
             Assert.Matches("RunTasker +clickable \"4\"", After(takeOff, "wait 5"));
             for (int id = 1; id <= 4; id++) Assert.Contains($"drone {id}: show starts at", radio.Output);
             string landOne = After(output, "click InfoPanel/LandBtn");
-            Assert.Contains("[form] TipShowForm: \"Send land command!\"", landOne);
+            Assert.Contains("[form] TipShowForm: \"Landing command sent!\"", landOne);
             Assert.Matches("RunTasker +clickable \"3\"", landOne);
             Assert.Matches("InfoPanel/IdentityTxt +text \"1\"", landOne);
             Assert.Matches("RunTasker +clickable \"0\"", After(output, "click LanAllBtn"));
@@ -204,7 +204,7 @@ namespace SolraDor.Tests
             using var radio = Radio(run, "4");
             string output = run.Run(OpenCase(run), StartLink, "click SendTaskBtn", "wait 10", "click ToolBtn", "wait 0.5", "click ToolBroad/WriteTaskBtn", "wait 2");
 
-            Assert.Contains("[form] TipShowForm: \"Write task data!\"", After(output, "click ToolBroad/WriteTaskBtn"));
+            Assert.Contains("[form] TipShowForm: \"Task data written!\"", After(output, "click ToolBroad/WriteTaskBtn"));
             string[] codes = radio.Output.Split('\n').Where(l => l.Contains(": case code ")).Select(l => l.Trim().Substring(l.Trim().IndexOf("code ", StringComparison.Ordinal))).ToArray();
             Assert.Equal(4, codes.Length);
             Assert.Single(codes.Distinct());
@@ -214,7 +214,7 @@ namespace SolraDor.Tests
             string again = run.Run("wait 3", LogIn, "click ModuleMenuForm/ControlBtn", "wait 4", "toggle ExeCasesForm/Toggle on",
                                    "click ExeCasesForm/SelectBtn", "wait 3", StartLink, "wait 2", "show", "click ToolBtn", "wait 0.5", "click ToolBroad/ReadTaskBtn", "wait 1");
             Assert.Matches("Checksum +clickable \"4\"", again);
-            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"None read task data!\"", again);
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"No drone to read the task ID from!\"", again);
             Assert.Equal(4, radio.Output.Split('\n').Count(l => l.Contains("tasks cleared")));
         }
 
@@ -233,7 +233,7 @@ namespace SolraDor.Tests
 
             // Bound slots open as disconnected, which shows no voltage or height.
             Assert.Matches("OrderItemPrefab#4 +button \"4\"\n", output.Replace("\r", string.Empty));
-            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Cannot recovered record, whether del device record?\"", output);
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"The record cannot be recovered, delete the device record?\"", output);
             Assert.Contains("\"Setting.Control.DroneRecord\":\"[]\"", File.ReadAllText(settings));
         }
 
@@ -249,7 +249,7 @@ namespace SolraDor.Tests
             }
 
             Assert.Contains("[form] OneKeyCalForm opened", output);
-            Assert.Contains("[form] TipShowForm: \"One key successful!\"", output);
+            Assert.Contains("[form] TipShowForm: \"One-key calibration done!\"", output);
             Assert.Matches("A3Txt +text \"2, 0, 0\"", output);
             Assert.Matches("A0_A1Txt +text \"3.00m\"", output);
             Assert.Matches("A2_A3Txt +text \"3.00m\"", output);
@@ -257,7 +257,7 @@ namespace SolraDor.Tests
             using var offRun = new ProgramRun();
             using var offRadio = Radio(offRun, "4 --anchor-off");
             string off = offRun.Run(OpenCase(offRun), StartLink, calibrate);
-            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Numeric anomalies!\"", off);
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"The calibration values are abnormal!\"", off);
             Assert.Matches("A3Txt +text \"2, 0.500, 0\"", off);
         }
 
@@ -315,8 +315,8 @@ namespace SolraDor.Tests
         {
             string on = After(off, "click ToolBroad/OpenEfenceBtn");
             Assert.Matches("RunTasker +clickable \"4\"", off.Substring(0, off.Length - on.Length));
-            Assert.DoesNotContain("Beyond efence", off.Substring(0, off.Length - on.Length));
-            Assert.Contains("Beyond efence", on);
+            Assert.DoesNotContain("Outside the electric fence", off.Substring(0, off.Length - on.Length));
+            Assert.Contains("Outside the electric fence", on);
             Assert.Matches("RunTasker +clickable \"3\"", on);
             Assert.Contains("drone 3: land", devices);
             Assert.DoesNotContain("drone 2: land", devices);
@@ -331,7 +331,7 @@ namespace SolraDor.Tests
                                     "click ControllerForm/ExitModBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 4", "show");
 
             string preview = After(output, "click SysPanel/PreviewBtn");
-            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Whether exit module?\"", preview);
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Leave this module?\"", preview);
             Assert.Contains("[form] PreviewMainForm opened", preview);
             Assert.Matches("PreviewMainForm:\n +TitleTxt +text \"Show4\"", preview.Replace("\r", string.Empty));
             string back = After(output, "click PreviewMainForm/ExitBtn");

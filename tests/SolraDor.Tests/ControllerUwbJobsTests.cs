@@ -59,13 +59,13 @@ namespace SolraDor.Tests
             failed = failed.Substring(0, failed.Length - sent.Length);
             // Reset (the relay's status was not Normal), start and drone ids were acked; the page was sent
             // and resent Timer.ResendMaxTimes times, then the upload failed.
-            Assert.Contains("[form] TipShowForm: \"Send formation task!\"", failed);
+            Assert.Contains("[form] TipShowForm: \"Started sending the formation task!\"", failed);
             Assert.Contains("重新发送命令，times:3", failed);
             Assert.DoesNotContain("重新发送命令，times:4", failed);
-            Assert.Contains("[form] TipShowForm: \"Send formation fail!\"", failed);
-            Assert.DoesNotContain("Completed send formation task", failed);
+            Assert.Contains("[form] TipShowForm: \"Sending the formation task failed!\"", failed);
+            Assert.DoesNotContain("Formation task sent", failed);
             // Sent again with the relay acking every step: no reset now, and the drones' check codes pass.
-            Assert.Contains("[form] TipShowForm: \"Completed send formation task!\"", sent);
+            Assert.Contains("[form] TipShowForm: \"Formation task sent!\"", sent);
             Assert.Matches("Checksum +clickable \"4\"", sent);
             Assert.Equal(1, Count(relay.Output, "relay: reset, status normal"));
             Assert.Equal(2, Count(relay.Output, "relay: upload of 4 drones opened"));
@@ -85,15 +85,15 @@ namespace SolraDor.Tests
                                     "click OrderItemPrefab/Order50/Led", "wait 5", "click ToolBroad/WriteTaskBtn", "wait 2");
 
             // Read goes to the drones not yet verified: all four, before the task.
-            Assert.Contains("[form] TipShowForm: \"Read task data!\"", After(output, "click ToolBroad/ReadTaskBtn"));
+            Assert.Contains("[form] TipShowForm: \"Task data read!\"", After(output, "click ToolBroad/ReadTaskBtn"));
             Assert.Equal(4, Regex.Matches(relay.Output, @"drone \d: task ID read").Count);
             string takeOff = After(output, "click TakeOffBtn");
-            Assert.Contains("[form] TipShowForm: \"Send take off command!\"", takeOff);
+            Assert.Contains("[form] TipShowForm: \"Take-off command sent!\"", takeOff);
             Assert.Matches("RunTasker +clickable \"4\"", takeOff);
             Assert.Contains("relay: yaw open to every drone", relay.Output);
             for (int id = 1; id <= 4; id++) Assert.Contains($"drone {id}: show starts at", relay.Output);
             string landOne = After(output, "click InfoPanel/LandBtn");
-            Assert.Contains("[form] TipShowForm: \"Send land command!\"", landOne);
+            Assert.Contains("[form] TipShowForm: \"Landing command sent!\"", landOne);
             Assert.Matches("InfoPanel/IdentityTxt +text \"1\"", landOne);
             Assert.Matches("RunTasker +clickable \"3\"", landOne);
             Assert.Matches("RunTasker +clickable \"0\"", After(output, "click LanAllBtn"));
@@ -104,7 +104,7 @@ namespace SolraDor.Tests
             string lights = string.Join("\n", relay.Output.Split('\n').Where(l => l.Contains(": light ")).Select(l => l.Trim()));
             Assert.Equal(string.Join("\n", Enumerable.Repeat("drone 1: light 255,0,0\ndrone 1: light 0,255,0\ndrone 1: light 0,0,255", 3)), lights);
             // Write gives the verified drones the case's code.
-            Assert.Contains("[form] TipShowForm: \"Write task data!\"", After(output, "click ToolBroad/WriteTaskBtn"));
+            Assert.Contains("[form] TipShowForm: \"Task data written!\"", After(output, "click ToolBroad/WriteTaskBtn"));
             string[] codes = Regex.Matches(relay.Output, @"drone \d: case code (\S+)").Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(4, codes.Length);
             Assert.Single(codes.Distinct());

@@ -72,9 +72,9 @@ namespace SolraDor.Tests
             string output = run.Run(OpenCase(run), StartWifi, "click SendTaskBtn", "wait 40", "show");
 
             string sent = After(output, "click SendTaskBtn");
-            Assert.Contains("[form] TipShowForm: \"Send formation task!\"", sent);
-            Assert.Contains("[form] TipShowForm: \"Completed send formation task!\"", sent);
-            Assert.Contains("[form] MsgDialogForm: \"Error\" | \"Checksum fail, whether resend formation task?\"", sent);
+            Assert.Contains("[form] TipShowForm: \"Started sending the formation task!\"", sent);
+            Assert.Contains("[form] TipShowForm: \"Formation task sent!\"", sent);
+            Assert.Contains("[form] MsgDialogForm: \"Error\" | \"Check failed, resend the formation task?\"", sent);
             Assert.Matches("Checksum +clickable \"3\"", sent);
             for (int id = 1; id <= 4; id++) Assert.Contains($"drone {id}: 5 task items", drones.Output);
             // Drone 3 got the clear and the items once and again on each of the code's three retries.
@@ -93,10 +93,10 @@ namespace SolraDor.Tests
                                     "click LanAllBtn", "wait 3", "show");
 
             string takeOff = After(output, "click TakeOffBtn");
-            Assert.Contains("[form] TipShowForm: \"Send take off command!\"", takeOff);
+            Assert.Contains("[form] TipShowForm: \"Take-off command sent!\"", takeOff);
             Assert.Matches("CountDown/CountDownTxt +text \"[321]\"", takeOff);
             // Drone 2 missed the start: the code lands all and asks to start again, naming its slot.
-            Assert.Matches("\\[form\\] MsgDialogForm: \"Error\" \\| \"Some devices are not running \\(device numbers:\\d\\), Take off is stopped, Whether continue send take off command\\?\"", takeOff);
+            Assert.Matches("\\[form\\] MsgDialogForm: \"Error\" \\| \"Some devices are not running \\(device numbers:\\d\\), take-off has stopped, continue taking off\\?\"", takeOff);
             Assert.Equal(2, Count(drones.Output, "drone 4: yaw open"));
             string retried = After(output, "click MsgDialogForm/LeftBtn");
             retried = retried.Substring(0, retried.IndexOf("> click MainBroad", StringComparison.Ordinal));
@@ -105,7 +105,7 @@ namespace SolraDor.Tests
             Assert.Equal(2, Count(drones.Output, "drone 1: show starts at"));
             Assert.Equal(1, Count(drones.Output, "drone 2: show starts at"));
             string landOne = After(output, "click InfoPanel/LandBtn");
-            Assert.Contains("[form] TipShowForm: \"Send land command!\"", landOne);
+            Assert.Contains("[form] TipShowForm: \"Landing command sent!\"", landOne);
             Assert.Matches("RunTasker +clickable \"3\"", landOne);
             Assert.Matches("RunTasker +clickable \"0\"", After(output, "click LanAllBtn"));
         }
@@ -131,9 +131,9 @@ namespace SolraDor.Tests
             Assert.Matches(@"^(drone (\d): light 255,0,0\ndrone \2: light 0,255,0\ndrone \2: light 0,0,255\n){3}drone (?!\2)\d: light 0,255,0(\ndrone \d: light 255,255,255){4}$", lights);
             Assert.Equal(4, lights.Split('\n').Where(l => l.EndsWith("255,255,255")).Distinct().Count());
             // Read goes to the drones not yet verified, write to the verified ones: the case's code.
-            Assert.Contains("[form] TipShowForm: \"Read task data!\"", After(output, "click ToolBroad/ReadTaskBtn"));
+            Assert.Contains("[form] TipShowForm: \"Task data read!\"", After(output, "click ToolBroad/ReadTaskBtn"));
             Assert.Equal(4, Regex.Matches(drones.Output, @"drone \d: task ID read").Count);
-            Assert.Contains("[form] TipShowForm: \"Write task data!\"", After(output, "click ToolBroad/WriteTaskBtn"));
+            Assert.Contains("[form] TipShowForm: \"Task data written!\"", After(output, "click ToolBroad/WriteTaskBtn"));
             string[] codes = Regex.Matches(drones.Output, @"drone \d: case code (\S+)").Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(4, codes.Length);
             Assert.Single(codes.Distinct());
@@ -180,12 +180,12 @@ namespace SolraDor.Tests
                                     "click MsgDialogForm/MidBtn", "click CommunPanel/StartBtn", "wait 4", "click SendTaskBtn", "wait 1",
                                     "click MsgDialogForm/MidBtn", "wait 6", "click SendTaskBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 8", "show");
 
-            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Comm not start, unable send formation task?\" | \"OK\"", After(output, "click SendTaskBtn"));
-            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"None device online or checksum success, unable send formation task?\" | \"OK\"",
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Communication has not started, cannot send the formation task?\" | \"OK\"", After(output, "click SendTaskBtn"));
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"No device is online or checked, cannot send the formation task?\" | \"OK\"",
                             After(output, "click CommunPanel/StartBtn"));
             string someOffline = After(output, "wait 6");
-            Assert.Contains("[form] MsgDialogForm: \"Error\" | \"Not all device online, whether continue send formation task?\" | \"Yes\" | \"No\"", someOffline);
-            Assert.Contains("[form] TipShowForm: \"Completed send formation task!\"", someOffline);
+            Assert.Contains("[form] MsgDialogForm: \"Error\" | \"Not all devices are online, continue sending the formation task?\" | \"Yes\" | \"No\"", someOffline);
+            Assert.Contains("[form] TipShowForm: \"Formation task sent!\"", someOffline);
             Assert.Matches("Checksum +clickable \"3\"", someOffline);
             Assert.DoesNotContain("drone 4: tasks cleared", drones.Output);
         }

@@ -58,7 +58,7 @@ namespace SolraDor.Tests
             string list = After(output, "show");
             Assert.Matches("ItemPrefab/NameTxt +text \"1.show2\"", list);
             Assert.Matches("ItemPrefab/NameTxt#2 +text \"2.show1\"", list);
-            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Cannot recovered case, delete case \"show2\"?\" | \"OK\" | \"Cancel\"", output);
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"The case cannot be recovered, delete the case \"show2\"?\" | \"OK\" | \"Cancel\"", output);
             string afterDelete = After(output, "click MsgDialogForm/LeftBtn");
             Assert.Matches("ItemPrefab/NameTxt +text \"1.show1\"", afterDelete);
             Assert.DoesNotContain("show2", afterDelete);
@@ -83,7 +83,7 @@ namespace SolraDor.Tests
             Assert.Matches("Asterisk +text \"\\*\"", After(output, "type DesignMainForm/CaseNameInput name A"));
             string saved = After(output, "key LeftControl S");
             Assert.DoesNotContain("Asterisk", saved.Substring(0, saved.IndexOf("> type")));
-            Assert.Contains("TipMessage                               text \"Save case successful!\"", saved);
+            Assert.Contains("TipMessage                               text \"Case saved!\"", saved);
             string savedFromMenu = After(output, "click DesignMainForm/SaveCaseItem");
             Assert.DoesNotContain("Asterisk", savedFromMenu.Substring(0, savedFromMenu.IndexOf("> click DesignMainForm/SaveAsNewItem")));
             string list = After(output, "click DesignMainForm/OpenCaseItem");
@@ -91,7 +91,7 @@ namespace SolraDor.Tests
             Assert.Matches("ItemPrefab/NameTxt#2 +text \"2.name B\"", list);
             string config = File.ReadAllText(Path.Combine(run.DataFolder, "persistent", "DesignCase", "Config.txt"));
             Assert.Equal(2, Regex.Matches(config, "\"caseID\":\"([^\"]+)\"").Select(m => m.Groups[1].Value).Distinct().Count());
-            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"Case not saved, whether save case?\" | \"Yes\" | \"No\" | \"Cancel\"", output);
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"The case is not saved, save it?\" | \"Yes\" | \"No\" | \"Cancel\"", output);
             Assert.Matches("CaseNameInput +input \"name C\"", After(output, "click MsgDialogForm/RightBtn"));
         }
 
@@ -134,8 +134,8 @@ namespace SolraDor.Tests
                 Assert.Matches("ItemPrefab/ColorImg/LabelTxt#\\d +text \"Take off \\(3.0s~8.0s\\)\"", imported);
                 Assert.Matches("ItemPrefab/ColorImg/LabelTxt#\\d +text \"Land \\(8.0s~13.0s\\)\"", imported);
             }
-            Assert.Contains("[form] TipShowForm: \"Import case successful!\"", output);
-            Assert.Contains("[form] TipShowForm: \"Cancel import case!\"", output);
+            Assert.Contains("[form] TipShowForm: \"Case imported!\"", output);
+            Assert.Contains("[form] TipShowForm: \"Case import cancelled!\"", output);
             Assert.Matches("ItemPrefab/NameTxt#3 +text \"3.show1\"", After(output, "click DesignMainForm/OpenCaseItem"));
         }
 
@@ -163,10 +163,10 @@ namespace SolraDor.Tests
                 Assert.Equal(3, commands["colorTime"][i].Count());
             }
             string preview = After(output, "click ModuleMenuForm/PreviewBtn");
-            Assert.Single(Regex.Matches(preview.Substring(0, preview.IndexOf("> click ExeCasesForm/CloseBtn")), "TypeTxt(#\\d+)? +text \"Only execute\""));
-            Assert.Contains("[form] TipShowForm: \"Import case successful!\"", preview);
+            Assert.Single(Regex.Matches(preview.Substring(0, preview.IndexOf("> click ExeCasesForm/CloseBtn")), "TypeTxt(#\\d+)? +text \"Run only\""));
+            Assert.Contains("[form] TipShowForm: \"Case imported!\"", preview);
             string controller = After(output, "click ModuleMenuForm/ControlBtn");
-            Assert.Equal(2, Regex.Matches(controller, "TypeTxt(#\\d+)? +text \"Only execute\"").Count);
+            Assert.Equal(2, Regex.Matches(controller, "TypeTxt(#\\d+)? +text \"Run only\"").Count);
         }
 
         [Fact]

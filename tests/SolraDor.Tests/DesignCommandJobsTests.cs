@@ -87,12 +87,12 @@ namespace SolraDor.Tests
                 Menu("CmdTreeForm", 6, "DeleteItem"), "show");
 
             string inserted = Shown(output, 1);
-            foreach (string kind in new[] { "Move3", "Around \\(", "Around d", "Bezier", "Circle", "Int dev \\(27", "Rgb gradient" })
+            foreach (string kind in new[] { "Move 3D", "Around \\(", "Around by angle", "Bezier", "Circle", "Light colour \\(27", "RGB gradient" })
                 Assert.Matches("LabelTxt#\\d+ +text \"" + kind, inserted);
             Assert.Matches("TimeTxt +text \"00:00.0/00:41.0\"", inserted);
 
             string edited = Shown(output, 2);
-            Assert.Matches("LabelTxt#5 +text \"Move3[^\"]*\\(8.0s~12.0s\\)\"", edited);
+            Assert.Matches("LabelTxt#5 +text \"Move 3D[^\"]*\\(8.0s~12.0s\\)\"", edited);
             Assert.Matches("RInput +input \"255\"", edited);
             Assert.Matches("GInput +input \"0\"", edited);
             Assert.Matches("TimeTxt +text \"00:12.0/00:42.0\"", edited);
@@ -100,7 +100,7 @@ namespace SolraDor.Tests
             Assert.Matches("RuntimePosTxt +text \"\\(500, 1000, 300\\)\"", edited);
 
             string deleted = Shown(output, 3);
-            Assert.Matches("LabelTxt#6 +text \"Around d \\(12.0s~17.0s\\)\"", deleted);
+            Assert.Matches("LabelTxt#6 +text \"Around by angle \\(12.0s~17.0s\\)\"", deleted);
             Assert.Matches("TimeTxt +text \"00:12.0/00:37.0\"", deleted);
         }
 
@@ -117,7 +117,7 @@ namespace SolraDor.Tests
             Assert.Equal("Package (8.0s~19.0s)", packed[4]);
             Assert.StartsWith("Land", packed[5]);
             string[] pack = Rows(Shown(output, 1), "PackTreeForm");
-            Assert.Equal(new[] { "Package", "Move3", "Around", "Move3" }, pack.Select(r => r.Split(' ')[0]));
+            Assert.Equal(new[] { "Package", "Move", "Around", "Move" }, pack.Select(r => r.Split(' ')[0]));
             Assert.Matches("NameInput +input \"Package\"", Shown(output, 1));
             Assert.Equal("Wave (8.0s~19.0s)", Rows(Shown(output, 2), "CmdTreeForm")[4]);
             string[] unpacked = Rows(Shown(output, 3), "CmdTreeForm");
@@ -156,10 +156,10 @@ namespace SolraDor.Tests
             // Drone 2's copy of the pack got the batch insert (an Around after the second move) and the batch paste.
             string batch = Shown(output, 4);
             Assert.Equal("Commands of drone 2", Rows(batch, "CmdTreeForm")[0]);
-            Assert.Equal(new[] { "Package", "Move3", "Move3", "Around", "Move3" }, Rows(batch, "PackTreeForm").Select(r => r.Split(' ')[0]));
+            Assert.Equal(new[] { "Package", "Move", "Move", "Around", "Move" }, Rows(batch, "PackTreeForm").Select(r => r.Split(' ')[0]));
             string batchDeleted = Shown(output, 5);
             Assert.Equal("Commands of drone 1", Rows(batchDeleted, "CmdTreeForm")[0]);
-            Assert.Equal(new[] { "Package", "Move3", "Move3", "Move3" }, Rows(batchDeleted, "PackTreeForm").Select(r => r.Split(' ')[0]));
+            Assert.Equal(new[] { "Package", "Move", "Move", "Move" }, Rows(batchDeleted, "PackTreeForm").Select(r => r.Split(' ')[0]));
         }
 
         [Fact]
@@ -185,7 +185,7 @@ namespace SolraDor.Tests
             Assert.StartsWith("Land (8.0s~13.0s)", Rows(beforeInsert, "CmdTreeForm")[4]);
             // The take-off row, selected by the right-click before the insert, is selected again.
             Assert.Contains("TakeOffCmd/TakeOffTimeInput", beforeInsert);
-            Assert.StartsWith("Move3", Rows(Shown(output, 5), "CmdTreeForm")[4]);
+            Assert.StartsWith("Move 3D", Rows(Shown(output, 5), "CmdTreeForm")[4]);
             Assert.Matches("Move3DXInput +input \"500\"", Shown(output, 6));
         }
 
@@ -202,7 +202,7 @@ namespace SolraDor.Tests
             string shown = Shown(output, 1);
             Assert.Matches("DronePrefab/NumberInput#4 +input \"4\"", shown);
             Assert.Equal("Wave (8.0s~16.0s)", Rows(shown, "CmdTreeForm")[4]);
-            Assert.Equal(new[] { "Wave", "Move3", "Around" }, Rows(shown, "PackTreeForm").Select(r => r.Split(' ')[0]));
+            Assert.Equal(new[] { "Wave", "Move", "Around" }, Rows(shown, "PackTreeForm").Select(r => r.Split(' ')[0]));
         }
     }
 }

@@ -59,7 +59,7 @@ namespace SolraDor.Tests
             Assert.Matches("SphereLatInput +input \"7\"", output);
             string rows = After(output, "show");
             Assert.Matches("RingArcNumInput +input \"20\"", rows);
-            foreach (string kind in new[] { "Plane", "Box", "Cylinder", "Cone", "Frustum", "Sphere", "Circle ring" })
+            foreach (string kind in new[] { "Plane", "Box", "Cylinder", "Cone", "Frustum", "Sphere", "Ring" })
                 Assert.Matches("ShapePrefab/LabelTxt(#\\d)? +text \"" + kind + "\"", rows);
             Assert.DoesNotContain("Exception", output);
         }
@@ -83,7 +83,7 @@ namespace SolraDor.Tests
             string removed = output.Substring(output.IndexOf("> click ShapeForm/RemoveBtn"), output.LastIndexOf("> click ShapeForm/TexBtn") - output.IndexOf("> click ShapeForm/RemoveBtn"));
             Assert.DoesNotContain("RemoveBtn ", removed);
             Assert.Matches("RemoveBtn +button \"Remove texture\"", After(output, "file " + jpeg));
-            Assert.DoesNotContain("Import texture fail", output);
+            Assert.DoesNotContain("Texture import failed", output);
         }
 
         [Fact]

@@ -41,10 +41,10 @@ namespace SolraDor.Tests
             Assert.Matches("TitleTxt +text \"Square\"", panel);
             Assert.Matches("DroneInfoForm:\n +TitleTxt +text \"Drones: 3\"", panel);
             Assert.Matches("PosTxt#3 +text \"\\(1.8,0.2,0.0\\)\"", panel);
-            Assert.Contains("[form] TipShowForm: \"Cancel import case!\"", output);
-            Assert.Contains("[form] TipShowForm: \"Import case successful!\"", output);
-            Assert.Contains("\"Cannot del cur case!\"", output);
-            Assert.Contains("delete case \"Cross\"?", output);
+            Assert.Contains("[form] TipShowForm: \"Case import cancelled!\"", output);
+            Assert.Contains("[form] TipShowForm: \"Case imported!\"", output);
+            Assert.Contains("\"Cannot delete the current case!\"", output);
+            Assert.Contains("delete the case \"Cross\"?", output);
             Assert.DoesNotContain("Cross", list);
             Assert.Matches("NameTxt +text \"Square\"", list);
             Assert.DoesNotContain("Exception", output);
@@ -91,7 +91,7 @@ namespace SolraDor.Tests
 
             string panel = After(output, "show");
             Assert.Matches("PosTxt +text \"\\(10.0,0.0,3.0\\)\"", panel);
-            Assert.Matches("TaskTxt#2 +text \"Move3 d\"", panel);
+            Assert.Matches("TaskTxt#2 +text \"Move 3D\"", panel);
             Assert.Matches("StepTxt#2 +text \"3\"", panel);
             Assert.Matches("PosTxt#2 +text \"\\(5.0,2.0,3.0\\)\"", panel);
             Assert.Matches("SpeedTxt#2 +text \"6.00m/s\"", panel);
@@ -157,9 +157,9 @@ namespace SolraDor.Tests
 
             string list = output.Substring(output.IndexOf("HotKeyForm:"));
             Assert.Equal(21, list.Split('\n').Count(line => line.Contains("ItemPrefab/Tip/TipTxt")));
-            Assert.Matches("Text#3 +text \"Camera back view\"\n +Content/ItemPrefab/Tip/TipTxt#3 +text \"Ctrl \\+ Keypad1\"", list);
-            Assert.Matches("Text#15 +text \"Camera pan\"\n +Content/ItemPrefab/Tip/TipTxt#15 +text \"MiddleMouse \\+ Shift\"", list);
-            Assert.Matches("Text#21 +text \"Preview next ground tex\"\n +Content/ItemPrefab/Tip/TipTxt#21 +text \"Shift \\+ PageDown\"", list);
+            Assert.Matches("Text#3 +text \"Back view\"\n +Content/ItemPrefab/Tip/TipTxt#3 +text \"Ctrl \\+ Keypad1\"", list);
+            Assert.Matches("Text#15 +text \"Pan\"\n +Content/ItemPrefab/Tip/TipTxt#15 +text \"MiddleMouse \\+ Shift\"", list);
+            Assert.Matches("Text#21 +text \"Next ground\"\n +Content/ItemPrefab/Tip/TipTxt#21 +text \"Shift \\+ PageDown\"", list);
             string after = After(output, "show");
             Assert.Matches("PauseBtn +button \"Pause\"", after);
             Assert.DoesNotMatch("TimeTxt +text \"0/130\"", after);
@@ -173,7 +173,7 @@ namespace SolraDor.Tests
             using var run = new ProgramRun();
             string output = run.Run("wait 3", ImportAndOpen, "click PreviewMainForm/ExitBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 4", "show");
 
-            Assert.Contains("\"Whether exit module?\"", output);
+            Assert.Contains("\"Leave this module?\"", output);
             string after = After(output, "show");
             Assert.Contains("[form] PreviewMainForm closed", output);
             Assert.Matches("ModuleMenuForm:\n +TitleTxt +text \"Modules\"", after);
