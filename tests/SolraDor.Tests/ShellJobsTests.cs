@@ -58,10 +58,19 @@ namespace SolraDor.Tests
         {
             using var run = new ProgramRun();
             string output = run.Run("wait 3", "click LoginForm/LanBtn", "wait 1",
-                "toggle LanguageForm/TogPrefab#2 on", "click LanguageForm/RestartBtn", "wait 3", "show");
+                "toggle LanguageForm/TogPrefab#2 on", "click LanguageForm/RestartBtn", "wait 3", "show",
+                "type LoginForm/PassInput wrong", "click LoginForm/LoginBtn", "wait 1", "click MsgDialogForm/MidBtn",
+                DesignCaseJobsTests.ToDesign, DesignCaseJobsTests.NewCase("show1"),
+                "click DroneTreeForm/DroneHomePrefab/ExpandBtn", "click DroneTreeForm/DronePrefab/LabelTxt", "wait 1",
+                "rclick CmdTreeForm/LabelTxt#4", "wait 0.5", "show");
 
             Assert.Contains("Shutdown Game Framework (Restart)", output);
             Assert.Matches("LoginBtn +button \"登录\"", output);
+            // Messages, command rows and the add menu in the chosen language.
+            Assert.Contains("\"登录失败，用户名或密码错误！\"", output);
+            string menu = output.Substring(output.LastIndexOf("> show"));
+            Assert.Matches("LabelTxt#2 +text \"校准 \\(", menu);
+            foreach (string kind in new[] { "三维移动", "环绕", "贝塞尔曲线", "灯光颜色", "RGB渐变" }) Assert.Contains($"\"{kind}\"", menu);
         }
 
         [Fact]
