@@ -191,9 +191,9 @@ namespace SolraDor.Tests
             Assert.Contains("TakeOffCmd/TakeOffTimeInput", beforeInsert);
             Assert.StartsWith("Move 3D", Rows(Shown(output, 5), "CmdTreeForm")[4]);
             Assert.Matches("Move3DXInput +input \"500\"", Shown(output, 6));
-            Assert.StartsWith("Move3 d (14.0s~17.0s)", Rows(Shown(output, 7), "CmdTreeForm")[6]);
+            Assert.StartsWith("Move 3D (14.0s~17.0s)", Rows(Shown(output, 7), "CmdTreeForm")[6]);
             Assert.Matches("TimeTxt +text \"00:00.0/00:22.0\"", Shown(output, 7));
-            Assert.Equal(new[] { "Package", "Move3", "Land" }, Rows(Shown(output, 8), "CmdTreeForm").Skip(4).Take(3).Select(r => r.Split(' ')[0]));
+            Assert.Equal(new[] { "Package", "Move", "Land" }, Rows(Shown(output, 8), "CmdTreeForm").Skip(4).Take(3).Select(r => r.Split(' ')[0]));
             Assert.Matches("TimeTxt +text \"00:00.0/00:22.0\"", Shown(output, 8));
             Assert.StartsWith("Land (14.0s~19.0s)", Rows(Shown(output, 9), "CmdTreeForm")[5]);
             Assert.Matches("TimeTxt +text \"00:00.0/00:19.0\"", Shown(output, 9));
