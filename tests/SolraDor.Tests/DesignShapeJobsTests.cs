@@ -32,7 +32,8 @@ namespace SolraDor.Tests
                 "type ShapeForm/PlaneLInput 3", "type ShapeForm/AisleInput 2", "slide ShapeForm/AlphaSlider 40",
                 "choose ShapeForm/PivotDropdown 2", "toggle ShapeForm/ShowKeyPointTog off", "point PlaneShape", "show",
                 "choose ShapeForm/ModeDropdown 1", "show",
-                AddShape(2), "type ShapeForm/BoxLInput 4", "type ShapeForm/BoxHInput 6", "show",
+                AddShape(2), "type ShapeForm/BoxLInput 4", "type ShapeForm/BoxHInput 6", "type ShapeForm/PosXInput 1900", "scene BoxShapeRoot/BoxShape",
+                "type ShapeForm/PosXInput 25000", "type ShapeForm/PosYInput -500", "show",
                 AddShape(3), "type ShapeForm/CylinderArcInput 8", "show",
                 AddShape(4), "type ShapeForm/ConeHInput 2", "show",
                 AddShape(5), "type ShapeForm/FrustumArcInput 10", "show",
@@ -53,6 +54,8 @@ namespace SolraDor.Tests
             Assert.DoesNotContain("PlaneLInput", diagonal);
             Assert.Matches("BoxLInput +input \"4\"", output);
             Assert.Matches("BoxHInput +input \"6\"", output);
+            Assert.Matches("BoxShapeRoot/BoxShape  active  pos \\(19, 1.5, 10\\)", output);
+            Assert.Matches("PosXInput +input \"20000\"\\s+PosYInput +input \"0\"", output);
             Assert.Matches("CylinderArcInput +input \"8\"", output);
             Assert.Matches("ConeHInput +input \"2\"", output);
             Assert.Matches("FrustumArcInput +input \"10\"", output);
