@@ -414,7 +414,7 @@ namespace SolraDor.Design {
             UnityTask.Run(() => _groundComponent.LoadItemsCor(gridX, gridZ, true))
                 .ContinueWith(_ => {
                     EndLoading();
-                    _uiController.SetGrid(preGridID, false);
+                    if (preGridID != -1) _uiController.SetGrid(preGridID, false);
                     _uiController.SetGrid(gridID, true);
 
                     var selectedPackID = _pickController.SelectedPackIDList.LastOrDefault();

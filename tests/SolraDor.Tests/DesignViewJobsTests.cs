@@ -113,7 +113,11 @@ namespace SolraDor.Tests
                 "click DesignMainForm/SceneImg", "click SceneMenu/GridSizeItem", "wait 1",
                 "type GridSizeForm/GridXInput 30", "type GridSizeForm/GridYInput 500", "show",
                 "type GridSizeForm/GridYInput 12", "click GridSizeForm/ConfirmBtn", "wait 6",
-                "scene Ground/BlockItemRoot", "scene Label", "click DesignMainForm/SceneImg", "show");
+                "scene Ground/BlockItemRoot", "scene Label", "click DesignMainForm/SceneImg", "show",
+                "click DesignMainForm/FileImg", "click DesignMainForm/SaveCaseItem", "wait 0.5", "click DesignMainForm/SceneImg",
+                "click SceneMenu/GridItem", "click GridTog/GridItemPrefab", "wait 4", "click DesignMainForm/SceneImg", "show",
+                "click DesignMainForm/FileImg", "click DesignMainForm/SaveCaseItem", "wait 0.5", "click DesignMainForm/ExitBtn", "wait 4",
+                "click ModuleMenuForm/DesignBtn", "wait 4", "click CaseListForm/ItemPrefab", "wait 5", "scene BaseStationPole");
 
             Assert.Matches("Ground/TileItemRoot  active .* children 100 \\(100 active\\)", Block(output, "scene Ground/TileItemRoot"));
             Assert.Matches("BaseStationPole  active  pos \\(10, 0.7, 10\\)", Block(output, "scene BaseStationPole"));
@@ -123,10 +127,14 @@ namespace SolraDor.Tests
             string poles = Block(output, "scene Label");
             Assert.Matches("BaseStationPole/Label  active  pos \\(30, 0.7, 12\\) .* text \"A2\"", poles);
             Assert.Matches("BaseStationPole/Label  active  pos \\(30, 0.7, 0\\) .* text \"A3\"", poles);
-            string menu = After(output, "click DesignMainForm/SceneImg\n> show");
+            string menu = After(output, "click DesignMainForm/SceneImg\n> show"), preset = After(menu, "click DesignMainForm/FileImg");
+            menu = menu.Substring(0, menu.Length - preset.Length);
             Assert.Matches("GridItemPrefab +clickable \"10m X 10m\"\n", menu);
             Assert.DoesNotContain("m\" | \"✓\"", menu);
             Assert.Matches("EnvItemPrefab#2 +clickable \"Night\" \\| \"✓\"", menu);
+            Assert.Matches("GridItemPrefab +clickable \"10m X 10m\" \\| \"✓\"", preset);
+            Assert.Contains("Asterisk", preset);
+            Assert.Matches("BaseStationPole  active  pos \\(10, 0.7, 10\\)", After(preset, "scene BaseStationPole"));
             Assert.DoesNotContain("Exception", output);
         }
 
