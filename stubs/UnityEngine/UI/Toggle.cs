@@ -19,16 +19,11 @@ namespace UnityEngine.UI
 
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        /// <summary>The group it belongs to while it is enabled.</summary>
+        /// <summary>The group it belongs to while it is enabled (set by the view, joined in OnEnable).</summary>
         public ToggleGroup group
         {
             get => m_Group;
-            set
-            {
-                if (m_OnEnabled) m_Group?.UnregisterToggle(this);
-                m_Group = value;
-                if (m_OnEnabled) m_Group?.RegisterToggle(this);
-            }
+            set => m_Group = value;
         }
 
         public bool isOn
