@@ -524,19 +524,16 @@ namespace SolraDor.Design {
             }
 
             void SaveAndNew() {
+                SaveCaseOnly(WithoutSaveNew);
+            }
+
+            void WithoutSaveNew() {
                 onStart?.Invoke();
-                SaveCaseOnly();
                 // GetNewCaseName is given the requested name and returns the name actually used
                 // for the new case.
                 string newCaseName = _designCaseComponent.GetNewCaseName(caseName);
                 // The current case is fully unloaded before the new one is created and opened, so
                 // the two never share scene state.
-                ClearCaseOnly(() => NewAndOpenCaseOnly(newCaseName, droneCount, gridX, gridZ));
-            }
-
-            void WithoutSaveNew() {
-                onStart?.Invoke();
-                string newCaseName = _designCaseComponent.GetNewCaseName(caseName);
                 ClearCaseOnly(() => NewAndOpenCaseOnly(newCaseName, droneCount, gridX, gridZ));
             }
         }
@@ -564,10 +561,7 @@ namespace SolraDor.Design {
             }
 
             void SaveAndNew() {
-                onStart?.Invoke();
-                SaveCaseOnly();
-                string newCaseName = _designCaseComponent.GetNewCaseName(caseName);
-                ClearCaseOnly(() => NewAndOpenCaseOnly(newCaseName, droneCount, gridDataID));
+                SaveCaseOnly(WithoutSaveNew);
             }
 
             void WithoutSaveNew() {
@@ -591,18 +585,13 @@ namespace SolraDor.Design {
             }
 
             void SaveAndOpen() {
-                onStart?.Invoke();
-                SaveCaseOnly();
-                ClearCaseOnly(() => {
-                    // The case is read from storage only after the unload has finished.
-                    var caseContent = _designCaseComponent.GetCaseContent(caseID);
-                    OpenCaseOnly(caseContent);
-                });
+                SaveCaseOnly(WithoutSaveOpen);
             }
 
             void WithoutSaveOpen() {
                 onStart?.Invoke();
                 ClearCaseOnly(() => {
+                    // The case is read from storage only after the unload has finished.
                     var caseContent = _designCaseComponent.GetCaseContent(caseID);
                     OpenCaseOnly(caseContent);
                 });

@@ -47,21 +47,32 @@ namespace SolraDor.Tests
         public void CaseListOpensAndDeletesCasesAndTheNameFieldRenamesTheOpenCase()
         {
             using var run = new ProgramRun();
-            string output = run.Run(ToDesign, NewCase("show1"),
+            // Each case left with an unsaved eleventh drone, Yes to saving it: New case, then Open case.
+            string output = run.Run(ToDesign, NewCase("show1"), "click DroneTreeForm/DroneHomePrefab/AddBtn", "wait 1",
                 "click DesignMainForm/FileImg", "click DesignMainForm/NewCaseItem", "wait 1", NewCase("show2"),
+                "click MsgDialogForm/LeftBtn", "wait 5", "click DroneTreeForm/DroneHomePrefab/AddBtn", "wait 1",
                 "click DesignMainForm/FileImg", "click DesignMainForm/OpenCaseItem", "wait 1", "show",
-                "click CaseListForm/ItemPrefab#2", "wait 5",
+                "click CaseListForm/ItemPrefab#2", "wait 1", "click MsgDialogForm/LeftBtn", "wait 5",
+                "click DroneTreeForm/DroneHomePrefab/ExpandBtn", "show",
+                "click DesignMainForm/FileImg", "click DesignMainForm/OpenCaseItem", "wait 1", "click CaseListForm/ItemPrefab", "wait 5", "show",
                 "click DesignMainForm/FileImg", "click DesignMainForm/OpenCaseItem", "wait 1",
-                "click CaseListForm/DelBtn", "wait 1", "click MsgDialogForm/LeftBtn", "wait 1", "show",
+                "click CaseListForm/DelBtn#2", "wait 1", "click MsgDialogForm/LeftBtn", "wait 1", "show",
                 "click CaseListForm/CloseBtn", "wait 1", "type DesignMainForm/CaseNameInput  renamed ", "show");
 
             string list = After(output, "show");
             Assert.Matches("ItemPrefab/NameTxt +text \"1.show2\"", list);
             Assert.Matches("ItemPrefab/NameTxt#2 +text \"2.show1\"", list);
-            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"The case cannot be recovered, delete the case \"show2\"?\" | \"OK\" | \"Cancel\"", output);
-            string afterDelete = After(output, "click MsgDialogForm/LeftBtn");
-            Assert.Matches("ItemPrefab/NameTxt +text \"1.show1\"", afterDelete);
-            Assert.DoesNotContain("show2", afterDelete);
+            string reopened = After(output, "click DroneTreeForm/DroneHomePrefab/ExpandBtn");
+            string[] cases = reopened.Split("> click DesignMainForm/FileImg");
+            foreach (var (reopenedCase, name) in new[] { (cases[0], "show1"), (cases[1], "show2") })
+            {
+                Assert.Matches("CaseNameInput +input \"" + name + "\"", reopenedCase);
+                Assert.Matches("DronePrefab/NumberInput#11 +input \"11\"", reopenedCase);
+            }
+            Assert.Contains("[form] MsgDialogForm: \"Warning\" | \"The case cannot be recovered, delete the case \"show1\"?\" | \"OK\" | \"Cancel\"", output);
+            string afterDelete = output.Substring(output.LastIndexOf("> click MsgDialogForm/LeftBtn"));
+            Assert.Matches("ItemPrefab/NameTxt +text \"1.show2\"", afterDelete);
+            Assert.DoesNotContain("show1", afterDelete);
             string renamed = After(output, "type DesignMainForm/CaseNameInput");
             Assert.Matches("CaseNameInput +input \"renamed\"", renamed);
             Assert.Matches("Asterisk +text \"\\*\"", renamed);
