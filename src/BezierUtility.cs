@@ -424,13 +424,13 @@ namespace SolraDor
                 out var pointA);
             
             // 建立本地2D平面坐标矩阵，是从当前平面转换到现有3维坐标系需要的矩阵
-            var A2 = pointA + binormal;
-            var A3 = pointA + normal;
-            var A4 = pointA + tangent;
+            var A2 = pointA + tangent;
+            var A3 = pointA + binormal;
+            var A4 = pointA + normal;
             // Columns are the origin and the origin plus each axis, all with w = 1, so the inverse
             // sends those four points to the basis vectors. TransformationMatrix then makes pointA
-            // the origin, binormal the local x axis, normal the local y axis and tangent the local
-            // z axis. A 2D point (x, y) therefore maps back to pointA + x·binormal + y·normal.
+            // the origin, tangent the local x axis, binormal the local y axis and normal the local
+            // z axis. A 2D point (x, y) therefore maps back to pointA + x·tangent + y·binormal.
             var localMatrix = new Matrix4x4
             {
                 m00 = pointA.x, m01 = A2.x, m02 = A3.x, m03 = A4.x,
