@@ -559,7 +559,7 @@ namespace SolraDor
             // The look target is targetPoint shifted by the camera's current position minus the
             // destination; when the camera already sits at cameraPos, the target equals
             // targetPoint.
-            var angle = Vector3.Angle(_cameraTrans.forward, towards + camPos);
+            var angle = Vector3.Angle(_cameraTrans.forward, towards - camPos);
             var distance = Vector3.Distance(camPos, cameraPos);
             // Duration is 0.05 s per unit of travel or 0.005 s per degree of turn, whichever is
             // larger. Example: 10 units and 90 degrees give max(0.5, 0.45) = 0.5 s. No travel and
