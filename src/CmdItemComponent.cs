@@ -146,7 +146,7 @@ namespace SolraDor
             /// After the base class applies the flag, the new value is written into the data object
             /// so it can be read back later. The gizmo is then re-evaluated from the resulting
             /// IsActive: it is shown only when the handle is both active and selected. The hide
-            /// branch runs in every other case, including when the handle was never selected.
+            /// branch runs in every other case, but hides the shared gizmo only for a selected handle.
             /// </summary>
             public override void SetSelfActive(bool isActive)
             {
@@ -192,12 +192,13 @@ namespace SolraDor
             }
 
             /// <summary>
-            /// Turns the selection highlight off so that a handle taken again from the pool does
-            /// not start out highlighted.
+            /// Turns the selection highlight off and deselects, so that a handle taken again from
+            /// the pool does not start out highlighted or selected.
             /// </summary>
             public void OnUnspawn()
             {
                 _highlighter.ConstantOffImmediate();
+                Deselect();
             }
 
             /// <summary>
@@ -235,11 +236,11 @@ namespace SolraDor
             /// </summary>
             public void Deselect()
             {
-                _isSelected = false;
                 if (IsActive)
                 {
                     HideGLAxis();
                 }
+                _isSelected = false;
             }
             /// <summary>
             /// Updates both the stored position and the transform, and moves the gizmo along when
@@ -302,7 +303,10 @@ namespace SolraDor
 
             private void HideGLAxis()
             {
-                _glAxisComponent.HideBezierPointGLAxis();
+                if (_isSelected)
+                {
+                    _glAxisComponent.HideBezierPointGLAxis();
+                }
             }
 
             /// <summary>
@@ -573,12 +577,13 @@ namespace SolraDor
             }
 
             /// <summary>
-            /// Removes the selection highlight so a marker reused from the pool does not start out
-            /// highlighted.
+            /// Removes the selection highlight and deselects, so a marker reused from the pool does
+            /// not start out highlighted or selected.
             /// </summary>
             public void OnUnspawn()
             {
                 _highlighter.ConstantOffImmediate();
+                Deselect();
             }
 
             /// <summary>
