@@ -540,6 +540,11 @@ namespace SolraDor
                     break;
                 }
 
+                if (ordinaryCmd.ColorCmdList == null)
+                {
+                    continue;
+                }
+
                 foreach (var colorCmd in ordinaryCmd.ColorCmdList)
                 {
                     if (_cmdController.GetColorCmdIsWarn(colorCmd))
@@ -1390,6 +1395,11 @@ namespace SolraDor
             var firstItemIndex = _cmdItemDic[cmdIDs[0]].TreeViewItem.ItemIndex;
             foreach (var cmdID in cmdIDs)
             {
+                foreach (var childItem in _cmdItemDic[cmdID].TreeViewItem.ChildTree.TreeItemList)
+                {
+                    _cmdItemDic.Remove(childItem.GetComponent<CmdItem>().CmdID);
+                }
+
                 homeTreeViewItem.ChildTree.DeleteItem(_cmdItemDic[cmdID].TreeViewItem);
                 _cmdItemDic.Remove(cmdID);
             }
