@@ -315,13 +315,14 @@ namespace SolraDor
             _aroundHTimeInput.onEndEdit.RemoveAllListeners();
             _aroundHXInput.onEndEdit.RemoveAllListeners();
             _aroundHYInput.onEndEdit.RemoveAllListeners();
-            _aroundHHeightInput.onValueChanged.RemoveAllListeners();
+            _aroundHHeightInput.onEndEdit.RemoveAllListeners();
             _aroundHClockwiseTog.onValueChanged.RemoveAllListeners();
 
             _aroundDTimeInput.onEndEdit.RemoveAllListeners();
             _aroundDXInput.onEndEdit.RemoveAllListeners();
             _aroundDYInput.onEndEdit.RemoveAllListeners();
             _aroundDHeightInput.onEndEdit.RemoveAllListeners();
+            _degreeInput.onEndEdit.RemoveAllListeners();
             _aroundDClockwiseTog.onValueChanged.RemoveAllListeners();
 
             _bezierCurveTimeInput.onEndEdit.RemoveAllListeners();
@@ -335,6 +336,7 @@ namespace SolraDor
             _ctrPoint2XInput.onEndEdit.RemoveAllListeners();
             _ctrPoint2YInput.onEndEdit.RemoveAllListeners();
             _ctrPoint2ZInput.onEndEdit.RemoveAllListeners();
+            _bezierSymmetryTog.onValueChanged.RemoveAllListeners();
 
             _rgbTimeInput.onEndEdit.RemoveAllListeners();
             _rInput.onEndEdit.RemoveAllListeners();
