@@ -103,7 +103,7 @@ namespace SolraDor
         /// Any extension test built on the array uses this string as written. A file is accepted
         /// under this entry only if its extension text is equal to it.
         /// </summary>
-        public const string ACC_AUDIO_SUFFIX = "acc";
+        public const string ACC_AUDIO_SUFFIX = "aac";
 
         /// <summary>
         /// This is the sixth entry in AudioSuffixes, at index 5. It is a lower-case string with no
