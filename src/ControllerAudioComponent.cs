@@ -70,6 +70,7 @@ namespace SolraDor
             ClearClip();
             _audioSource.clip = audioClip;
             _audioSource.volume = volume;
+            _audioTime = 0f;
 
         }
 
@@ -96,6 +97,7 @@ namespace SolraDor
         public void Pause()
         {
             _audioSource.Pause();
+            _audioTime = _audioSource.time;
             _audioIsPlaying = false;
         }
 
