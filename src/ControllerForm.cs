@@ -2005,6 +2005,7 @@ namespace SolraDor
                     {
                         orderItem = GetUncnctItem();
                         NewConnect(id, orderItem);
+                        orderItem.SetFrmInfo(frmInfo);
                         _controllerForm.ResetRunTaskerCount();
                         _controllerForm.ResetChecksumCount();
 
