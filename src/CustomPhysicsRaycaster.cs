@@ -85,6 +85,11 @@ namespace SolraDor
                         hits[i] = tmp;
                         hits[i+1] = rayHit;
                     }
+                    else if (hits[i].transform.gameObject.layer == Constant.Layer.CmdLayerID)
+                    {
+                        tmp = hits[i];
+                        continue;
+                    }
                     // Only the hit directly nearer than a command hit is checked; a shape further
                     // in front stays where it is.
                     isCmd = false;
