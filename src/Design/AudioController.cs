@@ -694,6 +694,7 @@ namespace SolraDor.Design
                 if (t.IsFaulted)
                 {
                     Log.Error("Import audio failure, message: " + t.Exception.Message + ".");
+                    onCompleted?.Invoke(false);
                     return;
                 }
 
