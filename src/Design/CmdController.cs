@@ -1635,9 +1635,10 @@ namespace SolraDor.Design
                         if (!pack.OrdinaryCmdIDList.All(cmdID => ordinaryCmdIDList.Contains(cmdID)))
                         {
                             tupleList.Add((pack.PackID, ordinaryCmdIDList.ToArray(), colorCmdIDList.ToArray()));
-                            ordinaryCmdIDList.Clear();
-                            colorCmdIDList.Clear();
                         }
+
+                        ordinaryCmdIDList.Clear();
+                        colorCmdIDList.Clear();
                     }
                 }
             }
@@ -2180,14 +2181,14 @@ namespace SolraDor.Design
             // command it runs from 0 to its first colour command's DelayTime, or over its whole
             // DelayTime when it has no colour commands. For a colour command it runs from its own
             // DelayTime to the next sibling's, or to the parent's DelayTime when it is last.
-            // Unknown ids give (0, 0), and the movement branch reads Count, so ColorCmdList must
-            // be set.
+            // Unknown ids give (0, 0), and a null ColorCmdList counts as having no colour
+            // commands.
             if (_cmdDic.TryGetValue(cmdID, out var cmd))
             {
                 if (cmd is OrdinaryCmd ordinaryCmd)
                 {
                     var colorCmdList = ordinaryCmd.ColorCmdList;
-                    if (colorCmdList.Count == 0)
+                    if (colorCmdList == null || colorCmdList.Count == 0)
                     {
                         return (0, ordinaryCmd.CmdData.DelayTime);
                     }
