@@ -177,9 +177,9 @@ namespace SolraDor.Design
                 {
                     return endColor;
                 }
-                // Both halves are integer divisions, done before the multiply by 1f; e.g. number2
-                // 3 and number1 4 give 2 * 1f / 2 = 1.
-                float t = (number2 + 1) / 2 * 1f / ((number1 + 1) / 2);//计算当前处于总体闪烁变化的系数。
+                // The lit flash index over the lit flash count, as a float division; e.g. number2
+                // 2 and number1 3 give 2 * 1f / 3.
+                float t = number2 * 1f / number1;//计算当前处于总体闪烁变化的系数。
                 return CommandUtility.GetColor(startColor, endColor, t);
             }
 
