@@ -2149,6 +2149,7 @@ namespace SolraDor.Design
             SingleSelectCmdRecord selectCmdRecord, (string, BezierPointType) preBezierPointTuple, (string, BezierPointType) posBezierPointTuple)
         {
             // 取消贝塞尔点选中
+            _selectedBezierPoint = default;
             _procedureDesign.CmdController.DeselectBezierPointOnly(posBezierPointTuple.Item1, posBezierPointTuple.Item2);
 
             // 选中贝塞尔点
@@ -2848,7 +2849,8 @@ namespace SolraDor.Design
             // The release list is extended with selected commands inside released packs, so they
             // are freed with their packs and the handle test covers them. For example, releasing
             // [x] with pack p holding selected y gives [x, y].
-            deselectCmdIDs = deselectCmdIDs.Concat(selectCmdIDsInPack).ToArray();
+            string[] givenDeselectCmdIDs = deselectCmdIDs;
+            deselectCmdIDs = deselectCmdIDs.Concat(selectCmdIDsInPack.Where(cmdID => !givenDeselectCmdIDs.Contains(cmdID))).ToArray();
             (string id, BezierPointType type) deselectedBezierPointTuple = (null, BezierPointType.None);
             (string bpCmdID, BezierPointType bpType) = _selectedBezierPoint;
             if (bpCmdID != null || bpType != BezierPointType.None)
