@@ -958,8 +958,8 @@ namespace SolraDor.Design
         }
 
         /// <summary>
-        /// Resets the handle to its start before the commit, like the other types. Both the live
-        /// model update and the commit receive the dragged position.
+        /// Resets the handle to its start before the commit, like the other types. The live model
+        /// is reset to the start and the commit receives the dragged position.
         /// </summary>
         private void EndDrag(CmdItemComponent.BezierPoint bezierPoint)
         {
@@ -974,7 +974,7 @@ namespace SolraDor.Design
                 bezierPoint.UpdatePosition(_beforePos);
                 _procedureDesign.SetOperation(Operation.None);
 
-                _procedureDesign.UpdateBezierPointPosition(cmdId, bezierPointType, runtimePosition);
+                _procedureDesign.UpdateBezierPointPosition(cmdId, bezierPointType, _beforePos);
                 _procedureDesign.SetBezierPointPosition(cmdId, bezierPointType, runtimePosition);
             }
         }
