@@ -723,10 +723,11 @@ namespace SolraDor.Design {
             var itemContents = GetItemContents();
             var shapeContent = GetShapeContent();
             var (curAudioContent, audioContents) = GetAudioContents();
+            var (caseID, caseName, gridX, gridZ, efenceContent) = (_caseID, _caseName, _gridX, _gridZ, _efenceContent);
 
             // Textures are written first. The case data is saved and the dirty flag cleared only
             // in the foreground continuation, and only when the texture task did not fault.
-            _designCaseComponent.SaveTexturesTask(_caseID, _shapeController.GetAllTexture2Ds())
+            _designCaseComponent.SaveTexturesTask(caseID, _shapeController.GetAllTexture2Ds())
                 .ContinueToForeground(t => {
                     // On failure the error is logged and the case stays dirty, so the next save
                     // attempt or prompt still offers to save.
@@ -735,8 +736,8 @@ namespace SolraDor.Design {
                         return;
                     }
 
-                    _designCaseComponent.SaveCase(_caseID, _caseName, _gridX, _gridZ,
-                        itemContents, shapeContent, curAudioContent, audioContents, _efenceContent);
+                    _designCaseComponent.SaveCase(caseID, caseName, gridX, gridZ,
+                        itemContents, shapeContent, curAudioContent, audioContents, efenceContent);
                     SetIsDirty(false);
                     onSaved?.Invoke();
                 });
