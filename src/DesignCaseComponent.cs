@@ -771,10 +771,19 @@ namespace SolraDor
                     {
                         return null;
                     }
-                    string oldAudioPath = Path.Combine(_tempPath, p_content.relativePath);
+                    string tempRoot = Path.GetFullPath(_tempPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                    string oldAudioPath = Path.GetFullPath(Path.Combine(_tempPath, p_content.relativePath));
+                    if (!oldAudioPath.StartsWith(tempRoot, StringComparison.Ordinal))
+                    {
+                        throw new InvalidDataException($"Audio path outside package: {p_content.relativePath}");
+                    }
                     string newAudioID = Guid.NewGuid().ToString();
                     string newAudioName = p_content.audioName;
                     string newAudioType = p_content.type;
+                    if (newAudioType != null && newAudioType.IndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) >= 0)
+                    {
+                        throw new InvalidDataException($"Invalid audio type: {newAudioType}");
+                    }
                     long newCreateTimeTick = p_content.createTimeTicks;
                     long newLastTimeTicks = p_content.lastTimeTicks;
                     float newTime = p_content.time;
