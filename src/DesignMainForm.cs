@@ -454,7 +454,7 @@ namespace SolraDor {
         }
 
         /// <summary>
-        /// Clears every handler on the title-bar controls and the file, edit, path and scene rows;
+        /// Clears every handler on the title-bar controls and the file, edit, path, scene and display rows;
         /// RemoveAllListeners on onClick removes only listeners added from script.
         /// </summary>
         protected override void RemoveListeners(Transform root) {
@@ -502,6 +502,15 @@ namespace SolraDor {
             _envItem.RemoveAllEventTriggerHandlers();
             _efenceItem.RemoveAllEventTriggerHandlers();
             _gridSizeItem.RemoveAllEventTriggerHandlers();
+
+            _showImg.RemoveAllEventTriggerHandlers();
+            _showNumItem.RemoveAllEventTriggerHandlers();
+            _showCmdItem.RemoveAllEventTriggerHandlers();
+            _showLenItem.RemoveAllEventTriggerHandlers();
+            _showDroneItem.RemoveAllEventTriggerHandlers();
+            _showShapeItem.RemoveAllEventTriggerHandlers();
+            _showTriggerItem.RemoveAllEventTriggerHandlers();
+            _showElectricFenceItem.RemoveAllEventTriggerHandlers();
         }
 
         #endregion
