@@ -114,6 +114,7 @@ namespace SolraDor
 
         public void SetCollideCheckData(CollideCheckData collideCheckData)
         {
+            _collideCheckData = collideCheckData;
             // A drone with no entry gets null, which hides its collision tip and button.
             foreach (var tempItem in _droneInfoItems.Where(tempItem => tempItem.IsActive()))
             {
