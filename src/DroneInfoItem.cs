@@ -60,9 +60,10 @@ namespace SolraDor
 
         public void Init(int identity, ForTaskCmdData forTaskCmdData, ForDevCmdData forDevCmdData, string speedCheckStr, string collideCheckStr, ProcedurePreview procedurePreview)
         {
-            // Listeners are bound on every Init. The SetTime(0) below has an effect only if the
+            // Listeners are rebound on every Init. The SetTime(0) below has an effect only if the
             // row is already active.
             transform.RecursionSetValue(this);
+            RemoveListeners();
             AddListeners();
             _identity = identity;
             _forTaskCmdData = forTaskCmdData;
