@@ -284,6 +284,7 @@ namespace SolraDor
                 _triggerObj.SetRange(GameEntry.ConstantComponent.TriggerRange*0.01F);
                 // The trigger stays disabled until SetValue passes triggerEnable.
                 _triggerObj.SetEnable(false);
+                _triggerObj.SetShowMeshRender(droneTimeItemData.ShowTrigger);
                 GetComponent<MeshFilter>().sharedMesh = mesh;
             }
 
