@@ -232,10 +232,11 @@ namespace SolraDor
                     var aroundCenter = new Vector3(aroundDData.x, startVector3.y, aroundDData.z);
                     var radius = Vector3.Distance(startVector3, aroundCenter);
                     var deltaY = Mathf.Abs(aroundDData.height - startVector3.y);
-                    distance = Mathf.Sqrt(Mathf.PI * radius * Mathf.PI * radius + deltaY * deltaY);
+                    var arcLength = Mathf.Abs(aroundDData.degree) * Mathf.Deg2Rad * radius;
+                    distance = Mathf.Sqrt(arcLength * arcLength + deltaY * deltaY);
                     vectors = new Vector3[num];
                     // AroundD turns by the payload degree instead of a half turn, with the same
-                    // linear height change and the same length formula.
+                    // linear height change; its length uses the arc of that degree.
                     var degree = aroundDData.degree * (aroundDData.isClockwise ? 1 : -1);
                     var endY = aroundDData.height - startVector3.y;
                     for (var i = 0; i < num; i++)
