@@ -5,7 +5,7 @@
  * registries. Show and Set methods turn a centre and orientation into six placement matrices
  * through GetMatrix4X4 and store them in a GLAxisInfo. OnRenderObject walks the registries through
  * GLDrawAxis and DrawXYZ, drawing one cylinder per axis flag. The _drawing flag gates all of this:
- * Show and Set calls raise it, and Hide calls lower it.
+ * Show and Set calls raise it, and Hide calls lower it once no entry is left.
  */
 using System;
 using System.Collections.Generic;
@@ -153,7 +153,7 @@ namespace SolraDor
         
         void DrawXYZ(GLAxis showGLAxis,Matrix4x4 xM,Matrix4x4 yM, Matrix4x4 zM)
         {
-            if (showGLAxis == GLAxis.XYZ)
+            if (showGLAxis == GLAxis.None)
             {
                 return;
             }
@@ -674,7 +674,7 @@ namespace SolraDor
 
         /// <summary>
         /// Removing a missing ID does nothing. Drawing stops once both the command and shape
-        /// registries are empty.
+        /// registries are empty and no control-point entry is shown.
         /// </summary>
         public void HideShapeGLAxis(int shapeID)
         {
@@ -683,7 +683,7 @@ namespace SolraDor
                 _shapeGLAxisInfoDic.Remove(shapeID);
             }
 
-            if (_cmdGLAxisInfoDic.Count == 0 && _shapeGLAxisInfoDic.Count == 0)
+            if (_cmdGLAxisInfoDic.Count == 0 && _shapeGLAxisInfoDic.Count == 0 && _bezierPointGLAxisInfo == null)
             {
                 _drawing = false;
             }
@@ -696,7 +696,7 @@ namespace SolraDor
                 _cmdGLAxisInfoDic.Remove(cmdID);
             }
             
-            if (_cmdGLAxisInfoDic.Count == 0 && _shapeGLAxisInfoDic.Count == 0)
+            if (_cmdGLAxisInfoDic.Count == 0 && _shapeGLAxisInfoDic.Count == 0 && _bezierPointGLAxisInfo == null)
             {
                 _drawing = false;
             }
@@ -708,7 +708,7 @@ namespace SolraDor
         public void HideBezierPointGLAxis()
         {
             _bezierPointGLAxisInfo = null;
-            _drawing = false;
+            _drawing = _cmdGLAxisInfoDic.Count > 0 || _shapeGLAxisInfoDic.Count > 0;
         }
         
         /// <summary>
