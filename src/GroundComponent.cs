@@ -418,11 +418,12 @@ namespace SolraDor
             {
                 _electricFenceTransform = GenerateElectricFence();
             }
-            // Inputs are scaled by 0.01 and the fence is centred on the midpoint. Example: minX 0
-            // and maxX 500 give local scale X 5 and world X 2.5. The scale is set in local space
+            // Inputs are scaled by 0.01, the scale by a further 0.1 because the plane is 10 units
+            // wide, and the fence is centred on the midpoint. Example: minX 0
+            // and maxX 500 give local scale X 0.5 and world X 2.5. The scale is set in local space
             // but the position in world space.
-            float scaleX = (maxX - minX) * 0.01f;
-            float scaleY = (maxY - minY) * 0.01f;
+            float scaleX = (maxX - minX) * 0.01f * 0.1f;
+            float scaleY = (maxY - minY) * 0.01f * 0.1f;
             float posX = (maxX + minX) * 0.01f * 0.5f;
             float posY = (maxY + minY) * 0.01f * 0.5f;
             _electricFenceTransform.SetActive(true);

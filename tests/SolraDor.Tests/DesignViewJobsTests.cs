@@ -94,7 +94,7 @@ namespace SolraDor.Tests
             Assert.Equal(10, Regex.Matches(Block(output, "scene DroneItemRoot/Drone"), "Drone  inactive ").Count);
             Assert.Equal(10, Regex.Matches(Block(output, "scene TakeOffCmd"), "TakeOffCmd  inactive ").Count);
             Assert.Equal(10, Regex.Matches(Block(output, "scene LabelNode"), "LabelNode  inactive ").Count);
-            Assert.Matches("ElectricFence  active  pos \\(10, 0, 10\\) .* scale \\(20, 0.1, 20\\)", Block(output, "scene ElectricFence"));
+            Assert.Matches("ElectricFence  active  pos \\(10, 0, 10\\) .* scale \\(2, 0.1, 2\\)", Block(output, "scene ElectricFence"));
             string menu = After(output, "click DesignMainForm/ShowImg\n> show");
             foreach (string row in new[] { "ShowNumItem", "ShowCmdItem", "ShowLenItem", "ShowDroneItem", "ShowShapeItem", "ShowTriggerItem" })
                 Assert.Matches(row + " +clickable \"[A-Za-z]+\"\n", menu);
@@ -151,12 +151,12 @@ namespace SolraDor.Tests
 
             Assert.Matches("MinXInput +input \"0\"", Block(output, "show"));
             Assert.Matches("MaxXInput +input \"2000\"", Block(output, "show"));
-            Assert.Matches("ElectricFence  active  pos \\(12.5, 0, 9\\) .* scale \\(35, 0.1, 22\\)", Block(output, "scene ElectricFence"));
+            Assert.Matches("ElectricFence  active  pos \\(12.5, 0, 9\\) .* scale \\(3.5, 0.1, 2.2\\)", Block(output, "scene ElectricFence"));
             Assert.Matches("MinXInput +input \"-500\"", reopened);
             Assert.Matches("MaxXInput +input \"3000\"", reopened);
             Assert.Matches("MinYInput +input \"-200\"", reopened);
             Assert.Matches("MaxYInput +input \"2000\"", reopened);
-            Assert.Matches("ElectricFence  active  pos \\(12.5, 0, 9\\) .* scale \\(35, 0.1, 22\\)", Block(reopened, "scene ElectricFence"));
+            Assert.Matches("ElectricFence  active  pos \\(12.5, 0, 9\\) .* scale \\(3.5, 0.1, 2.2\\)", Block(reopened, "scene ElectricFence"));
             Assert.DoesNotContain("Exception", output + reopened);
         }
 
