@@ -1908,6 +1908,8 @@ namespace SolraDor
             _objectPoolComponent.DestroyObjectPool(_tileItemObjectPool);
             _objectPoolComponent.DestroyObjectPool(_blockItemObjectPool);
             _objectPoolComponent.DestroyObjectPool(_labelItemObjectPool);
+            _objectPoolComponent.DestroyObjectPool(_originalItemObjectPool);
+            _objectPoolComponent.DestroyObjectPool(_realDroneItemObjectPool);
 
             // Key points have no pool, so idle ones are popped and destroyed one by one until the
             // stack is empty.
@@ -1949,6 +1951,10 @@ namespace SolraDor
             _objectPoolComponent.DestroyObjectPool(_bezierCurveCmdItemObjectPool);
             _objectPoolComponent.DestroyObjectPool(_bezierPointObjectPool);
             _objectPoolComponent.DestroyObjectPool(_circleCmdItemObjectPool);
+            _objectPoolComponent.DestroyObjectPool(_rgbGradientCmdItemObjectPool);
+            _objectPoolComponent.DestroyObjectPool(_hsvGradientCmdItemObjectPool);
+
+            _objectPoolComponent.DestroyObjectPool(_circleRingShapeItemObjectPool);
 
             // Same manual teardown as key points, first for idle specific shape points and then
             // for those still in use.
