@@ -387,6 +387,13 @@ namespace SolraDor
             if (usbPackList.Count == 0)
             {
                 _usbSendFrmCompleted = true;
+                if (_wifiSendFrmCompleted)
+                {
+                    message = GameEntry.LocalizationComponent.GetString(MessageType.IsCheckingChecksum);
+                    GameEntry.UIComponent.ShowLoading(message);
+                    _checksum = true;
+                    _checksumTimer.RegisterTimer();
+                }
             }
             else
             {
