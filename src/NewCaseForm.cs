@@ -156,7 +156,7 @@ namespace SolraDor
 
         private void OnClickNumAddBtnHandler()
         {
-            int number = int.Parse(_numInput.text);
+            int.TryParse(_numInput.text, out int number);
             number++;
             // Clamping after the step keeps the count in range: at MaxDroneCount the increment is
             // undone, so the field stays at the maximum.
@@ -167,7 +167,7 @@ namespace SolraDor
 
         private void OnClickNumSubBtnHandler()
         {
-            int number = int.Parse(_numInput.text);
+            int.TryParse(_numInput.text, out int number);
             number--;
             // Likewise, the decrement cannot take the count below MinDroneCount.
             number = Mathf.Clamp(number, _constantComponent.MinDroneCount, _constantComponent.MaxDroneCount);
@@ -261,12 +261,12 @@ namespace SolraDor
 
         private void OnClickConfirmBtnHandler()
         {
-            // Nothing happens unless both grid texts parse. The name and count are used as the
-            // end-edit handlers left them.
-            if (int.TryParse(_gridXInput.text, out int gridX) && int.TryParse(_gridYInput.text, out int gridZ))
+            // Nothing happens unless both grid texts and the count parse. The name and count are
+            // used as the end-edit handlers left them.
+            if (int.TryParse(_gridXInput.text, out int gridX) && int.TryParse(_gridYInput.text, out int gridZ)
+                && int.TryParse(_numInput.text, out int count))
             {
                 string name = _nameInput.text;
-                int count = int.Parse(_numInput.text);
 
                 // The form closes and the confirm button's look is reset only in the completion
                 // callback, so the form stays open until the case has been created and opened.

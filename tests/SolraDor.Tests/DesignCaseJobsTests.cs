@@ -31,10 +31,14 @@ namespace SolraDor.Tests
         public void NewCaseOpensTheDesignWindowWithItsDronesAndGroundAndHoldsTheDroneCountAtTheLimit()
         {
             using var run = new ProgramRun();
-            string output = run.Run(ToDesign, "type NewCaseForm/NumInput 100000", "show", NewCase("show1"),
-                "click DroneTreeForm/DroneHomePrefab/ExpandBtn", "show");
+            string output = run.Run(ToDesign, "type NewCaseForm/NumInput 100000", "show",
+                "type NewCaseForm/NumInput abc", "click NewCaseForm/ConfirmBtn", "wait 1", "click NewCaseForm/NumAddBtn", "show",
+                NewCase("show1"), "click DroneTreeForm/DroneHomePrefab/ExpandBtn", "show");
 
             Assert.Matches("NumInput +input \"1000\"", output);
+            // An unparsable count: Confirm does nothing and the form stays open; + counts it as 0, clamped to the minimum 1.
+            string added = After(output, "click NewCaseForm/NumAddBtn");
+            Assert.Matches("NewCaseForm:[^>]*NumInput +input \"1\"\\s", added.Substring(0, added.IndexOf("> type NewCaseForm/NameInput")));
             string window = After(output, "click DroneTreeForm");
             Assert.Matches("CaseNameInput +input \"show1\"", window);
             Assert.Matches("DronePrefab/NumberInput#10 +input \"10\"", window);
