@@ -1035,8 +1035,8 @@ namespace SolraDor
             public void SetAlpha(int alpha)
             {
                 var color = _material.color;
-                // Compares against the material's current alpha, which SetTexture has just reset
-                // to 1 by assigning an opaque tint.
+                // Compares against the material's current alpha, which SetTexture keeps when it
+                // assigns a tint.
                 var oldAlpha = color.a;
                 var newAlpha = alpha * 0.01f;
                 if (oldAlpha <= 0.8f && newAlpha > 0.8f)
@@ -1137,14 +1137,16 @@ namespace SolraDor
             }
             
             /// <summary>
-            /// Assigning the tint resets alpha to 1, so SetAlpha is called next to restore the
+            /// Assigning the tint keeps the current alpha, so SetAlpha is called next to restore the
             /// stored percentage and adjust the render queue. The highlighter is marked dirty after
             /// the material changes.
             /// </summary>
             public void SetTexture(Texture2D texture2D)
             {
                 _material.SetTexture(MainTex, texture2D);
-                _material.color = texture2D == null ? SHAPE_NON_TEXTURE_COLOR : SHAPE_TEXTURE_COLOR;
+                var tint = (Color)(texture2D == null ? SHAPE_NON_TEXTURE_COLOR : SHAPE_TEXTURE_COLOR);
+                tint.a = _material.color.a;
+                _material.color = tint;
                 SetAlpha(_shapeItemData.Alpha);
                 _highlighter.SetDirty();
             }
