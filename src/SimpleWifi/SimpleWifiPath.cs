@@ -31,7 +31,7 @@ namespace SimpleWifi
         public static string WEP_PATH = PROFILE_XML_FOLDER + "WEP.xml";
         public static string WPA_ENTERPRISE_PEAP_MSCHAPV2_PATH = PROFILE_XML_FOLDER + "WPA-Enterprise-PEAP-MSCHAPv2.xml";
         public static string WPA_ENTERPRISE_TLS_PATH = PROFILE_XML_FOLDER + "WPA-Enterprise-TLS.xml";
-        public static string WPA_PSK_PATH = PROFILE_XML_FOLDER + "WPA-PSK";
+        public static string WPA_PSK_PATH = PROFILE_XML_FOLDER + "WPA-PSK.xml";
         public static string WPA2_ENTERPRISE_PEAP_MSCHAPV2_PATH = PROFILE_XML_FOLDER + "WPA2-Enterprise-PEAP-MSCHAPv2.xml";
         public static string WPA2_ENTERPRISE_TLS_PATH = PROFILE_XML_FOLDER + "WPA2-Enterprise-TLS.xml";
         public static string WPA2_PSK_PATH = PROFILE_XML_FOLDER + "WPA2-PSK.xml";
