@@ -71,34 +71,37 @@ namespace SimpleWifi
                         long listOffset = interfaceList.ToInt64() + Marshal.SizeOf(header);
                         WlanInterface[] wlanInterfaces = new WlanInterface[(int)header.numberOfItems];
                         List<Guid> interfaceGuidList = new();
-                        for (int i = 0; i < (long)header.numberOfItems; i++)
+                        lock (_wlanInterfaceDic)
                         {
-                            WlanInterfaceInfo info = Marshal.PtrToStructure<WlanInterfaceInfo>(new IntPtr(listOffset));
-                            listOffset += Marshal.SizeOf(info);
-                            interfaceGuidList.Add(info.interfaceGuid);
-
-                            // Reusing the cached object keeps handlers attached to an adapter
-                            // across repeated reads.
-                            WlanInterface wlanInterface = _wlanInterfaceDic.ContainsKey(info.interfaceGuid) ? _wlanInterfaceDic[info.interfaceGuid] : new WlanInterface(this, info);
-
-                            wlanInterfaces[i] = wlanInterface;
-                            _wlanInterfaceDic[info.interfaceGuid] = wlanInterface;
-                        }
-
-                        // Stale GUIDs are queued and removed after the loop because removing from
-                        // a Dictionary while enumerating it throws InvalidOperationException.
-                        Queue<Guid> unrefreshedItemGuidList = new();
-                        foreach (KeyValuePair<Guid, WlanInterface> kv in _wlanInterfaceDic)
-                        {
-                            if (!interfaceGuidList.Contains(kv.Key))
+                            for (int i = 0; i < (long)header.numberOfItems; i++)
                             {
-                                unrefreshedItemGuidList.Enqueue(kv.Key);
-                            }
-                        }
+                                WlanInterfaceInfo info = Marshal.PtrToStructure<WlanInterfaceInfo>(new IntPtr(listOffset));
+                                listOffset += Marshal.SizeOf(info);
+                                interfaceGuidList.Add(info.interfaceGuid);
 
-                        while (unrefreshedItemGuidList.Count > 0)
-                        {
-                            _wlanInterfaceDic.Remove(unrefreshedItemGuidList.Dequeue());
+                                // Reusing the cached object keeps handlers attached to an adapter
+                                // across repeated reads.
+                                WlanInterface wlanInterface = _wlanInterfaceDic.ContainsKey(info.interfaceGuid) ? _wlanInterfaceDic[info.interfaceGuid] : new WlanInterface(this, info);
+
+                                wlanInterfaces[i] = wlanInterface;
+                                _wlanInterfaceDic[info.interfaceGuid] = wlanInterface;
+                            }
+
+                            // Stale GUIDs are queued and removed after the loop because removing from
+                            // a Dictionary while enumerating it throws InvalidOperationException.
+                            Queue<Guid> unrefreshedItemGuidList = new();
+                            foreach (KeyValuePair<Guid, WlanInterface> kv in _wlanInterfaceDic)
+                            {
+                                if (!interfaceGuidList.Contains(kv.Key))
+                                {
+                                    unrefreshedItemGuidList.Enqueue(kv.Key);
+                                }
+                            }
+
+                            while (unrefreshedItemGuidList.Count > 0)
+                            {
+                                _wlanInterfaceDic.Remove(unrefreshedItemGuidList.Dequeue());
+                            }
                         }
 
                         return wlanInterfaces;
@@ -144,7 +147,9 @@ namespace SimpleWifi
         {
             if (!_noWifiAvailable)
             {
+                _noWifiAvailable = true;
                 WlanInterop.WlanCloseHandle(_clientHandle, IntPtr.Zero);
+                GC.SuppressFinalize(this);
             }
         }
         #endregion
@@ -215,7 +220,11 @@ namespace SimpleWifi
 
             // Null when the GUID isn't cached, which makes the null-conditional calls below do
             // nothing.
-            WlanInterface wlanInterface = _wlanInterfaceDic.GetValueOrDefault(notifyData.interfaceGuid);
+            WlanInterface wlanInterface;
+            lock (_wlanInterfaceDic)
+            {
+                wlanInterface = _wlanInterfaceDic.GetValueOrDefault(notifyData.interfaceGuid);
+            }
 
             switch (notifyData.notificationSource)
             {
