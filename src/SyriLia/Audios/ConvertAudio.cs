@@ -77,7 +77,7 @@ namespace SyriLia.Audios
             var byteLength = floatsData.Length;
             var bytes = new byte[byteLength * 2];
             for (var i = 0; i < byteLength; i++)
-                BitConverter.GetBytes((short) (floatsData[i] * short.MaxValue)).CopyTo(bytes, i * 2);
+                BitConverter.GetBytes((short) (Math.Max(-1f, Math.Min(1f, floatsData[i])) * short.MaxValue)).CopyTo(bytes, i * 2);
             return bytes;
         }
 
