@@ -819,7 +819,8 @@ namespace SyriLia.Common {
             return new Color {
                 r = normalize.x,
                 g = normalize.y,
-                b = normalize.z
+                b = normalize.z,
+                a = color.a
             };
         }
 
