@@ -50,6 +50,12 @@ namespace SyriLia.Commun
                 return;
             }
 
+            if (_acceptAsyncEventArgs is null)
+            {
+                _acceptAsyncEventArgs = new SocketAsyncEventArgs();
+                _acceptAsyncEventArgs.Completed += AcceptAsyncCompleted;
+            }
+
             _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
             // BACKLOG also serves as the receive timeout, in milliseconds, on the listening
@@ -71,6 +77,7 @@ namespace SyriLia.Commun
 
             _connectList.Clear();
             DisconnectInternal();
+            _socket = null;
 
             _acceptAsyncEventArgs.Completed -= AcceptAsyncCompleted;
             _acceptAsyncEventArgs.Dispose();
@@ -142,7 +149,10 @@ namespace SyriLia.Commun
         private T NewConnect(Socket socket)
         {
             var connect = new T();
-            _connectList.Add(connect);
+            lock (_connectList)
+            {
+                _connectList.Add(connect);
+            }
             // Init starts receiving before this connection is returned to OnConnect. The callback
             // removes it under the list lock, and the Contains check makes repeated calls leave
             // the list unchanged.
@@ -161,6 +171,7 @@ namespace SyriLia.Commun
 
         private void DisconnectInternal()
         {
+            var socket = _socket;
             var disconnectAsyncEventArgs = new SocketAsyncEventArgs();
             disconnectAsyncEventArgs.Completed += DisconnectAsyncCompleted;
 
@@ -171,18 +182,18 @@ namespace SyriLia.Commun
             {
                 // If Shutdown or DisconnectAsync throws, the completion handler is still queued,
                 // so the socket gets closed.
-                _socket.Shutdown(SocketShutdown.Both);
-                pending = _socket.DisconnectAsync(disconnectAsyncEventArgs);
+                socket.Shutdown(SocketShutdown.Both);
+                pending = socket.DisconnectAsync(disconnectAsyncEventArgs);
             }
             catch
             {
-                ThreadPool.QueueUserWorkItem(_ => DisconnectAsyncCompleted(_socket, disconnectAsyncEventArgs));
+                ThreadPool.QueueUserWorkItem(_ => DisconnectAsyncCompleted(socket, disconnectAsyncEventArgs));
                 return;
             }
 
             if (!pending)
             {
-                ThreadPool.QueueUserWorkItem(_ => DisconnectAsyncCompleted(_socket, disconnectAsyncEventArgs));
+                ThreadPool.QueueUserWorkItem(_ => DisconnectAsyncCompleted(socket, disconnectAsyncEventArgs));
             }
         }
 
@@ -190,7 +201,7 @@ namespace SyriLia.Commun
         {
             try
             {
-                _socket.Close();
+                ((Socket)sender).Close();
             }
             finally
             {
