@@ -77,9 +77,8 @@ namespace SyriLia.Commun
                 }
 
                 var pack = Tuple.Create(remote, data);
-                // Sent at once when idle or when more than five messages are waiting; otherwise
-                // queued behind the send in flight.
-                if (!_sending || _sendQueue.Count > 5)
+                // Sent at once when idle; otherwise queued behind the send in flight.
+                if (!_sending)
                 {
                     _sending = BeginSendAsync(pack);
                 }
@@ -150,11 +149,14 @@ namespace SyriLia.Commun
 
             // Cleared after the callbacks, then the oldest queued message is sent, so the queue
             // drains one message per completion.
-            _sending = false;
-            if (!_sending && _sendQueue.Count > 0)
+            lock (_sendQueue)
             {
-                msgPack = _sendQueue.Dequeue();
-                _sending = BeginSendAsync(msgPack);
+                _sending = false;
+                if (!_sending && _sendQueue.Count > 0)
+                {
+                    msgPack = _sendQueue.Dequeue();
+                    _sending = BeginSendAsync(msgPack);
+                }
             }
         }
 
