@@ -55,6 +55,7 @@ namespace SyriLia.Commun
         /// seen by SendMsg.
         /// </summary>
         private volatile bool _sending;
+        private readonly object _sendLock = new object();
         private Socket _socket;
         /// <summary>
         /// Raised once by Open, with whether the socket was created and bound.
@@ -122,10 +123,13 @@ namespace SyriLia.Commun
             // With nothing in flight the message goes out at once. _sending takes BeginSendAsync's
             // result, which is false when the send completed synchronously or failed; in both
             // cases a queued completion call carries on with the queue.
-            if (!_sending)
-                _sending = BeginSendAsync(data);
-            else
-                _sendQueue.Enqueue(data);
+            lock (_sendLock)
+            {
+                if (!_sending)
+                    _sending = BeginSendAsync(data);
+                else
+                    _sendQueue.Enqueue(data);
+            }
         }
 
         /// <summary>
@@ -137,10 +141,13 @@ namespace SyriLia.Commun
             // list is always empty on return.
             while (dataList.Count > 0)
             {
-                if (!_sending)
-                    _sending = BeginSendAsync(dataList[0]);
-                else
-                    _sendQueue.Enqueue(dataList[0]);
+                lock (_sendLock)
+                {
+                    if (!_sending)
+                        _sending = BeginSendAsync(dataList[0]);
+                    else
+                        _sendQueue.Enqueue(dataList[0]);
+                }
                 dataList.RemoveAt(0);
             }
         }
@@ -239,13 +246,16 @@ namespace SyriLia.Commun
         /// </summary>
         private void ReceiveAsyncCompleted(object sender, SocketAsyncEventArgs e)
         {
-            // Only successful receives are parsed, but the next receive is posted either way, so
-            // one read always stays outstanding.
-            if (e.SocketError == SocketError.Success) ReceivedData(e);
+            // Only successful receives are parsed. An aborted receive means the socket was closed,
+            // so nothing is reposted; otherwise one read always stays outstanding.
+            if (e.SocketError == SocketError.OperationAborted) return;
 
-            // A synchronous completion is handled right here by recursing with the same argument
+            // A synchronous completion is handled right here by looping with the same argument
             // object.
-            if (!_socket.ReceiveFromAsync(e)) ReceiveAsyncCompleted(_socket, _asyncReceiveEventArgs);
+            do
+            {
+                if (e.SocketError == SocketError.Success) ReceivedData(e);
+            } while (!_socket.ReceiveFromAsync(e));
         }
 
         /// <summary>
@@ -290,11 +300,14 @@ namespace SyriLia.Commun
         {
             // Clears the flag, then starts one queued message, so each completion pulls the next
             // and the queue drains one send at a time.
-            _sending = false;
-            if (!_sending && _sendQueue.Count > 0)
+            lock (_sendLock)
             {
-                var data = (byte[])_sendQueue.Dequeue();
-                _sending = BeginSendAsync(data);
+                _sending = false;
+                if (!_sending && _sendQueue.Count > 0)
+                {
+                    var data = (byte[])_sendQueue.Dequeue();
+                    _sending = BeginSendAsync(data);
+                }
             }
         }
 
