@@ -245,7 +245,7 @@ namespace SyriLia
             
             return keyCodes.Any(keyCode => 
                 Input.GetKeyDown(keyCode) && 
-                keyCodes.All(other => OtherKeyCodes(other, keyCode)));
+                keyCodes.All(other => OtherKeyCodes(keyCode, other)));
         }
 
         private static bool IsAnyModifierKeyPress()
