@@ -26,10 +26,14 @@ namespace SyriLia.UnityTasks
         private readonly List<WorkRequest> _curFrameWork = new List<WorkRequest>(kAwqInitialCapacity);
         private readonly List<IEnumerator> _curRoutines = new List<IEnumerator>();
 
+        private readonly int _mainThreadId;
+        private bool _exited;
+
         internal UnitySyncContext()
         {
             _asyncWorkQueue   = new List<WorkRequest>(kAwqInitialCapacity);
             _asyncRoutineQueue = new List<IEnumerator>();
+            _mainThreadId = Thread.CurrentThread.ManagedThreadId;
 
             // Each handler is removed before it is added, so it is registered only once. Reading
             // Instance here may create the executor object.
@@ -47,9 +51,18 @@ namespace SyriLia.UnityTasks
         {
             using (ManualResetEvent done = new ManualResetEvent(false))
             {
+                bool runHere = Thread.CurrentThread.ManagedThreadId == _mainThreadId;
                 lock (Locker)
                 {
-                    _asyncWorkQueue.Add(new WorkRequest(callback, state, done));
+                    runHere |= _exited;
+                    if (!runHere)
+                        _asyncWorkQueue.Add(new WorkRequest(callback, state, done));
+                }
+
+                if (runHere)
+                {
+                    callback(state);
+                    return;
                 }
 
                 // The wait ends when WorkRequest.Invoke sets the handle. That happens even if the
@@ -149,6 +162,10 @@ namespace SyriLia.UnityTasks
         /// </summary>
         private void Exit()
         {
+            lock (Locker)
+            {
+                _exited = true;
+            }
             UnityExecutor.Instance.UpdateEvent -= ExecuteWork;
             UnityExecutor.Instance.UpdateEvent -= ExecuteRoutine;
             UnityExecutor.Instance.QuitEvent   -= Exit;
