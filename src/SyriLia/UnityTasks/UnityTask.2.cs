@@ -1331,7 +1331,18 @@ namespace SyriLia.UnityTasks
                 // schedules it. The value Post returns is kept in HashCode. SetCanceled checks
                 // _hashCode and, if it is not empty, cancels through UnityTaskScheduler.Cancel, so
                 // cancelling the task also reaches the scheduled coroutine.
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_unityTask), _ =>
+                IEnumerator routine;
+                try
+                {
+                    routine = continuation(p_unityTask);
+                }
+                catch (Exception exception)
+                {
+                    unityTask.SetException(exception);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(routine, _ =>
                 {
                     // The coroutine's result value is ignored; the task only records that the
                     // coroutine ended.
