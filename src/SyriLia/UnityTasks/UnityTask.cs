@@ -1257,7 +1257,7 @@ namespace SyriLia.UnityTasks
         }
 
         /// <summary>
-        /// Typed variant that also gathers each successful value in a shared list.
+        /// Typed variant that also stores each successful value at its input's position in a shared array.
         /// </summary>
         private static UnityTask<T[]> InternalWhenAll<T>(IReadOnlyCollection<UnityTask<T>> unityTasks)
         {
@@ -1269,12 +1269,14 @@ namespace SyriLia.UnityTasks
             
             UnityTask<T[]> unityTask = new UnityTask<T[]>();
             int count = unityTasks.Count;
-            // Pre-sized to the input count; entries are appended in the order inputs complete.
-            var result = new List<T>(count);
+            // Sized to the input count; each entry is stored at its input's position.
+            var result = new T[count];
+            int nextIndex = 0;
             List<Exception> exceptions = null;
             bool isCanceled = false;
             foreach (UnityTask<T> t in unityTasks)
             {
+                int position = nextIndex++;
                 t.ContinueWith(incompleteTask =>
                 {
                     int num = count;
@@ -1295,10 +1297,10 @@ namespace SyriLia.UnityTasks
                     }
                     else
                     {
-                        // Only successful inputs append, so the array follows completion order and
-                        // not input position. Example: inputs a→1, b→2, c→3 finishing b, c, a give
-                        // [2, 3, 1] while count goes 3, 2, 1, 0.
-                        result.Add(incompleteTask.Result);
+                        // Only successful inputs store a value, at their input position. Example:
+                        // inputs a→1, b→2, c→3 finishing b, c, a give [1, 2, 3] while count goes
+                        // 3, 2, 1, 0.
+                        result[position] = incompleteTask.Result;
                     }
 
                     if (count == 0)
@@ -1313,8 +1315,8 @@ namespace SyriLia.UnityTasks
                         }
                         else
                         {
-                            // ToArray copies the list, so the result array is independent of the
-                            // shared list.
+                            // ToArray copies the shared array, so the result array is independent
+                            // of it.
                             unityTask.SetResult(result.ToArray());
                         }
                     }
