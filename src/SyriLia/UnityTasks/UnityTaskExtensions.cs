@@ -1911,7 +1911,18 @@ namespace SyriLia.UnityTasks
                 // callback ignores its argument, completes unityTask with 0 and disposes the
                 // registration. This callback is the only place the registration is released on
                 // the success path.
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_task), (_) =>
+                IEnumerator coroutine;
+                try
+                {
+                    coroutine = continuation(p_task);
+                }
+                catch (Exception e)
+                {
+                    unityTask.SetException(e);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(coroutine, (_) =>
                 {
                     unityTask.SetResult(0);
                     register.Dispose();
@@ -2172,7 +2183,18 @@ namespace SyriLia.UnityTasks
                     register.Dispose();
                     return;
                 }
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_task), result =>
+                IEnumerator coroutine;
+                try
+                {
+                    coroutine = continuation(p_task);
+                }
+                catch (Exception e)
+                {
+                    unityTask.SetException(e);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(coroutine, result =>
                 {
                     try
                     {
