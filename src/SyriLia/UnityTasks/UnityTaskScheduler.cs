@@ -105,16 +105,20 @@ namespace SyriLia.UnityTasks
             UnityExecutor.Instance.QuitEvent -= Exit;
             UnityExecutor.Instance.QuitEvent += Exit;
         }
-        private static void Execute()
+        private static void Execute() => Execute(null);
+        /// <summary>
+        /// Steps every pending request once, or only the one under onlyKey.
+        /// </summary>
+        private static void Execute(string onlyKey)
         {
             var corRequestDic = _corRequestDic;
-            // Count is re-read every step because Post can add entries and completion can remove
+            // The keys are copied first because Post can add entries and completion can remove
             // them while the loop is running.
-            for (int i = 0; i < corRequestDic.Count; i++)
+            var keys = onlyKey == null ? corRequestDic.Keys.ToList() : new List<string> { onlyKey };
+            for (int i = 0; i < keys.Count; i++)
             {
-                var item = corRequestDic.ElementAt(i);
-                var key = item.Key;
-                var request = item.Value;
+                var key = keys[i];
+                if (!corRequestDic.TryGetValue(key, out var request)) continue;
                 if (!request.IsSuspend && !request.IsRoutine) //没有挂起时执行
                 {
                     IEnumerator cor = request.Cor;
@@ -189,9 +193,8 @@ namespace SyriLia.UnityTasks
             CorRequest request = new CorRequest(cor, callBack);
             var hashCode = request.GetHashCode().ToString();
             _corRequestDic[hashCode] = request;
-            // The first step runs inside Post, and this also advances every other pending request
-            // an extra time in the current frame.
-            Execute();//立即执行一次
+            // The new request takes its first step inside Post; the others keep to one step a frame.
+            Execute(hashCode);//立即执行一次
             return hashCode;
         }
         internal static string Post(YieldInstruction yieldInstruction, Action<object> callBack)
