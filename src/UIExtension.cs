@@ -257,8 +257,8 @@ namespace SolraDor
 
             var uiGroup = drUIForm.UIGroupName;
             var pauseCoveredUIForm = drUIForm.PauseCoveredUIForm;
-            // The continuation produces a nested task (the form's logic, or null after a fault or
-            // cancel), and Unwrap flattens it into a single UnityTask<UIFormLogic>.
+            // The continuation produces a nested task (the form's logic, or null after a fault,
+            // cancel or failed load), and Unwrap flattens it into a single UnityTask<UIFormLogic>.
             return LazyMonoSingleton<TaskSingleton>.Instance
                 .OpenUIForm(uiFormAssetName, uiGroup, 60, pauseCoveredUIForm, onStart)
                 .ContinueWith(t =>
@@ -277,6 +277,8 @@ namespace SolraDor
                         if (!taskInfo.IsSuccess)
                         {
                             Log.Error("Open ui form {0} failure, message: {1}.", uiFormID, taskInfo.ErrorMessage);
+                            ReferencePool.Release(taskInfo);
+                            return UnityTask.FromResult<UIFormLogic>(null);
                         }
 
                         // The logic is read before the task info is released to the pool.
