@@ -198,6 +198,7 @@ namespace SolraDor
             {
                 if (_calCheck)
                 {
+                    _calCheck = false;
                     OnOneKeyCalCompleted.Invoke(OnKeyCalStatus.NoneAck);
                 }
 
@@ -652,6 +653,7 @@ namespace SolraDor
                     {
                         if (_calStart)
                         {
+                            _calStart = false;
                             OnOneKeyCalCompleted.Invoke(OnKeyCalStatus.NoneAck);
                         }
 
