@@ -1057,6 +1057,7 @@ namespace SolraDor
                     Log.Error($"当前步骤为：{_commStep},不能执行重新发送命令的回调。");
                     break;
                 case UWBCommStep.ResetStep:
+                    SendFlagCmd(_packageCmdList.Count, 3);
                     break;
                 case UWBCommStep.StartStep:
                     SendFlagCmd(_packageCmdList.Count, 1);

@@ -52,13 +52,15 @@ namespace SolraDor.Tests
             using var run = new ProgramRun();
             using var relay = new Device("uwb", "4");
             relay.Send("noack page");
+            relay.Send("noack flag3");
+            relay.SendAt(run, "wait 4.25", "ack flag3");
             relay.SendAt(run, "wait 4.5", "ack page");
-            string output = run.Run(OpenCase(run), StartUwb, "click SendTaskBtn", "wait 5", "wait 4.5", "click SendTaskBtn", "wait 6", "show");
+            string output = run.Run(OpenCase(run), StartUwb, "click SendTaskBtn", "wait 0.75", "wait 4.25", "wait 4.5", "click SendTaskBtn", "wait 6", "show");
 
             string failed = After(output, "click SendTaskBtn"), sent = After(failed, "wait 4.5");
             failed = failed.Substring(0, failed.Length - sent.Length);
-            // Reset (the relay's status was not Normal), start and drone ids were acked; the page was sent
-            // and resent Timer.ResendMaxTimes times, then the upload failed.
+            // Reset (the relay's status was not Normal; its first two sends went unanswered, so it was resent),
+            // start and drone ids were acked; the page was sent and resent Timer.ResendMaxTimes times, then the upload failed.
             Assert.Contains("[form] TipShowForm: \"Started sending the formation task!\"", failed);
             Assert.Contains("重新发送命令，times:3", failed);
             Assert.DoesNotContain("重新发送命令，times:4", failed);
@@ -67,7 +69,7 @@ namespace SolraDor.Tests
             // Sent again with the relay acking every step: no reset now, and the drones' check codes pass.
             Assert.Contains("[form] TipShowForm: \"Formation task sent!\"", sent);
             Assert.Matches("Checksum +clickable \"4\"", sent);
-            Assert.Equal(1, Count(relay.Output, "relay: reset, status normal"));
+            Assert.Equal(3, Count(relay.Output, "relay: reset, status normal"));
             Assert.Equal(2, Count(relay.Output, "relay: upload of 4 drones opened"));
             Assert.Contains("relay: upload complete, 20 packages for 4 drones", relay.Output);
             for (int id = 1; id <= 4; id++) Assert.Equal(1, Count(relay.Output, $"drone {id}: 5 task items"));
