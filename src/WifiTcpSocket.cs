@@ -449,8 +449,12 @@ namespace SolraDor
             {
                 // The index is taken and its type recorded before SendMsg, so a completion that is
                 // queued at once can still find its type.
-                int cmdIndex = GetCommandIndex();
-                _sendingCmdTypeDic[cmdIndex] = commandType;
+                int cmdIndex;
+                lock (_sendingCmdTypeDic)
+                {
+                    cmdIndex = GetCommandIndex();
+                    _sendingCmdTypeDic[cmdIndex] = commandType;
+                }
                 // A send that throws leaves its type entry in _sendingCmdTypeDic, because no
                 // outcome arrives to remove it.
                 connect.SendMsg(cmdIndex, command);
@@ -670,7 +674,14 @@ namespace SolraDor
         {
             // Each index is handled once and then removed, so a repeated outcome for the same
             // index returns None.
-            if (_sendingCmdTypeDic.TryGetValue(index, out var cmdType))
+            CommandType cmdType;
+            bool found;
+            lock (_sendingCmdTypeDic)
+            {
+                found = _sendingCmdTypeDic.TryGetValue(index, out cmdType);
+            }
+
+            if (found)
             {
                 switch (cmdType)
                 {
@@ -690,7 +701,10 @@ namespace SolraDor
 
                 // Init and other command types are only removed from the map here and raise no
                 // event.
-                _sendingCmdTypeDic.Remove(index);
+                lock (_sendingCmdTypeDic)
+                {
+                    _sendingCmdTypeDic.Remove(index);
+                }
 
                 return cmdType;
             }
@@ -858,7 +872,10 @@ namespace SolraDor
         private int GetCommandIndex()
         {
             // Pre-increment, so the first index is 1 and 0 is never used.
-            return ++_cmdIndex;
+            lock (_sendingCmdTypeDic)
+            {
+                return ++_cmdIndex;
+            }
         }
 
         /// <summary>
@@ -958,7 +975,10 @@ namespace SolraDor
             _sendingFormationCmd = false;
             _sendingFormationCmdDic.Clear();
             _waitingSendFormationCmdDic.Clear();
-            _sendingCmdTypeDic.Clear();
+            lock (_sendingCmdTypeDic)
+            {
+                _sendingCmdTypeDic.Clear();
+            }
         }
 
         /// <summary>
