@@ -776,8 +776,8 @@ namespace SolraDor
         {
             Vector3Int newTargetVector3Int = (startVector3 + deltaVector3).ToCommandVector3Int();
             int pointX = newTargetVector3Int.x;
-            int pointY = newTargetVector3Int.z;
-            int targetHeight = newTargetVector3Int.y;
+            int pointY = newTargetVector3Int.y;
+            int targetHeight = newTargetVector3Int.z;
             BaseCmdData newCmdData = new AroundHCmdData(aroundHCmdContent.delayTime, pointX, pointY, targetHeight, aroundHCmdContent.isClockwise,
                 aroundHCmdContent.isLocked);
             return new OrdinaryCmdCopied
@@ -795,8 +795,8 @@ namespace SolraDor
         {
             Vector3Int newTargetVector3Int = (startVector3 + deltaVector3).ToCommandVector3Int();
             int pointX = newTargetVector3Int.x;
-            int pointY = newTargetVector3Int.z;
-            int targetHeight = newTargetVector3Int.y;
+            int pointY = newTargetVector3Int.y;
+            int targetHeight = newTargetVector3Int.z;
             BaseCmdData newCmdData = new AroundDCmdData(aroundDCmdContent.delayTime, pointX, pointY, targetHeight, aroundDCmdContent.isClockwise, aroundDCmdContent.degree,
                 aroundDCmdContent.isLocked);
             return new OrdinaryCmdCopied
