@@ -180,6 +180,7 @@ namespace SolraDor
             {
                 _audioSource.clip = data.AudioClip;
                 _audioSource.volume = volume;
+                _audioTime = 0f;
             }
         }
         
@@ -189,6 +190,7 @@ namespace SolraDor
             {
                 _cutAudioSource.clip = data.AudioClip;
                 _cutAudioSource.volume = volume;
+                _cutAudioTime = 0f;
                 data.InitOrgData();
             }
         }
@@ -233,12 +235,14 @@ namespace SolraDor
         public void Pause()
         {
             _audioSource.Pause();
+            _audioTime = _audioSource.time;
             _audioIsPlaying = false;
         }
         
         public void PauseCut()
         {
             _cutAudioSource.Pause();
+            _cutAudioTime = _cutAudioSource.time;
             _cutAudioIsPlaying = false;
         }
 
