@@ -308,11 +308,14 @@ namespace SyriLia.Commun
             {
                 // Runs whether the send succeeded or failed, so one failed message does not stall
                 // the messages queued after it.
-                _sending = false;
-                if (!_sending && _sendQueue.Count > 0)
+                lock (_sendQueue)
                 {
-                    msgPack = _sendQueue.Dequeue();
-                    _sending = BeginSendAsync(msgPack);
+                    _sending = false;
+                    if (!_sending && _sendQueue.Count > 0)
+                    {
+                        msgPack = _sendQueue.Dequeue();
+                        _sending = BeginSendAsync(msgPack);
+                    }
                 }
             }
         }
