@@ -136,7 +136,7 @@ namespace SyriLia.Commun
         /// <summary>
         /// Reports a socket error, or parses the received bytes, and then always re-arms the next
         /// receive, so the loop runs until the socket closes; a synchronous completion is handled
-        /// by calling itself again.
+        /// on the thread pool, so steady traffic does not deepen the stack.
         /// </summary>
         private void ReceiveAsyncCompleted(object sender, SocketAsyncEventArgs e)
         {
@@ -160,7 +160,7 @@ namespace SyriLia.Commun
             {
                 if (!_socket.ReceiveFromAsync(e))
                 {
-                    ReceiveAsyncCompleted(_socket, _asyncReceiveEventArgs);
+                    ThreadPool.QueueUserWorkItem(_ => ReceiveAsyncCompleted(_socket, e));
                 }
             }
             catch (ObjectDisposedException)
