@@ -1412,7 +1412,18 @@ namespace SyriLia.UnityTasks
                 }
                 // The handle from Post is kept so SetCanceled can cancel this coroutine through
                 // the scheduler.
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_unityTask, arg), _ =>
+                IEnumerator routine;
+                try
+                {
+                    routine = continuation(p_unityTask, arg);
+                }
+                catch (Exception exception)
+                {
+                    unityTask.SetException(exception);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(routine, _ =>
                 {
                     // The coroutine's end completes the task. The callback's object value is not
                     // used in this non-generic form.
@@ -1480,7 +1491,18 @@ namespace SyriLia.UnityTasks
                 }
                 // The scheduler hands the coroutine's result back as object, and the callback
                 // converts it to T.
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_unityTask), result =>
+                IEnumerator routine;
+                try
+                {
+                    routine = continuation(p_unityTask);
+                }
+                catch (Exception exception)
+                {
+                    unityTask.SetException(exception);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(routine, result =>
                 {
                     try
                     {
@@ -1561,7 +1583,18 @@ namespace SyriLia.UnityTasks
                     return;
                 }
                 // The Post handle allows SetCanceled to cancel the coroutine later.
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_unityTask, arg), result =>
+                IEnumerator routine;
+                try
+                {
+                    routine = continuation(p_unityTask, arg);
+                }
+                catch (Exception exception)
+                {
+                    unityTask.SetException(exception);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(routine, result =>
                 {
                     try
                     {

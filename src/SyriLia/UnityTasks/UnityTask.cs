@@ -2496,9 +2496,20 @@ namespace SyriLia.UnityTasks
                 }
 
                 // The coroutine is created inside the wrapper only after the source completes, so
-                // this task's HashCode stays null until then; if creating it throws, nothing here
-                // catches the exception.
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_unityTask), (_) =>
+                // this task's HashCode stays null until then; if creating it throws, the task
+                // faults.
+                IEnumerator routine;
+                try
+                {
+                    routine = continuation(p_unityTask);
+                }
+                catch (Exception exception)
+                {
+                    unityTask.SetException(exception);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(routine, (_) =>
                 {
                     // The reported value is ignored and 0 is recorded as the completion marker.
                     unityTask.SetResult(0);
@@ -2552,7 +2563,18 @@ namespace SyriLia.UnityTasks
                     return;
                 }
 
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_unityTask, arg), (_) =>
+                IEnumerator routine;
+                try
+                {
+                    routine = continuation(p_unityTask, arg);
+                }
+                catch (Exception exception)
+                {
+                    unityTask.SetException(exception);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(routine, (_) =>
                 {
                     unityTask.SetResult(0);
                     register.Dispose();
@@ -2606,7 +2628,18 @@ namespace SyriLia.UnityTasks
                     return;
                 }
 
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_unityTask), (result) =>
+                IEnumerator routine;
+                try
+                {
+                    routine = continuation(p_unityTask);
+                }
+                catch (Exception exception)
+                {
+                    unityTask.SetException(exception);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(routine, (result) =>
                 {
                     try
                     {
@@ -2671,7 +2704,18 @@ namespace SyriLia.UnityTasks
                     return;
                 }
                 
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_unityTask, arg), (result) =>
+                IEnumerator routine;
+                try
+                {
+                    routine = continuation(p_unityTask, arg);
+                }
+                catch (Exception exception)
+                {
+                    unityTask.SetException(exception);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(routine, (result) =>
                 {
                     try
                     {

@@ -1987,7 +1987,18 @@ namespace SyriLia.UnityTasks
                 // The enumerator is created when Do runs, not when this method is called. Any work
                 // continuation does before returning the enumerator happens inside the posted
                 // action.
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_task), (_) =>
+                IEnumerator coroutine;
+                try
+                {
+                    coroutine = continuation(p_task);
+                }
+                catch (Exception e)
+                {
+                    unityTask.SetException(e);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(coroutine, (_) =>
                 {
                     unityTask.SetResult(0);
                     register.Dispose();
@@ -2051,7 +2062,18 @@ namespace SyriLia.UnityTasks
                 }
                 // The value returned by Post is stored on unityTask in the same way as in the
                 // argument-free coroutine overloads.
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_task, arg), (_) =>
+                IEnumerator coroutine;
+                try
+                {
+                    coroutine = continuation(p_task, arg);
+                }
+                catch (Exception e)
+                {
+                    unityTask.SetException(e);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(coroutine, (_) =>
                 {
                     unityTask.SetResult(0);
                     register.Dispose();
@@ -2115,7 +2137,18 @@ namespace SyriLia.UnityTasks
                 }
                 // unityTask succeeds with 0 only when the callback runs; until then it can still
                 // be cancelled through the token.
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_task, arg), (_) =>
+                IEnumerator coroutine;
+                try
+                {
+                    coroutine = continuation(p_task, arg);
+                }
+                catch (Exception e)
+                {
+                    unityTask.SetException(e);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(coroutine, (_) =>
                 {
                     unityTask.SetResult(0);
                     register.Dispose();
@@ -2276,7 +2309,18 @@ namespace SyriLia.UnityTasks
                 }
                 // The callback's value, not the source task's TResult, is what is cast to
                 // TNewResult.
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_task), result =>
+                IEnumerator coroutine;
+                try
+                {
+                    coroutine = continuation(p_task);
+                }
+                catch (Exception e)
+                {
+                    unityTask.SetException(e);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(coroutine, result =>
                 {
                     try
                     {
@@ -2351,9 +2395,20 @@ namespace SyriLia.UnityTasks
                     register.Dispose();
                     return;
                 }
-                // A failed cast inside the callback faults unityTask. A failure while building the
-                // enumerator happens before Post is called.
-                unityTask.HashCode = UnityTaskScheduler.Post(continuation(p_task, arg), result =>
+                // A failed cast inside the callback faults unityTask, and so does a failure while
+                // building the enumerator, before Post is called.
+                IEnumerator coroutine;
+                try
+                {
+                    coroutine = continuation(p_task, arg);
+                }
+                catch (Exception e)
+                {
+                    unityTask.SetException(e);
+                    register.Dispose();
+                    return;
+                }
+                unityTask.HashCode = UnityTaskScheduler.Post(coroutine, result =>
                 {
                     try
                     {
