@@ -973,6 +973,7 @@ namespace SolraDor
                 _vfxTransform.localScale = shapeItemData.Scale;
                 _vfxTransform.localEulerAngles = shapeItemData.EulerAngle;
                 _textMesh.text = string.Empty;
+                _isSelected = false;
                 
                 var texture = shapeItemData.ShapeTexture;
                 SetTiling(texture.TilingX, texture.TilingY);
