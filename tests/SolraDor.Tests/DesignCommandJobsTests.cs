@@ -84,7 +84,12 @@ namespace SolraDor.Tests
                 "type CommandForm/Move3DTimeInput 4", "click CmdTreeForm/LabelTxt#3", "wait 0.5",
                 "type CommandForm/RInput 255", "type CommandForm/GInput 0", "type CommandForm/BInput 0", "wait 0.5",
                 "slide TimelineForm/TimeSlider 120", "wait 0.5", "show",
-                Menu("CmdTreeForm", 6, "DeleteItem"), "show");
+                Menu("CmdTreeForm", 6, "DeleteItem"), "show",
+                // The Bezier, from (500, 1200, 300) to (500, 1300, 300), made a symmetric four-point curve, its first point 2 m over the start.
+                "click CmdTreeForm/LabelTxt#7", "wait 0.5", "choose CommandForm/BezierTypeDropdown 1", "toggle CommandForm/BezierSymmetryTog on",
+                "type CommandForm/CtrPoint1XInput 500", "type CommandForm/CtrPoint1YInput 1200", "type CommandForm/CtrPoint1ZInput 500", "wait 0.5", "show",
+                // Steps off: an Around by angle inserted after the move keeps its own point beside the move's end.
+                "click DesignMainForm/PathImg", "click PathMenu/DeltaMoveItem", Insert(5, 3), "show");
 
             string inserted = Shown(output, 1);
             foreach (string kind in new[] { "Move 3D", "Around \\(", "Around by angle", "Bezier", "Circle", "Light colour \\(27", "RGB gradient" })
@@ -102,6 +107,18 @@ namespace SolraDor.Tests
             string deleted = Shown(output, 3);
             Assert.Matches("LabelTxt#6 +text \"Around by angle \\(12.0s~17.0s\\)\"", deleted);
             Assert.Matches("TimeTxt +text \"00:12.0/00:37.0\"", deleted);
+
+            // The second control point mirrors the first through the curve's middle: start + end - first.
+            string symmetric = Shown(output, 4);
+            Assert.Matches("CtrPoint2XInput +input \"500\"", symmetric);
+            Assert.Matches("CtrPoint2YInput +input \"1300\"", symmetric);
+            Assert.Matches("CtrPoint2ZInput +input \"100\"", symmetric);
+
+            // The point is (1, 1) m beside the move's end (500, 1000, 300), at its height.
+            string aroundD = Shown(output, 5);
+            Assert.Matches("AroundDXInput +input \"600\"", aroundD);
+            Assert.Matches("AroundDYInput +input \"1100\"", aroundD);
+            Assert.Matches("AroundDHeightInput +input \"300\"", aroundD);
         }
 
         [Fact]
@@ -143,7 +160,15 @@ namespace SolraDor.Tests
                 Menu("PackTreeForm", 3, "CmdItemPrefab#4"), Menu("PackTreeForm", 2, "CopyItem"), Menu("PackTreeForm", 4, "BatPasteAsNewItem"),
                 "click DroneTreeForm/DronePrefab/LabelTxt#2", "wait 1", "click CmdTreeForm/LabelTxt#5", "wait 1", "show",
                 Menu("PackTreeForm", 4, "BatDeleteItem"), "click DroneTreeForm/DronePrefab/LabelTxt", "wait 1",
-                "click CmdTreeForm/LabelTxt#6", "wait 1", "show");
+                "click CmdTreeForm/LabelTxt#6", "wait 1", "show",
+                // Drone 3 gets the pack too and drone 1's keeps one move; a batch delete of drone 2's first move
+                // takes the first move of drone 3's and leaves drone 1's, all of whose moves it matches.
+                Menu("CmdTreeForm", 6, "CopyItem"), "click DroneTreeForm/DronePrefab/LabelTxt#3", "wait 1", Menu("CmdTreeForm", 4, "PasteAsNewItem"),
+                "click DroneTreeForm/DronePrefab/LabelTxt", "wait 1", "click CmdTreeForm/LabelTxt#6", "wait 1",
+                Menu("PackTreeForm", 3, "DeleteItem"), Menu("PackTreeForm", 3, "DeleteItem"),
+                "click DroneTreeForm/DronePrefab/LabelTxt#2", "wait 1", "click CmdTreeForm/LabelTxt#5", "wait 1", Menu("PackTreeForm", 2, "BatDeleteItem"),
+                "click DroneTreeForm/DronePrefab/LabelTxt#3", "wait 1", "click CmdTreeForm/LabelTxt#5", "wait 1", "show",
+                "click DroneTreeForm/DronePrefab/LabelTxt", "wait 1", "click CmdTreeForm/LabelTxt#6", "wait 1", "show");
 
             // The copied move goes 425 cm along x; pasting its value gives the next move the same step.
             string pastedValue = Shown(output, 1);
@@ -160,6 +185,12 @@ namespace SolraDor.Tests
             string batchDeleted = Shown(output, 5);
             Assert.Equal("Commands of drone 1", Rows(batchDeleted, "CmdTreeForm")[0]);
             Assert.Equal(new[] { "Package", "Move", "Move", "Move" }, Rows(batchDeleted, "PackTreeForm").Select(r => r.Split(' ')[0]));
+            string third = Shown(output, 6);
+            Assert.Equal("Commands of drone 3", Rows(third, "CmdTreeForm")[0]);
+            Assert.Equal(new[] { "Package", "Move 3D (8.0s~11.0s)", "Move 3D (11.0s~14.0s)" }, Rows(third, "PackTreeForm"));
+            string kept = Shown(output, 7);
+            Assert.Equal("Package (11.0s~14.0s)", Rows(kept, "CmdTreeForm")[5]);
+            Assert.Equal(new[] { "Package", "Move 3D (11.0s~14.0s)" }, Rows(kept, "PackTreeForm"));
         }
 
         [Fact]
@@ -177,7 +208,11 @@ namespace SolraDor.Tests
                 // A move deleted after a move, then one deleted after a pack, come back in place with the show's length.
                 Insert(5, 1), Insert(6, 1), Menu("CmdTreeForm", 6, "DeleteItem"), "key LeftControl Z", "wait 1", "show",
                 "click CmdTreeForm/LabelTxt#5", "click CmdTreeForm/LabelTxt#6 LeftShift", Menu("CmdTreeForm", 6, "PackageItem"),
-                Menu("CmdTreeForm", 6, "DeleteItem"), "key LeftControl Z", "wait 1", "show", "click DesignMainForm/RedoBtn", "wait 1", "show");
+                Menu("CmdTreeForm", 6, "DeleteItem"), "key LeftControl Z", "wait 1", "show", "click DesignMainForm/RedoBtn", "wait 1", "show",
+                // The pack and a move in it are selected, deselected with the button and selected again by undo.
+                "click CmdTreeForm/LabelTxt#5", "wait 0.5", "click PackTreeForm/LabelTxt#2 LeftControl", "wait 0.5",
+                "click CmdTreeForm/DeselectBtn", "wait 0.5", "key LeftControl Z", "wait 1", "show",
+                "click PackTreeForm/LabelTxt#2 LeftControl", "wait 0.5", "show");
 
             // Ctrl-click adds a second command, so the single-command panel closes; a click selects one again.
             Assert.Matches("LabelTxt#6 LeftControl\\n\\[form\\] CommandForm closed", output);
@@ -197,6 +232,13 @@ namespace SolraDor.Tests
             Assert.Matches("TimeTxt +text \"00:00.0/00:22.0\"", Shown(output, 8));
             Assert.StartsWith("Land (14.0s~19.0s)", Rows(Shown(output, 9), "CmdTreeForm")[5]);
             Assert.Matches("TimeTxt +text \"00:00.0/00:19.0\"", Shown(output, 9));
+            string reselected = Shown(output, 10);
+            Assert.Matches("PackTreeForm:(\n  .*)*\n  TreeView/ItemPrefab/ColorImg#2 +image #3D3D3D", reselected);
+            Assert.Contains("Move3DXInput", reselected);
+            // A Ctrl-click then deselects the move: only the pack stays selected, so the command panel closes.
+            string deselected = Shown(output, 11);
+            Assert.Matches("PackTreeForm:(\n  .*)*\n  TreeView/ItemPrefab/ColorImg#2 +image #525352", deselected);
+            Assert.DoesNotContain("CommandForm:", deselected);
         }
 
         [Fact]
