@@ -1,9 +1,0 @@
-/*
- * Exposes the USBCmd that USB acknowledgement data carries.
- */
-namespace SolraDor
-{
-    public interface IUSBAckData {
-		USBCmd USBCmd{ get;}
-	}
-}

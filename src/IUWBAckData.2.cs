@@ -1,9 +1,0 @@
-/*
- * Exposes the UWBCmd that UWB acknowledgement data carries.
- */
-namespace SolraDor
-{
-    public interface IUWBAckData {
-        UWBCmd UWBCmd { get; }
-    }
-}
