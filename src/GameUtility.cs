@@ -687,9 +687,7 @@ namespace SolraDor
             }
 
             // The last element, delete, is the constant true for every type this method accepts.
-            var max = (moveUp, moveDown, addBefore, addAfter, copyPaste, edit, true);
-
-            return max;
+            return (moveUp, moveDown, addBefore, addAfter, copyPaste, edit, true);
         }
         
         /// <summary>
