@@ -270,7 +270,7 @@ namespace SolraDor
             // 半径
             var radius = Vector3.Distance(center, pointOnCircle);
             // 控制点
-            var controlPointLeng = 0.55191505f * radius;
+            var controlPointLength = 0.55191505f * radius;
         
             // The handle length 0.55191505 × radius above is the common factor for approximating a
             // quarter circle with one cubic Bezier. The reference point here is built and turned
@@ -295,7 +295,7 @@ namespace SolraDor
             var down = new Vector2(0, -radius);
             var left = new Vector2(-radius, 0);
             // 8个控制点
-            var bezier2Ds = GetBezierPoints(up, right, down, left, controlPointLeng);
+            var bezier2Ds = GetBezierPoints(up, right, down, left, controlPointLength);
             // Segment end points in 3D, in the order right, down, left, up.
             var bezier3Ds = new[]
             {
@@ -304,7 +304,7 @@ namespace SolraDor
                 Convert2DPointTo3D(left, localMatrix),
                 Convert2DPointTo3D(up, localMatrix),
             };
-            var beizers = bezier2Ds
+            var beziers = bezier2Ds
                 .Select(point2D => Convert2DPointTo3D(point2D, localMatrix))
                 .ToArray();
             // Each segment runs from one end point to the next, using the pair of handles
@@ -313,29 +313,29 @@ namespace SolraDor
             var bezier3Down = new Bezier3D
             {
                 startPoint = bezier3Ds[0],
-                controlPoint1 = beizers[0],
-                controlPoint2 = beizers[1],
+                controlPoint1 = beziers[0],
+                controlPoint2 = beziers[1],
                 endPoint = bezier3Ds[1],
             };
             var bezier3Left = new Bezier3D
             {
                 startPoint = bezier3Ds[1],
-                controlPoint1 = beizers[2],
-                controlPoint2 = beizers[3],
+                controlPoint1 = beziers[2],
+                controlPoint2 = beziers[3],
                 endPoint = bezier3Ds[2],
             };
             var bezier3Up = new Bezier3D
             {
                 startPoint = bezier3Ds[2],
-                controlPoint1 = beizers[4],
-                controlPoint2 = beizers[5],
+                controlPoint1 = beziers[4],
+                controlPoint2 = beziers[5],
                 endPoint = bezier3Ds[3],
             };
             var bezier3Right = new Bezier3D
             {
                 startPoint = bezier3Ds[3],
-                controlPoint1 = beizers[6],
-                controlPoint2 = beizers[7],
+                controlPoint1 = beziers[6],
+                controlPoint2 = beziers[7],
                 endPoint = bezier3Ds[0],
             };
             return new[]

@@ -629,9 +629,9 @@ namespace SolraDor
         /// </summary>
         private TreeViewItem GetSelectedViewItem()
         {
-            var dronID = _pickController.SelectedDroneID;
+            var droneID = _pickController.SelectedDroneID;
             var shapeID = _pickController.SelectedShapeID;
-            if (_droneItemDic.TryGetValue(dronID, out var droneItem))
+            if (_droneItemDic.TryGetValue(droneID, out var droneItem))
             {
                 return droneItem.TreeViewItem;
             }

@@ -401,10 +401,10 @@ namespace SolraDor
         private void ImportCase()
         {
             LocalizationComponent localizationComponent = GameEntry.LocalizationComponent;
-            string dialogTile = localizationComponent.GetString("Other.Windows.DialogTitle.ImportCase");
+            string dialogTitle = localizationComponent.GetString("Other.Windows.DialogTitle.ImportCase");
             // The dialog is filtered to "json"; a null or empty path is treated as a cancel and
             // only shows a tip.
-            string inputFile = FileDialogForWindows.OpenFileDialog(dialogTile, "json");
+            string inputFile = FileDialogForWindows.OpenFileDialog(dialogTitle, "json");
             if (inputFile.IsNullOrEmpty())
             {
                 string message = localizationComponent.GetString(MessageType.CancelImportCase);
@@ -412,13 +412,13 @@ namespace SolraDor
                 return;
             }
             string msg = localizationComponent.GetString(MessageType.IsLoading);
-            UIComponent uiComponet = GameEntry.UIComponent;
+            UIComponent uiComponent = GameEntry.UIComponent;
             // The loading overlay is shown before the import task starts, and EndLoading is the
             // first step of the continuation, so it is dismissed on failure as well as on success.
-            uiComponet.ShowLoading(msg);
+            uiComponent.ShowLoading(msg);
             GameEntry.ExecuteCaseComponent.ImportCaseTask(inputFile).ContinueToForeground(task => 
             {
-                uiComponet.EndLoading();
+                uiComponent.EndLoading();
                 if (task.IsFaulted)
                 {
                     msg = localizationComponent.GetString(MessageType.ImportCaseFail);

@@ -203,9 +203,9 @@ namespace SolraDor
             // the first, so the seam has its own vertex. For example, 10 slices give 11 vertices
             // per ring at 36-degree steps.
             int numStackRings = numStacks + 1;
-            int numSliceVerteces = numSlices + 1;
+            int numSliceVertices = numSlices + 1;
 
-            int numVertices = numStackRings * numSliceVerteces;
+            int numVertices = numStackRings * numSliceVertices;
             // Tracks the final vertex total so GetFilledColorArray makes exactly one colour per
             // vertex. Each cap that is built adds its own count.
             int numFinalVertices = numVertices;
@@ -227,21 +227,21 @@ namespace SolraDor
             //Virtices for mid Cylinder Wall
             for (int stack = 0; stack < numStackRings; ++stack)
             {
-                // The lerp factor curPlaneHeigth / height runs from 0 to 1 across the stacks. For
+                // The lerp factor curPlaneHeight / height runs from 0 to 1 across the stacks. For
                 // height 10000 and 10 stacks the rings sit at 0, 1000, ... 10000, and equal radii
                 // give a straight tube.
-                float curPlaneHeigth = bottomCenter.y + stack * StackRingHeight;
-                float curPlaneRadius = Mathf.Lerp(bottomRadius, topRadius, curPlaneHeigth / topCenter.y);
+                float curPlaneHeight = bottomCenter.y + stack * StackRingHeight;
+                float curPlaneRadius = Mathf.Lerp(bottomRadius, topRadius, curPlaneHeight / topCenter.y);
 
                 //Make Ring
-                for (int curSlice = 0; curSlice < numSliceVerteces; ++curSlice)
+                for (int curSlice = 0; curSlice < numSliceVertices; ++curSlice)
                 {
                     float curSliceAngle = curSlice * sliceAngleDegrees;
                     // Wall normals point straight out from the axis, with no tilt for the slope
                     // when the two radii differ.
                     Vector3 vertDir = new Vector3(Mathf.Cos(curSliceAngle * Mathf.Deg2Rad), 0.0f, Mathf.Sin(curSliceAngle * Mathf.Deg2Rad)).normalized;
                     normals[curVert] = vertDir;
-                    vertices[curVert] = bottomCenter + topBottomDirection * curPlaneHeigth + vertDir * curPlaneRadius;
+                    vertices[curVert] = bottomCenter + topBottomDirection * curPlaneHeight + vertDir * curPlaneRadius;
                     ++curVert;
                 }
             }
@@ -257,20 +257,20 @@ namespace SolraDor
             int[] outputTriangles = new int[numSlices * numStacks * 3 * 2];
             for (int stack = 0; stack < numStackRings - 1; ++stack)
             {
-                for (int curSlice = 0; curSlice < numSliceVerteces - 1; ++curSlice)
+                for (int curSlice = 0; curSlice < numSliceVertices - 1; ++curSlice)
                 {
-                    // Index of the quad's lower-left vertex. Adding numSliceVerteces steps to the
+                    // Index of the quad's lower-left vertex. Adding numSliceVertices steps to the
                     // same slice on the next ring up; adding 1 steps to the next slice.
-                    int curRingOffset = stack * numSliceVerteces + curSlice;
+                    int curRingOffset = stack * numSliceVertices + curSlice;
 
                     //Triangle one
                     outputTriangles[curTris++] = curRingOffset;
-                    outputTriangles[curTris++] = curRingOffset + numSliceVerteces;
+                    outputTriangles[curTris++] = curRingOffset + numSliceVertices;
                     outputTriangles[curTris++] = curRingOffset + 1;
 
                     //Triangle two
-                    outputTriangles[curTris++] = curRingOffset + numSliceVerteces;
-                    outputTriangles[curTris++] = curRingOffset + numSliceVerteces + 1;
+                    outputTriangles[curTris++] = curRingOffset + numSliceVertices;
+                    outputTriangles[curTris++] = curRingOffset + numSliceVertices + 1;
                     outputTriangles[curTris++] = curRingOffset + 1;
                 }
             }
@@ -280,9 +280,9 @@ namespace SolraDor
             if (uvIsSensible)
             {
                 int BottomCapSpokesCount = numBottomCapRings + 1;
-                int BottomCapSliceVertecesCount = numSlices + 1;
+                int BottomCapSliceVerticesCount = numSlices + 1;
 
-                int numBottomCapVertices = BottomCapSpokesCount * BottomCapSliceVertecesCount;
+                int numBottomCapVertices = BottomCapSpokesCount * BottomCapSliceVerticesCount;
                 numFinalVertices += numBottomCapVertices;
                 curVert = 0;
 
@@ -296,7 +296,7 @@ namespace SolraDor
                     // ring, the second ring collapses onto the centre point.
                     float curPlaneRadius = Mathf.Lerp(bottomRadius, 0.0f, (float)curRing / (BottomCapSpokesCount - 1));
 
-                    for (int curSlice = 0; curSlice < BottomCapSliceVertecesCount; ++curSlice)
+                    for (int curSlice = 0; curSlice < BottomCapSliceVerticesCount; ++curSlice)
                     {
                         float curSliceAngle = curSlice * sliceAngleDegrees;
                         Vector3 vertDir = new Vector3(Mathf.Cos(curSliceAngle * Mathf.Deg2Rad), 0.0f, Mathf.Sin(curSliceAngle * Mathf.Deg2Rad)).normalized;
@@ -320,19 +320,19 @@ namespace SolraDor
                 int[] outputBottomCapTriangles = new int[numSlices * numBottomCapRings * 3 * 2];
                 for (int spoke = 0; spoke < BottomCapSpokesCount - 1; ++spoke)
                 {
-                    for (int curSlice = 0; curSlice < BottomCapSliceVertecesCount - 1; ++curSlice)
+                    for (int curSlice = 0; curSlice < BottomCapSliceVerticesCount - 1; ++curSlice)
                     {
-                        int curRingOffset = bottomCapFirstVertIndex + spoke * BottomCapSliceVertecesCount + curSlice;
+                        int curRingOffset = bottomCapFirstVertIndex + spoke * BottomCapSliceVerticesCount + curSlice;
 
                         //Triangle one
                         outputBottomCapTriangles[curTris++] = curRingOffset;
                         outputBottomCapTriangles[curTris++] = curRingOffset + 1;
-                        outputBottomCapTriangles[curTris++] = curRingOffset + BottomCapSliceVertecesCount;
+                        outputBottomCapTriangles[curTris++] = curRingOffset + BottomCapSliceVerticesCount;
 
                         //Triangle two
-                        outputBottomCapTriangles[curTris++] = curRingOffset + BottomCapSliceVertecesCount;
+                        outputBottomCapTriangles[curTris++] = curRingOffset + BottomCapSliceVerticesCount;
                         outputBottomCapTriangles[curTris++] = curRingOffset + 1;
-                        outputBottomCapTriangles[curTris++] = curRingOffset + BottomCapSliceVertecesCount + 1;
+                        outputBottomCapTriangles[curTris++] = curRingOffset + BottomCapSliceVerticesCount + 1;
                     }
                 }
 
@@ -343,9 +343,9 @@ namespace SolraDor
             if (hasTopUVs)
             {
                 int TopCapSpokesCount = numTopCapRings + 1;
-                int TopCapSliceVertecesCount = numSlices + 1;
+                int TopCapSliceVerticesCount = numSlices + 1;
 
-                int numTopCapVertices = TopCapSpokesCount * TopCapSliceVertecesCount;
+                int numTopCapVertices = TopCapSpokesCount * TopCapSliceVerticesCount;
                 numFinalVertices += numTopCapVertices;
                 curVert = 0;
 
@@ -359,7 +359,7 @@ namespace SolraDor
                     // at the rim.
                     float curPlaneRadius = Mathf.Lerp(topRadius, 0.0f, (float)curRing / (TopCapSpokesCount - 1));
 
-                    for (int curSlice = 0; curSlice < TopCapSliceVertecesCount; ++curSlice)
+                    for (int curSlice = 0; curSlice < TopCapSliceVerticesCount; ++curSlice)
                     {
                         float curSliceAngle = curSlice * sliceAngleDegrees;
                         Vector3 vertDir = new Vector3(Mathf.Cos(curSliceAngle * Mathf.Deg2Rad), 0.0f, Mathf.Sin(curSliceAngle * Mathf.Deg2Rad)).normalized;
@@ -378,18 +378,18 @@ namespace SolraDor
                 int[] outputTopCapTriangles = new int[numSlices * numTopCapRings * 3 * 2];
                 for (int spoke = 0; spoke < TopCapSpokesCount - 1; ++spoke)
                 {
-                    for (int curSlice = 0; curSlice < TopCapSliceVertecesCount - 1; ++curSlice)
+                    for (int curSlice = 0; curSlice < TopCapSliceVerticesCount - 1; ++curSlice)
                     {
-                        int curRingOffset = topCapFirstVertIndex + spoke * TopCapSliceVertecesCount + curSlice;
+                        int curRingOffset = topCapFirstVertIndex + spoke * TopCapSliceVerticesCount + curSlice;
 
                         //Triangle one
                         outputTopCapTriangles[curTris++] = curRingOffset;
-                        outputTopCapTriangles[curTris++] = curRingOffset + TopCapSliceVertecesCount;
+                        outputTopCapTriangles[curTris++] = curRingOffset + TopCapSliceVerticesCount;
                         outputTopCapTriangles[curTris++] = curRingOffset + 1;
 
                         //Triangle two
-                        outputTopCapTriangles[curTris++] = curRingOffset + TopCapSliceVertecesCount;
-                        outputTopCapTriangles[curTris++] = curRingOffset + TopCapSliceVertecesCount + 1;
+                        outputTopCapTriangles[curTris++] = curRingOffset + TopCapSliceVerticesCount;
+                        outputTopCapTriangles[curTris++] = curRingOffset + TopCapSliceVerticesCount + 1;
                         outputTopCapTriangles[curTris++] = curRingOffset + 1;
                     }
                 }

@@ -1392,12 +1392,12 @@ namespace SolraDor
         /// inactive, so nothing shows until SetShapeSelfActive and SetKeyPointSelfActive are both
         /// called with true.
         /// </summary>
-        public IEnumerator LoadPointItemsCor((int shapceID, BaseShape shape, Func<Vector3, Vector3> transformPointFunc)[] tuples)
+        public IEnumerator LoadPointItemsCor((int shapeID, BaseShape shape, Func<Vector3, Vector3> transformPointFunc)[] tuples)
         {
-            var list = new List<(Transform keyPointRoot, int shapceID, BaseShape shape, Vector3[] points)>();
-            foreach (var (shapceID, shape, transformPointFunc) in tuples)
+            var list = new List<(Transform keyPointRoot, int shapeID, BaseShape shape, Vector3[] points)>();
+            foreach (var (shapeID, shape, transformPointFunc) in tuples)
             {
-                var keyPointRoot = new GameObject($"KeyPoint_{shapceID}").transform;
+                var keyPointRoot = new GameObject($"KeyPoint_{shapeID}").transform;
                 // Roots start inactive, so markers stay hidden while they are spawned over several
                 // frames.
                 keyPointRoot.SetActive(false);
@@ -1405,12 +1405,12 @@ namespace SolraDor
                 // Positions are computed before any spawning, so transformPointFunc runs for every
                 // point up front and the spawning loop only creates and places objects.
                 var points = GetTransformPoints(shape, transformPointFunc);
-                list.Add((keyPointRoot, shapceID, shape, points));
+                list.Add((keyPointRoot, shapeID, shape, points));
             }
 
             var loadedCount = 0;
             var instanceCount = 0;
-            foreach (var (keyPointRoot, shapceID, _, points) in list)
+            foreach (var (keyPointRoot, shapeID, _, points) in list)
             {
                 var keyPointItems = new List<KeyPointItem>();
                 foreach (var t in points)
@@ -1451,7 +1451,7 @@ namespace SolraDor
                 // Registration happens only after the inner loop, so a shape is absent from the
                 // dictionary while its markers are still spawning. Assigning through the indexer
                 // replaces any entry already stored under the same ID.
-                _shapePointDic[shapceID] = new KeyPoint
+                _shapePointDic[shapeID] = new KeyPoint
                 {
                     KeyPointRoot = keyPointRoot, KeyPointItems = keyPointItems, ShapeIsActive = false,
                     IsActive = false

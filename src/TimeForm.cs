@@ -265,12 +265,12 @@ namespace SolraDor
 
         private void InitTimeScales()
         {
-            var timeSacleArr = GameEntry.DataTableComponent.GetDataTable<DataRowTimeScale>().GetAllDataRows();
-            _timeScales = new float[timeSacleArr.Length];
+            var timeScaleArr = GameEntry.DataTableComponent.GetDataTable<DataRowTimeScale>().GetAllDataRows();
+            _timeScales = new float[timeScaleArr.Length];
 
-            for (int i = 0; i < timeSacleArr.Length; i++)
+            for (int i = 0; i < timeScaleArr.Length; i++)
             {
-                _timeScales[i] = timeSacleArr[i].Value;
+                _timeScales[i] = timeScaleArr[i].Value;
             }
         }
 

@@ -1071,12 +1071,12 @@ namespace SolraDor.Design
             if (!CanPointerItem() || _isDragging)
                 return;
 
-            var orginItemObject = _hoverItemObject;
-            if (orginItemObject != itemObject)
+            var originItemObject = _hoverItemObject;
+            if (originItemObject != itemObject)
             {
-                if (orginItemObject != null)
+                if (originItemObject != null)
                 {
-                    CancelHoverItem(orginItemObject);
+                    CancelHoverItem(originItemObject);
                 }
 
                 _hoverItemObject = itemObject;

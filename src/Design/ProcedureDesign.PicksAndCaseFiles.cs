@@ -57,11 +57,11 @@ namespace SolraDor.Design
             if (isSelectedDrone)
             {
                 // 获取选中的无人机配置
-                var dronedOption = _pickController.GetPickDroneOption(droneID);
+                var droneOption = _pickController.GetPickDroneOption(droneID);
                 // 设置游戏暂停
                 Pause();
                 // 打开无人机弹框界面
-                _uiController.OpenPopupForm(popupForm => { popupForm.ShowDronePopup(dronedOption); });
+                _uiController.OpenPopupForm(popupForm => { popupForm.ShowDronePopup(droneOption); });
             }
             // 没有选择
             else
@@ -69,11 +69,11 @@ namespace SolraDor.Design
                 // 单选无人机
                 _pickController.SingleSelectDrone(droneID, true);
                 // 获取选中的无人机配置
-                DroneOption dronedOption = _pickController.Option as DroneOption;
+                DroneOption droneOption = _pickController.Option as DroneOption;
                 // 设置游戏暂停
                 Pause();
                 // 打开无人机弹框界面
-                _uiController.OpenPopupForm(popupForm => { popupForm.ShowDronePopup(dronedOption); });
+                _uiController.OpenPopupForm(popupForm => { popupForm.ShowDronePopup(droneOption); });
             }
         }
 

@@ -415,9 +415,9 @@ namespace SolraDor.Design
             // private and reached through NewShapeData.
             float height = _constantComponent.CircleRingMeshHeight;
             float innerRadius = _constantComponent.CircleRingMeshInnerRadius;
-            float outerRedius = _constantComponent.CircleRingMeshOuterRadius;
+            float outerRadius = _constantComponent.CircleRingMeshOuterRadius;
             int arcNum = _constantComponent.CircleRingArcNum;
-            return new CircleRingShape(height, innerRadius, outerRedius, arcNum)
+            return new CircleRingShape(height, innerRadius, outerRadius, arcNum)
             {
                 Scale = _constantComponent.CircleRingScale,
                 Position = position,

@@ -1400,7 +1400,7 @@ namespace SyriLia.UnityTasks
             {
                 // The lambda ignores its parameter and uses the captured loop variable task, which
                 // C# 5 and later scope per iteration, so each callback refers to its own input.
-                task.ContinueWith(curretTask =>
+                task.ContinueWith(currentTask =>
                 {
                     if (isCompleted)
                     {
@@ -1433,7 +1433,7 @@ namespace SyriLia.UnityTasks
             
             foreach (UnityTask<T> task in unityTasks)
             {
-                task.ContinueWith(curretTask =>
+                task.ContinueWith(currentTask =>
                 {
                     if (isCompleted)
                     {
