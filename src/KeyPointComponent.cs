@@ -329,11 +329,11 @@ namespace SolraDor
             var p = new Vector3(0, circleRingShape.Height * 0.5f, 0);
             var r = (circleRingShape.InnerRadius + circleRingShape.OuterRadius) * 0.5f;
             var u = new Vector3(0, 0, -r) - p;
-            var ha = 360f / arcNum;
+            var angleStep = 360f / arcNum;
 
             for (var i = 0; i < arcNum; i++)
             {
-                var t = Quaternion.AngleAxis(ha * i, Vector3.up) * u + p;
+                var t = Quaternion.AngleAxis(angleStep * i, Vector3.up) * u + p;
                 points[i] = transformPointFunc(t);
             }
 
@@ -863,11 +863,11 @@ namespace SolraDor
             var p = new Vector3(0, circleRingShape.Height * 0.5f, 0);
             var r = (circleRingShape.InnerRadius + circleRingShape.OuterRadius) * 0.5f;
             var u = new Vector3(0, 0, -r) - p;
-            var ha = 360f / arcNum;
+            var angleStep = 360f / arcNum;
 
             for (var i = 0; i < arcNum; i++)
             {
-                var t = Quaternion.AngleAxis(ha * i, Vector3.up) * u + p;
+                var t = Quaternion.AngleAxis(angleStep * i, Vector3.up) * u + p;
                 keyPointItems[i].transform.position = transformPointFunc(t);
             }
         }

@@ -468,18 +468,18 @@ namespace SolraDor
             GameEntry.UIComponent.ShowConfirmCancelDialog(MessageType.WhetherDelCase, caseName,
                 () =>
                 {
-                    var exeCaseC = GameEntry.ExecuteCaseComponent;
-                    var desiCaseC = GameEntry.DesignCaseComponent;
+                    var executeCaseComponent = GameEntry.ExecuteCaseComponent;
+                    var designCaseComponent = GameEntry.DesignCaseComponent;
                     // Execute cases are checked first, matching the lookup order in OpenCase; an
                     // id found in neither component deletes nothing, yet OnSuccess still runs
                     // after confirmation.
-                    if (exeCaseC.ContainsCase(caseID))
+                    if (executeCaseComponent.ContainsCase(caseID))
                     {
-                        exeCaseC.DeleteCase(caseID);
+                        executeCaseComponent.DeleteCase(caseID);
                     }
-                    else if (desiCaseC.ContainsCase(caseID))
+                    else if (designCaseComponent.ContainsCase(caseID))
                     {
-                        desiCaseC.DeleteCase(caseID);
+                        designCaseComponent.DeleteCase(caseID);
                     }
 
                     OnSuccess?.Invoke();

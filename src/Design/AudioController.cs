@@ -1570,9 +1570,9 @@ namespace SolraDor.Design
                 }
                 else
                 {
-                    int ct = p_startTime - _constantComponent.AudioPreviewInrTime.GetStdTime();
-                    if (ct < 0) ct = 0;
-                    SetAudioCurCutTime(ct, true);
+                    int cutTime = p_startTime - _constantComponent.AudioPreviewInrTime.GetStdTime();
+                    if (cutTime < 0) cutTime = 0;
+                    SetAudioCurCutTime(cutTime, true);
                 }
             }
 
