@@ -103,7 +103,7 @@ namespace SolraDor
         /// Any extension test built on the array uses this string as written. A file is accepted
         /// under this entry only if its extension text is equal to it.
         /// </summary>
-        public const string ACC_AUDIO_SUFFIX = "aac";
+        public const string AAC_AUDIO_SUFFIX = "aac";
 
         /// <summary>
         /// This is the sixth entry in AudioSuffixes, at index 5. It is a lower-case string with no
@@ -129,7 +129,7 @@ namespace SolraDor
         public static readonly string[] AudioSuffixes = new string[]
         {
             WAV_AUDIO_SUFFIX, MP3_AUDIO_SUFFIX, OGG_AUDIO_SUFFIX,
-            FLAC_AUDIO_SUFFIX, ACC_AUDIO_SUFFIX, WMA_AUDIO_SUFFIX,
+            FLAC_AUDIO_SUFFIX, AAC_AUDIO_SUFFIX, WMA_AUDIO_SUFFIX,
             AIFF_AUDIO_SUFFIX
         };
 
