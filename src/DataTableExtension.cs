@@ -25,7 +25,7 @@ namespace SolraDor
         /// </summary>
         public static void LoadDataTable([NotNull] this DataTableComponent dataTableComponent, string dataTableName, string dataTableAssetName, object userData)
         {
-            LoadDataTable(dataTableComponent, dataTableName, dataTableAssetName, 90, userData);
+            LoadDataTable(dataTableComponent, dataTableName, dataTableAssetName, Constant.AssetPriority.DataTableAsset, userData);
         }
 
         public static void LoadDataTable(this DataTableComponent dataTableComponent, string dataTableName, string dataTableAssetName, int priority, object userData)

@@ -114,7 +114,7 @@ namespace SolraDor
             {
                 // The drone data is passed as user data and comes back on each task info, where it
                 // is cast back to find its identity.
-                return Tuple.Create(data.ID, logicType, assetName, "PreviewDrone", 80, data as object);
+                return Tuple.Create(data.ID, logicType, assetName, "PreviewDrone", Constant.AssetPriority.DroneAsset, data as object);
             }).ToArray();
 
             return TaskSingleton.Instance

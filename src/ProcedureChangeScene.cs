@@ -98,7 +98,7 @@ namespace SolraDor
             string sceneName = _dataTableComponent.GetDataTable<DataRowScene>().GetDataRow(nextScene).AssetName;
             string assetName = AssetUtility.GetSceneAsset(sceneName);
 
-            LazyMonoSingleton<TaskSingleton>.Instance.LoadScene(assetName, 40,
+            LazyMonoSingleton<TaskSingleton>.Instance.LoadScene(assetName, Constant.AssetPriority.SceneAsset,
                     e => {
                         if (useForm) {
                             _changeSceneForm.SetProgress(e.Progress);

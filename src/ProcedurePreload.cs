@@ -66,7 +66,7 @@ namespace SolraDor
                 return names.ToArray();
             }
             
-            return LazyMonoSingleton<TaskSingleton>.Instance.LoadConfigs(GetConfigNameNames(configNames), 100)
+            return LazyMonoSingleton<TaskSingleton>.Instance.LoadConfigs(GetConfigNameNames(configNames), Constant.AssetPriority.ConfigAsset)
                 .ContinueWith(t =>
                 {
                     if (t.IsFaulted) {
@@ -115,7 +115,7 @@ namespace SolraDor
                 GetParam("TimeDelta"),
             };
             
-            return LazyMonoSingleton<TaskSingleton>.Instance.LoadDataTables(dataTableNames, 90)
+            return LazyMonoSingleton<TaskSingleton>.Instance.LoadDataTables(dataTableNames, Constant.AssetPriority.DataTableAsset)
                 .ContinueWith(t =>
                 {
                     if (t.IsFaulted) {
@@ -159,7 +159,7 @@ namespace SolraDor
                 AssetUtility.GetDictionaryAsset("Message")
             };
 
-            return LazyMonoSingleton<TaskSingleton>.Instance.LoadDictionaries(dictionaryNames, 90)
+            return LazyMonoSingleton<TaskSingleton>.Instance.LoadDictionaries(dictionaryNames, Constant.AssetPriority.LocalizationAsset)
                 .ContinueWith(t =>
                 {
                     if (t.IsFaulted)

@@ -136,7 +136,7 @@ namespace SolraDor
 
             // On a fault or a cancel the continuation returns the still-empty list, so the caller
             // gets an empty array rather than an exception.
-            return LazyMonoSingleton<TaskSingleton>.Instance.OpenUIFormsOneByOne(taskInfos, 60).ContinueWith(t =>
+            return LazyMonoSingleton<TaskSingleton>.Instance.OpenUIFormsOneByOne(taskInfos, Constant.AssetPriority.UIFormAsset).ContinueWith(t =>
             {
                 if (t.IsFaulted)
                 {
@@ -212,7 +212,7 @@ namespace SolraDor
 
             var uiGroup = drUIForm.UIGroupName;
             var pauseCoveredUIForm = drUIForm.PauseCoveredUIForm;
-            LazyMonoSingleton<SyncTaskSingleton>.Instance.OpenUIForm(uiFormAssetName, uiGroup, 60, pauseCoveredUIForm,
+            LazyMonoSingleton<SyncTaskSingleton>.Instance.OpenUIForm(uiFormAssetName, uiGroup, Constant.AssetPriority.UIFormAsset, pauseCoveredUIForm,
                 taskInfo =>
             {
                 if (taskInfo.IsSuccess)
@@ -260,7 +260,7 @@ namespace SolraDor
             // The continuation produces a nested task (the form's logic, or null after a fault,
             // cancel or failed load), and Unwrap flattens it into a single UnityTask<UIFormLogic>.
             return LazyMonoSingleton<TaskSingleton>.Instance
-                .OpenUIForm(uiFormAssetName, uiGroup, 60, pauseCoveredUIForm, onStart)
+                .OpenUIForm(uiFormAssetName, uiGroup, Constant.AssetPriority.UIFormAsset, pauseCoveredUIForm, onStart)
                 .ContinueWith(t =>
                 {
                     if (t.IsFaulted)
