@@ -779,7 +779,7 @@ namespace SolraDor
         {
             // Half the grid size on X and Z at a fixed height of -0.15, e.g. a 20 by 10 grid gives
             // (10, -0.15, 5).
-            return new Vector3(gridX * 0.5f, -0.15f, gridZ * 0.5f);
+            return new Vector3(gridX * 0.5f, Constant.Y_GROUND_BLOCK, gridZ * 0.5f);
         }
 
         /// <summary>

@@ -270,7 +270,7 @@ namespace SolraDor
             public void SetValue(int gridXIndex, int gridYIndex, float posX, float posZ)
             {
                 this.gameObject.name = string.Format("Block_{0}_{1}", gridXIndex, gridYIndex);
-                transform.position = new Vector3(posX, -0.15f, posZ);
+                transform.position = new Vector3(posX, Constant.Y_GROUND_BLOCK, posZ);
             }
         }
 

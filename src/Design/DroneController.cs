@@ -151,7 +151,7 @@ namespace SolraDor.Design
       foreach (var item in _droneDataDic.Values)
       {
         var distance = Vector3.Distance(position, item.originalPos);
-        if (distance < 0.45f) return false;
+        if (distance < Constant.MIN_DRONE_DISTANCE) return false;
       }
 
       return true;
