@@ -344,7 +344,7 @@ namespace SolraDor
         }
 
         /// <summary>
-        /// Each pack is (task commands, device commands, droneId, useCrcCheck). Packs for drones
+        /// Each pack is (task commands, device commands, droneId, useNewTaskItem). Packs for drones
         /// missing from `_cnctDrones` are dropped without any expected checksum, so they take no
         /// part in the check.
         /// </summary>
@@ -399,11 +399,11 @@ namespace SolraDor
             {
                 foreach (var packTuple in usbPackList)
                 {
-                    (int usbAgentIndex, (TaskCommand[] taskCmds, DevCommand[] devCmds, int droneId, bool useCrcCheck)) = packTuple;
+                    (int usbAgentIndex, (TaskCommand[] taskCmds, DevCommand[] devCmds, int droneId, bool useNewTaskItem)) = packTuple;
                     // The USB agent returns the id and codes it used, and these are stored under
                     // the returned communId. Replies are looked up by formation droneId, so the
                     // two have to agree.
-                    var (communId, checkCode, crcCheckCode) = _usbAgents[usbAgentIndex].SendFormationCommand((taskCmds, devCmds, droneId, useCrcCheck));
+                    var (communId, checkCode, crcCheckCode) = _usbAgents[usbAgentIndex].SendFormationCommand((taskCmds, devCmds, droneId, useNewTaskItem));
                     _droneChecksumDic[communId] = (checkCode, crcCheckCode);
                 }
                 // The wait time is (total commands + 3 per pack) × SerialDeltaTime. For example,

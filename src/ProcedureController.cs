@@ -1469,7 +1469,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="packList">飞机命令包列表。</param>
         /// <param name="resendTaskTimes">重发任务次数。</param>
-        public void SendCommands(List<(TaskCommand[] txTaskCmds, DevCommand[] devCmds, int droneId, bool openYaw)> packList,
+        public void SendCommands(List<(TaskCommand[] taskCommands, DevCommand[] devCommands, int droneId, bool useNewTaskItem)> packList,
             int resendTaskTimes)
         {
             // A tip is shown, then the packs and the retry count go to the link unchanged.

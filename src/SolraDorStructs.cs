@@ -109,9 +109,9 @@ namespace SolraDor
 		void SendLightRGBCmd(int[] droneIDs, Color32 color32);
 		/// <summary>
 		/// Each tuple holds one drone's task and device commands, its id, and a flag for whether
-		/// the length was already checked. resendTaskTimes applies to the whole batch.
+		/// the drone takes the new task-item format. resendTaskTimes applies to the whole batch.
 		/// </summary>
-		void SendCommands(System.Collections.Generic.List<(TaskCommand[] taskCommands, DevCommand[] devCommands, int droneId, bool hasCheckedLength)> packList, int resendTaskTimes);
+		void SendCommands(System.Collections.Generic.List<(TaskCommand[] taskCommands, DevCommand[] devCommands, int droneId, bool useNewTaskItem)> packList, int resendTaskTimes);
 		void OneKeyCal();
 		void SendReadTaskCmd(int[] droneIDs);
 		/// <summary>

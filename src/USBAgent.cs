@@ -242,14 +242,14 @@ namespace SolraDor
         /// </summary>
         /// <param name="pack"></param>
         /// <returns></returns>
-        public (int taskId, ushort checkCode, ushort sendCheckCode) SendFormationCommand(
-            (TaskCommand[] taskCommands, DevCommand[] devCommands, int taskId, bool isNewDev) pack)
+        public (int droneId, ushort checkCode, ushort sendCheckCode) SendFormationCommand(
+            (TaskCommand[] taskCommands, DevCommand[] devCommands, int droneId, bool useNewTaskItem) pack)
         {
-            (var taskCommands, var devCommands, int taskId, bool isNewDev) = pack;
+            (var taskCommands, var devCommands, int droneId, bool useNewTaskItem) = pack;
 
             // A byte-wise sum of the task types of the items that are actually sent, wrapping in
-            // ushort. For example, types 1, 2 and 5 give 8. Colour items skipped in new-device
-            // mode add nothing.
+            // ushort. For example, types 1, 2 and 5 give 8. Colour items skipped in the new
+            // format add nothing.
             ushort checkCode = 0;
             // Starts as the total number of items. The first loop lowers it once for each colour
             // item that the upload will skip, so every frame carries the final count. For example,
@@ -265,7 +265,7 @@ namespace SolraDor
             {
                 // This must use the same skip condition as the upload loop below, or the count
                 // will not match the number of frames sent.
-                if (isNewDev)
+                if (useNewTaskItem)
                 {
                     //灯带TaskItem改用指令发送了
                     if (devCommands[i].taskData is IntDevData
@@ -280,7 +280,7 @@ namespace SolraDor
             foreach (TaskCommand command in taskCommands)
             {
                 checkCode += (byte) command.taskType;
-                if (isNewDev)
+                if (useNewTaskItem)
                 {
                     byte[] newData = command.taskData.data;
 
@@ -292,7 +292,7 @@ namespace SolraDor
                         newData = temp;
                     }
 
-                    packByteList.Add(MKLinkPilotUtility.GetUSBNewTaskItemOnlyDataCmd(taskId, taskItemCount,
+                    packByteList.Add(MKLinkPilotUtility.GetUSBNewTaskItemOnlyDataCmd(droneId, taskItemCount,
                         dataPackIndex++, command.time, (byte) command.taskType, newData));
                 }
                 else
@@ -307,7 +307,7 @@ namespace SolraDor
                         newData = temp;
                     }
 
-                    packByteList.Add(MKLinkPilotUtility.GetUSBTaskItemOnlyDataCmd(taskId, taskItemCount,
+                    packByteList.Add(MKLinkPilotUtility.GetUSBTaskItemOnlyDataCmd(droneId, taskItemCount,
                         dataPackIndex++, command.time, (byte) command.taskType, newData));
                 }
             }
@@ -316,12 +316,12 @@ namespace SolraDor
             {
                 DevCommand devDevCommand = devCommands[i];
                 byte[] devData = devDevCommand.taskData.data;
-                if (!isNewDev)
+                if (!useNewTaskItem)
                 {
-                    // In old-device mode every dev item is sent as a colour frame built from its
+                    // In the old format every dev item is sent as a colour frame built from its
                     // first three payload bytes, so each payload needs at least three bytes.
                     checkCode += (byte) devDevCommand.taskType;
-                    packByteList.Add(MKLinkPilotUtility.GetUSBIntDevTaskItemOnlyDataCmd(taskId, taskItemCount,
+                    packByteList.Add(MKLinkPilotUtility.GetUSBIntDevTaskItemOnlyDataCmd(droneId, taskItemCount,
                         dataPackIndex++, devDevCommand.time, devData[0], devData[1], devData[2]));
                 }
                 else if (devDevCommand.taskData is IntDevData)
@@ -334,7 +334,7 @@ namespace SolraDor
                     }
 
                     checkCode += (byte) devDevCommand.taskType;
-                    packByteList.Add(MKLinkPilotUtility.GetUSBIntDevNewTaskItemOnlyDataCmd(taskId, taskItemCount,
+                    packByteList.Add(MKLinkPilotUtility.GetUSBIntDevNewTaskItemOnlyDataCmd(droneId, taskItemCount,
                         dataPackIndex++, devDevCommand.time, devData[0], devData[1], devData[2]));
                 }
                 else if (devDevCommand.taskData is RGBGradientData data)
@@ -380,7 +380,7 @@ namespace SolraDor
                     // The payload is replaced by the computed gradient data and sent as a
                     // new-format item.
                     devData = DataUtility.GetRGBGradientData(data, time, devDevCommand.time, lastR, lastG, lastB);
-                    packByteList.Add(MKLinkPilotUtility.GetUSBNewTaskItemOnlyDataCmd(taskId, taskItemCount,
+                    packByteList.Add(MKLinkPilotUtility.GetUSBNewTaskItemOnlyDataCmd(droneId, taskItemCount,
                         dataPackIndex++, time, (byte) devDevCommand.taskType, devData));
                 }
             }
@@ -389,19 +389,19 @@ namespace SolraDor
                 MKLinkPilotUtility.GetCrc16CheckCodeTuple(taskCommands, devCommands);
             ushort accumulate = crCode.accumulate;
             ushort accumulateForAck = crCode.accumulateForAck;
-            ushort sendCheckCode = isNewDev ? accumulateForAck : accumulate;
+            ushort sendCheckCode = useNewTaskItem ? accumulateForAck : accumulate;
 
-            // Frames go out in this order: an empty frame, the clear frame for taskId, another
+            // Frames go out in this order: an empty frame, the clear frame for droneId, another
             // empty frame, then all item frames in one call.
             _serialCommun.SendEmpty(1);
             //发clear指令
-            _serialCommun.Send(MKLinkPilotUtility.GetUSBMissionClearCmd(taskId));
+            _serialCommun.Send(MKLinkPilotUtility.GetUSBMissionClearCmd(droneId));
             _serialCommun.SendEmpty(1);
             _serialCommun.Send(packByteList);
 
-            // taskId is echoed back with both checksums so the caller can compare them with later
+            // droneId is echoed back with both checksums so the caller can compare them with later
             // acknowledgements.
-            return (taskId, checkCode, sendCheckCode);
+            return (droneId, checkCode, sendCheckCode);
         }
 
         public void SendLightCmd(int droneId, Color32 color)

@@ -297,7 +297,7 @@ namespace SolraDor
 			}
 		}
 
-		public void SendCommands(List<(TaskCommand[] taskCommands, DevCommand[] devCommands, int droneId, bool hasCheckedLength)> packList, int resendTaskTimes)
+		public void SendCommands(List<(TaskCommand[] taskCommands, DevCommand[] devCommands, int droneId, bool useNewTaskItem)> packList, int resendTaskTimes)
 		{
 			_resendTaskTimes = resendTaskTimes;
 			var message = GameEntry.LocalizationComponent.GetString(MessageType.IsSendingFrmTask, resendTaskTimes);

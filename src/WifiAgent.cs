@@ -140,10 +140,10 @@ namespace SolraDor
 		}
 
 		/// <summary>
-		/// Each tuple holds one drone's task and device command packs, its id, and whether the task
-		/// is to be saved.
+		/// Each tuple holds one drone's task and device commands, its id, and whether the drone
+		/// takes the new task-item format.
 		/// </summary>
-		public void SendCommands(List<(TaskCommand[] taskCommandPack, DevCommand[] devCommandPack, int droneId, bool isSaveTask)> packList)
+		public void SendCommands(List<(TaskCommand[] taskCommands, DevCommand[] devCommands, int droneId, bool useNewTaskItem)> packList)
 		{
 			_wifiTcpSocket.SendCommands(packList);
 		}

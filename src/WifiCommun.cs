@@ -248,7 +248,7 @@ namespace SolraDor
 			}
 		}
 
-		public void SendCommands(List<(TaskCommand[] taskCommands, DevCommand[] devCommands, int droneId, bool hasCheckedLength)> packList, int resendTaskTimes)
+		public void SendCommands(List<(TaskCommand[] taskCommands, DevCommand[] devCommands, int droneId, bool useNewTaskItem)> packList, int resendTaskTimes)
 		{
 			// Kept for OnChecksumCompleted, which passes it to OnSendFrmFail if any drone
 			// mismatches.
