@@ -242,7 +242,7 @@ namespace SolraDor
         /// </summary>
         /// <param name="pack"></param>
         /// <returns></returns>
-        public (int droneId, ushort checkCode, ushort sendCheckCode) SendFormationCommand(
+        public (int droneId, ushort checkCode, ushort crcCheckCode) SendFormationCommand(
             (TaskCommand[] taskCommands, DevCommand[] devCommands, int droneId, bool useNewTaskItem) pack)
         {
             (var taskCommands, var devCommands, int droneId, bool useNewTaskItem) = pack;
@@ -314,17 +314,17 @@ namespace SolraDor
 
             for (int i = 0; i < devCommands.Length; i++)
             {
-                DevCommand devDevCommand = devCommands[i];
-                byte[] devData = devDevCommand.taskData.data;
+                DevCommand devCommand = devCommands[i];
+                byte[] devData = devCommand.taskData.data;
                 if (!useNewTaskItem)
                 {
                     // In the old format every dev item is sent as a colour frame built from its
                     // first three payload bytes, so each payload needs at least three bytes.
-                    checkCode += (byte) devDevCommand.taskType;
+                    checkCode += (byte) devCommand.taskType;
                     packByteList.Add(MKLinkPilotUtility.GetUSBIntDevTaskItemOnlyDataCmd(droneId, taskItemCount,
-                        dataPackIndex++, devDevCommand.time, devData[0], devData[1], devData[2]));
+                        dataPackIndex++, devCommand.time, devData[0], devData[1], devData[2]));
                 }
-                else if (devDevCommand.taskData is IntDevData)
+                else if (devCommand.taskData is IntDevData)
                 {
                     //不是最后一个，也不是下一单元是渐变的项
                     if (i < devCommands.Length - 1 &&
@@ -333,13 +333,13 @@ namespace SolraDor
                         continue;
                     }
 
-                    checkCode += (byte) devDevCommand.taskType;
+                    checkCode += (byte) devCommand.taskType;
                     packByteList.Add(MKLinkPilotUtility.GetUSBIntDevNewTaskItemOnlyDataCmd(droneId, taskItemCount,
-                        dataPackIndex++, devDevCommand.time, devData[0], devData[1], devData[2]));
+                        dataPackIndex++, devCommand.time, devData[0], devData[1], devData[2]));
                 }
-                else if (devDevCommand.taskData is RGBGradientData data)
+                else if (devCommand.taskData is RGBGradientData data)
                 {
-                    checkCode += (byte) devDevCommand.taskType;
+                    checkCode += (byte) devCommand.taskType;
 
                     // The gradient runs from the previous item's time, or 0 for the first item, to
                     // its own time. For example, a previous item at 500 and this item at 1500 give
@@ -379,17 +379,17 @@ namespace SolraDor
 
                     // The payload is replaced by the computed gradient data and sent as a
                     // new-format item.
-                    devData = DataUtility.GetRGBGradientData(data, time, devDevCommand.time, lastR, lastG, lastB);
+                    devData = DataUtility.GetRGBGradientData(data, time, devCommand.time, lastR, lastG, lastB);
                     packByteList.Add(MKLinkPilotUtility.GetUSBNewTaskItemOnlyDataCmd(droneId, taskItemCount,
-                        dataPackIndex++, time, (byte) devDevCommand.taskType, devData));
+                        dataPackIndex++, time, (byte) devCommand.taskType, devData));
                 }
             }
 
-            (ushort accumulate, ushort accumulateForAck) crCode =
+            (ushort crc16CheckCode, ushort newCrc16CheckCode) crc16CheckCodeTuple =
                 MKLinkPilotUtility.GetCrc16CheckCodeTuple(taskCommands, devCommands);
-            ushort accumulate = crCode.accumulate;
-            ushort accumulateForAck = crCode.accumulateForAck;
-            ushort sendCheckCode = useNewTaskItem ? accumulateForAck : accumulate;
+            ushort crc16CheckCode = crc16CheckCodeTuple.crc16CheckCode;
+            ushort newCrc16CheckCode = crc16CheckCodeTuple.newCrc16CheckCode;
+            ushort crcCheckCode = useNewTaskItem ? newCrc16CheckCode : crc16CheckCode;
 
             // Frames go out in this order: an empty frame, the clear frame for droneId, another
             // empty frame, then all item frames in one call.
@@ -401,7 +401,7 @@ namespace SolraDor
 
             // droneId is echoed back with both checksums so the caller can compare them with later
             // acknowledgements.
-            return (droneId, checkCode, sendCheckCode);
+            return (droneId, checkCode, crcCheckCode);
         }
 
         public void SendLightCmd(int droneId, Color32 color)

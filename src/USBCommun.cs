@@ -43,7 +43,7 @@ namespace SolraDor
 		/// Expected plain and CRC checksums per drone, as returned by each agent for the pack it
 		/// sent.
 		/// </summary>
-		private readonly Dictionary<int, (uint checksum, uint useCrcChecksum)> _droneChecksumDic = new Dictionary<int, (uint checksum, uint useCrcChecksum)>();
+		private readonly Dictionary<int, (uint checksum, uint crcChecksum)> _droneChecksumDic = new Dictionary<int, (uint checksum, uint crcChecksum)>();
 		private int _resendTaskTimes;
 		private readonly ProcedureController _procedureController;
 		/// <summary>
@@ -315,8 +315,8 @@ namespace SolraDor
 					continue;
 				}
 
-				var (droneId, checksum, useCrcChecksum) = _usbAgents[item.usbAgentIndex].SendFormationCommand(pack);
-				_droneChecksumDic[droneId] = (checksum, useCrcChecksum);
+				var (droneId, checksum, crcChecksum) = _usbAgents[item.usbAgentIndex].SendFormationCommand(pack);
+				_droneChecksumDic[droneId] = (checksum, crcChecksum);
 			}
 
 			// Estimated wait in milliseconds: all commands plus 3 per pack, times SerialDeltaTime.
@@ -447,7 +447,7 @@ namespace SolraDor
 			GameEntry.UIComponent.EndLoading();
 			_checksum = false;
 			_checksumTimer.DeregisterTimer();
-			var flag = true;
+			var isCheckSucceed = true;
 			foreach (var kv in _droneChecksumDic)
 			{
 				// A drone that never reported is logged and skipped, counting as neither pass nor
@@ -458,25 +458,25 @@ namespace SolraDor
 					continue;
 				}
 
-				var (checksum, useCrcChecksum) = kv.Value;
-				var (sendChecksum, isUseCrcCheckChecksum) = checksumInfo;
+				var (checksum, crcChecksum) = kv.Value;
+				var (reportedChecksum, isUseCrcCheckChecksum) = checksumInfo;
 				// The CRC value counts only when the drone reports using CRC; a plain checksum
 				// match always counts. Expected (0x10, 0x20) with a report of (0x20, true) passes;
 				// (0x20, false) fails.
-				if ((isUseCrcCheckChecksum && useCrcChecksum == sendChecksum) || checksum == sendChecksum)
+				if ((isUseCrcCheckChecksum && crcChecksum == reportedChecksum) || checksum == reportedChecksum)
 				{
 					_procedureController.OnChecksumCompleted(kv.Key, true);
 				}
 				else
 				{
-					flag = false;
+					isCheckSucceed = false;
 					_procedureController.OnChecksumCompleted(kv.Key, false);
 				}
 			}
 
 			// Completed only when no drone mismatched; otherwise a failure is raised with the
 			// resend count from SendCommands.
-			if (flag)
+			if (isCheckSucceed)
 			{
 				_procedureController.OnSendFrmCompleted(SendFrmStatus.Completed);
 			}

@@ -971,9 +971,9 @@ namespace SolraDor
         private void StartCheckCode()
         {
             _droneChecksumDic.Clear();
-            foreach (var (droneId, _, checksum, strictChecksum) in _waitingSendFormationCmdList)
+            foreach (var (droneId, _, checkCode, crcCheckCode) in _waitingSendFormationCmdList)
             {
-                _droneChecksumDic[droneId] = (checksum, strictChecksum);
+                _droneChecksumDic[droneId] = (checkCode, crcCheckCode);
             }
         }
         /// <summary>
@@ -1147,14 +1147,14 @@ namespace SolraDor
             _checksum = false;
             _checksumTimer.DeregisterTimer();
             var isCheckSucceed = true;
-            foreach (var (key, (checksum, strictChecksum)) in _droneChecksumDic)
+            foreach (var (key, (checkCode, crcCheckCode)) in _droneChecksumDic)
             {
                 if (!checksumDic.TryGetValue(key, out var receiveChecksum))
                 {
                     Log.Error($" 没有收到飞机:{key}的编队信息！");
                     continue;
                 }
-                if ((receiveChecksum.Item2 && (strictChecksum == receiveChecksum.Item1)) || checksum == receiveChecksum.Item1)
+                if ((receiveChecksum.Item2 && (crcCheckCode == receiveChecksum.Item1)) || checkCode == receiveChecksum.Item1)
                 {
                     _procedureController.OnChecksumCompleted(key, true);
                 }
@@ -1196,11 +1196,11 @@ namespace SolraDor
         /// </summary>
         private Tuple<int, List<byte[]>, ushort, ushort> GetTuple(TaskCommand[] taskCommands, DevCommand[] devCommands, int droneId, bool useNewTaskItem)
         {
-            ushort totalTaskCount = 0;
-            var totalTasksCount = taskCommands.Length + devCommands.Length;
+            ushort checkCode = 0;
+            var totalItemCount = taskCommands.Length + devCommands.Length;
             var currentIndex = 1;
             var bytesList = new List<byte[]>();
-            ushort checksum, strictChecksum;
+            ushort crc16CheckCode, newCrc16CheckCode;
 
             // In the new format, an IntDevData directly followed by an RGBGradient is not sent on
             // its own, so the total drops by one for each such pair. Example: 5 tasks plus devices
@@ -1209,13 +1209,13 @@ namespace SolraDor
             {
                 if (useNewTaskItem && devCommands[i].taskData is IntDevData && i < devCommands.Length - 1 && devCommands[i + 1].taskType == TaskType.RGBGradient)
                 {
-                    totalTasksCount--;
+                    totalItemCount--;
                 }
             }
             //发送航线
             foreach (var task in taskCommands)
             {
-                totalTaskCount += (byte)task.taskType;
+                checkCode += (byte)task.taskType;
                 // New items take 18 data bytes, so 12-byte data is zero-padded. The old format
                 // takes 12, so 18-byte data is cut to its first 12 bytes.
                 if (useNewTaskItem)
@@ -1227,7 +1227,7 @@ namespace SolraDor
                         System.Array.Copy(taskData, dest, taskData.Length);
                         taskData = dest;
                     }
-                    bytesList.Add(MKLinkPilotUtility.GetNewTaskItemOnlyDataCmd(droneId, totalTasksCount, currentIndex++, task.time, (byte)task.taskType, taskData));
+                    bytesList.Add(MKLinkPilotUtility.GetNewTaskItemOnlyDataCmd(droneId, totalItemCount, currentIndex++, task.time, (byte)task.taskType, taskData));
                 }
                 else
                 {
@@ -1238,7 +1238,7 @@ namespace SolraDor
                         System.Array.Copy(taskData, dest, dest.Length);
                         taskData = dest;
                     }
-                    bytesList.Add(MKLinkPilotUtility.GetTaskItemOnlyDataCmd(droneId, totalTasksCount, currentIndex++, task.time, (byte)task.taskType, taskData));
+                    bytesList.Add(MKLinkPilotUtility.GetTaskItemOnlyDataCmd(droneId, totalItemCount, currentIndex++, task.time, (byte)task.taskType, taskData));
                 }
             }
             //发送设备
@@ -1250,8 +1250,8 @@ namespace SolraDor
                 // without gradient handling.
                 if (!useNewTaskItem)
                 {
-                    totalTaskCount += (byte)devCommand.taskType;
-                    bytesList.Add(MKLinkPilotUtility.GetIntDevTaskItemOnlyDataCmd(droneId, totalTasksCount, currentIndex++,
+                    checkCode += (byte)devCommand.taskType;
+                    bytesList.Add(MKLinkPilotUtility.GetIntDevTaskItemOnlyDataCmd(droneId, totalItemCount, currentIndex++,
                         devCommand.time, data[0], data[1], data[2]));
                 }
                 else
@@ -1262,14 +1262,14 @@ namespace SolraDor
                         // this color as its start.
                         if (i >= devCommands.Length - 1 || devCommands[i + 1].taskType != TaskType.RGBGradient)
                         {
-                            totalTaskCount += (byte)devCommand.taskType;
-                            bytesList.Add(MKLinkPilotUtility.GetIntDevNewTaskItemOnlyDataCmd(droneId, totalTasksCount,
+                            checkCode += (byte)devCommand.taskType;
+                            bytesList.Add(MKLinkPilotUtility.GetIntDevNewTaskItemOnlyDataCmd(droneId, totalItemCount,
                                 currentIndex++, devCommand.time, data[0], data[1], data[2]));
                         }
                     }
                     else if (devCommand.taskData is RGBGradientData rGBGradientData)
                     {
-                        totalTaskCount += (byte)devCommand.taskType;
+                        checkCode += (byte)devCommand.taskType;
                         // RGB渐变
                         var prevTime = i == 0 ? 0 : devCommands[i - 1].time;
                         byte R = 0, G = 0, B = 0;
@@ -1300,7 +1300,7 @@ namespace SolraDor
                         data = DataUtility.GetRGBGradientData(rGBGradientData, prevTime, devCommand.time, R, G, B);
 
                         // Stamped with prevTime, the gradient's start, rather than its own time.
-                        bytesList.Add(MKLinkPilotUtility.GetNewTaskItemOnlyDataCmd(droneId, totalTasksCount, currentIndex++,
+                        bytesList.Add(MKLinkPilotUtility.GetNewTaskItemOnlyDataCmd(droneId, totalItemCount, currentIndex++,
                                     prevTime, (byte)devCommand.taskType, data));
                     }
                 }
@@ -1309,10 +1309,10 @@ namespace SolraDor
             // Both CRCs are computed over the full command lists; only the one matching the format
             // is returned.
             var tuple = MKLinkPilotUtility.GetCrc16CheckCodeTuple(taskCommands, devCommands);
-            checksum = tuple.Item1;
-            strictChecksum = tuple.Item2;
-            ushort useleft = (ushort)(useNewTaskItem ? strictChecksum : checksum);
-            return Tuple.Create(droneId, bytesList, totalTaskCount, useleft);
+            crc16CheckCode = tuple.Item1;
+            newCrc16CheckCode = tuple.Item2;
+            ushort crcCheckCode = (ushort)(useNewTaskItem ? newCrc16CheckCode : crc16CheckCode);
+            return Tuple.Create(droneId, bytesList, checkCode, crcCheckCode);
         }
         /// <summary>
         /// Runs the upload callback at once when idle; during an upload the callback is passed to a

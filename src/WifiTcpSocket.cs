@@ -1059,10 +1059,10 @@ namespace SolraDor
             // Sum of the task type bytes of the items actually sent; as a ushort it wraps past
             // 65535.
             ushort sum = 0;
-            // total is the item count written into every item, and taskItemCount numbers items
+            // total is the item count written into every item, and currentIndex numbers items
             // from 1.
             int total = taskCommands.Length + devCommands.Length;
-            int taskItemCount = 1;
+            int currentIndex = 1;
             var formationCommand = new List<byte[]>();
             //大包格式需要对RGB包中的数量做一个剪裁
             if (useNewTaskItem)
@@ -1098,7 +1098,7 @@ namespace SolraDor
                         Array.Copy(cmdLen, tmp, tmp.Length);
                         cmdLen = tmp;
                     }
-                    formationCommand.Add(MKLinkPilotUtility.GetMissionTaskItemCmd(total, taskItemCount++, cmd.time, (byte)cmd.taskType,
+                    formationCommand.Add(MKLinkPilotUtility.GetMissionTaskItemCmd(total, currentIndex++, cmd.time, (byte)cmd.taskType,
                         cmdLen));
                 }
                 else
@@ -1112,7 +1112,7 @@ namespace SolraDor
                         Array.Copy(arr, newArr, arr.Length);
                         arr = newArr;
                     }
-                    formationCommand.Add(MKLinkPilotUtility.GetMissionNewTaskItemCmd(droneId, total, taskItemCount++, cmd.time,
+                    formationCommand.Add(MKLinkPilotUtility.GetMissionNewTaskItemCmd(droneId, total, currentIndex++, cmd.time,
                         (byte)cmd.taskType, arr));
                 }
             }
@@ -1126,7 +1126,7 @@ namespace SolraDor
                     // In the old format every dev command is sent and summed, using only its first
                     // three data bytes.
                     sum += (byte)devCmd.taskType;
-                    formationCommand.Add(MKLinkPilotUtility.GetMissionIntDevTaskItemCmd(total, taskItemCount++, devCmd.time, cmdLen[0],
+                    formationCommand.Add(MKLinkPilotUtility.GetMissionIntDevTaskItemCmd(total, currentIndex++, devCmd.time, cmdLen[0],
                         cmdLen[1], cmdLen[2]));
                 }
                 else
@@ -1143,7 +1143,7 @@ namespace SolraDor
                         }
 
                         sum += (byte)devCmd.taskType;
-                        formationCommand.Add(MKLinkPilotUtility.GetMissionIntDevNewTaskItemCmd(droneId, total, taskItemCount++, devCmd.time,
+                        formationCommand.Add(MKLinkPilotUtility.GetMissionIntDevNewTaskItemCmd(droneId, total, currentIndex++, devCmd.time,
                             cmdLen[0], cmdLen[1], cmdLen[2]));
                     }
                     else if (devData is RGBGradientData rgbGradientData)
@@ -1184,7 +1184,7 @@ namespace SolraDor
                         // command's time; the item is stamped with the start time, not
                         // devCmd.time.
                         cmdLen = DataUtility.GetRGBGradientData(rgbGradientData, startTimeSpan, devCmd.time, endR, endG, endB);
-                        formationCommand.Add(MKLinkPilotUtility.GetMissionNewTaskItemCmd(droneId, total, taskItemCount++, startTimeSpan,
+                        formationCommand.Add(MKLinkPilotUtility.GetMissionNewTaskItemCmd(droneId, total, currentIndex++, startTimeSpan,
                             (byte)devCmd.taskType, cmdLen));
                     }
                 }
