@@ -516,19 +516,19 @@ namespace SolraDor
 
         private void InitTimer()
         {
-            int uwbInr = GameEntry.ConstantComponent.UwbHZ;
-            int wifiInr = GameEntry.ConstantComponent.WifiHZ;
+            int uwbHz = GameEntry.ConstantComponent.UwbHZ;
+            int wifiHz = GameEntry.ConstantComponent.WifiHZ;
             // Uses the larger of the two constants as the connect timer's first argument. For
             // example, UwbHZ 10 and WifiHZ 20 give 20.
-            int inr = uwbInr >= wifiInr ? uwbInr : wifiInr;
-            int checkInr = GameEntry.ConstantComponent.ConnectInr;
+            int hz = uwbHz >= wifiHz ? uwbHz : wifiHz;
+            int connectInr = GameEntry.ConstantComponent.ConnectInr;
 
-            _connectTimer = new ConnectTimer(inr, checkInr, 0, TimerType.Foreground);
+            _connectTimer = new ConnectTimer(hz, connectInr, 0, TimerType.Foreground);
             _connectTimer.Subscribe(null, _procedureController.OnSigQuaCallback);
-            int check2Inr = GameEntry.ConstantComponent.ChecksumInr;
+            int checksumInr = GameEntry.ConstantComponent.ChecksumInr;
             // `OnChecksumCompleted` receives the collected replies, and `OnChecksumEmpty` runs
             // when the timer reports no replies.
-            _checksumTimer = new CheckCodeTimer(check2Inr, check2Inr, TimerType.Foreground);
+            _checksumTimer = new CheckCodeTimer(checksumInr, checksumInr, TimerType.Foreground);
             _checksumTimer.Subscribe(OnChecksumCompleted, OnChecksumEmpty);
             _lightRGBManager = new LightRGBManager();
             // Each light step from the manager is routed to one drone using the same WiFi-first
