@@ -912,8 +912,8 @@ namespace SolraDor
                 // other type throws InvalidCastException, and null throws NullReferenceException,
                 // both before any text is built.
                 case MessageType.IsSendingFrmTask:
-                    var tPoWin = (int)arg;
-                    switch (tPoWin)
+                    var resendTimes = (int)arg;
+                    switch (resendTimes)
                     {
                         // Zero or a negative count selects the plain sending text. For example, 0
                         // gives the IsSendingFrmTask entry followed by the Dots entry.
@@ -923,7 +923,7 @@ namespace SolraDor
                         // resulting sentence's first letter is raised and the Dots entry is
                         // appended.
                         default:
-                            return $"{ToFirstUpper(string.Format(localizationComponent.GetString("Message.IsResendFrmTask"), tPoWin))}{localizationComponent.GetString("Message.Punctuation.Dots")}";
+                            return $"{ToFirstUpper(string.Format(localizationComponent.GetString("Message.IsResendFrmTask"), resendTimes))}{localizationComponent.GetString("Message.Punctuation.Dots")}";
                     }
 
                 // This is a progress text for the checksum check, in the dotted single-clause

@@ -1286,14 +1286,14 @@ namespace SolraDor
                                 var b = intData.b;
                                 R = r; G = g; B = b;
                             }
-                            else if (devCommands[i - 1].taskData is RGBGradientData rGDData)
+                            else if (devCommands[i - 1].taskData is RGBGradientData prevGradientData)
                             {
-                                var prevgTime = 0;
+                                var prevGradientStartTime = 0;
                                 if (i > 1)
                                 {
-                                    prevgTime = devCommands[i - 2].time;
+                                    prevGradientStartTime = devCommands[i - 2].time;
                                 }
-                                var (r, g, b) = DataUtility.GetRGBGradientEndColor(rGDData, prevgTime, prevTime);
+                                var (r, g, b) = DataUtility.GetRGBGradientEndColor(prevGradientData, prevGradientStartTime, prevTime);
                                 R = r; G = g; B = b;
                             }
                         }

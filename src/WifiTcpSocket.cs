@@ -850,17 +850,17 @@ namespace SolraDor
             // One fresh index per item, in list order, so each outcome can be matched against the
             // recorded list.
             List<Tuple<int, byte[]>> msgPacks = new List<Tuple<int, byte[]>>();
-            List<int> indexs = new List<int>();
+            List<int> indexes = new List<int>();
             command.ForEach(cmd =>
             {
                 int index = GetCommandIndex();
-                indexs.Add(index);
+                indexes.Add(index);
                 msgPacks.Add(Tuple.Create(index, cmd));
             });
 
             // This replaces any earlier list for the connection, so only indexes from this batch
             // are tracked.
-            _sendingFormationCmdDic[connect] = indexs;
+            _sendingFormationCmdDic[connect] = indexes;
             // The whole batch goes in a single call, and each item then reports its own outcome.
             connect.SendMsg(msgPacks);
         }
@@ -1090,16 +1090,16 @@ namespace SolraDor
                 {
                     // The old format carries 12 data bytes per item; 18-byte data is cut down to
                     // its first 12.
-                    var cmdLen = cmd.taskData.data;
+                    var cmdData = cmd.taskData.data;
                     // 移动指令最后六位没用
-                    if (cmdLen.Length == 18)
+                    if (cmdData.Length == 18)
                     {
                         var tmp = new byte[12];
-                        Array.Copy(cmdLen, tmp, tmp.Length);
-                        cmdLen = tmp;
+                        Array.Copy(cmdData, tmp, tmp.Length);
+                        cmdData = tmp;
                     }
                     formationCommand.Add(MKLinkPilotUtility.GetMissionTaskItemCmd(total, currentIndex++, cmd.time, (byte)cmd.taskType,
-                        cmdLen));
+                        cmdData));
                 }
                 else
                 {
@@ -1120,14 +1120,14 @@ namespace SolraDor
             for (int i = 0; i < devCommands.Length; i++)
             {
                 var devCmd = devCommands[i];
-                var cmdLen = devCmd.taskData.data;
+                var cmdData = devCmd.taskData.data;
                 if (!useNewTaskItem)
                 {
                     // In the old format every dev command is sent and summed, using only its first
                     // three data bytes.
                     sum += (byte)devCmd.taskType;
-                    formationCommand.Add(MKLinkPilotUtility.GetMissionIntDevTaskItemCmd(total, currentIndex++, devCmd.time, cmdLen[0],
-                        cmdLen[1], cmdLen[2]));
+                    formationCommand.Add(MKLinkPilotUtility.GetMissionIntDevTaskItemCmd(total, currentIndex++, devCmd.time, cmdData[0],
+                        cmdData[1], cmdData[2]));
                 }
                 else
                 {
@@ -1144,7 +1144,7 @@ namespace SolraDor
 
                         sum += (byte)devCmd.taskType;
                         formationCommand.Add(MKLinkPilotUtility.GetMissionIntDevNewTaskItemCmd(droneId, total, currentIndex++, devCmd.time,
-                            cmdLen[0], cmdLen[1], cmdLen[2]));
+                            cmdData[0], cmdData[1], cmdData[2]));
                     }
                     else if (devData is RGBGradientData rgbGradientData)
                     {
@@ -1165,7 +1165,7 @@ namespace SolraDor
                                 endG = intDevData.g;
                                 endB = intDevData.b;
                             }
-                            else if (devCommands[i - 1].taskData is RGBGradientData rgbGradintDevData)
+                            else if (devCommands[i - 1].taskData is RGBGradientData rgbGradientDevData)
                             {
                                 // The previous gradient's end colour is worked out over its own
                                 // span, from the time of the command two back, or 0, to this
@@ -1176,16 +1176,16 @@ namespace SolraDor
                                     lastLastTime = devCommands[i - 2].time;
                                 }
 
-                                (endR, endG, endB) = DataUtility.GetRGBGradientEndColor(rgbGradintDevData, lastLastTime, startTimeSpan);
+                                (endR, endG, endB) = DataUtility.GetRGBGradientEndColor(rgbGradientDevData, lastLastTime, startTimeSpan);
                             }
                         }
 
                         // The gradient spans from the previous dev command's time to this
                         // command's time; the item is stamped with the start time, not
                         // devCmd.time.
-                        cmdLen = DataUtility.GetRGBGradientData(rgbGradientData, startTimeSpan, devCmd.time, endR, endG, endB);
+                        cmdData = DataUtility.GetRGBGradientData(rgbGradientData, startTimeSpan, devCmd.time, endR, endG, endB);
                         formationCommand.Add(MKLinkPilotUtility.GetMissionNewTaskItemCmd(droneId, total, currentIndex++, startTimeSpan,
-                            (byte)devCmd.taskType, cmdLen));
+                            (byte)devCmd.taskType, cmdData));
                     }
                 }
             }
