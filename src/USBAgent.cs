@@ -211,7 +211,7 @@ namespace SolraDor
             // The start time is (Timing + 300) * 0.1, rounded to the nearest whole number by
             // Convert. For example, a Timing of 1000 gives 1300 * 0.1 = 130.
             byte[] bytes = MKLinkPilotUtility.GetControlTaskOnlyDataCmd(1,
-                Convert.ToUInt32((float) (this._timing + 300) * .1f));
+                Convert.ToUInt32((this._timing + 300) * .1f));
             _serialCommun.SendRealtime(bytes);
         }
 

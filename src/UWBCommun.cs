@@ -1281,10 +1281,7 @@ namespace SolraDor
                         {
                             if (devCommands[i - 1].taskData is IntDevData intData)
                             {
-                                var r = intData.r;
-                                var g = intData.g;
-                                var b = intData.b;
-                                R = r; G = g; B = b;
+                                R = intData.r; G = intData.g; B = intData.b;
                             }
                             else if (devCommands[i - 1].taskData is RGBGradientData prevGradientData)
                             {
@@ -1311,7 +1308,7 @@ namespace SolraDor
             var tuple = MKLinkPilotUtility.GetCrc16CheckCodeTuple(taskCommands, devCommands);
             crc16CheckCode = tuple.Item1;
             newCrc16CheckCode = tuple.Item2;
-            ushort crcCheckCode = (ushort)(useNewTaskItem ? newCrc16CheckCode : crc16CheckCode);
+            ushort crcCheckCode = useNewTaskItem ? newCrc16CheckCode : crc16CheckCode;
             return Tuple.Create(droneId, bytesList, checkCode, crcCheckCode);
         }
         /// <summary>
