@@ -221,7 +221,7 @@ namespace SolraDor
         public void SendLandCmd(int droneId)
         {
             byte[] bytes =
-                MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneId, 3, MKLinkPilotUtility.GetLandCtrlOnlyDataCmd());
+                MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneId, (byte)CtrlSubItemCmd.ModeCtrl, MKLinkPilotUtility.GetLandCtrlOnlyDataCmd());
             _serialCommun.SendRealtime(bytes);
         }
 
@@ -407,7 +407,7 @@ namespace SolraDor
         public void SendLightCmd(int droneId, Color32 color)
         {
             byte[] sendBytes =
-                MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneId, 11,
+                MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneId, (byte)CtrlSubItemCmd.DeviceExt,
                     MKLinkPilotUtility.GetCtrlAllRGBOnlyDataCmd(color.r, color.g, color.b));
             _serialCommun.SendRealtime(sendBytes);
 
@@ -421,7 +421,7 @@ namespace SolraDor
             // A single frame with no drone ids is sent to all drones. The callback then fires once
             // for each id in droneIDs, and an empty array sends the frame with no callbacks.
             byte[] sendBytes =
-                MKLinkPilotUtility.GetCtrlOnlyDataCmd(11,
+                MKLinkPilotUtility.GetCtrlOnlyDataCmd((byte)CtrlSubItemCmd.DeviceExt,
                     MKLinkPilotUtility.GetCtrlAllRGBOnlyDataCmd(color.r, color.g, color.b));
             _serialCommun.SendRealtime(sendBytes);
 
@@ -436,7 +436,7 @@ namespace SolraDor
             // Reading and writing tasks share control code 18 and differ only in their payload;
             // the write payload carries caseID.
             byte[] sendBytes =
-                MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneID, 18,
+                MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneID, (byte)CtrlSubItemCmd.ReadOrWrite,
                     MKLinkPilotUtility.GetReadTaskOnlyDataCmd());
             _serialCommun.SendRealtime(sendBytes);
         }
@@ -444,7 +444,7 @@ namespace SolraDor
         public void SendWriteTaskCmd(int droneID, string caseID)
         {
             byte[] sendBytes =
-                MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneID, 18,
+                MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneID, (byte)CtrlSubItemCmd.ReadOrWrite,
                     MKLinkPilotUtility.GetWriteTaskOnlyDataCmd(caseID));
             _serialCommun.SendRealtime(sendBytes);
         }
@@ -454,13 +454,13 @@ namespace SolraDor
             // Opening and closing yaw share control code 19 and differ only in their payload byte,
             // 1 or 2.
             byte[] sendBytes =
-                MKLinkPilotUtility.GetCtrlOnlyDataCmd(19, new byte[] {1});
+                MKLinkPilotUtility.GetCtrlOnlyDataCmd((byte)CtrlSubItemCmd.YawAdjust, new byte[] {1});
             _serialCommun.SendRealtime(sendBytes);
         }
         public void SendCloseAllYawCmd()
         {
             byte[] sendBytes =
-                MKLinkPilotUtility.GetCtrlOnlyDataCmd(19, new byte[] {2});
+                MKLinkPilotUtility.GetCtrlOnlyDataCmd((byte)CtrlSubItemCmd.YawAdjust, new byte[] {2});
             _serialCommun.SendRealtime(sendBytes);
         }
         

@@ -298,7 +298,7 @@ namespace SolraDor
             // Sent without checking _connectedDrones, and reported as completed as soon as the
             // send has been handed to the socket.
             var bytes = MKLinkPilotUtility.GetUnFormCmd(
-                MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneID, 0x0B, MKLinkPilotUtility.GetCtrlAllRGBOnlyDataCmd(color32.r, color32.g, color32.b)));
+                MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneID, (byte)CtrlSubItemCmd.DeviceExt, MKLinkPilotUtility.GetCtrlAllRGBOnlyDataCmd(color32.r, color32.g, color32.b)));
             _udpSocket.SendMsg(bytes);
             _procedureController.OnSendRGBCmdCompleted(droneID, color32, true);
         }
@@ -316,7 +316,7 @@ namespace SolraDor
                 foreach (var droneId in p_droneIDs)
                 {
                     var bytes = MKLinkPilotUtility.GetUnFormCmd(
-                        MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneId, 0x0B, MKLinkPilotUtility.GetCtrlAllRGBOnlyDataCmd(p_color32.r, p_color32.g, p_color32.b)));
+                        MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneId, (byte)CtrlSubItemCmd.DeviceExt, MKLinkPilotUtility.GetCtrlAllRGBOnlyDataCmd(p_color32.r, p_color32.g, p_color32.b)));
                     _udpSocket.SendMsg(bytes);
                     yield return null;
                     _procedureController.OnSendRGBCmdCompleted(droneId, p_color32, true);
@@ -361,7 +361,7 @@ namespace SolraDor
             {
                 foreach (var c in p_droneIDs)
                 {
-                    var bytes = MKLinkPilotUtility.GetUnFormCmd(MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(c, 0x12, MKLinkPilotUtility.GetReadTaskOnlyDataCmd()));
+                    var bytes = MKLinkPilotUtility.GetUnFormCmd(MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(c, (byte)CtrlSubItemCmd.ReadOrWrite, MKLinkPilotUtility.GetReadTaskOnlyDataCmd()));
                     _udpSocket.SendMsg(bytes);
                     yield return null;
                 }
@@ -379,7 +379,7 @@ namespace SolraDor
             {
                 foreach (var c in p_droneIDs)
                 {
-                    var bytes = MKLinkPilotUtility.GetUnFormCmd(MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(c, 0x12, MKLinkPilotUtility.GetWriteTaskOnlyDataCmd(p_caseID)));
+                    var bytes = MKLinkPilotUtility.GetUnFormCmd(MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(c, (byte)CtrlSubItemCmd.ReadOrWrite, MKLinkPilotUtility.GetWriteTaskOnlyDataCmd(p_caseID)));
                     _udpSocket.SendMsg(bytes);
                     yield return null;
                 }
@@ -393,7 +393,7 @@ namespace SolraDor
         {
             // Broadcast control packet without a drone id. This method and the next differ only in
             // the single data byte, 0x01 or 0x02.
-            var cmd = MKLinkPilotUtility.GetUnFormCmd(MKLinkPilotUtility.GetCtrlOnlyDataCmd(0x13, new byte[] { 0x01 }));
+            var cmd = MKLinkPilotUtility.GetUnFormCmd(MKLinkPilotUtility.GetCtrlOnlyDataCmd((byte)CtrlSubItemCmd.YawAdjust, new byte[] { 0x01 }));
             _udpSocket.SendMsg(cmd);
         }
 
@@ -402,7 +402,7 @@ namespace SolraDor
         /// </summary>
         public void SendCloseAllYawCmd()
         {
-            var cmd = MKLinkPilotUtility.GetUnFormCmd(MKLinkPilotUtility.GetCtrlOnlyDataCmd(0x13, new byte[] { 0x02 }));
+            var cmd = MKLinkPilotUtility.GetUnFormCmd(MKLinkPilotUtility.GetCtrlOnlyDataCmd((byte)CtrlSubItemCmd.YawAdjust, new byte[] { 0x02 }));
             _udpSocket.SendMsg(cmd);
         }
         /// <summary>
@@ -511,7 +511,7 @@ namespace SolraDor
             {
                 if (_connectedDrones.Contains(droneId))
                 {
-                    var data = MKLinkPilotUtility.GetUnFormCmd(MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneId, 0x0B, MKLinkPilotUtility.GetCtrlAllRGBOnlyDataCmd(color.r, color.g, color.b)));
+                    var data = MKLinkPilotUtility.GetUnFormCmd(MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneId, (byte)CtrlSubItemCmd.DeviceExt, MKLinkPilotUtility.GetCtrlAllRGBOnlyDataCmd(color.r, color.g, color.b)));
                     _udpSocket.SendMsg(data);
                     _procedureController.OnSendRGBCmdCompleted(droneId, color, true);
                 }
@@ -1108,7 +1108,7 @@ namespace SolraDor
             if (_connectedDrones.Contains(droneId))
             {
                 var data = MKLinkPilotUtility.GetUnFormCmd(
-                    MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneId, 0x03, MKLinkPilotUtility.GetLandCtrlOnlyDataCmd()));
+                    MKLinkPilotUtility.GetCtrlWidthIDOnlyDataCmd(droneId, (byte)CtrlSubItemCmd.ModeCtrl, MKLinkPilotUtility.GetLandCtrlOnlyDataCmd()));
                 _udpSocket.SendMsg(data);
             }
             else
