@@ -36,7 +36,7 @@ namespace SyriLia.Commun
         /// </summary>
         protected readonly Queue<Tuple<Int32, Byte[]>> _sendQueue;
         /// <summary>
-        /// True while BeginSendAsync has an asynchronous send pending.
+        /// True from BeginSendAsync until the completion of its send has run.
         /// </summary>
         protected Boolean _sending;
 
@@ -206,10 +206,9 @@ namespace SyriLia.Commun
         {
             lock (_sendQueue)
             {
-                // A message is sent at once when nothing is in flight or when more than two are
-                // already waiting; with a send pending and three items queued, it bypasses the
+                // A message is sent at once when nothing is in flight; otherwise it waits in the
                 // queue.
-                if (!_sending || _sendQueue.Count > 2)
+                if (!_sending)
                 {
                     _sending = BeginSendAsync(msgPack);
                 }
@@ -224,13 +223,6 @@ namespace SyriLia.Commun
         {
             lock (_sendQueue)
             {
-                // More than two waiting items clear the flag, so the code below starts a send even
-                // if one is pending.
-                if (_sendQueue.Count > 2)
-                {
-                    _sending = false;
-                }
-
                 // The whole list is appended in order before anything is dequeued, so its messages
                 // leave in the same order.
                 msgPacks.ForEach(msgPack => { _sendQueue.Enqueue(msgPack); });
@@ -251,9 +243,9 @@ namespace SyriLia.Commun
         }
 
         /// <summary>
-        /// Returns true when the send will complete later. On synchronous completion or an
-        /// exception it returns false and queues SendAsyncCompleted on the thread pool, so the
-        /// completion path still runs and moves on to the next queued item.
+        /// Returns true, as the send completes later: on synchronous completion or an exception
+        /// SendAsyncCompleted is queued on the thread pool, and the completion path still runs and
+        /// moves on to the next queued item.
         /// </summary>
         private Boolean BeginSendAsync(Tuple<Int32, Byte[]> msgPack)
         {
@@ -275,6 +267,7 @@ namespace SyriLia.Commun
                 catch (Exception ex)
                 {
                     OnSendFail(msgPack, ex);
+                    _sendAsyncEventArgs.UserToken = null;
                     pending = false;
                 }
                 finally
@@ -285,17 +278,18 @@ namespace SyriLia.Commun
                     }
                 }
 
-                return pending;
+                return true;
             }
         }
 
         private void SendAsyncCompleted(Object sender, SocketAsyncEventArgs sendAsyncEventArgs)
         {
             // Reads back the tuple stored by BeginSendAsync; success or failure is reported once
-            // per attempt.
+            // per attempt, and a send that threw was reported by BeginSendAsync, which cleared it.
             var msgPack = sendAsyncEventArgs.UserToken as Tuple<Int32, Byte[]>;
             try
             {
+                if (msgPack is null) return;
                 if (sendAsyncEventArgs.SocketError != SocketError.Success)
                 {
                     OnSendFail(msgPack, new SocketException((Int32)sendAsyncEventArgs.SocketError));

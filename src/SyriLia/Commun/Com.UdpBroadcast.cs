@@ -108,8 +108,8 @@ namespace SyriLia.Commun
                 }
                 catch (Exception ex)
                 {
-                    // An exception is reported here and the method returns false, which lets the
-                    // queued completion move on to the next message.
+                    // An exception is reported here, and the queued completion moves on to the next
+                    // message.
                     OnSendFail?.Invoke(msgPack.Item2, ex);
                     pending = false;
                 }
@@ -121,7 +121,8 @@ namespace SyriLia.Commun
                     }
                 }
 
-                return pending;
+                // The send stays in flight until its completion, queued or not, has run.
+                return true;
             }
         }
 

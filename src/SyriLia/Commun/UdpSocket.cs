@@ -178,10 +178,10 @@ namespace SyriLia.Commun
         {
             lock (_sendQueue)
             {
-                // Sends at once when nothing is in flight, or when more than two messages are
-                // already queued; otherwise the message waits for SendAsyncCompleted. Example:
-                // with _sending true and one queued, the new message becomes second in the queue.
-                if (!_sending || _sendQueue.Count > 2)
+                // Sends at once when nothing is in flight; otherwise the message waits for
+                // SendAsyncCompleted. Example: with _sending true and one queued, the new message
+                // becomes second in the queue.
+                if (!_sending)
                 {
                     _sending = BeginSendAsync(data);
                 }
@@ -196,14 +196,6 @@ namespace SyriLia.Commun
         {
             lock (_sendQueue)
             {
-                // 清除过期消息
-                if (_sendQueue.Count > 2)
-                {
-                    // Clearing the flag makes the code below start a send now instead of waiting
-                    // for the in-flight completion; the queued messages stay where they are.
-                    _sending = false;
-                }
-                
                 // 加入最新消息
                 dataList.ForEach(msgPack =>
                 {
@@ -228,9 +220,9 @@ namespace SyriLia.Commun
 
         /// <summary>
         /// Loads data into the shared send args and keeps it in UserToken, so the completion can
-        /// report exactly which bytes finished. Returns true only while completion is still
-        /// pending; after a synchronous completion or an exception, SendAsyncCompleted has already
-        /// run.
+        /// report exactly which bytes finished. Returns true while a send is still pending; after a
+        /// synchronous completion or an exception, SendAsyncCompleted has already run and
+        /// _sending tells whether the next queued send it started is pending.
         /// </summary>
         private bool BeginSendAsync(byte[] data)
         {
@@ -245,6 +237,7 @@ namespace SyriLia.Commun
             catch (Exception e)
             {
                 OnSendFail?.Invoke(data, e);
+                sendEventArgs.UserToken = null;
                 pending = false;
             }
             finally
@@ -255,7 +248,7 @@ namespace SyriLia.Commun
                 }
             }
 
-            return pending;
+            return pending || _sending;
         }
 
         private void SendAsyncCompleted(object sender, SocketAsyncEventArgs e)
@@ -263,8 +256,12 @@ namespace SyriLia.Commun
             lock (_sendQueue)
             {
                 var dataToSend = e.UserToken as byte[];
+                if (dataToSend is null)
+                {
+                    // A send that threw was reported by BeginSendAsync, which cleared UserToken.
+                }
                 //操作错误
-                if (e.SocketError != SocketError.Success)
+                else if (e.SocketError != SocketError.Success)
                 {
                     OnSendFail?.Invoke(dataToSend, new SocketException((int)e.SocketError));
                 }
