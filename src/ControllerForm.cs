@@ -509,9 +509,10 @@ namespace SolraDor
 
             private bool _isSelected;
             /// <summary>
-            /// Three check codes computed in ReloadItemsCor from this slot's commands. CheckCode
+            /// Four check codes computed in ReloadItemsCor from this slot's commands. CheckCode
             /// picks one of them to compare with what the drone reports.
             /// </summary>
+            private ushort _waitCheckCode;
             private ushort _orgCheckCode;
             private ushort _crc16CheckCode;
             private ushort _newCrc16CheckCode;
@@ -552,11 +553,12 @@ namespace SolraDor
             /// </summary>
             public void OnOpen(int index, int cmdItemIndex, ushort orgCheckCode, string caseCode,
                                Vector3 originalPos, ushort crc16CheckCode, ushort newCrc16CheckCode,
-                               bool has16versionCmd)
+                               bool has16versionCmd, ushort waitCheckCode)
             {
                 _orderItemParam.index = index;
                 _orderItemParam.cmdItemIndex = cmdItemIndex;
                 _orderItemParam.originalPos = originalPos;
+                _waitCheckCode = waitCheckCode;
                 _orgCheckCode = orgCheckCode;
                 _crc16CheckCode = crc16CheckCode;
                 _newCrc16CheckCode = newCrc16CheckCode;
@@ -791,8 +793,9 @@ namespace SolraDor
             /// <summary>
             /// Picks which of the three stored codes to compare with frmInfo.check. useNewTaskItem
             /// selects the new CRC16 code; otherwise useCrcCheckCode selects the CRC16 code;
-            /// otherwise the original code is used. All three come from MKLinkPilotUtility in
-            /// ReloadItemsCor.
+            /// otherwise the original code is used, or, for a drone that does not report
+            /// useNewCal, the one over the Wait commands it was sent. All four come from
+            /// MKLinkPilotUtility in ReloadItemsCor.
             /// </summary>
             private bool CheckCode(FormationInfo frmInfo)
             {
@@ -801,7 +804,7 @@ namespace SolraDor
                     return _newCrc16CheckCode == frmInfo.check;
                 }
 
-                return frmInfo.useCrcCheckCode ? _crc16CheckCode == frmInfo.check : frmInfo.check == _orgCheckCode;
+                return frmInfo.useCrcCheckCode ? _crc16CheckCode == frmInfo.check : frmInfo.check == (frmInfo.useNewCal ? _orgCheckCode : _waitCheckCode);
             }
         }
 
@@ -1891,15 +1894,17 @@ namespace SolraDor
                         int cmdItemIndex = p_cmdItemIndexes[i];
                         (TaskCommand[] taskCommands, DevCommand[] devCommands, Vector3 originalPos) =
                             GetCommandTuple(cmdItemIndex, true);
-                        // The check codes are always computed with the Wait commands replaced by
-                        // NewCal, because GetCommandTuple is called with true here.
+                        // The check codes are computed with the Wait commands replaced by NewCal,
+                        // because GetCommandTuple is called with true here; waitCheckCode keeps
+                        // them, for drones that do not take NewCal.
                         ushort checkCode = MKLinkPilotUtility.GetCheckCode(taskCommands, devCommands);
+                        ushort waitCheckCode = MKLinkPilotUtility.GetCheckCode(GetCommandTuple(cmdItemIndex, false).Item1, devCommands);
                         (ushort crc16CheckCode, ushort newCrc16CheckCode) =
                             MKLinkPilotUtility.GetCrc16CheckCodeTuple(taskCommands, devCommands);
                         bool has16versionCmd = Contain16VersionCommandType(taskCommands);
 
                         orderItem.OnOpen(i, cmdItemIndex, checkCode, _procedureController.CaseCode, originalPos,
-                                         crc16CheckCode, newCrc16CheckCode, has16versionCmd);
+                                         crc16CheckCode, newCrc16CheckCode, has16versionCmd, waitCheckCode);
                         _orderItems.Add(orderItem);
 
                         // A saved record points to a slot by its 0-based index. A matched slot
