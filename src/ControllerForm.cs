@@ -791,7 +791,7 @@ namespace SolraDor
             }
 
             /// <summary>
-            /// Picks which of the three stored codes to compare with frmInfo.check. useNewTaskItem
+            /// Picks which of the four stored codes to compare with frmInfo.check. useNewTaskItem
             /// selects the new CRC16 code; otherwise useCrcCheckCode selects the CRC16 code;
             /// otherwise the original code is used, or, for a drone that does not report
             /// useNewCal, the one over the Wait commands it was sent. All four come from
